@@ -1,0 +1,94 @@
+namespace Utilzr.WPF.Shapes
+{
+	using System.Windows;
+	using System.Windows.Media;
+	using System.Windows.Shapes;
+
+	/// <summary>
+	/// Draws a closed star outline centred in a square of RosetteSize, alternating between two
+	/// radii around the circle.
+	/// </summary>
+	public class RosetteShape : Shape
+	{
+		public static readonly DependencyProperty RosetteSizeProperty = DependencyProperty.Register("RosetteSize", typeof(double), typeof(RosetteShape), new PropertyMetadata(100.0, UpdateRosette));
+		public static readonly DependencyProperty SpikeCountProperty = DependencyProperty.Register("SpikeCount", typeof(int), typeof(RosetteShape), new PropertyMetadata(16, UpdateRosette));
+		public static readonly DependencyProperty SpikeHeightProperty = DependencyProperty.Register("SpikeHeight", typeof(double), typeof(RosetteShape), new UIPropertyMetadata(10.0, UpdateRosette));
+		private Geometry _definingGeometry;
+
+		public double RosetteSize
+		{
+			get { return (double)GetValue(RosetteSizeProperty); }
+			set { SetValue(RosetteSizeProperty, value); }
+		}
+
+		public int SpikeCount
+		{
+			get { return (int)GetValue(SpikeCountProperty); }
+			set { SetValue(SpikeCountProperty, value); }
+		}
+
+		public double SpikeHeight
+		{
+			get { return (double)GetValue(SpikeHeightProperty); }
+			set { SetValue(SpikeHeightProperty, value); }
+		}
+
+		protected static void UpdateRosette(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			if (d is RosetteShape rosetteShape) rosetteShape.InvalidateVisual();
+		}
+
+		protected override Geometry DefiningGeometry => _definingGeometry ??
+			(_definingGeometry = new EllipseGeometry(new Rect(new Size(RosetteSize, RosetteSize))));
+
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			// SpikeCount must be at least 1. With zero the array is empty and pointArray[0]
+			// throws, and a negative count fails at allocation.
+			Point[] pointArray = new Point[SpikeCount * 2];
+			// Angle step in degrees. The default 16 spikes give 22.5, and the second point of each
+			// pair is offset by half that, 11.25.
+			double num = 360.0 / SpikeCount;
+			Point centerPoint = GetCenterPoint();
+			for (int index = 0; index < SpikeCount; ++index)
+			{
+				pointArray[index * 2] = PointAtAngle(num * index, centerPoint, true);
+				pointArray[index * 2 + 1] = PointAtAngle(num * index + (num / 2.0), centerPoint, false);
+			}
+
+			var geometry = new StreamGeometry();
+			using (var streamGeometryContext = geometry.Open())
+			{
+				// Filled and closed, so the last LineTo joins back to the first point.
+				streamGeometryContext.BeginFigure(pointArray[0], true, true);
+				for (int index = 1; index < pointArray.Length; ++index)
+				{
+					streamGeometryContext.LineTo(pointArray[index], true, true);
+				}
+			}
+
+			geometry.Freeze();
+			drawingContext.DrawGeometry(Fill, new Pen(Stroke, StrokeThickness), geometry);
+		}
+
+		protected Point PointAtAngle(double angle, Point center, bool isInnerPoint)
+		{
+			// Converts degrees to radians. WPF's Y axis points down, so increasing angles run
+			// clockwise.
+			double a = angle * 0.017453292519943295;
+			// The radius is RosetteSize / 2 when isInnerPoint is true and shrinks by SpikeHeight /
+			// 2 otherwise, so the defaults give 50 and 45.
+			double num1 = ((RosetteSize - (isInnerPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Cos(a);
+			double num2 = ((RosetteSize - (isInnerPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Sin(a);
+
+			return new Point { X = num1 + center.X, Y = center.Y + num2 };
+		}
+
+		protected Point GetCenterPoint()
+		{
+			double num1 = RosetteSize / 2.0;
+			double num2 = RosetteSize / 2.0;
+			return new Point(num1, num2);
+		}
+	}
+}

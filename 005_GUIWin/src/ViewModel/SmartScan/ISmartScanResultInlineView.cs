@@ -1,0 +1,19 @@
+namespace GUI.Win.ViewModel.SmartScan
+{
+    /// <summary>
+    /// Colours the expander header text can take.
+    /// </summary>
+    public enum ExpanderTextForeground
+    {
+        White,
+        Red,
+        Orange,
+        Yellow
+    }
+
+    public enum SmartScanResultsBanner
+    {
+        Upgrade,
+        TotalAdblockInstall
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+
+namespace PasswordExtension.Model
+{
+  [Serializable]
+  [DataContract]
+  public class PasswordItem
+  {
+    [JsonProperty(PropertyName = "password")]
+    public string Password { get; set; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace CoreDesktop.NetCore
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Class1 { }
+}
