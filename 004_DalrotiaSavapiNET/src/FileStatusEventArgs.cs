@@ -13,12 +13,12 @@ namespace Dalrotia.SavapiNET
         public FileStatusData FileStatusData { get; private set; }
 
         /// <summary>
-        /// Only FileStatus callback data is accepted, because Data is read as the FileStatus
+        /// Only FileStatusReport callback data is accepted, because Data is read as the FileStatus
         /// pointer.
         /// </summary>
         internal FileStatusEventArgs(CallbackData callbackData)
         {
-            if (callbackData.Type != CallbackTypes.FileStatus)
+            if (callbackData.Type != CallbackTypes.FileStatusReport)
             {
                 throw new ArgumentException();
             }

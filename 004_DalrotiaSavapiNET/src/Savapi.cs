@@ -1,4 +1,4 @@
-using Dalrotia.SavapiNET.Updater;
+using static Dalrotia.SavapiNET.Updater;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Utilizr.Logging;
-using Utilizr.Tasks;
 using static Dalrotia.SavapiNET.NativeMethods;
 
 namespace Dalrotia.SavapiNET
@@ -311,7 +310,7 @@ namespace Dalrotia.SavapiNET
                 }
 
                 // DO NOT INVOKE IF RELOAD WAS NOT SUCCESS.
-                Scanner.EngineReload.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.ReinitializeScanner));
+                Scanner.EngineReload.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.ReinitializeScannerWithEngine));
                 EngineReloaded.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.SignalReloadDone));
             }
             finally
@@ -338,6 +337,18 @@ namespace Dalrotia.SavapiNET
             };
 
             return SAVAPI_reload_engine_ex(ref initProps);
+        }
+
+        /// <summary>
+        /// Stops the engine; the last scanner's Dispose calls it. The next Initialize registers the modules afresh.
+        /// </summary>
+        public static void Uninitialize()
+        {
+            globalInitProperties = null;
+            oaInitialized = false;
+            apcInitialized = false;
+            ModulesManager.Manager.ModulesUnregister();
+            CheckResult(SAVAPI_uninitialize());
         }
 
         public static Scanner CreateScanner()

@@ -132,7 +132,12 @@ namespace Dalrotia.SavapiNET
         OANoLicense,
         OAError,
         OANoPrivileges,
-        OADrivers
+        OADrivers,
+        /// <summary>
+        /// Other names of Success: ModuleGetter uses Ok, 001 uses SAVAPI_S_OK.
+        /// </summary>
+        Ok = Success,
+        SAVAPI_S_OK = Success
     };
 
 }

@@ -7,6 +7,11 @@ namespace Dalrotia.SavapiNET
     {
         Error = -1,
         Success = 0,
-        NothingToUpdate = 1
+        NothingToUpdate = 1,
+        BackAgentUploadRequestFailed = -2,
+        /// <summary>
+        /// The updater's success code, under the name Updater reads it by.
+        /// </summary>
+        UpdatedProductsSuccessfully = Success
     }
 }
