@@ -27,8 +27,8 @@ namespace Dalrotia.SavapiNET
 
         public override string ToString()
         {
-            // Example: 5, 10 and 30 give "5-10-30".
-            return $"{APCConnectionTimeout}-{APCScanTimeout}-{ScanTimeout}";
+            // Example: 5, 10 and 30 give "5 10 30", the layout the engine reads back.
+            return $"{APCConnectionTimeout} {APCScanTimeout} {ScanTimeout}";
         }
         
     }

@@ -14,12 +14,14 @@ namespace Dalrotia.SavapiNET
 
         private readonly BlockingCollection<string> source;
         private readonly IScanner scanner;
+        private readonly TaskDoneMonitor taskDoneMonitor;
         private Thread thread;
 
-        public ScannerAgent(BlockingCollection<string> source, IScanner scanner)
+        public ScannerAgent(BlockingCollection<string> source, IScanner scanner, TaskDoneMonitor taskDoneMonitor = null)
         {
             this.scanner = scanner;
             this.source = source;
+            this.taskDoneMonitor = taskDoneMonitor;
         }
 
         public void Start()
@@ -33,6 +35,8 @@ namespace Dalrotia.SavapiNET
                     if (filePath == StopTag)
                         break;
                     scanner.ScanFile(filePath);
+                    // Ends the task the pool counted when it queued the path.
+                    taskDoneMonitor?.TaskDone();
                 }
             });
             thread.Start();

@@ -67,7 +67,7 @@ namespace Dalrotia.SavapiNET
                     }
                         
 
-                    ScannerAgent agent = new ScannerAgent(scanJobs, scanner);
+                    ScannerAgent agent = new ScannerAgent(scanJobs, scanner, taskDoneMonitor);
                     scanAgents.Add(agent);
                 }
 
@@ -105,11 +105,12 @@ namespace Dalrotia.SavapiNET
         }
 
         /// <summary>
-        /// Bypasses the task count and the abort flag, so files added here are not awaited by Join
-        /// and a TaskDone for them would unbalance the monitor.
+        /// Bypasses the abort flag; the file is counted, and its agent marks it done, so Join waits
+        /// for it too.
         /// </summary>
         public void EnqueueScan(string filePath)
         {
+            taskDoneMonitor.AddTask();
             scanJobs.Add(filePath);
         }
 
@@ -165,7 +166,6 @@ namespace Dalrotia.SavapiNET
         {
             if (!abortScan.SafeValue)
             {
-                taskDoneMonitor.AddTask();
                 EnqueueScan(filePath);
             }
             
