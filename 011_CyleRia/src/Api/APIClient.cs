@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Security;
 using Newtonsoft.Json;
 using CyleRia.Api.Requests;
@@ -96,6 +97,13 @@ namespace CyleRia.Api
                 throw;
             }
             return headers;
+        }
+        public override void AddRequestHeaders<TResponse>(HttpWebRequest request, String postData, AbstractRequest<TResponse> requestObj) {
+            foreach (KeyValuePair<String, String> header in GetHeaders(postData, requestObj)) {
+                if (!String.IsNullOrEmpty(header.Key)) {
+                    request.Headers[header.Key] = header.Value;
+                }
+            }
         }
         private String _osVersion = Environment.OSVersion.Version.ToString();
         private static readonly String PLATFORM = Utilizr.Info.Platform.IsWindows ? "windows" : Utilizr.Info.Platform.IsAndroid ? "android" : Utilizr.Info.Platform.IsIOS ? "ios" : Utilizr.Info.Platform.IsMac ? "macos" : "linux";

@@ -67,6 +67,11 @@ namespace Utilizr
             File.WriteAllText(path, text);
         }
 
+        /// <summary>
+        /// Saves on the thread pool.
+        /// </summary>
+        public void SaveAsync() => System.Threading.Tasks.Task.Run(() => Save());
+
         private static T Load()
         {
             var loaded = new T();

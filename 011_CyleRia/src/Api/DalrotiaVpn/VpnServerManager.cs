@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Utilizr;
 using Utilizr.Async;
-using Utilizr.Client.Analytics;
 using Utilizr.Conversion;
 using Utilizr.Logging;
 using Utilizr.Rest;

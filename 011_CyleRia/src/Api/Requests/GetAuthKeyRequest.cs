@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
-using Utilizr.Exceptions;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

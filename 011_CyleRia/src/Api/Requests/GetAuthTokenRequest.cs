@@ -2,10 +2,8 @@ using System;
 using Newtonsoft.Json;
 using CyleRia.Api.Constants;
 using Utilizr;
-using Utilizr.Exceptions;
 using Utilizr.Logging;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

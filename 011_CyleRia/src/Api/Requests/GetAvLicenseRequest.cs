@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using CyleRia.Api.Requests;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json;
 using CyleRia.Api.Constants;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

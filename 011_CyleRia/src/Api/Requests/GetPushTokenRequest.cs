@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using CyleRia.Api.Constants;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

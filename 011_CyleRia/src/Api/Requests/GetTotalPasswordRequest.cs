@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Utilizr.Rest;
-using Utilizr.Rest.Responses;
 
 namespace CyleRia.Api.Requests
 {

@@ -1,0 +1,7 @@
+namespace CyleRia.Api.Requests
+{
+    public class GetPushTokenResponse
+    {
+        public string authToken { get; set; }
+    }
+}

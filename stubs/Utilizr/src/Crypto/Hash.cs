@@ -1,0 +1,23 @@
+// Stand-in for Utilizr.Crypto.Hash (the maker's crypto helpers): digests of text as lower-case hex.
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Utilizr.Crypto
+{
+    public static class Hash
+    {
+        public static string MD5(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return ToHex(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
+        }
+
+        internal static string ToHex(byte[] bytes)
+        {
+            var hex = new StringBuilder(bytes.Length * 2);
+            foreach (var b in bytes)
+                hex.Append(b.ToString("x2"));
+            return hex.ToString();
+        }
+    }
+}

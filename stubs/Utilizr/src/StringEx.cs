@@ -1,0 +1,25 @@
+// Stand-in for Utilizr.StringEx (the maker's string helpers).
+using System.Security.Cryptography;
+using System.Text;
+using Utilizr.Crypto;
+
+namespace Utilizr
+{
+    public static class StringEx
+    {
+        public static bool IsNullOrEmpty(this string text) => string.IsNullOrEmpty(text);
+
+        public static bool IsNotNullOrEmpty(this string text) => !string.IsNullOrEmpty(text);
+
+        public static string format(string format, params object[] args) => string.Format(format, args);
+
+        /// <summary>
+        /// SHA-256 of the UTF-8 text, as lower-case hex.
+        /// </summary>
+        public static string HashSHA256(string text)
+        {
+            using (var sha = SHA256.Create())
+                return Hash.ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Utilizr.VPN.ADDR_AND_MASK (the maker's VPN library): an address and mask for the VPN firewall rules; named in SharedDesktop's VPN contracts.
+namespace Utilizr.VPN
+{
+    public struct ADDR_AND_MASK
+    {
+    }
+}

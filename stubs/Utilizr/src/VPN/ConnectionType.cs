@@ -1,0 +1,7 @@
+// Stand-in for Utilizr.VPN.ConnectionType (the maker's VPN library): the VPN protocol; named in SharedDesktop's VPN contracts.
+namespace Utilizr.VPN
+{
+    public enum ConnectionType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Utilizr.VPN.HostEntry (the maker's VPN library): a hosts-file entry; named in SharedDesktop's VPN contracts.
+namespace Utilizr.VPN
+{
+    public class HostEntry
+    {
+    }
+}
