@@ -70,7 +70,7 @@ namespace Security.Servers
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(new Exchange(context)));
+                new Thread(() => Serve(new Exchange(context))) { IsBackground = true }.Start();
             }
         }
 
@@ -107,15 +107,11 @@ namespace Security.Servers
     public sealed class Exchange
     {
         private readonly HttpListenerContext _context;
+        private JObject _body;
 
         internal Exchange(HttpListenerContext context)
         {
             _context = context;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-            {
-                var text = reader.ReadToEnd();
-                Body = text.Length > 0 ? JObject.Parse(text) : new JObject();
-            }
         }
 
         public string Method => _context.Request.HttpMethod;
@@ -124,7 +120,24 @@ namespace Security.Servers
 
         public NameValueCollection Query => _context.Request.QueryString;
 
-        public JObject Body { get; }
+        /// <summary>
+        /// The JSON body; empty when there is none.
+        /// </summary>
+        public JObject Body
+        {
+            get
+            {
+                if (_body == null)
+                {
+                    using (var reader = new StreamReader(_context.Request.InputStream, Encoding.UTF8))
+                    {
+                        var text = reader.ReadToEnd();
+                        _body = text.Length > 0 ? JObject.Parse(text) : new JObject();
+                    }
+                }
+                return _body;
+            }
+        }
 
         public string Header(string name) => _context.Request.Headers[name];
 
