@@ -71,11 +71,11 @@ namespace EvdeVik
 				{
 				}
 			}
-			catch (WebException ex)
+			catch (WebException ex) when (ex.Response != null)
 			{
 				// The server's error body is logged, then the original exception is rethrown so
-				// ScanFile fails. ex.Response is null for failures with no HTTP reply, such as a
-				// timeout.
+				// ScanFile fails. Failures with no HTTP reply, such as a timeout, pass on as they
+				// are.
 				using (var strm = ex.Response.GetResponseStream())
 				{
 					using (var sr = new StreamReader(strm, Encoding.UTF8))

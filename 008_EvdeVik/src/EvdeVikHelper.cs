@@ -26,6 +26,11 @@ namespace EvdeVik
         /// </summary>
         private const long MAX_SIZE = 20971520L;
 
+        /// <summary>
+        /// The hash-check service's address; a run points it elsewhere (e.g. at a stand-in) by setting LookupUrl.
+        /// </summary>
+        public static string LookupUrl { get; set; } = "https://lookup.example/v1";
+
         public Logger Logger { get; set; }
         /// <summary>
         /// With no client this reports true, so callers hold off rather than scan.
@@ -59,7 +64,7 @@ namespace EvdeVik
         {
             ApcHelperUserInfo = userInfo;
 
-            _client = new EvdeVikClient("https://lookup.example/v1", new EvdeVikClientHeaders() 
+            _client = new EvdeVikClient(LookupUrl, new EvdeVikClientHeaders() 
             {
                 ApcMax=userInfo.ApcMax,
                 Email=userInfo.Email,

@@ -32,10 +32,13 @@ namespace Security.Servers
             Port = port != 0 ? port : FreePort();
             _listener.Prefixes.Add(Url);
             var accounts = new Accounts();
-            _services = new IService[] { new AccountApi(accounts), new VpnApi(accounts), new BlogFeed() };
+            HashLookup = new HashLookup();
+            _services = new IService[] { new AccountApi(accounts), new VpnApi(accounts), new BlogFeed(), HashLookup };
         }
 
         public int Port { get; }
+
+        public HashLookup HashLookup { get; }
 
         public string Url => $"http://127.0.0.1:{Port}/";
 
@@ -140,6 +143,8 @@ namespace Security.Servers
         }
 
         public string Header(string name) => _context.Request.Headers[name];
+
+        public HttpListenerRequest Request => _context.Request;
 
         public void Reply(int status, object value)
         {

@@ -19,6 +19,8 @@ namespace Security.Tests.CyleRia
             return server;
         });
 
+        public static StandInServer Server => _server.Value;
+
         public static string Url => _server.Value.Url;
 
         public static APIClient SignUp(bool requestTrial = false)

@@ -1,4 +1,5 @@
-// Stand-in for Utilizr.Crypto.Hash (the maker's crypto helpers): digests of text as lower-case hex.
+// Stand-in for Utilizr.Crypto.Hash (the maker's crypto helpers): digests of text, bytes and streams as lower-case hex.
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -10,6 +11,18 @@ namespace Utilizr.Crypto
         {
             using (var md5 = System.Security.Cryptography.MD5.Create())
                 return ToHex(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
+        }
+
+        public static string SHA256(byte[] data)
+        {
+            using (var sha = System.Security.Cryptography.SHA256.Create())
+                return ToHex(sha.ComputeHash(data));
+        }
+
+        public static string SHA256(Stream stream)
+        {
+            using (var sha = System.Security.Cryptography.SHA256.Create())
+                return ToHex(sha.ComputeHash(stream));
         }
 
         internal static string ToHex(byte[] bytes)

@@ -1,4 +1,5 @@
 // Stand-in for Utilizr.Rest.AbstractRequest<T> (the maker's REST library): one web request; its public properties are the JSON body.
+using System.Net;
 using Newtonsoft.Json;
 
 namespace Utilizr.Rest
@@ -18,6 +19,13 @@ namespace Utilizr.Rest
         public RestClient RestClient { get; internal set; }
 
         protected internal virtual bool LogRequests => true;
+
+        /// <summary>
+        /// Milliseconds before the request gives up; HttpWebRequest's own default unless a request names one.
+        /// </summary>
+        protected internal virtual int RequestTimeout => 100000;
+
+        protected internal virtual void ApplyRequestSpecificHeaders(HttpWebRequest request) { }
 
         /// <summary>
         /// Runs on the reply before the client's request-complete hooks.

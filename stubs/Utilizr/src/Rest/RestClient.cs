@@ -10,7 +10,8 @@ using Utilizr.Logging;
 namespace Utilizr.Rest
 {
     /// <summary>
-    /// Sends a request to its Endpoint resolved against ServiceUrl (an absolute Endpoint stands alone), with the
+    /// Sends a request to its Endpoint resolved against ServiceUrl taken as a folder (an absolute Endpoint stands
+    /// alone, one starting with "/" keeps only ServiceUrl's host), with the
     /// request's JSON as the body of anything but GET. A reply outside 2xx throws ApiException.
     /// </summary>
     public class RestClient
@@ -70,11 +71,13 @@ namespace Utilizr.Rest
 
         private TResponse Send<TResponse>(AbstractRequest<TResponse> request)
         {
-            var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl), request.Endpoint).ToString());
+            var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl.TrimEnd('/') + "/"), request.Endpoint).ToString());
             var http = (HttpWebRequest)WebRequest.Create(url);
             http.Method = request.Method.ToString().ToUpperInvariant();
+            http.Timeout = request.RequestTimeout;
             var postData = request.Method == RequestMethod.GET ? "" : _serializer.Serialize(request);
             AddRequestHeaders(http, postData, request);
+            request.ApplyRequestSpecificHeaders(http);
             if (request.LogRequests)
                 Log.Info(LOG_CAT, "{0} {1} {2}", http.Method, url, _serializer.Serialize(request.GetObjectForRequestLogging()));
 
