@@ -1,4 +1,4 @@
-// Stand-in for the hash-lookup cloud: POST /v1/hash-check answers verdicts; POST /v1/upload takes a sample to judge.
+// Stand-in for the hash-lookup cloud: POST /hash-check answers verdicts; POST /upload takes a sample to judge.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +12,8 @@ namespace Security.Servers
 {
     /// <summary>
     /// Knows the hashes it was told of and the samples uploaded to it, which it judges by the scan engine stand-in's
-    /// signatures (stubs/native/savapi/signatures.vdf). A hash it does not know is answered "UPLOAD" when the client allows uploads,
-    /// else "OK" and not known; an uploaded sample is "IN_PROGRESS" once, then judged.
+    /// signatures (stubs/native/savapi/signatures.vdf). A hash it does not know is answered "UPLOAD" when the client
+    /// allows uploads, else "OK" and not known; an uploaded sample is "IN_PROGRESS" once, then judged.
     /// </summary>
     public sealed class HashLookup : IService
     {
@@ -48,9 +48,9 @@ namespace Security.Servers
 
         public bool Handle(Exchange exchange)
         {
-            if (exchange.Method == "POST" && exchange.Path == "/v1/hash-check")
+            if (exchange.Method == "POST" && exchange.Path == "/hash-check")
                 Check(exchange);
-            else if (exchange.Method == "POST" && exchange.Path == "/v1/upload")
+            else if (exchange.Method == "POST" && exchange.Path == "/upload")
                 Upload(exchange);
             else
                 return false;
@@ -82,7 +82,7 @@ namespace Security.Servers
                     else if (allowUploads)
                     {
                         item["status"] = "UPLOAD";
-                        item["upload_to"] = new Uri(exchange.Request.Url, "/v1/upload").ToString();
+                        item["upload_to"] = new Uri(exchange.Request.Url, "/upload").ToString();
                     }
                     data[hash.Name] = item;
                 }

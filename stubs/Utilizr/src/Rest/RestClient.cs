@@ -10,8 +10,7 @@ using Utilizr.Logging;
 namespace Utilizr.Rest
 {
     /// <summary>
-    /// Sends a request to its Endpoint resolved against ServiceUrl taken as a folder (an absolute Endpoint stands
-    /// alone, one starting with "/" keeps only ServiceUrl's host), with the
+    /// Sends a request to its Endpoint resolved against ServiceUrl (an absolute Endpoint stands alone), with the
     /// request's JSON as the body of anything but GET. A reply outside 2xx throws ApiException.
     /// </summary>
     public class RestClient
@@ -71,7 +70,7 @@ namespace Utilizr.Rest
 
         private TResponse Send<TResponse>(AbstractRequest<TResponse> request)
         {
-            var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl.TrimEnd('/') + "/"), request.Endpoint).ToString());
+            var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl), request.Endpoint).ToString());
             var http = (HttpWebRequest)WebRequest.Create(url);
             http.Method = request.Method.ToString().ToUpperInvariant();
             http.Timeout = request.RequestTimeout;
