@@ -73,8 +73,10 @@ namespace Utilizr.Rest
             var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl), request.Endpoint).ToString());
             var http = (HttpWebRequest)WebRequest.Create(url);
             http.Method = request.Method.ToString().ToUpperInvariant();
+            http.Timeout = request.RequestTimeout;
             var postData = request.Method == RequestMethod.GET ? "" : _serializer.Serialize(request);
             AddRequestHeaders(http, postData, request);
+            request.ApplyRequestSpecificHeaders(http);
             if (request.LogRequests)
                 Log.Info(LOG_CAT, "{0} {1} {2}", http.Method, url, _serializer.Serialize(request.GetObjectForRequestLogging()));
 
