@@ -13,6 +13,13 @@ namespace SystemToolsWindows.Applications
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        // ReleaseType values that mark an uninstall entry as an update rather than a program.
+        public const string UPDATE = "Update";
+        public const string HOTFIX = "Hotfix";
+        public const string SECURITY_UPDATE = "Security Update";
+        public const string SERVICE_PACK = "Service Pack";
+        public const string INFORMATIONAL = "Informational";
+
         private string _displayName;
         [DataMember]
         public string DisplayName

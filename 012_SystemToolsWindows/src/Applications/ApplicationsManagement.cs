@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using SystemToolsShared.Applications;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -275,7 +274,7 @@ namespace SystemToolsWindows.Applications
 
                 // Output is paired with packages by index, so it assumes exactly one line per
                 // package in the same order.
-                var allManifests = psResult.Output.Split(Environment.NewLine);
+                var allManifests = psResult.Output.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 
                 try
                 {

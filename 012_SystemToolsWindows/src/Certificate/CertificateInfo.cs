@@ -4,7 +4,6 @@ using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using Utilizr;
 using Utilizr.Windows;
-using Utilizr.Windows.Trust;
 
 namespace SystemToolsWindows.Certificate
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using SystemToolsShared;
 using Utilizr;
 using Utilizr.Async;
 using Utilizr.Collections;

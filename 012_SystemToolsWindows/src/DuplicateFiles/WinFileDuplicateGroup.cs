@@ -13,8 +13,6 @@ using Utilizr.Logging;
 using Utilizr.Shell.Resources;
 using Utilizr.Windows.Util;
 using Utilzr.WPF;
-using Utilzr.WPF.Util;
-using Utilzr.Wpf.Util;
 
 namespace SystemToolsWindows.DuplicateFiles
 {

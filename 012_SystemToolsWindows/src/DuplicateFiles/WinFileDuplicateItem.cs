@@ -10,10 +10,8 @@ using Utilizr.FileSystem;
 using Utilizr.Logging;
 using Utilizr.Shell.Resources;
 using Utilizr.Windows;
-using Utilizr.Windows.Cloning;
 using Utilizr.Windows.Util;
 using Utilzr.WPF;
-using Utilzr.WPF.Util;
 
 namespace SystemToolsWindows.DuplicateFiles
 {

@@ -5,8 +5,8 @@ using Utilizr.FileSystem;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Utilizr.Windows;
+using static Utilizr.Windows.Win32;
 using Microsoft.Win32.SafeHandles;
-using SystemTools.Common.DuplicateFiles.Queued;
 
 namespace SystemToolsWindows.DuplicateFiles
 {

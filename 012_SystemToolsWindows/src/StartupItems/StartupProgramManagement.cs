@@ -15,6 +15,7 @@ using Utilizr.FileSystem;
 using Utilizr.Logging;
 using Utilizr.Windows;
 using Action = Utilizr.Async.Action;
+using Info = Utilizr.Info;
 
 namespace SystemToolsWindows.StartupItems
 {

@@ -7,6 +7,7 @@ using Utilizr.Async;
 using Utilizr.Extensions;
 using Utilizr.Logging;
 using SystemToolsWindows.WebData.Implementation;
+using Action = System.Action;
 
 namespace SystemToolsWindows.WebData
 {

@@ -10,7 +10,6 @@ using Utilizr.Logging;
 using Utilizr.Async;
 using Utilizr.Extensions;
 using Utilizr.Windows;
-using SharedDesktop.WinDirs;
 using Utilizr.Info;
 
 

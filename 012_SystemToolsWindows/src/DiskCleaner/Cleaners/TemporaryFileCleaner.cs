@@ -9,7 +9,6 @@ using Utilizr.Async;
 using Utilizr.Extensions;
 using Utilizr.Windows;
 using Utilizr.Collections;
-using SharedDesktop.WinDirs;
 using System.Security.Principal;
 using System.Linq;
 using Utilizr.Info;

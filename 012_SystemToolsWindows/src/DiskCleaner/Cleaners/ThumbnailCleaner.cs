@@ -9,7 +9,6 @@ using Utilizr.Extensions;
 using Utilizr.Windows;
 using Utilizr.FileSystem;
 using Microsoft.Win32.SafeHandles;
-using SharedDesktop.WinDirs;
 using Utilizr.Info;
 
 

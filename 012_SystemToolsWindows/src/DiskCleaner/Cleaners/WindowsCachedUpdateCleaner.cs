@@ -13,7 +13,6 @@ using Utilizr.Logging;
 using Utilizr.Async;
 using Utilizr.Extensions;
 using Utilizr.Windows;
-using SharedDesktop.WinDirs;
 using Utilizr.Info;
 
 namespace SystemToolsWindows.DiskCleaner.Cleaners

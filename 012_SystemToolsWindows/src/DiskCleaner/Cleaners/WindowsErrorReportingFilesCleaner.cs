@@ -7,7 +7,7 @@ using Utilizr.Collections;
 using Utilizr.FileSystem;
 using Utilizr.Logging;
 using Utilizr.Windows;
-using Utilizr.Windows.Win32;
+using static Utilizr.Windows.Win32;
 using static Utilizr.Config;
 using static Utilizr.StringEx;
 
@@ -238,7 +238,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             {
                 if (_directories.TryDequeue(out var directory))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
                     try
                     {
                         QueueChildFiles(directory);
@@ -255,7 +255,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 if (_files.TryDequeue(out var file))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
                     try
                     {
                         ProcessDumps(file);
@@ -273,7 +273,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
                 // Both values are null only when both dequeues failed on this turn.
                 if (IsNullOrEmpty(directory) && IsNullOrEmpty(file))
                 {
-                    SetWorkerState(index, finishedWork: true);
+                    SetWorkerState(index, isFinished: true);
                     Sleeper.Sleep(1000);
                 }
             }
@@ -353,7 +353,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             {
                 if (_directories.TryDequeue(out var directory))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
                     try
                     {
                         QueueChildFolders(directory);
@@ -383,7 +383,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 if (_files.TryDequeue(out var file))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
                     try
                     {
                         ProcessReportFile(file);
@@ -400,7 +400,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 if (IsNullOrEmpty(directory) && IsNullOrEmpty(file))
                 {
-                    SetWorkerState(index, finishedWork: true);
+                    SetWorkerState(index, isFinished: true);
                     Sleeper.Sleep(1000);
                 }
             }

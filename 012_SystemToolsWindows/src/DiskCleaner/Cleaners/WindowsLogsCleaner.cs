@@ -6,7 +6,7 @@ using System.Linq;
 using Utilizr.Logging;
 using Utilizr.FileSystem;
 using Utilizr.Async;
-using Utilizr.Windows.Win32;
+using static Utilizr.Windows.Win32;
 using static Utilizr.StringEx;
 
 namespace SystemToolsWindows.DiskCleaner.Cleaners
@@ -95,7 +95,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             {
                 if (_directories.TryDequeue(out var directory))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
 
                     try
                     {
@@ -113,7 +113,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 if (_files.TryDequeue(out var file))
                 {
-                    SetWorkerState(index, finishedWork: false);
+                    SetWorkerState(index, isFinished: false);
 
                     try
                     {
@@ -131,7 +131,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 if (IsNullOrEmpty(directory) && IsNullOrEmpty(file))
                 {
-                    SetWorkerState(index, finishedWork: true);
+                    SetWorkerState(index, isFinished: true);
                     Sleeper.Sleep(1000);
                 }
             }

@@ -102,13 +102,13 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 foreach (string userProfile in _profiles)
                 {
-                    userProfilesGPUPathsList.Add(Path.Join(userProfile, GlobalConstants.MicrosoftEdgeGPUFolderName));
+                    userProfilesGPUPathsList.Add(Path.Combine(userProfile, GlobalConstants.MicrosoftEdgeGPUFolderName));
                 }
             }
             catch (Exception e)
             {
                 Log.Exception(LogCat, e, GlobalConstants.ErrorPathCheckLogMessage);
-                userProfilesGPUPathsList.Add(Path.Join(GetEdgeUserDataLocalPath(), GlobalConstants.MicrosoftEdgeEditorialGPUPath));
+                userProfilesGPUPathsList.Add(Path.Combine(GetEdgeUserDataLocalPath(), GlobalConstants.MicrosoftEdgeEditorialGPUPath));
             }
             return userProfilesGPUPathsList;
         }
@@ -120,13 +120,13 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 foreach (string userProfile in _profiles)
                 {
-                    cacheDataList.Add(Path.Join(userProfile, GlobalConstants.MicrosoftEdgeCacheDataFolderName));
+                    cacheDataList.Add(Path.Combine(userProfile, GlobalConstants.MicrosoftEdgeCacheDataFolderName));
                 }
             }
             catch (Exception e)
             {
                 Log.Exception(LogCat, e, GlobalConstants.ErrorPathCheckLogMessage);
-                cacheDataList.Add(Path.Join(GetEdgeUserDataLocalPath(), GlobalConstants.MicrosoftEdgeEditorialCachePath));
+                cacheDataList.Add(Path.Combine(GetEdgeUserDataLocalPath(), GlobalConstants.MicrosoftEdgeEditorialCachePath));
             }
             return cacheDataList;
         }

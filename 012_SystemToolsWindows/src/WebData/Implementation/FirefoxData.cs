@@ -269,7 +269,7 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 // Site storage folders are listed only for the guessed Roaming profile, not for
                 // every profile.
-                string pathStorage = Path.Join(this.GetFirefoxUserDataRoamingPath(), "storage\\default");
+                string pathStorage = Path.Combine(this.GetFirefoxUserDataRoamingPath(), "storage\\default");
                 foreach (string dir in Directory.EnumerateDirectories(pathStorage))
                 {
                     try
@@ -278,7 +278,7 @@ namespace SystemToolsWindows.WebData.Implementation
                         // Folder names are expected to look like "scheme+++host"; element 1 is
                         // used as host and name. A name with no '+' makes element 1 throw, which
                         // the per-folder catch logs.
-                        string[] name = StringEx.GetFirstName(dir).Split("+");
+                        string[] name = StringEx.GetFirstName(dir).Split('+');
                         if (name.Length == 0)
                         {
                             continue;
@@ -334,13 +334,13 @@ namespace SystemToolsWindows.WebData.Implementation
                 // simply are not found.
                 if (this.GetFirefoxLocalAppDataPath(out string pathPrefix))
                 {
-                    addFiles(Path.Join(pathPrefix, "cache2\\entries"));
+                    addFiles(Path.Combine(pathPrefix, "cache2\\entries"));
 
-                    addFiles(Path.Join(pathPrefix, "cache2\\doomed"));
+                    addFiles(Path.Combine(pathPrefix, "cache2\\doomed"));
 
-                    addFiles(Path.Join(pathPrefix, "startupCache"));
+                    addFiles(Path.Combine(pathPrefix, "startupCache"));
 
-                    addFiles(Path.Join(pathPrefix, "thumbnails"));
+                    addFiles(Path.Combine(pathPrefix, "thumbnails"));
                 }
             }
             catch (Exception e)
@@ -386,7 +386,7 @@ namespace SystemToolsWindows.WebData.Implementation
             foreach (var profile in _profiles) 
             {
             
-                var passwFilePath = Path.Join(profile, "logins.json");
+                var passwFilePath = Path.Combine(profile, "logins.json");
 
                 try
                 {
@@ -513,7 +513,7 @@ namespace SystemToolsWindows.WebData.Implementation
             foreach (var profile in _profiles)
             {
                 // Both entries name the same file, so the second check finds it already deleted.
-                string[] loginsPaths = new string[2] { Path.Join(profile, "logins.json"), Path.Join(profile, "logins.json") };
+                string[] loginsPaths = new string[2] { Path.Combine(profile, "logins.json"), Path.Combine(profile, "logins.json") };
 
                 foreach (var path in loginsPaths)
                 {
@@ -637,7 +637,7 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 try
                 {
-                    string path = Path.Join(profile, "addons.json");
+                    string path = Path.Combine(profile, "addons.json");
 
                     if (File.Exists(path))
                     {

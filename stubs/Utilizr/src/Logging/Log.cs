@@ -15,6 +15,7 @@ namespace Utilizr.Logging
         Info,
         Warning,
         Error,
+        DEBUG = Debug,
     }
 
     /// <summary>
@@ -103,6 +104,21 @@ namespace Utilizr.Logging
         public static void Exception(Exception ex, object context = null)
         {
             LogC.Write(LoggingLevel.Error, null, (context == null ? "" : context + ": ") + ex);
+        }
+
+        public static void Exception(Exception ex, string message, object context)
+        {
+            Exception(ex, message + " " + context);
+        }
+
+        public static void Exception(string message, Exception ex, object context)
+        {
+            Exception(ex, context + ": " + message);
+        }
+
+        public static void Exception(LoggingLevel level, Exception ex)
+        {
+            LogC.Write(level, null, ex.ToString());
         }
 
         public static void Exception(string category, Exception ex, string format = null, params object[] args)

@@ -1,0 +1,19 @@
+using System.IO;
+using Utilizr;
+using Utilizr.Info;
+
+namespace SharedDesktop
+{
+    /// <summary>
+    /// The desktop program's own settings, shared by the GUI and the service and kept as JSON in the data folder.
+    /// </summary>
+    public class Settings : Loadable<Settings>
+    {
+        public bool EnableVerboseLogging { get; set; }
+
+        protected override string getLoadPath()
+        {
+            return Path.Combine(AppInfo.DataDirectory, "Settings.json");
+        }
+    }
+}

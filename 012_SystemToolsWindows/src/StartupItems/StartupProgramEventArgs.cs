@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using SystemToolsWindows.Certificate;
+
+namespace SystemToolsWindows.StartupItems
+{
+    /// <summary>
+    /// One startup program, with every place it is registered.
+    /// </summary>
+    public class StartupProgramEventArgs : EventArgs
+    {
+        public string Name { get; set; }
+        public List<StartupProgramData> Data { get; set; }
+        public bool IsEnabled { get; set; }
+        public bool IsUpdated { get; set; }
+        public string IconDataPath { get; set; }
+        public string TooltipString { get; set; }
+        public CertificateInfo CertificateInfo { get; set; }
+        public string FriendlyName { get; set; }
+        public string Publisher { get; set; }
+        public bool IsBusy { get; set; }
+        public bool StateChangeSuccessful { get; set; }
+    }
+}
