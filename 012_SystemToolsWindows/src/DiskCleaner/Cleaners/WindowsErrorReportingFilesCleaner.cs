@@ -2,13 +2,14 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Utilizr.Async;
 using Utilizr.Collections;
 using Utilizr.FileSystem;
 using Utilizr.Logging;
 using Utilizr.Windows;
 using static Utilizr.Windows.Win32;
-using static Utilizr.Config;
+using Utilizr.Config;
 using static Utilizr.StringEx;
 
 namespace SystemToolsWindows.DiskCleaner.Cleaners
@@ -79,7 +80,8 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
                 }
 
                 // DumpFolder values are taken from the registry as written, so they can repeat
-                // between views or keys and may contain unexpanded variables.
+                // between views or keys (repeats are dropped below) and may contain unexpanded
+                // variables.
                 list.AddRange(ApplicationSpecificLocations(info.UserSID));
             }
             catch (Exception ex)
@@ -87,7 +89,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
                 Log.Exception(string.Format(en_US.DiskCleanerWindowsErrorReportingScanningFailed, DiskCleanerManagement.LogCat, DiskCleanerType.WINDOWS_ERROR_REPORTING_FILES), ex);
             }
 
-            return list;
+            return list.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
         }
 
         /// <summary>
@@ -150,12 +152,12 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             _files.Clear();
             _directories.Clear();
 
-            var path = Path.Combine(info.UserLocalAppDataPath, "Microsoft\\Windows");
+            var path = Path.Combine(info.UserLocalAppDataPath, WER_DIRECTORY);
             if (Directory.Exists(path))
                 _directories.Enqueue(FileSystem.GetChildFolders(path));
 
             // If neither folder exists, the log message names only this second path.
-            path = Path.Combine(info.UserHomeDrive, "Users\\Public", "Microsoft\\Windows");
+            path = Path.Combine(info.UserHomeDrive, PROGRAM_DATA_DIRECTORY, WER_DIRECTORY);
             if (Directory.Exists(path))
                 _directories.Enqueue(FileSystem.GetChildFolders(path));
 
