@@ -156,7 +156,6 @@ namespace SystemToolsWindows.DuplicateFiles
             Hash = hash;
             _files = new List<IFileDuplicateItem>();
 
-            item.IsDeletePendingChanged += Item_IsDeletePendingChanged;
             AddDuplicate(item);
 
             GroupToggledCommand = new RelayCommand((param) =>
