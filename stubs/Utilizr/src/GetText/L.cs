@@ -6,7 +6,10 @@ namespace GetText
 {
     public static class L
     {
-        public static event EventHandler LocaleChanged;
+        /// <summary>
+        /// Never raised: with no catalogues the language never changes.
+        /// </summary>
+        public static event EventHandler LocaleChanged { add { } remove { } }
 
         public static LArgsInfo args(params object[] values) => new LArgsInfo(values);
 
