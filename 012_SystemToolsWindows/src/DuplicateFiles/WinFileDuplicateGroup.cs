@@ -13,8 +13,6 @@ using Utilizr.Logging;
 using Utilizr.Shell.Resources;
 using Utilizr.Windows.Util;
 using Utilzr.WPF;
-using Utilzr.WPF.Util;
-using Utilzr.Wpf.Util;
 
 namespace SystemToolsWindows.DuplicateFiles
 {
@@ -158,7 +156,6 @@ namespace SystemToolsWindows.DuplicateFiles
             Hash = hash;
             _files = new List<IFileDuplicateItem>();
 
-            item.IsDeletePendingChanged += Item_IsDeletePendingChanged;
             AddDuplicate(item);
 
             GroupToggledCommand = new RelayCommand((param) =>

@@ -1,4 +1,5 @@
 // Stand-in for Utilizr.StringEx (the maker's string helpers).
+using System;
 using System.Security.Cryptography;
 using System.Text;
 using Utilizr.Crypto;
@@ -7,9 +8,9 @@ namespace Utilizr
 {
     public static class StringEx
     {
-        public static bool IsNullOrEmpty(this string text) => string.IsNullOrEmpty(text);
+        public static bool IsNullOrEmpty(string text) => string.IsNullOrEmpty(text);
 
-        public static bool IsNotNullOrEmpty(this string text) => !string.IsNullOrEmpty(text);
+        public static bool IsNotNullOrEmpty(string text) => !string.IsNullOrEmpty(text);
 
         public static string format(string format, params object[] args) => string.Format(format, args);
 
@@ -20,6 +21,11 @@ namespace Utilizr
         {
             using (var sha = SHA256.Create())
                 return Hash.ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
+        }
+
+        public static string GetFirstName(string value)
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -9,8 +9,13 @@ namespace Utilizr.Crypto
     {
         public static string MD5(string text)
         {
+            return MD5(Encoding.UTF8.GetBytes(text));
+        }
+
+        public static string MD5(byte[] data)
+        {
             using (var md5 = System.Security.Cryptography.MD5.Create())
-                return ToHex(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
+                return ToHex(md5.ComputeHash(data));
         }
 
         public static string SHA256(byte[] data)

@@ -1,6 +1,6 @@
 // Stand-in for Utilizr.Info.Platform (the maker's platform helpers): which OS the program runs on.
 using System;
-using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Utilizr.Info
 {
@@ -11,8 +11,7 @@ namespace Utilizr.Info
     {
         public static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
 
-        public static bool IsMac => Environment.OSVersion.Platform == PlatformID.MacOSX
-            || (Environment.OSVersion.Platform == PlatformID.Unix && Directory.Exists("/System/Library/CoreServices"));
+        public static bool IsMac => RuntimeInformation.IsOSPlatform(OSPlatform.OSX);
 
         public static bool IsAndroid => false;
 
@@ -21,5 +20,17 @@ namespace Utilizr.Info
         public static bool IsAndroidTablet => false;
 
         public static bool IsIOSTablet => false;
+
+        public static bool Is64BitOS => Environment.Is64BitOperatingSystem;
+
+        public static bool Is64BitProcess => Environment.Is64BitProcess;
+
+        public static bool IsXPOrLower => IsWindows && Environment.OSVersion.Version < new Version(6, 0);
+
+        public static bool IsVistaAndHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 0);
+
+        public static bool IsWin8AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 2);
+
+        public static bool IsWin10AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(10, 0);
     }
 }
