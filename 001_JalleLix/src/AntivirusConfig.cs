@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Security;
-using dalrotia.managed.sdk;
 using Newtonsoft.Json;
 using Utilizr;
 using Utilizr.Conversion;

@@ -11,14 +11,26 @@ namespace JalleLix
         MALWARE,
         PUA,
         TRACKING_COOKIE,
-        CLEAN
+        CLEAN,
+        Phishing,
+        Symlink,
+        // The names the GUI uses.
+        Malware = MALWARE,
+        Pua = PUA,
+        Tracking = TRACKING_COOKIE,
+        Cookie = TRACKING_COOKIE
     }
 
     public enum ScanFileExtensionSelection
     {
         All,
         Smart,
-        Custom
+        Custom,
+        // The names the GUI uses.
+        Optimized = Smart,
+        IncludeDefaultProgramFiles = Smart,
+        OwnExtensions = Custom,
+        IncludeCustomTypes = Custom
     }
 
     public struct SysCacheItem

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using EvdeVik;
-using CyleRia.Exceptions;
 using Utilizr.Logging;
 using Utilizr.Async;
-using dalrotia.update;
-using Savapi.Net;
-using SharedDesktop.Applications;
 using SharedDesktop;
 
 

@@ -84,6 +84,8 @@ namespace JalleLix
         }
 
         internal static string RebootFileExtension { get; } = ".atr";
+        internal static string QuarantineExtension { get; } = ".dat";
+        internal static string QuarantineHeaderExtension { get; } = Common.Constants.QuarantineExtension;
         public static string DesktopRestoreDirName { get; } = Loadable<Config>.Instance.BrandDisplayName + "_restore";
 
         public static string QuarantineDir { get; private set; }
@@ -147,7 +149,7 @@ namespace JalleLix
                 var item = JsonConvert.DeserializeObject<QuarantineItem>(quarantineItemJson);
                 // Set before Commit so the committed item records that it was moved on reboot.
                 item.WasMovedOnReboot = true;
-                item.Commit(overwriteExistingQuarantineItem: true, forceHandles: true);
+                item.Commit(deleteOriginalPath: true, forceful: true);
             }
             catch (Exception e)
             {
@@ -169,7 +171,7 @@ namespace JalleLix
             {
                 Console.WriteLine($"[Quarantine component logging] {file}");
                 var item = new QuarantineItem(QuarantineDir, file, malwareName, malwareType);
-                var rbootResult = item.Commit(overwriteExistingQuarantineItem: true, forceHandles: forceful);
+                var rbootResult = item.Commit(deleteOriginalPath: true, forceful: forceful);
                 // The reboot flag is true only when Commit returns REBOOT_REQUIRED.
                 return new QuarantineResult(rbootResult == CommitResult.REBOOT_REQUIRED, item, suppressClientGuiRefresh);
             }
@@ -191,8 +193,8 @@ namespace JalleLix
             try
             {
                 var item = new QuarantineItem(QuarantineDir, file, malwareName, malwareType);
-                // Unlike a move, a copy never overwrites an existing quarantine item.
-                item.Commit(overwriteExistingQuarantineItem: false, forceHandles: forceHandles);
+                // Unlike a move, a copy leaves the original file in place.
+                item.Commit(deleteOriginalPath: false, forceful: forceHandles);
                 return item;
             }
             catch (Exception ex)

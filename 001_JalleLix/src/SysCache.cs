@@ -8,12 +8,10 @@ using Utilizr.Info;
 using Utilizr.Logging;
 using Utilizr.Windows;
 using System;
-using System.Buffers.Text;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Utilizr.Windows.Objects;
 
 namespace JalleLix
 {

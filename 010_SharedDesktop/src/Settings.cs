@@ -11,6 +11,11 @@ namespace SharedDesktop
     {
         public bool EnableVerboseLogging { get; set; }
 
+        /// <summary>
+        /// Whether on-demand scans ask the cloud for a second opinion on files.
+        /// </summary>
+        public bool OnDemandScanCloudFiles { get; set; }
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.DataDirectory, "Settings.json");

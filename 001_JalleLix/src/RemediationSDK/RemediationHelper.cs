@@ -16,7 +16,6 @@ using Utilizr;
 using Utilizr.Extensions;
 using Utilizr.Info;
 using Utilizr.Logging.Handlers;
-using Utilizr.Logging.Interfaces;
 using Utilizr.Logging.Loggers;
 using Utilizr.FileSystem;
 using Utilizr.Windows;
@@ -38,7 +37,7 @@ namespace JalleLix.RemediationSDK
         private const string UPDATE_URL = "https://remediation.updates.example/";
         private const uint EXCLUDED_PATH_RESULT = 5;
 
-        private Quarantine _quarantine;
+        private SophosLib.Quarantine _quarantine;
         private X64BitHandler _x64BitHandler;
         private ACLProtection _aclProtection;
         private Remediation _remediation;
@@ -161,7 +160,7 @@ namespace JalleLix.RemediationSDK
 
                     // The quarantine, 64-bit and ACL helpers are recreated on every initialise
                     // because the callbacks below bind to these specific instances.
-                    _quarantine = new Quarantine(_logger);
+                    _quarantine = new SophosLib.Quarantine(_logger);
                     _x64BitHandler = new X64BitHandler(_logger);
                     _aclProtection = new ACLProtection(_logger);
 
@@ -291,7 +290,7 @@ namespace JalleLix.RemediationSDK
         {
             IEnumerable<string> propertyNameValues = properties.Select(p => $"\"{p.Key}\":\"{p.Value}\"");
 
-            _logger.Info($"Event Tracker Callback -- Name: {name}, Properties: {string.Join(',', propertyNameValues)}\n");
+            _logger.Info($"Event Tracker Callback -- Name: {name}, Properties: {string.Join(",", propertyNameValues)}\n");
         }
 
         private void SetExclusionList(ExclusionListType exclusionType, IEnumerable<string> exclusions)

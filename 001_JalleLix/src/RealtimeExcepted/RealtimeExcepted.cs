@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JalleLix.RealtimeExcepted
+{
+    /// <summary>
+    /// One path or process the realtime scanner leaves alone.
+    /// </summary>
+    public class ExceptedEntry
+    {
+        public string Path { get; }
+        public bool IsFile { get; }
+        public bool IsProcess { get; }
+        /// <summary>
+        /// False for the entries the program always sets, true for the user's.
+        /// </summary>
+        public bool UserSet { get; }
+
+        private ExceptedEntry(string path, bool isFile, bool isProcess, bool userSet)
+        {
+            Path = path;
+            IsFile = isFile;
+            IsProcess = isProcess;
+            UserSet = userSet;
+        }
+
+        public static ExceptedEntry AbsoluteEntry(string path, bool isFile) => new ExceptedEntry(path, isFile, false, false);
+
+        public static ExceptedEntry ProcessEntry(string path, bool userSet) => new ExceptedEntry(path, true, true, userSet);
+    }
+
+    /// <summary>
+    /// Builds the realtime scanner's exception string (entries joined by ';') and keeps the entries it was built from.
+    /// </summary>
+    public abstract class RealtimeExceptedBuilder
+    {
+        public List<ExceptedEntry> CurrentEntries { get; private set; } = new List<ExceptedEntry>();
+
+        public string ExceptedString { get; private set; } = string.Empty;
+
+        public string GenerateExceptedString(List<ExceptedEntry> entries)
+        {
+            ExceptedString = string.Join(";", entries.Select(e => e.Path));
+            CurrentEntries = entries.ToList();
+            return ExceptedString;
+        }
+    }
+
+    public class RealtimeExceptedPathBuilder : RealtimeExceptedBuilder
+    {
+    }
+
+    public class RealtimeExceptedProcessBuilder : RealtimeExceptedBuilder
+    {
+    }
+}
