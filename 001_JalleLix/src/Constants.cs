@@ -61,6 +61,11 @@ namespace JalleLix
         internal const string ExceptPath = "Excepted path";
     }
 
+    internal static class Globals
+    {
+        internal const string LogPrefix = "JalleLix: ";
+    }
+
     internal static class ScanTimerEvents
     {
         internal const string SCAN = "SCAN";

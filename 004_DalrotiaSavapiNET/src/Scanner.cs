@@ -442,7 +442,16 @@ namespace Dalrotia.SavapiNET
         /// These will call the static events with the values provided by native code.
         private int ReportFileStatusCallback(ref CallbackData data)
         {
-            OnReportFileStatus.SafeInvoke(this, new FileStatusEventArgs(data));
+            var args = new FileStatusEventArgs(data);
+            // A verdict that the scanner's user recorded in userData while the engine asked about this file
+            // (OnApcScan) is reported as the engine's answer for it.
+            if (userData.malwareFound && userData.filePath == args.FileStatusData.FileDetails.Name)
+            {
+                args = new FileStatusEventArgs(new FileStatusData { FileDetails = args.FileStatusData.FileDetails, ScanAnswer = userData.scanAnswer,
+                    MalwareInfo = new MalwareInfo { Name = userData.malwareName, Type = userData.malwareType, Removable = userData.isRemovable, Message = userData.message } });
+                userData = default;
+            }
+            OnReportFileStatus.SafeInvoke(this, args);
             return 0;
         }
 

@@ -15,6 +15,11 @@ namespace Utilizr
         public static string format(string format, params object[] args) => string.Format(format, args);
 
         /// <summary>
+        /// The text with its %NAME% environment variables replaced by their values.
+        /// </summary>
+        public static string ExpandVars(this string text) => Environment.ExpandEnvironmentVariables(text);
+
+        /// <summary>
         /// SHA-256 of the UTF-8 text, as lower-case hex.
         /// </summary>
         public static string HashSHA256(string text)

@@ -8,5 +8,7 @@ namespace SystemToolsWindows.WebData.Implementation
         SQLite,
         Folders,
         WinINET,
+        LocalXml,
+        PersitentXml,
     }
 }

@@ -15,9 +15,23 @@ namespace Utilizr.Async
             return AsyncHelper<object>.BeginExecute(() => { action(); return null; }, callback, asyncComplete, state);
         }
 
+        /// <summary>
+        /// Work runs on background threads here, which never keep the process running, whatever keepThread asks.
+        /// </summary>
+        public static IAsyncResult BeginExecute(Action action, bool keepThread) => BeginExecute(action);
+
         public static void EndExecute(IAsyncResult result)
         {
             AsyncHelper<object>.EndExecute(result);
+        }
+
+        /// <summary>
+        /// Waits until every piece of work has finished.
+        /// </summary>
+        public static void WaitComplete(IAsyncResult[] results)
+        {
+            foreach (var result in results)
+                result?.AsyncWaitHandle.WaitOne();
         }
     }
 }

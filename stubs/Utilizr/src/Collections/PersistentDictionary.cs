@@ -23,6 +23,34 @@ namespace Utilizr.Collections
                 : new Dictionary<string, T>();
         }
 
+        public T this[string key]
+        {
+            get { lock (_items) return _items[key]; }
+            set
+            {
+                lock (_items)
+                {
+                    _items[key] = value;
+                    Save();
+                }
+            }
+        }
+
+        public bool ContainsKey(string key)
+        {
+            lock (_items)
+                return _items.ContainsKey(key);
+        }
+
+        public void Clear()
+        {
+            lock (_items)
+            {
+                _items.Clear();
+                Save();
+            }
+        }
+
         public bool TryGetValue(string key, out T value)
         {
             lock (_items)

@@ -3,6 +3,7 @@ namespace Utilizr.FileSystem
 {
     public static class FileExtensions
     {
+        public static readonly string[] Executables = { "exe", "dll", "com", "scr", "sys", "cpl", "ocx", "drv", "msi", "bat", "cmd", "ps1", "vbs", "js", "jar", "lnk", "pif", "hta" };
         public static readonly string[] Documents = { "doc", "docx", "xls", "xlsx", "ppt", "pptx", "odt", "ods", "odp", "pdf", "rtf", "txt", "csv" };
 
         public static readonly string[] Music = { "mp3", "wav", "wma", "aac", "flac", "ogg", "m4a", "aiff" };

@@ -50,6 +50,8 @@ namespace Utilizr.FileSystem
             return kind == DateTimeKind.Local ? utc.ToLocalTime() : utc;
         }
 
+        public static int ToUnixTimestamp(FILETIME time) => Conversion.DateTimeConversion.ToUnixTimestamp(ToDateTime(time, DateTimeKind.Utc));
+
         public static FileAttributes ToFileAttributes(uint attributes) => (FileAttributes)attributes;
 
         public static IEnumerable<string> GetChildFolders(string directory, bool recursive = false)

@@ -21,6 +21,8 @@ namespace Utilizr.Info
 
         public static bool IsIOSTablet => false;
 
+        public static OSVersion OSVersion => IsVistaAndHigher ? OSVersion.VISTA : OSVersion.Unknown;
+
         public static bool Is64BitOS => Environment.Is64BitOperatingSystem;
 
         public static bool Is64BitProcess => Environment.Is64BitProcess;

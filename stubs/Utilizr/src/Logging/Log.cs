@@ -99,6 +99,11 @@ namespace Utilizr.Logging
         public static void Error(string category, string format, params object[] args) => LogC.Write(LoggingLevel.Error, category, Format(format, args));
 
         /// <summary>
+        /// The level Error, for callers that pass it on as an exception's context.
+        /// </summary>
+        public static LoggingLevel Error() => LoggingLevel.Error;
+
+        /// <summary>
         /// The context (a message, a type, a caller) is written beside the exception.
         /// </summary>
         public static void Exception(Exception ex, object context = null)

@@ -11,6 +11,11 @@ namespace Utilizr.Windows
             return key.OpenSubKey(name, writable);
         }
 
+        public static RegistryKey OpenSubKeyWow6432(this RegistryKey key, string name, bool writable)
+        {
+            return key.OpenSubKey(name, writable);
+        }
+
         public static RegistryKey CreateSubKeyWow6432(this RegistryKey key, string name, bool writable, bool is32BitRegistryView)
         {
             return key.CreateSubKey(name, writable);

@@ -13,6 +13,7 @@ namespace Utilizr.Windows
     {
         public const uint GENERIC_READ = 0x80000000;
         public const uint FILE_SHARE_READ = 0x1;
+        public const uint FILE_SHARE_WRITE = 0x2;
         public const uint OPEN_EXISTING = 3;
         public const uint FILE_ATTRIBUTE_NORMAL = 0x80;
         public const uint FILE_ATTRIBUTE_RECALL_ON_OPEN = 0x40000;
@@ -42,6 +43,72 @@ namespace Utilizr.Windows
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
             public string cAlternateFileName;
         }
+
+        public enum GET_FILEEX_INFO_LEVELS
+        {
+            GetFileExInfoStandard
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct WIN32_FILE_ATTRIBUTE_DATA
+        {
+            public uint dwFileAttributes;
+            public FILETIME ftCreationTime;
+            public FILETIME ftLastAccessTime;
+            public FILETIME ftLastWriteTime;
+            public uint nFileSizeHigh;
+            public uint nFileSizeLow;
+        }
+
+        /// <summary>
+        /// The attributes, times and size of a file or folder; false when it does not exist.
+        /// </summary>
+        public static bool GetFileAttributesEx(string path, GET_FILEEX_INFO_LEVELS level, out WIN32_FILE_ATTRIBUTE_DATA data)
+        {
+            data = default;
+            FileSystemInfo info = new FileInfo(path);
+            if (!info.Exists)
+                info = new DirectoryInfo(path);
+            if (!info.Exists)
+                return false;
+            var size = info is FileInfo file ? file.Length : 0;
+            data.dwFileAttributes = (uint)info.Attributes;
+            data.ftCreationTime = ToFileTime(info.CreationTimeUtc);
+            data.ftLastAccessTime = ToFileTime(info.LastAccessTimeUtc);
+            data.ftLastWriteTime = ToFileTime(info.LastWriteTimeUtc);
+            data.nFileSizeHigh = (uint)(size >> 32);
+            data.nFileSizeLow = (uint)(size & 0xFFFFFFFF);
+            return true;
+        }
+
+        private static FILETIME ToFileTime(DateTime utc)
+        {
+            var time = utc.ToFileTimeUtc();
+            return new FILETIME { dwHighDateTime = (int)(time >> 32), dwLowDateTime = (int)(time & 0xFFFFFFFF) };
+        }
+
+        /// <summary>
+        /// Like Windows, files to move or delete at the next start are kept as pairs (source, target; an empty target
+        /// deletes) in the PendingFileRenameOperations value of the Session Manager key.
+        /// </summary>
+        public static bool MoveOnRestart(string source, string target)
+        {
+            try
+            {
+                using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager"))
+                {
+                    var pending = new List<string>(key.GetValue("PendingFileRenameOperations") as string[] ?? new string[0]) { source, target ?? "" };
+                    key.SetValue("PendingFileRenameOperations", pending.ToArray(), Microsoft.Win32.RegistryValueKind.MultiString);
+                    return true;
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Security.SecurityException)
+            {
+                return false;
+            }
+        }
+
+        public static bool DestroyOnRestart(string path) => MoveOnRestart(path, null);
 
         /// <summary>
         /// Non-zero when the file was deleted; 0 when it is missing, a folder, or can't be deleted.

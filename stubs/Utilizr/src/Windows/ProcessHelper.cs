@@ -1,0 +1,38 @@
+// Stand-in for Utilizr.Windows.ProcessHelper (the maker's WMI process queries), over System.Diagnostics.Process.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+
+namespace Utilizr.Windows
+{
+    public static class ProcessHelper
+    {
+        /// <summary>
+        /// The running processes; ExecutablePath is null where the process can't be read.
+        /// </summary>
+        public static IEnumerable<WMIProcessInfo> GetRunningProcesses()
+        {
+            foreach (var process in Process.GetProcesses())
+            {
+                string path = null;
+                try
+                {
+                    path = process.MainModule?.FileName;
+                }
+                catch (Exception)
+                {
+                }
+                yield return new WMIProcessInfo { Process = process, ExecutablePath = path };
+            }
+        }
+
+        /// <summary>
+        /// The processes started from the file.
+        /// </summary>
+        public static IEnumerable<WMIProcessInfo> GetRunningProcessesForFile(string path)
+        {
+            return GetRunningProcesses().Where(p => string.Equals(p.ExecutablePath, path, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
+    }
+}
