@@ -21,7 +21,7 @@ namespace JalleLix
         public int SuspiciousCount { get; set; }
         public int TotalThreatCount
         {
-            get { return Math.Max(SuspiciousCount + InfectedCount - WhitelistCount, 0); }
+            get { return SuspiciousCount + InfectedCount; }
         }
         public int SkippedCount { get; set; }
         public int WhitelistCount { get; set; }

@@ -28,6 +28,10 @@ namespace JalleLix
         
         public FolderWatcher(Antivirus antivirus, string folderToWatch)
         {
+            _av = antivirus;
+            _scanner = antivirus.CreateScanner();
+            _scanner.OnReportFileStatus += _scanner_OnReportFileStatus;
+            StartScanThread();
             _watcher = new FileSystemWatcher();
             _watcher.Path = folderToWatch;
             _watcher.IncludeSubdirectories = true;

@@ -175,7 +175,7 @@ namespace JalleLix
         {
             lock (SCANNERS_DICT_LOCK)
             {
-                foreach (var scanner in _onDemandScanners)
+                foreach (var scanner in _onDemandScanners.ToList())
                 {
                     scanner.Value?.AbortScan();
                     Remove(scanner.Value);                                      

@@ -2,7 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using CyleRia.User;
 using JalleLix;
+using SharedDesktop;
+using Security.Tests.CyleRia;
+using Utilizr.Crypto;
+using Utilizr.Info;
 using Xunit;
 
 namespace Security.Tests.JalleLix
@@ -26,6 +32,123 @@ namespace Security.Tests.JalleLix
             Assert.Equal(new[] { eicar }, scans.Found.Select(f => f.FilePath).ToArray());
             Assert.Equal(("Eicar-Test-Signature", ScanItemCategory.MALWARE), (scans.Found.Single().MalwareName, scans.Found.Single().Category));
             Assert.Equal((2L, 1, 1), (scans.Last.FilesScanned, scans.Last.InfectedCount, scans.Last.TotalThreatCount));
+        }
+    
+
+        [Fact]
+        public void PauseHoldsAScanUntilResumed_AbortScanStopsOne_AndAbortAnyScanStopsTheRest()
+        {
+            for (var i = 0; i < 20; i++)
+                Av.Write(files, i + ".txt", "file " + i);
+            var scans = new Av.Scans();
+            var paused = new HashSet<Guid>();
+            // Each scan is paused at its first progress, before it has queued a file.
+            scans.Manager.ScannerProgress += (s, e) =>
+            {
+                lock (paused)
+                    if (paused.Add(e.GUID))
+                        scans.Manager.PauseResumeScan(true, e.GUID);
+            };
+            IAsyncResult Begin(out Guid id)
+            {
+                var info = new OnDemandScanInfo { ScannerId = id = Guid.NewGuid(), ScanFolders = new List<string> { files } };
+                var result = scans.Manager.BeginCustomScan(info);
+                Assert.True(SpinWait.SpinUntil(() => { lock (paused) return paused.Contains(info.ScannerId); }, 5000));
+                return result;
+            }
+
+            var a = Begin(out var idA);
+            Thread.Sleep(500);
+            Assert.False(a.IsCompleted);
+            scans.Manager.PauseResumeScan(false, idA);
+            Av.Within(30, () => scans.Manager.EndCustomScan(a));
+            Assert.Equal(20, scans.Last.FilesScanned);
+            scans.Manager.ClearOnDemandItemsFound(idA);
+
+            var b = Begin(out var idB);
+            var c = Begin(out _);
+            scans.Manager.AbortScan(idB);
+            Assert.True(scans.Manager.IsScanAborted(idB));
+            scans.Manager.AbortAnyScan();
+            Av.Within(30, () => { scans.Manager.EndCustomScan(b); scans.Manager.EndCustomScan(c); });
+            Assert.False(scans.Manager.OnAnyDemandScanRunning);
+            Assert.True(scans.Last.FilesScanned < 20);
+        }
+    
+
+        [Fact]
+        public void QuickScan_OfTheProfileAndTheRunningProcesses_RunsToItsEnd()
+        {
+            var scans = new Av.Scans();
+            var profile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { profile }, ScanRunningProcesses = true };
+
+            Av.Within(120, () => scans.Manager.EndQuickScan(scans.Manager.BeginQuickScan(info)));
+            scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+
+            Assert.True(scans.Last.FilesScanned > 0);
+        }
+
+        [Fact]
+        public void WithApcOn_AFileTheEngineAsksTheCloudAbout_IsReportedWithTheCloudsVerdict()
+        {
+            var file = Av.Write(files, "unknown.bin", "no signature of the engine" + new string(' ', 2048));
+            StandIn.Server.HashLookup.Backoff = 0;
+            StandIn.Server.HashLookup.Tell(Hash.SHA256(File.ReadAllBytes(file)), "Cloud-Test-Verdict");
+            var scans = new Av.Scans();
+            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFiles = new List<string> { file } };
+            Settings.Instance.OnDemandScanCloudFiles = Account.Instance.CanUseApc = Account.Instance.ApcMax = true;
+            try
+            {
+                Settings.SaveInstance();
+                Account.SaveInstance();
+                scans.Manager.SetOnDemandApcEnabled(true);
+                Av.Within(30, () => scans.Manager.EndCustomScan(scans.Manager.BeginCustomScan(info)));
+            }
+            finally
+            {
+                Settings.Instance.OnDemandScanCloudFiles = Account.Instance.CanUseApc = Account.Instance.ApcMax = false;
+                Settings.SaveInstance();
+                Account.SaveInstance();
+                scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+            }
+
+            Assert.Equal((file, "Cloud-Test-Verdict"), (scans.Found.Single().FilePath, scans.Found.Single().MalwareName));
+        }
+
+        [Fact]
+        public void Exclusions_AreSavedEncrypted_ReadBackAfterAReload_AndScansLeaveWhitelistedPathsOut()
+        {
+            var scans = new Av.Scans();
+            var excluded = Path.Combine(files, "excluded");
+            var inExcluded = Av.Write(excluded, "eicar.com", Av.Eicar);
+            var beside = Av.Write(files, "excluded2/eicar.com", Av.Eicar);
+            Av.Write(files, "eicar.txt", Av.Eicar);
+            try
+            {
+                Assert.True(Filter.AddFolderToOnDemandExclusions(excluded));
+                Assert.False(Filter.AddFolderToOnDemandExclusions(excluded));
+                Assert.True(Filter.SetOnDemandFileExtensionsCustom(new[] { "com" }));
+                Assert.True(Filter.SetOnDemandFileExtensionSelection(ScanFileExtensionSelection.Custom));
+                // The settings file, named by the hidden table's slot 242.
+                Assert.DoesNotContain("excluded", File.ReadAllText(Path.Combine(AppInfo.DataDirectory, "s242")));
+                Assert.Contains(excluded, Filter.GetOnDemandExcludedFolders());
+
+                // The file in the excluded folder is named on its own too, so the engine reports it and the whitelist
+                // leaves it out; the folder walk skips the folder and the file of another extension.
+                var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { files }, ScanFiles = new List<string> { inExcluded } };
+                Av.Within(30, () => scans.Manager.EndQuickScan(scans.Manager.BeginQuickScan(info)));
+                scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+
+                Assert.Equal(new[] { beside }, scans.Found.Select(f => f.FilePath).ToArray());
+                Assert.Equal((2L, 1, 1, 1), (scans.Last.FilesScanned, scans.Last.InfectedCount, scans.Last.WhitelistCount, scans.Last.TotalThreatCount));
+            }
+            finally
+            {
+                Assert.True(Filter.RemoveFromOnDemandExclusions(excluded, false));
+                Assert.True(Filter.SetOnDemandFileExtensionSelection(ScanFileExtensionSelection.All));
+            }
+            Assert.DoesNotContain(excluded, Filter.GetOnDemandExcludedFolders());
         }
     }
 }

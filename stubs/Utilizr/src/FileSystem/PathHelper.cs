@@ -61,9 +61,11 @@ namespace Utilizr.FileSystem
         public static SafeFileHandle GetCreateFileForWrite(string path)
         {
             var stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
-            // The handle is handed on alone, so the stream must not close it when collected.
+            // The handle returned is its only owner: the stream, which holds on to its own handle object, is set aside
+            // and neither of them ever closes it.
             GC.SuppressFinalize(stream);
-            return stream.SafeFileHandle;
+            GC.SuppressFinalize(stream.SafeFileHandle);
+            return new SafeFileHandle(stream.SafeFileHandle.DangerousGetHandle(), true);
         }
 
         /// <summary>

@@ -1,0 +1,74 @@
+using System.IO;
+using System.Threading;
+using JalleLix;
+using JalleLix.RemediationSDK;
+using Microsoft.Win32;
+using Utilizr.Info;
+using Xunit;
+
+namespace Security.Tests.JalleLix
+{
+    public class ChecksTests
+    {
+        [Fact]
+        public void ConflictingAntivirusCheck_FindsAProductByItsUninstallEntry_WhenItsNameMatches()
+        {
+            // The uninstall key, the value names, the subkeys and name fragments are slots of the hidden table:
+            // Cr 243, CS 244, Cs 245; Dalrotia Cw 253 / CX 254; Avast Cv 251 / CW 252.
+            using (var uninstall = Registry.LocalMachine.CreateSubKey("s243"))
+            {
+                using (var dalrotia = uninstall.CreateSubKey("s253"))
+                {
+                    dalrotia.SetValue("s244", "Product s254 Suite");
+                    dalrotia.SetValue("s245", "1.2");
+                }
+                using (var avast = uninstall.CreateSubKey("s251"))
+                {
+                    avast.SetValue("s244", "Some other product");
+                    avast.SetValue("s245", "3.4");
+                }
+            }
+
+            Assert.Equal(ConflictingAntivirus.Dalrotia, Assert.Single(ConflictingAntivirusCheck.GetInstalledKnownAvList()));
+            Assert.True(ConflictingAntivirusCheck.HasDalrotiaInstall(out var version));
+            Assert.Equal("1.2", version);
+        }
+
+        [Fact]
+        public void HotCache_HoldsARecentlyScannedFileForTwoSeconds()
+        {
+            var cache = new HotCache();
+            cache.Insert("/a/file", 10);
+
+            Assert.True(cache.IsCached("/a/file", 10));
+            Assert.False(cache.IsCached("/another/file", 10));
+            Thread.Sleep(2100);
+            Assert.False(cache.IsCached("/a/file", 10));
+        }
+
+        [Fact]
+        public void FolderWatcher_ScansAFileDroppedIntoTheFolder_AndRaisesVirusFound()
+        {
+            var folder = TestEnvironment.NewFolder("watched");
+            var watcher = new FolderWatcher(Av.Antivirus, folder);
+            var found = new ManualResetEventSlim();
+            string reported = null;
+            watcher.VirusFound += (s, e) => { reported = e.FilePath; found.Set(); };
+            watcher.Enabled = true;
+
+            var file = Av.Write(folder, "dropped.com", Av.Eicar);
+
+            Assert.True(found.Wait(10000));
+            Thread.Sleep(500); // lets the scans of the file's later change events finish before the scanner goes
+            watcher.Stop();
+            Assert.Equal(file, reported);
+        }
+
+        [Fact]
+        public void GenericRemediation_IsAnsweredWithALicenceError_WhichTheRunReports()
+        {
+            Assert.Equal(TAVRemediationResult.Failure, Av.Antivirus.StartGenericRemediation());
+            Assert.Contains("LicenseInvalid", File.ReadAllText(Path.Combine(AppInfo.LogDirectory, "remediation.log")));
+        }
+    }
+}
