@@ -66,25 +66,24 @@ namespace Utilizr.Windows
         public static bool GetFileAttributesEx(string path, GET_FILEEX_INFO_LEVELS level, out WIN32_FILE_ATTRIBUTE_DATA data)
         {
             data = default;
-            FileSystemInfo info = new FileInfo(path);
-            if (!info.Exists)
-                info = new DirectoryInfo(path);
-            if (!info.Exists)
+            try
+            {
+                var find = FileSystem.FileSystem.OpenPath(path, out _);
+                data = new WIN32_FILE_ATTRIBUTE_DATA
+                {
+                    dwFileAttributes = find.dwFileAttributes,
+                    ftCreationTime = find.ftCreationTime,
+                    ftLastAccessTime = find.ftLastAccessTime,
+                    ftLastWriteTime = find.ftLastWriteTime,
+                    nFileSizeHigh = find.nFileSizeHigh,
+                    nFileSizeLow = find.nFileSizeLow,
+                };
+                return true;
+            }
+            catch (FileNotFoundException)
+            {
                 return false;
-            var size = info is FileInfo file ? file.Length : 0;
-            data.dwFileAttributes = (uint)info.Attributes;
-            data.ftCreationTime = ToFileTime(info.CreationTimeUtc);
-            data.ftLastAccessTime = ToFileTime(info.LastAccessTimeUtc);
-            data.ftLastWriteTime = ToFileTime(info.LastWriteTimeUtc);
-            data.nFileSizeHigh = (uint)(size >> 32);
-            data.nFileSizeLow = (uint)(size & 0xFFFFFFFF);
-            return true;
-        }
-
-        private static FILETIME ToFileTime(DateTime utc)
-        {
-            var time = utc.ToFileTimeUtc();
-            return new FILETIME { dwHighDateTime = (int)(time >> 32), dwLowDateTime = (int)(time & 0xFFFFFFFF) };
+            }
         }
 
         /// <summary>
