@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace SystemToolsWindows.StartupItems
 {
@@ -8,8 +10,20 @@ namespace SystemToolsWindows.StartupItems
     /// </summary>
     public static class ExecutableExtensionRemover
     {
-        public static IEnumerable<string> FileExtensions => throw new NotImplementedException();
+        public static IEnumerable<string> FileExtensions { get; } = new[] { ".exe", ".lnk", ".bat", ".cmd" };
 
-        public static bool NamesMatchWithoutExecutableExtension(string name, string other) => throw new NotImplementedException();
+        /// <summary>
+        /// True when the names are the same, ignoring case and one executable or shortcut extension on either
+        /// ("App" and "app.exe").
+        /// </summary>
+        public static bool NamesMatchWithoutExecutableExtension(string name, string other)
+        {
+            return string.Equals(Remove(name), Remove(other), StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static string Remove(string name)
+        {
+            return FileExtensions.Any(e => e.Equals(Path.GetExtension(name), StringComparison.OrdinalIgnoreCase)) ? Path.GetFileNameWithoutExtension(name) : name;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SystemToolsWindows.Certificate;
 
 namespace SystemToolsWindows.StartupItems
@@ -20,5 +21,15 @@ namespace SystemToolsWindows.StartupItems
         public string Publisher { get; set; }
         public bool IsBusy { get; set; }
         public bool StateChangeSuccessful { get; set; }
+
+        /// <summary>
+        /// The same program registered in the same places, whatever its state or display details.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is StartupProgramEventArgs other && Name == other.Name && Data.SequenceEqual(other.Data);
+        }
+
+        public override int GetHashCode() => Name?.GetHashCode() ?? 0;
     }
 }

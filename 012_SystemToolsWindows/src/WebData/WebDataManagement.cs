@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 using SystemToolsWindows.WebData.Implementation;
 
 namespace SystemToolsWindows.WebData
@@ -11,6 +11,10 @@ namespace SystemToolsWindows.WebData
     {
         public List<AbstractWebData> Browsers { get; private set; }
 
-        public static WebDataManagement Create(string userSID) => throw new NotImplementedException();
+        public static WebDataManagement Create(string userSID)
+        {
+            var all = new AbstractWebData[] { new ChromeData(userSID), new FirefoxData(userSID), new InternetExplorerData(userSID), new EdgeData(userSID) };
+            return new WebDataManagement { Browsers = all.Where(b => b.IsInstalled()).ToList() };
+        }
     }
 }

@@ -23,9 +23,13 @@ namespace Utilizr
                 return Hash.ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
         }
 
+        /// <summary>
+        /// The name a path ends in (its file's or folder's own name), whichever separator it uses.
+        /// </summary>
         public static string GetFirstName(string value)
         {
-            throw new NotImplementedException();
+            var name = value.TrimEnd('\\', '/');
+            return name.Substring(name.LastIndexOfAny(new[] { '\\', '/' }) + 1);
         }
     }
 }

@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using GetText;
+using Utilizr.Logging;
+using Utilizr.Windows;
 
 namespace SystemToolsWindows.WebData.Implementation
 {
@@ -11,6 +16,8 @@ namespace SystemToolsWindows.WebData.Implementation
     /// </summary>
     public abstract class AbstractWebData
     {
+        private const string ShellFoldersKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
+
         protected readonly string _userSID;
 
         protected AbstractWebData(string userSID)
@@ -43,7 +50,7 @@ namespace SystemToolsWindows.WebData.Implementation
         public long TotalItemCount => (HistoryCount ?? 0) + (CookieCount ?? 0) + (CachedItemsCount ?? 0) + (DownloadedItemsCount ?? 0) + (LoginCount ?? 0);
 
         public ProcessTerminationSetting ProcessTerminateRequested { get; set; }
-        public bool IsCurrentlyRunning => throw new NotImplementedException();
+        public bool IsCurrentlyRunning => Processes().Any();
 
         public abstract bool IsInstalled();
         public abstract void TryGetHistory();
@@ -71,36 +78,184 @@ namespace SystemToolsWindows.WebData.Implementation
         {
         }
 
-        public virtual bool? HasExtensionInstalledByName(string extensionName, out bool? isEnabled) => throw new NotImplementedException();
+        /// <summary>
+        /// Looks the extension up among InstalledExtensions (read first when not read yet); null when the browser
+        /// gives no extension data.
+        /// </summary>
+        public virtual bool? HasExtensionInstalledByName(string extensionName, out bool? isEnabled) => HasExtension(e => string.Equals(e.Name, extensionName, StringComparison.OrdinalIgnoreCase), out isEnabled);
 
-        public virtual bool? HasExtensionInstalledByID(string extensionID, out bool? isEnabled) => throw new NotImplementedException();
+        public virtual bool? HasExtensionInstalledByID(string extensionID, out bool? isEnabled) => HasExtension(e => string.Equals(e.ID, extensionID, StringComparison.OrdinalIgnoreCase), out isEnabled);
 
-        public void InvalidateCounts() => throw new NotImplementedException();
+        private bool? HasExtension(Func<Extension, bool> match, out bool? isEnabled)
+        {
+            if (InstalledExtensions == null)
+                TryGetCached3rdPartyExtendedData();
+            var extension = InstalledExtensions?.FirstOrDefault(match);
+            isEnabled = extension?.Enabled;
+            return InstalledExtensions == null ? (bool?)null : extension != null;
+        }
 
-        public void TerminateProcess(int timeoutMs) => throw new NotImplementedException();
+        /// <summary>
+        /// The counts are read from the lists each time, so no count is held that could go stale.
+        /// </summary>
+        public void InvalidateCounts()
+        {
+        }
 
-        public void Open() => throw new NotImplementedException();
+        /// <summary>
+        /// Asks every process of the browser to close, then kills those still running after the timeout.
+        /// </summary>
+        public void TerminateProcess(int timeoutMs)
+        {
+            foreach (var process in Processes())
+            {
+                try
+                {
+                    if (!process.CloseMainWindow() || !process.WaitForExit(timeoutMs))
+                        process.Kill();
+                }
+                catch (Exception e)
+                {
+                    Log.Exception(LogCat, e);
+                }
+            }
+        }
 
-        public void Open(string url) => throw new NotImplementedException();
+        public void Open() => Process.Start(ProcessName);
 
-        protected string GetExplorerShellFolder(string valueName) => throw new NotImplementedException();
+        public void Open(string url) => Process.Start(ProcessName, url);
 
-        protected string GetExplorerShellFolder(ShellFolder folder) => throw new NotImplementedException();
+        private Process[] Processes() => Process.GetProcessesByName(Path.GetFileNameWithoutExtension(ProcessName));
 
-        protected List<string> SetupChromiumUserProfilePaths(string userDataPath) => throw new NotImplementedException();
+        /// <summary>
+        /// A folder of the user's Explorer "Shell Folders" (e.g. "Local AppData", "AppData"; "Common AppData" is the
+        /// machine's); the current account's folder when the value is missing.
+        /// </summary>
+        protected string GetExplorerShellFolder(string valueName)
+        {
+            var common = valueName == "Common AppData";
+            using (var key = RegistryHelper.GetKeyFromPath((common ? @"HKEY_LOCAL_MACHINE\" : @"HKEY_CURRENT_USER\") + ShellFoldersKey, _userSID))
+            {
+                return key?.GetValue(valueName) as string ?? Environment.GetFolderPath(common ? Environment.SpecialFolder.CommonApplicationData
+                    : valueName == "AppData" ? Environment.SpecialFolder.ApplicationData : Environment.SpecialFolder.LocalApplicationData);
+            }
+        }
 
-        protected List<string> GetColumnEntriesInSQLite3Table(string sqliteFile, string table, string[] columns, string option = null) => throw new NotImplementedException();
+        protected string GetExplorerShellFolder(ShellFolder folder)
+        {
+            return GetExplorerShellFolder(folder == ShellFolder.RoamingAppData ? "AppData" : folder == ShellFolder.LocalAppData ? "Local AppData" : "Common AppData");
+        }
 
-        protected void ExecuteSQLite3(string sqliteFile, Action<SQLiteConnection> work, bool option) => throw new NotImplementedException();
+        /// <summary>
+        /// The profile folders of a Chromium user data folder: Default and "Profile N". Throws when the folder is
+        /// missing, so callers fall back to Default.
+        /// </summary>
+        protected List<string> SetupChromiumUserProfilePaths(string userDataPath)
+        {
+            return Directory.GetDirectories(userDataPath)
+                            .Where(d => Path.GetFileName(d) == "Default" || Path.GetFileName(d).StartsWith("Profile "))
+                            .ToList();
+        }
 
-        protected int ExecuteNonQuerySqlite3(string sqliteFile, string sql, bool option) => throw new NotImplementedException();
+        /// <summary>
+        /// Each row of the columns, joined by ", ". The option is a WHERE clause narrowing the rows, or else only
+        /// names the read in the log. A missing or unreadable database gives no rows.
+        /// </summary>
+        protected List<string> GetColumnEntriesInSQLite3Table(string sqliteFile, string table, string[] columns, string option = null)
+        {
+            var entries = new List<string>();
+            var where = option != null && option.TrimStart().StartsWith("where", StringComparison.OrdinalIgnoreCase) ? " " + option : string.Empty;
+            try
+            {
+                ExecuteSQLite3(sqliteFile, connection =>
+                {
+                    using (var command = new SQLiteCommand("SELECT " + string.Join(", ", columns) + " FROM " + table + where, connection))
+                    using (var reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                            entries.Add(string.Join(", ", columns.Select(c => reader[c]?.ToString())));
+                    }
+                }, true);
+            }
+            catch (Exception e)
+            {
+                Log.Exception(LogCat, e, "{0}: {1} of {2}", option, table, sqliteFile);
+            }
+            return entries;
+        }
 
-        protected void RemoveSpecialCookiesFromList(List<CookieInfo> cookies) => throw new NotImplementedException();
+        /// <summary>
+        /// Runs the work on an open connection to the database; a missing database is left alone. Failures are thrown
+        /// when asked, else logged.
+        /// </summary>
+        protected void ExecuteSQLite3(string sqliteFile, Action<SQLiteConnection> work, bool throwOnError)
+        {
+            if (!File.Exists(sqliteFile))
+                return;
+            try
+            {
+                using (var connection = new SQLiteConnection("Data Source=" + sqliteFile.Replace('\\', Path.DirectorySeparatorChar)))
+                {
+                    connection.Open();
+                    work(connection);
+                }
+            }
+            catch (Exception e) when (!throwOnError)
+            {
+                Log.Exception(LogCat, e, sqliteFile);
+            }
+        }
 
-        protected void RemoveCookieFromCollection(CookieInfo cookie) => throw new NotImplementedException();
+        /// <summary>
+        /// The number of rows the statements changed.
+        /// </summary>
+        protected int ExecuteNonQuerySqlite3(string sqliteFile, string sql, bool throwOnError)
+        {
+            var rows = 0;
+            ExecuteSQLite3(sqliteFile, connection =>
+            {
+                using (var command = new SQLiteCommand(sql, connection))
+                    rows = command.ExecuteNonQuery();
+            }, throwOnError);
+            return rows;
+        }
 
-        protected List<string> GetFilesWithSearchPattern(string directory, string searchPattern, bool recursive) => throw new NotImplementedException();
+        /// <summary>
+        /// Drops repeated entries: a cookie read from several profiles is one cookie here, as RemoveCookie deletes it
+        /// from every profile.
+        /// </summary>
+        protected void RemoveSpecialCookiesFromList(List<CookieInfo> cookies)
+        {
+            var seen = new HashSet<CookieInfo>();
+            cookies.RemoveAll(c => !seen.Add(c));
+        }
 
-        protected void DeleteFilesWithSearchPattern(string directory, string searchPattern, bool recursive) => throw new NotImplementedException();
+        protected void RemoveCookieFromCollection(CookieInfo cookie)
+        {
+            Cookies?.Remove(cookie);
+        }
+
+        protected List<string> GetFilesWithSearchPattern(string directory, string searchPattern, bool recursive)
+        {
+            return Directory.GetFiles(directory, searchPattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).ToList();
+        }
+
+        /// <summary>
+        /// A file that can't be deleted is logged and skipped.
+        /// </summary>
+        protected void DeleteFilesWithSearchPattern(string directory, string searchPattern, bool recursive)
+        {
+            foreach (var file in GetFilesWithSearchPattern(directory, searchPattern, recursive))
+            {
+                try
+                {
+                    File.Delete(file);
+                }
+                catch (Exception e)
+                {
+                    Log.Exception(LogCat, e);
+                }
+            }
+        }
     }
 }

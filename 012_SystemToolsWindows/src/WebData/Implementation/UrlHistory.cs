@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace SystemToolsWindows.WebData.Implementation
@@ -15,6 +14,10 @@ namespace SystemToolsWindows.WebData.Implementation
 
     public interface IEnumSTATURL
     {
+        /// <summary>
+        /// Fills the next entry; 0 (S_OK) while there was one.
+        /// </summary>
+        int Next(int celt, ref STATURL rgelt, out int pceltFetched);
     }
 
     public struct STATURL
@@ -22,11 +25,21 @@ namespace SystemToolsWindows.WebData.Implementation
         public string URL;
     }
 
-    public class UrlHistoryClass : IUrlHistoryStg2
+    /// <summary>
+    /// Stand-in for the Windows COM host: there is no Internet Explorer here, so its history holds no pages and
+    /// clearing it succeeds.
+    /// </summary>
+    public class UrlHistoryClass : IUrlHistoryStg2, IEnumSTATURL
     {
-        public object EnumUrls => throw new NotImplementedException();
+        public object EnumUrls => this;
 
-        public int ClearHistory() => throw new NotImplementedException();
+        public int ClearHistory() => 0;
+
+        public int Next(int celt, ref STATURL rgelt, out int pceltFetched)
+        {
+            pceltFetched = 0;
+            return 1;
+        }
     }
 
     /// <summary>
@@ -34,10 +47,18 @@ namespace SystemToolsWindows.WebData.Implementation
     /// </summary>
     public class STATURLEnumerator
     {
+        private readonly IEnumSTATURL _enumerator;
+
         public STATURLEnumerator(IEnumSTATURL enumerator)
         {
+            _enumerator = enumerator;
         }
 
-        public void GetUrlHistory(List<STATURL> urls) => throw new NotImplementedException();
+        public void GetUrlHistory(List<STATURL> urls)
+        {
+            var url = new STATURL();
+            while (_enumerator.Next(1, ref url, out var fetched) == 0 && fetched == 1)
+                urls.Add(url);
+        }
     }
 }

@@ -22,8 +22,11 @@ namespace Utilizr.Windows
             }
         }
 
-        public static string GetProgramFiles() => Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+        /// <summary>
+        /// The Program Files folders Windows names in %ProgramFiles% and %ProgramFiles(x86)%; elsewhere the framework's.
+        /// </summary>
+        public static string GetProgramFiles() => Environment.GetEnvironmentVariable("ProgramFiles") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
 
-        public static string GetProgramFilesx86() => Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+        public static string GetProgramFilesx86() => Environment.GetEnvironmentVariable("ProgramFiles(x86)") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
     }
 }

@@ -9,8 +9,8 @@ namespace Utilizr.Windows
         /// <summary>
         /// Opens a key from a path that may start with a hive name. A path without a hive is under HKEY_USERS\sid when a
         /// user SID is given, else under HKEY_LOCAL_MACHINE; HKEY_CURRENT_USER with a SID is that user's hive (the
-        /// service runs as another account). Null when the key does not exist. The view flag picks the WOW64 view,
-        /// which is one store here.
+        /// service runs as another account); a path under HKEY_USERS names its hive itself. Null when the key does not
+        /// exist. The view flag picks the WOW64 view, which is one store here.
         /// </summary>
         public static RegistryKey GetKeyFromPath(string path, bool is32BitRegistryView, string sid = null, bool writable = false)
         {
@@ -26,7 +26,7 @@ namespace Utilizr.Windows
             }
             if (hive == RegistryHive.CurrentUser && !string.IsNullOrEmpty(sid))
                 hive = RegistryHive.Users;
-            if (hive == RegistryHive.Users && !string.IsNullOrEmpty(sid) && !rest.StartsWith(sid + "\\", StringComparison.OrdinalIgnoreCase))
+            if (hive == RegistryHive.Users && named != RegistryHive.Users && !string.IsNullOrEmpty(sid) && !rest.StartsWith(sid + "\\", StringComparison.OrdinalIgnoreCase))
                 rest = sid + "\\" + rest;
 
             var baseKey = RegistryKey.OpenBaseKey(hive, view);
