@@ -24,11 +24,10 @@ namespace SystemToolsWindows.Applications
     public class ApplicationsManagement : IManagement
     {
         private static readonly string _classesProducts = @"Installer\Products\";
-        private static readonly string _userUninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
-        private static readonly string _localMachineUninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+        private static readonly string _userUninstallKey = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Uninstall";
+        private static readonly string _localMachineUninstallKey = @"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\Uninstall";
         /// <summary>
-        /// Both entries are the same path; the hive each one opens is decided by RegistryHelper and
-        /// the user SID passed with it.
+        /// The user's programs (the hive of the user SID passed with the path) and the machine's.
         /// </summary>
         private static readonly string[] _regPaths = new[] { _userUninstallKey, _localMachineUninstallKey };
 
@@ -381,9 +380,6 @@ namespace SystemToolsWindows.Applications
             bool hasUninstallString = false;
             foreach (var valueName in key.GetValueNames())
             {
-                // HasValueNameIndicatingUpdate returns true for any WindowsInstaller value, so
-                // this loop stops there and the installer-products check below is never reached
-                // with that name.
                 if (HasValueNameIndicatingUpdate(key, valueName))
                 {
                     isUpdate = true;
@@ -443,7 +439,7 @@ namespace SystemToolsWindows.Applications
         }
 
         /// <summary>
-        /// True for ReleaseType 1, any value named WindowsInstaller, a ParentDisplayName paired
+        /// True for ReleaseType 1, a ParentDisplayName paired
         /// with a known update ReleaseType, or a key name shaped like "{GUID}_is...".
         /// </summary>
         private bool HasValueNameIndicatingUpdate(RegistryKey key, string valueName)
@@ -455,11 +451,6 @@ namespace SystemToolsWindows.Applications
                 {
                     return true;
                 }
-            }
-
-            if (valueName.Equals("WindowsInstaller", StringComparison.OrdinalIgnoreCase))
-            {
-                return true;
             }
 
             if (valueName.Equals("ParentDisplayName", StringComparison.OrdinalIgnoreCase))
