@@ -243,8 +243,7 @@ namespace SystemToolsWindows.WebData
                                      OnPostCategoryCleared(BrowserCategory.Cookies, current2, i);
                                  }
                              }
-                             // Cache is cleared only with extended support. Downloads and logins
-                             // below depend only on their own pending flags.
+                             // Cache, downloads and logins exist only with extended support.
                              if (i.HasExtendedSupport && browserManagerItem.Cache.IsPendingDeleteAndHasItems)
                              {
                                  OnPreCategoryCleared(BrowserCategory.CachedItems, i);
@@ -264,7 +263,7 @@ namespace SystemToolsWindows.WebData
                                      OnPostCategoryCleared(BrowserCategory.CachedItems, current3, i);
                                  }
                              }
-                             if (browserManagerItem.Downloads.IsPendingDeleteAndHasItems)
+                             if (browserManagerItem.Downloads?.IsPendingDeleteAndHasItems == true)
                              {
                                  OnPreCategoryCleared(BrowserCategory.DownloadEntries, i);
                                  long current4 = i.DownloadedItemsCount ?? 0;
@@ -285,7 +284,7 @@ namespace SystemToolsWindows.WebData
                              }
                              // Saved logins are cleared last. The clear order differs from the
                              // scan order, where logins come before downloads.
-                             if (browserManagerItem.Logins.IsPendingDeleteAndHasItems)
+                             if (browserManagerItem.Logins?.IsPendingDeleteAndHasItems == true)
                              {
                                  OnPreCategoryCleared(BrowserCategory.SavedLogins, i);
                                  long current5 = i.LoginCount ?? 0;

@@ -219,8 +219,7 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public override bool IsInstalled()
         {
-            // ProcessName already ends in ".exe", so this builds "Firefox.exe.exe".
-            string ffExe = ProcessName + ".exe";
+            string ffExe = ProcessName;
 
             string filePath32 = PathHelper.Combine(KnownFolders.GetProgramFiles(), @"Mozilla Firefox\", ffExe);
             if (File.Exists(filePath32))
@@ -421,9 +420,9 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public override void ClearHistory()
         {
-            // Deletes only bookmarks of type 1 before removing places, so folders and separators
-            // survive. Visits and input history go before moz_places.
-            string sqlCommand = "DELETE FROM moz_bookmarks where type=1;delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places;";
+            // Bookmarks and the places they point at are kept, with no visits left. Visits and
+            // input history go before moz_places.
+            string sqlCommand = "delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places where id not in (select fk from moz_bookmarks where fk not null);update moz_places set visit_count = 0;";
 
             try
             {
@@ -489,9 +488,8 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 // Quotes are doubled because the file name is spliced into SQL literals.
                 var fileName = PathHelper.GetFileName(downloadedFile).Replace("'", "''");
-                // '=' does not expand the '%', so a match needs a URL literally equal to that
-                // text. The third statement removes visits whose place no longer exists.
-                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url = 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content = 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
+                // The third statement removes visits whose place no longer exists.
+                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url LIKE 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content LIKE 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
                 try
                 {
                     foreach (string firefoxSQLiteFile in HistorySQLiteFiles)

@@ -60,8 +60,7 @@ namespace SystemToolsWindows.WebData.Implementation
                 return false; //they would get an error if trying to remove this in those setups
 
             string ext = @"Internet Explorer\";
-            // ProcessName already ends in ".exe", so this builds "iexplore.exe.exe".
-            string ieExe = ProcessName + ".exe";
+            string ieExe = ProcessName;
             string filePath32 = PathHelper.Combine(KnownFolders.GetProgramFiles(), ext, ieExe);
             if (File.Exists(filePath32))
                 return true;
