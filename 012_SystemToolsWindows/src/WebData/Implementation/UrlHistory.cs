@@ -1,3 +1,4 @@
+// Internet Explorer's URL history COM types; UrlHistoryClass stands in for the Windows COM host, which is not here.
 using System.Collections.Generic;
 
 namespace SystemToolsWindows.WebData.Implementation
