@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using CyleRia.User;
+using System.Data.SQLite;
 using JalleLix;
+using Microsoft.Win32;
 using SharedDesktop;
 using Security.Tests.CyleRia;
 using Utilizr.Crypto;
@@ -149,6 +151,33 @@ namespace Security.Tests.JalleLix
                 Assert.True(Filter.SetOnDemandFileExtensionSelection(ScanFileExtensionSelection.All));
             }
             Assert.DoesNotContain(excluded, Filter.GetOnDemandExcludedFolders());
+        }
+    
+
+        [Fact]
+        public void QuickScanWithCookies_ReportsTheCookieOfAListedTrackingHost_FromTheUsersBrowserProfile()
+        {
+            const string sid = "S-1-5-21-1001";
+            var scans = new Av.Scans();
+            Environment.SetEnvironmentVariable("ProgramFiles", Path.Combine(files, "PF"));
+            Directory.CreateDirectory(Path.Combine(files, "PF/Google/Chrome"));
+            using (var key = Registry.Users.CreateSubKey(sid + @"\" + SystemToolsWindows.StartupProgramsTests.ShellFolders))
+                key.SetValue("Local AppData", Path.Combine(files, "Local"));
+            var cookies = Path.Combine(files, "Local/Google/Chrome/User Data/Default/Cookies/Cookies");
+            Directory.CreateDirectory(Path.GetDirectoryName(cookies));
+            using (var connection = new SQLiteConnection("Data Source=" + cookies))
+            {
+                connection.Open();
+                new SQLiteCommand("CREATE TABLE cookies(host_key, name, path); INSERT INTO cookies VALUES ('.doubleclick.net', 'id', '/'), ('.a.example', 'sid', '/');", connection).ExecuteNonQuery();
+            }
+            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), IncludeCookieScan = true, UserSID = sid, KnownQuantity = true };
+
+            Av.Within(30, () => scans.Manager.EndQuickScan(scans.Manager.BeginQuickScan(info)));
+            scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+
+            var found = Assert.Single(scans.Found);
+            Assert.Equal((ScanItemCategory.TRACKING_COOKIE, "id", ".doubleclick.net"), (found.Category, found.FileName, found.CookieData.Info.Host));
+            Assert.Equal((2L, 1), (scans.Last.FilesScanned, scans.Last.SuspiciousCount));
         }
     }
 }
