@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using EvdeVik;
-using CyleRia.Exceptions;
 using Utilizr.Logging;
 using Utilizr.Async;
-using dalrotia.update;
-using Savapi.Net;
-using SharedDesktop.Applications;
 using SharedDesktop;
 
 
@@ -179,7 +175,7 @@ namespace JalleLix
         {
             lock (SCANNERS_DICT_LOCK)
             {
-                foreach (var scanner in _onDemandScanners)
+                foreach (var scanner in _onDemandScanners.ToList())
                 {
                     scanner.Value?.AbortScan();
                     Remove(scanner.Value);                                      
