@@ -16,6 +16,8 @@ using Engine.Win.ipc.SSApp;
 using Engine.Win.ipc.StartupPrograms;
 using Engine.Win.ipc.UrlBlock;
 using Engine.Win.ipc.VPN;
+using JunkShredder = Engine.Win.ipc.JunkShredder;
+using static Engine.Win.SSApp;
 using Engine.Win.UrlBlock;
 using lib_SCAPISharp;
 using lib_SCAPISharp.Com;

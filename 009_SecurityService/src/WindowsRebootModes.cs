@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Threading;
+using Engine.Win;
 using JalleLix;
 using Microsoft.Win32;
 using Utilizr.Logging;

@@ -11,6 +11,8 @@ namespace SharedDesktop
     {
         public bool EnableVerboseLogging { get; set; }
 
+        public WebshieldUserMode WebshieldUserMode { get; set; }
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.DataDirectory, "Settings.json");

@@ -157,7 +157,7 @@ namespace Security.Servers
             return token;
         }
 
-        private static void Reply(Exchange exchange, Account account, object response)
+        internal static void Reply(Exchange exchange, Account account, object response)
         {
             exchange.Reply(200, new
             {

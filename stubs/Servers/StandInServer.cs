@@ -33,12 +33,15 @@ namespace Security.Servers
             _listener.Prefixes.Add(Url);
             var accounts = new Accounts();
             HashLookup = new HashLookup();
-            _services = new IService[] { new AccountApi(accounts), new VpnApi(accounts), new BlogFeed(), HashLookup };
+            UpdateApi = new UpdateApi();
+            _services = new IService[] { UpdateApi, new AccountApi(accounts), new VpnApi(accounts), new BlogFeed(), HashLookup };
         }
 
         public int Port { get; }
 
         public HashLookup HashLookup { get; }
+
+        public UpdateApi UpdateApi { get; }
 
         public string Url => $"http://127.0.0.1:{Port}/";
 

@@ -1195,7 +1195,7 @@ namespace GUI.Win.Notifications
             if (SmartScanViewModel.Instance.IsScanning)
                 return false;
 
-            if (!Settings.Instance.ShowFeatureReminders)
+            if (!SharedDesktop.Settings.Instance.ShowFeatureReminders)
                 return false;
 
             var installDateTime = Account.Instance.Installed;

@@ -1,6 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Engine.Win.ipc.Applications;
+using Engine.Win.ipc.JunkShredder;
+using Engine.Win.ipc.ProtectedProcess;
+using Engine.Win.ipc.SSApp;
+using Engine.Win.ipc.StartupPrograms;
+using Engine.Win.ipc.UrlBlock;
+using Engine.Win.ipc.VPN;
+using Localization;
 using Utilizr.Async;
 using Utilizr.IPC;
 using Utilizr.Logging;
@@ -8,31 +16,40 @@ using Utilizr.Logging;
 namespace Engine.Win.ipc
 {
     /// <summary>
-    /// The clients of the services, one per service interface, each at the address and with the callbacks its service
-    /// registers.
+    /// The clients of the services, one per service interface, each made on its first use at the address its service is
+    /// started on, serving that service's callbacks singleton.
     /// </summary>
     public static class IpcClients
     {
         private const string LogCat = "ipc-clients";
+
+        private static readonly Dictionary<Type, Func<(IDisposable Container, object Client)>> Services = new Dictionary<Type, Func<(IDisposable, object)>>
+        {
+            [typeof(ISSAppService)] = () => Duplex<ISSAppService, ISSAppServiceCallbacks>(StringResources.Text142(), SSAppServiceCallbacks.Instance),
+            [typeof(IApplicationsService)] = () => Duplex<IApplicationsService, IApplicationsServiceCallbacks>(StringResources.Text144(), ApplicationsServiceCallbacks.Instance),
+            [typeof(IJunkShredderService)] = () => Duplex<IJunkShredderService, IJunkShredderServiceCallbacks>(StringResources.Text145(), JunkShredderServiceCallbacks.Instance),
+            [typeof(IStartupProgramService)] = () => Duplex<IStartupProgramService, IStartupProgramServiceCallbacks>(StringResources.Text146(), StartupProgramsServiceCallbacks.Instance),
+            [typeof(IVpnService)] = () => Duplex<IVpnService, IVpnServiceCallbacks>(StringResources.Text147(), null),
+            [typeof(IUrlBlockerService)] = () => Duplex<IUrlBlockerService, IUrlBlockerServiceCallbacks>(StringResources.Text148(), UrlBlockerServiceCallbacks.Instance,
+                                                                                                        () => WebShieldConnected, () => WebShieldDisconnected),
+            [typeof(IProtectedProcessService)] = () => Duplex<IProtectedProcessService, IProtectedProcessServiceCallbacks>(ProtectedProcessService.ADDRESS, ProtectedProcessServiceCallbacks.Instance),
+        };
 
         private static readonly Dictionary<Type, (IDisposable Container, object Client)> Clients = new Dictionary<Type, (IDisposable, object)>();
 
         private static readonly ManualResetEvent Unlocked = new ManualResetEvent(true);
 
         /// <summary>
-        /// Makes T's client, which serves callbacks to its service; Invoke&lt;T&gt; calls go through it.
+        /// Raised when the antivirus client has (re)connected to its service, and when that service went away.
         /// </summary>
-        public static ClientContainer<T, TCb> Register<T, TCb>(string address, TCb callbacks) where T : class where TCb : class
-        {
-            var container = ClientContainer.CreateDuplex<T, TCb>(address, callbacks);
-            lock (Clients)
-            {
-                if (Clients.TryGetValue(typeof(T), out var old))
-                    old.Container.Dispose();
-                Clients[typeof(T)] = (container, container.Client);
-            }
-            return container;
-        }
+        public static event EventHandler AVConnected;
+        public static event EventHandler AVDisconnected;
+
+        /// <summary>
+        /// Raised when the web shield client has (re)connected to its service, and when that service went away.
+        /// </summary>
+        public static event EventHandler WebShieldConnected;
+        public static event EventHandler WebShieldDisconnected;
 
         /// <summary>
         /// Runs the action on a background thread with T's client; EndInvoke throws what it threw. With waitForUnlock
@@ -66,14 +83,36 @@ namespace Engine.Win.ipc
 
         public static void Unlock() => Unlocked.Set();
 
+        public static void StopJunkShredderScan() => Invoke<IJunkShredderService>(j => j.Wrapper().Stop(), logErrors: true);
+
+        public static void StopStartupProgramsScan() => Invoke<IStartupProgramService>(s => s.Wrapper().Stop(), logErrors: true);
+
         private static T Client<T>() where T : class
         {
             lock (Clients)
             {
-                if (Clients.TryGetValue(typeof(T), out var registered))
-                    return (T)registered.Client;
+                if (!Clients.TryGetValue(typeof(T), out var client))
+                {
+                    if (!Services.TryGetValue(typeof(T), out var create))
+                        throw new IPCException($"No service is known for {typeof(T).Name}");
+                    Clients[typeof(T)] = client = create();
+                }
+                return (T)client.Client;
             }
-            throw new IPCException($"No service is registered for {typeof(T).Name}");
+        }
+
+        /// <summary>
+        /// connected and disconnected give the events to raise when the client (re)connects and when its service goes away.
+        /// </summary>
+        private static (IDisposable, object) Duplex<TSvc, TCb>(string address, TCb callbacks, Func<EventHandler> connected = null, Func<EventHandler> disconnected = null)
+            where TSvc : class where TCb : class, ICallbackContext
+        {
+            var container = ClientContainer.CreateDuplex<TSvc, TCb>(address, callbacks);
+            if (connected != null)
+                container.Connected += (s, e) => connected()?.Invoke(s, e);
+            if (disconnected != null)
+                callbacks.Disconnected += (s, e) => disconnected()?.Invoke(s, e);
+            return (container, container.Client);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Utilizr.Rest;
 
 namespace CyleRia.Api.Requests
@@ -14,6 +15,7 @@ namespace CyleRia.Api.Requests
     /// </summary>
     public class GetVersionResponse
     {
+        public List<VersionItem> versions { get; set; }
     }
 
     /// <summary>
@@ -21,5 +23,6 @@ namespace CyleRia.Api.Requests
     /// </summary>
     public class VersionItem
     {
+        public string version { get; set; }
     }
 }

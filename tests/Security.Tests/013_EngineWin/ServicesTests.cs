@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Branding.Desktop;
+using Engine.Win.ipc;
+using Engine.Win.ipc.Applications;
+using Engine.Win.ipc.JunkShredder;
+using Engine.Win.ipc.SSApp;
+using Engine.Win.ipc.StartupPrograms;
+using Engine.Win.ipc.UrlBlock;
+using Engine.Win.ipc.VPN;
+using Localization;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Security.Tests.CyleRia;
+using Security.Tests.SystemToolsWindows;
+using SystemToolsWindows.Applications;
+using SystemToolsWindows.DiskCleaner;
+using SystemToolsWindows.StartupItems;
+using Utilizr;
+using Utilizr.IPC;
+using Utilizr.VPN;
+using Xunit;
+
+namespace Security.Tests.EngineWin
+{
+    /// <summary>
+    /// Each service is started as the service host starts it and called as the GUI calls it, over a real pipe; both
+    /// ends are in this process.
+    /// </summary>
+    public class ServicesTests
+    {
+        private static void Call<T>(Action<T> call) where T : class => IpcClients.EndInvoke(IpcClients.Invoke(call));
+
+        private static ManualResetEventSlim Signal(Action<EventHandler> subscribe)
+        {
+            var signal = new ManualResetEventSlim();
+            subscribe((s, e) => signal.Set());
+            return signal;
+        }
+
+        [Fact]
+        public void JunkScan_StreamsFoundItemsToTheClient_AndCleaningAChunkDeletesThem()
+        {
+            var root = TestEnvironment.NewFolder("junk-ipc");
+            var old = new[] { DiskCleanerTests.Put(root, "U/Temp/a.tmp", 100, 30), DiskCleanerTests.Put(root, "U/Temp/sub/b.log", 200, 30) };
+            var fresh = DiskCleanerTests.Put(root, "U/Temp/new.tmp", 10, 1);
+            var info = new DiskCleanerInfo("S-1-5-21-1300", Path.Combine(root, "Windows"), Path.Combine(root, "U", "Temp"), Path.Combine(root, "U", "Local"), Path.Combine(root, "U"), root, 2);
+            var found = new List<DiskItem>();
+            var deleted = new List<DiskItemDeletedEventArgs>();
+            var callbacks = JunkShredderServiceCallbacks.Instance;
+            callbacks.DiskItemFound += (s, e) => { lock (found) found.Add(e.Item); };
+            callbacks.DiskItemDeleted += (s, e) => { lock (deleted) deleted.Add(e); };
+            var scanned = Signal(h => callbacks.DiskScanComplete += h);
+            var cleaned = Signal(h => callbacks.DiskCleanComplete += h);
+            SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StartServer(StringResources.Text145());
+            try
+            {
+                Call<IJunkShredderService>(j => j.Wrapper().StartScan(info, false));
+                Assert.True(scanned.Wait(30000));
+                string Norm(string p) => Path.GetFullPath(p.Replace('\\', '/'));
+                var ours = found.Where(i => Norm(i.FilePath).StartsWith(root)).ToList();
+                Assert.Equal(old.OrderBy(p => p), ours.Select(i => Norm(i.FilePath)).OrderBy(p => p));
+                Assert.Equal(new long[] { 100, 200 }, ours.Select(i => i.Bytes).OrderBy(b => b));
+
+                Call<IJunkShredderService>(j =>
+                {
+                    j.Wrapper().QueueCleanChunk(ours);
+                    j.Wrapper().StartClean(info);
+                });
+                Assert.True(cleaned.Wait(30000));
+                Assert.All(old, p => Assert.False(File.Exists(p)));
+                Assert.True(File.Exists(fresh));
+                Assert.Equal(2, deleted.Count(e => e.ItemDeleted));
+            }
+            finally { SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void StartupScan_ListsTheRunValue_AndDisablingItRemovesIt()
+        {
+            const string sid = "S-1-5-21-1301", run = sid + @"\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+            var command = "\"" + StartupProgramsTests.Program(Path.Combine(TestEnvironment.NewFolder("startup-ipc"), "ipc.exe")) + "\" /min";
+            using (var key = Registry.Users.CreateSubKey(run))
+                key.SetValue("IpcApp", command);
+            var found = new Dictionary<string, StartupProgramEventArgs>();
+            StartupProgramsServiceCallbacks.Instance.StartupProgramsItemFound += (s, e) => found[e.Name] = e;
+            var scanned = Signal(h => StartupProgramsServiceCallbacks.Instance.StartupProgramsScanComplete += h);
+            SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StartServer(StringResources.Text146());
+            try
+            {
+                Call<IStartupProgramService>(s => s.Wrapper().Scan(sid));
+                Assert.True(scanned.Wait(30000));
+                Assert.True(found["IpcApp"].IsEnabled);
+
+                var disabled = false;
+                Call<IStartupProgramService>(s => disabled = s.Wrapper().ApplyStateChange(found["IpcApp"], false, sid));
+                Assert.True(disabled);
+                Assert.Null(Registry.Users.OpenSubKey(run).GetValue("IpcApp"));
+            }
+            finally { SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void ApplicationsScan_ListsTheProgram_AndTheUninstallWorkersReportReachesTheClient()
+        {
+            const string sid = "S-1-5-21-1302";
+            using (var entry = Registry.Users.CreateSubKey(sid + @"\Software\Microsoft\Windows\CurrentVersion\Uninstall\Ipc App"))
+            {
+                entry.SetValue("DisplayName", "Ipc App");
+                entry.SetValue("DisplayVersion", "4.0");
+                entry.SetValue("UninstallString", "ipc-uninst.exe /S");
+            }
+            var found = new List<ApplicationsEventArgs>();
+            var uninstalled = new List<ApplicationsEventArgs>();
+            var callbacks = ApplicationsServiceCallbacks.Instance;
+            callbacks.ApplicationsItemFound += (s, e) => found.Add(e);
+            callbacks.ApplicationsItemUninstalled += (s, e) => uninstalled.Add(e);
+            var scanned = Signal(h => callbacks.ApplicationsScanComplete += h);
+            SingletonServiceHelper<ApplicationsService, IApplicationsService, IApplicationsServiceCallbacks>.StartServer(StringResources.Text144());
+            try
+            {
+                Call<IApplicationsService>(a => a.Wrapper().StartScan(sid));
+                Assert.True(scanned.Wait(30000));
+                var app = found.Single(a => a.DisplayName == "Ipc App");
+                Assert.Equal("ipc-uninst.exe /S", app.UninstallStringOptimal);
+
+                List<ApplicationsEventArgs> chosen = null;
+                Call<IApplicationsService>(a =>
+                {
+                    a.Wrapper().SetProgramsToUninstall(new List<ApplicationsEventArgs> { app });
+                    chosen = a.Wrapper().GetProgramsToUninstall();
+                    a.Wrapper().SendItemUninstalled(chosen[0]);
+                });
+                Assert.Equal(1, chosen.Single().OverallSteps);
+                Assert.Equal("Ipc App", uninstalled.Single().DisplayName);
+            }
+            finally { SingletonServiceHelper<ApplicationsService, IApplicationsService, IApplicationsServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void Killswitch_IsEnabledAndDisabledThroughTheService()
+        {
+            SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StartServer(StringResources.Text147());
+            try
+            {
+                KillswitchResult enable = null;
+                var states = new List<bool>();
+                Call<IVpnService>(v =>
+                {
+                    enable = v.Wrapper().EnableKillswitch(new[] { new HostEntry() }, new ADDR_AND_MASK[1], new ADDR_AND_MASK[0], true, false);
+                    states.Add(v.Wrapper().IsKillswitchEnabled().IsEnabled);
+                    v.Wrapper().DisableKillswitch();
+                    states.Add(v.Wrapper().IsKillswitchEnabled().IsEnabled);
+                });
+                Assert.Equal(0, enable.ErrorCode);
+                Assert.Equal(new[] { true, false }, states);
+            }
+            finally { SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void WebShield_EnablesAndKeepsItsWhitelist_ItsErrorsReachTheCaller_AndAStoppedServerFailsCleanly()
+        {
+            var connected = Signal(h => IpcClients.WebShieldConnected += h);
+            var enabled = Signal(h => UrlBlockerServiceCallbacks.Instance.Enabled += h);
+            var disconnected = Signal(h => IpcClients.WebShieldDisconnected += h);
+            SingletonServiceHelper<UrlBlockerService, IUrlBlockerService, IUrlBlockerServiceCallbacks>.StartServer(StringResources.Text148());
+            try
+            {
+                Exception error = new Exception();
+                UrlBlockerState state = null;
+                UserDomainsModificationResult added = null, again = null;
+                GetListResult list = null;
+                Call<IUrlBlockerService>(u =>
+                {
+                    error = u.Wrapper().Enable();
+                    state = u.Wrapper().GetState();
+                    added = u.Wrapper().WhitelistUrl("https://Example.COM/page");
+                    again = u.Wrapper().WhitelistUrl("example.com");
+                    list = u.Wrapper().GetWhitelist();
+                });
+                Assert.Null(error);
+                Assert.True(connected.IsSet && enabled.Wait(5000) && state.IsEnabled);
+                Assert.True(added.ChangeApplied && again.AlreadyExists && !again.ChangeApplied);
+                Assert.Equal("example.com", added.ModifiedDomain);
+                Assert.Contains("example.com", list.Urls);
+
+                var ex = Assert.Throws<AggregateException>(() => Call<IUrlBlockerService>(u => u.Wrapper().WhitelistUrl("http://")));
+                Assert.IsType<IPCException>(ex.InnerException);
+                Assert.Contains("URI", ex.InnerException.Message);
+            }
+            finally { SingletonServiceHelper<UrlBlockerService, IUrlBlockerService, IUrlBlockerServiceCallbacks>.StopServer(); }
+
+            Assert.True(disconnected.Wait(5000));
+            var watch = Stopwatch.StartNew();
+            var failure = Assert.Throws<AggregateException>(() => Call<IUrlBlockerService>(u => u.Wrapper().GetState()));
+            Assert.IsType<IPCException>(failure.InnerException);
+            Assert.True(watch.ElapsedMilliseconds < 10000);
+        }
+
+        [Fact]
+        public void CheckForUpdates_AnswersFromTheUpdateServersVersions()
+        {
+            var config = Loadable<Config>.Instance;
+            var apiUrl = config.ApiServiceUrl;
+            config.ApiServiceUrl = StandIn.Url + "api/";
+            var heard = new List<string>();
+            SSAppServiceCallbacks.Instance.NoUpdateRequired += user => heard.Add("none " + user);
+            SSAppServiceCallbacks.Instance.UpdateFound += user => heard.Add("found " + user);
+            SingletonServiceHelper<SSAppService, ISSAppService, ISSAppServiceCallbacks>.StartServer(StringResources.Text142());
+            try
+            {
+                Call<ISSAppService>(s => s.Wrapper().CheckForUpdates("test", true, false));
+                StandIn.Server.UpdateApi.Versions = JObject.FromObject(new { versions = new[] { new { version = "99.0" } } });
+                Call<ISSAppService>(s => s.Wrapper().CheckForUpdates("test", false, false));
+                Assert.Equal(new[] { "none True", "found False" }, heard);
+            }
+            finally
+            {
+                config.ApiServiceUrl = apiUrl;
+                SingletonServiceHelper<SSAppService, ISSAppService, ISSAppServiceCallbacks>.StopServer();
+            }
+        }
+    }
+}
