@@ -4,11 +4,8 @@ using SystemToolsWindows.Applications;
 
 namespace Engine.Win.ipc.Applications
 {
-    public class ApplicationsServiceCallbacks : IApplicationsServiceCallbacks
+    public class ApplicationsServiceCallbacks : ServiceCallbacks<ApplicationsServiceCallbacks>, IApplicationsServiceCallbacks
     {
-        private static ApplicationsServiceCallbacks _instance;
-        public static ApplicationsServiceCallbacks Instance => _instance ?? (_instance = new ApplicationsServiceCallbacks());
-
         public event EventHandler ApplicationsScanStarted;
         public event EventHandler<ApplicationsEventArgs> ApplicationsItemFound;
         public event EventHandler ApplicationsScanComplete;
@@ -19,7 +16,6 @@ namespace Engine.Win.ipc.Applications
         /// Never raised here: the uninstall runs in the worker on every Windows this program supports.
         /// </summary>
         public event EventHandler ApplicationsUninstallForXpAndLowerComplete { add { } remove { } }
-        public event EventHandler Disconnected;
 
         private ApplicationsServiceCallbacks() { }
 
@@ -34,7 +30,5 @@ namespace Engine.Win.ipc.Applications
         public async Task OnApplicationsItemUninstalled(ApplicationsEventArgs e) => ApplicationsItemUninstalled?.Invoke(this, e);
 
         public async Task OnApplicationsUninstallWorkerCompleting() => ApplicationsUninstallWorkerCompleting?.Invoke(this, EventArgs.Empty);
-
-        public async Task RaiseDisconnectEvent() => Disconnected?.Invoke(this, EventArgs.Empty);
     }
 }

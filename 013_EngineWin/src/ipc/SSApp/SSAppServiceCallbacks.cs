@@ -4,11 +4,8 @@ using SharedDesktop.SoftwareUpdate;
 
 namespace Engine.Win.ipc.SSApp
 {
-    public class SSAppServiceCallbacks : ISSAppServiceCallbacks
+    public class SSAppServiceCallbacks : ServiceCallbacks<SSAppServiceCallbacks>, ISSAppServiceCallbacks
     {
-        private static SSAppServiceCallbacks _instance;
-        public static SSAppServiceCallbacks Instance => _instance ?? (_instance = new SSAppServiceCallbacks());
-
         public event UpdateEventHandler UpdateFound;
         public event UpdateEventHandler NoUpdateRequired;
         public event UpdateFailedHandler UpdateFailed;
@@ -17,7 +14,6 @@ namespace Engine.Win.ipc.SSApp
         /// </summary>
         public event UpdateStatusHandler UpdateStatusChanged { add { } remove { } }
         public event UpdateEventHandler UpdatedSuccessfullyManualReboot { add { } remove { } }
-        public event EventHandler Disconnected;
 
         private SSAppServiceCallbacks() { }
 
@@ -26,7 +22,5 @@ namespace Engine.Win.ipc.SSApp
         public async Task OnNoUpdateRequired(bool isUserAction) => NoUpdateRequired?.Invoke(isUserAction);
 
         public async Task OnUpdateFailed(bool isUserAction, string errorMessage) => UpdateFailed?.Invoke(isUserAction, errorMessage);
-
-        public async Task RaiseDisconnectEvent() => Disconnected?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -4,16 +4,12 @@ using SystemToolsWindows.StartupItems;
 
 namespace Engine.Win.ipc.StartupPrograms
 {
-    public class StartupProgramsServiceCallbacks : IStartupProgramServiceCallbacks
+    public class StartupProgramsServiceCallbacks : ServiceCallbacks<StartupProgramsServiceCallbacks>, IStartupProgramServiceCallbacks
     {
-        private static StartupProgramsServiceCallbacks _instance;
-        public static StartupProgramsServiceCallbacks Instance => _instance ?? (_instance = new StartupProgramsServiceCallbacks());
-
         public event EventHandler StartupProgramsScanStarted;
         public event EventHandler<StartupProgramLocationScanningEventArgs> StartupProgramsLocationScanning;
         public event EventHandler<StartupProgramEventArgs> StartupProgramsItemFound;
         public event EventHandler StartupProgramsScanComplete;
-        public event EventHandler Disconnected;
 
         private StartupProgramsServiceCallbacks() { }
 
@@ -24,7 +20,5 @@ namespace Engine.Win.ipc.StartupPrograms
         public async Task OnStartupProgramsItemFound(StartupProgramEventArgs e) => StartupProgramsItemFound?.Invoke(this, e);
 
         public async Task OnStartupProgramsScanComplete() => StartupProgramsScanComplete?.Invoke(this, EventArgs.Empty);
-
-        public async Task RaiseDisconnectEvent() => Disconnected?.Invoke(this, EventArgs.Empty);
     }
 }
