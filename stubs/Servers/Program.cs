@@ -1,4 +1,4 @@
-// Stand-in for the web services the program calls (account API, VPN API, blog feed, hash lookup): starts them on 127.0.0.1.
+// Stand-in for the web services the program calls (account API, versions on offer, VPN API, blog feed, hash lookup): starts them on 127.0.0.1.
 using System;
 using System.Threading;
 
