@@ -16,6 +16,8 @@ namespace SharedDesktop
         /// </summary>
         public bool OnDemandScanCloudFiles { get; set; }
 
+        public WebshieldUserMode WebshieldUserMode { get; set; }
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.DataDirectory, "Settings.json");
