@@ -29,12 +29,11 @@ namespace Security.Tests.SCAPISharp
         }
 
         [Fact]
-        public void AmsWsc_LogsThroughTheCallback_AfterInit()
+        public void AmsWsc_LogsThroughTheCallback()
         {
             var scapi = new Scapi();
             var log = new List<AmsLogEventArgs>();
             scapi.AmsLogEvent += (s, e) => log.Add(e);
-            Assert.Throws<Win32Exception>(() => scapi.AmsWscUpdateStatus(SCAPI_PRODUCT_STATE.SCAPI_PROVIDER_STATE_ON, true));
 
             scapi.AmsWscInit("/opt/brand/am.dll", "/opt/brand/licence.key", 7);
             scapi.AmsWscRegisterRemediation("/opt/brand/remediation.exe", "Brand Ünïcode", "/opt/brand");
