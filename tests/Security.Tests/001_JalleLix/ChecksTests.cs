@@ -13,6 +13,7 @@ namespace Security.Tests.JalleLix
         [Fact]
         public void ConflictingAntivirusCheck_FindsAProductByItsUninstallEntry_WhenItsNameMatches()
         {
+            TestEnvironment.CleanSlate();
             // The uninstall key, the value names, the subkeys and name fragments are slots of the hidden table:
             // Cr 243, CS 244, Cs 245; Dalrotia Cw 253 / CX 254; Avast Cv 251 / CW 252.
             using (var uninstall = Registry.LocalMachine.CreateSubKey("s243"))

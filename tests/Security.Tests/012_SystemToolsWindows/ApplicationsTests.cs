@@ -28,6 +28,7 @@ namespace Security.Tests.SystemToolsWindows
         [Fact]
         public void StartScanning_ListsUserAndMachineProgramsOnce_AndTheChosenProgramsUninstallCommandRuns()
         {
+            TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("apps");
             var uninstaller = Path.Combine(root, "uninst.exe");
             Entry(Registry.LocalMachine, Uninstall + "Machine App", "DisplayName", "Machine App", "DisplayVersion", "1.0", "Publisher", "Maker", "UninstallString", uninstaller + " /S");

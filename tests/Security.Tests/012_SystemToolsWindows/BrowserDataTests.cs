@@ -40,6 +40,7 @@ namespace Security.Tests.SystemToolsWindows
         [Fact]
         public void ScanAsync_CountsEachBrowsersData_ClearSelected_RemovesExactlyTheSelectedCategories()
         {
+            TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("browsers");
             Environment.SetEnvironmentVariable("ProgramFiles", Path.Combine(root, "PF"));
             Directory.CreateDirectory(Path.Combine(root, "PF/Google/Chrome"));

@@ -27,6 +27,7 @@ namespace Security.Tests.SystemToolsWindows
         [Fact]
         public void StartDiskScan_FindsOldJunkOfEveryCleaner_AndStartDiskClean_DeletesExactlyTheQueued()
         {
+            TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("junk");
             var windows = Path.Combine(root, "Windows");
             var local = Path.Combine(root, "U", "Local");

@@ -45,6 +45,7 @@ namespace Security.Tests.SystemToolsWindows
         [Fact]
         public void StartScanning_ListsRunValuesAndStartupFiles_ApplyStateChange_DisablesAndEnables_PollReportsSelfAdded()
         {
+            TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("startup");
             var startup = Path.Combine(root, "Startup");
             var common = Directory.CreateDirectory(Path.Combine(root, "Common")).FullName;

@@ -45,6 +45,7 @@ namespace Security.Tests.EngineWin
         [Fact]
         public void JunkScan_StreamsFoundItemsToTheClient_AndCleaningAChunkDeletesThem()
         {
+            TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("junk-ipc");
             var old = new[] { DiskCleanerTests.Put(root, "U/Temp/a.tmp", 100, 30), DiskCleanerTests.Put(root, "U/Temp/sub/b.log", 200, 30) };
             var fresh = DiskCleanerTests.Put(root, "U/Temp/new.tmp", 10, 1);
@@ -82,6 +83,7 @@ namespace Security.Tests.EngineWin
         [Fact]
         public void StartupScan_ListsTheRunValue_AndDisablingItRemovesIt()
         {
+            TestEnvironment.CleanSlate();
             const string sid = "S-1-5-21-1301", run = sid + @"\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
             var command = "\"" + StartupProgramsTests.Program(Path.Combine(TestEnvironment.NewFolder("startup-ipc"), "ipc.exe")) + "\" /min";
             using (var key = Registry.Users.CreateSubKey(run))
@@ -107,6 +109,7 @@ namespace Security.Tests.EngineWin
         [Fact]
         public void ApplicationsScan_ListsTheProgram_AndTheUninstallWorkersReportReachesTheClient()
         {
+            TestEnvironment.CleanSlate();
             const string sid = "S-1-5-21-1302";
             using (var entry = Registry.Users.CreateSubKey(sid + @"\Software\Microsoft\Windows\CurrentVersion\Uninstall\Ipc App"))
             {
