@@ -10,7 +10,8 @@ using Xunit;
 namespace Security.Tests
 {
     /// <summary>
-    /// The test host runs with HOME, XDG_DATA_HOME and MONO_REGISTRY_PATH under bin/home (see the csproj); folders
+    /// The test host runs with HOME, XDG_DATA_HOME, MONO_REGISTRY_PATH, TMPDIR, WINDIR and AllUsersProfile under bin/home
+    /// (see the csproj); folders
     /// a test lays out go under a fresh temporary folder of its own.
     /// </summary>
     public static class TestEnvironment

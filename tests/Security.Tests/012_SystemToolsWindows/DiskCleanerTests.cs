@@ -29,12 +29,9 @@ namespace Security.Tests.SystemToolsWindows
         {
             TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("junk");
-            var windows = Path.Combine(root, "Windows");
+            var windows = Environment.GetEnvironmentVariable("WINDIR");
             var local = Path.Combine(root, "U", "Local");
             var downloads = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
-            Environment.SetEnvironmentVariable("WINDIR", windows);
-            Environment.SetEnvironmentVariable("SystemRoot", windows);
-            Environment.SetEnvironmentVariable("AllUsersProfile", Path.Combine(root, "ProgramData"));
             using (var dumps = Registry.Users.CreateSubKey(Sid + @"\Software\Microsoft\Windows\Windows Error Reporting\LocalDumps\app.exe"))
                 dumps.SetValue("DumpFolder", Path.Combine(root, "AppDumps"));
 
@@ -65,7 +62,7 @@ namespace Security.Tests.SystemToolsWindows
                 Put(local, "microsoft/windows/explorer/thumbcache_96.db", 10, 1),
                 Put(windows, "setupact.log", 10, 30),
             };
-            foreach (var dir in Directory.GetDirectories(root, "*", SearchOption.AllDirectories))
+            foreach (var dir in new[] { root, windows }.SelectMany(d => Directory.GetDirectories(d, "*", SearchOption.AllDirectories)))
                 Directory.SetLastWriteTimeUtc(dir, DateTime.UtcNow.AddDays(-30));
 
             var info = new DiskCleanerInfo(Sid, windows, Path.Combine(root, "U", "Temp"), local, Path.Combine(root, "U"), root, 2);
