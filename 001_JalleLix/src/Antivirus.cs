@@ -42,14 +42,15 @@ namespace JalleLix
         public bool LimitedApcScans { get; set; }
 
         /// <summary>
-        /// The engine is started here when it is not running, also after the last scanner stopped it.
+        /// The engine is started here when it is not running, also after the last scanner stopped it, with its on-access
+        /// part ready for realtime protection to start.
         /// </summary>
         public Scanner CreateScanner()
         {
             lock (ENGINE_LOCK)
             {
                 if (!Savapi.IsInitialized)
-                    Savapi.Initialize(_productId, ProtectionCloud.Enabled);
+                    Savapi.Initialize(_productId, ProtectionCloud.Enabled, OnAccessScan.Enabled);
                 return Savapi.CreateScanner();
             }
         }
@@ -58,6 +59,15 @@ namespace JalleLix
         {
             TestersLogger.Info(source, $"upload of {filePath} allowed: {!LimitedApcScans}");
             return !LimitedApcScans;
+        }
+
+        public Version RemediationDefinitionsVersion
+        {
+            get
+            {
+                _remediation.Initialise();
+                return _remediation.GetDatabaseVersion();
+            }
         }
 
         public TAVRemediationResult StartGenericRemediation()

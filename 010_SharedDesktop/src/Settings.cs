@@ -18,6 +18,11 @@ namespace SharedDesktop
 
         public WebshieldUserMode WebshieldUserMode { get; set; }
 
+        /// <summary>
+        /// Whether realtime protection looks into archives.
+        /// </summary>
+        public bool OnAccessScannerScanArchives { get; set; }
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.DataDirectory, "Settings.json");

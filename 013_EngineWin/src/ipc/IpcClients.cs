@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Engine.Win.ipc.Antivirus;
 using Engine.Win.ipc.Applications;
 using Engine.Win.ipc.JunkShredder;
 using Engine.Win.ipc.ProtectedProcess;
@@ -26,6 +27,8 @@ namespace Engine.Win.ipc
         private static readonly Dictionary<Type, Func<(IDisposable Container, object Client)>> Services = new Dictionary<Type, Func<(IDisposable, object)>>
         {
             [typeof(ISSAppService)] = () => Duplex<ISSAppService, ISSAppServiceCallbacks>(StringResources.Text142(), SSAppServiceCallbacks.Instance),
+            [typeof(IAntivirusService)] = () => Duplex<IAntivirusService, IAntivirusServiceCallbacks>(StringResources.Text143(), AntivirusServiceCallbacks.Instance,
+                                                                                                  () => AVConnected, () => AVDisconnected),
             [typeof(IApplicationsService)] = () => Duplex<IApplicationsService, IApplicationsServiceCallbacks>(StringResources.Text144(), ApplicationsServiceCallbacks.Instance),
             [typeof(IJunkShredderService)] = () => Duplex<IJunkShredderService, IJunkShredderServiceCallbacks>(StringResources.Text145(), JunkShredderServiceCallbacks.Instance),
             [typeof(IStartupProgramService)] = () => Duplex<IStartupProgramService, IStartupProgramServiceCallbacks>(StringResources.Text146(), StartupProgramsServiceCallbacks.Instance),

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CyleRia.User;
+using Dalrotia.SavapiNET;
+using Engine.Win.ipc.ProtectedProcess;
+using EvdeVik;
+using JalleLix;
+using Utilizr;
+using Utilizr.Logging;
+
+namespace Engine.Win.ipc.Antivirus
+{
+    /// <summary>
+    /// The antivirus for the clients: 001's engine host over 004's engine, realtime protection through the engine's
+    /// on-access part, 001's settings, exclusions and quarantine. The file-system driver that brings the on-access part
+    /// its files is a device: its stand-in keeps only whether it is installed (DriverState) and scanning (the engine
+    /// stand-in), and brings no file.
+    /// </summary>
+    public class AntivirusService : DuplexService<IAntivirusServiceCallbacks>, IAntivirusService
+    {
+        private readonly object _lock = new object();
+        private readonly List<Scanner> _onAccessScanners = new List<Scanner>();
+        private JalleLix.Antivirus _antivirus;
+        private OnDemandScanManager _scans;
+        /// <summary>
+        /// Held while realtime protection is on, so that the engine keeps running.
+        /// </summary>
+        private Scanner _realtime;
+        private bool _onAccessArchives = Loadable<SharedDesktop.Settings>.Instance.OnAccessScannerScanArchives;
+        /// <summary>
+        /// For the realtime scanner's clean results, which the driver stand-in never brings.
+        /// </summary>
+        private NotificationFilter _scanCompleteNotifyFilter;
+
+        public AntivirusService()
+        {
+            Quarantine.QuarantinePathEvent updated = path => InvokeAll(c => c.OnQuarantineUpdated());
+            Quarantine.Instance.ItemAdded += updated;
+            Quarantine.Instance.ItemRestored += updated;
+            Quarantine.Instance.ItemDeleted += updated;
+            Savapi.OnAccessScannerInitCallback += (s, e) =>
+            {
+                e.scanner.Options.ScanArchive = _onAccessArchives;
+                lock (_onAccessScanners)
+                    _onAccessScanners.Add(e.scanner);
+            };
+            Savapi.OnAccessScannerUninitCallback += (s, e) =>
+            {
+                lock (_onAccessScanners)
+                    _onAccessScanners.Remove(e.scanner);
+            };
+            Savapi.OnLoggerMessage += (s, e) => Log.Info("engine", e.LogMessage);
+            SetEngineLogLevel(Loadable<SharedDesktop.Settings>.Instance.EnableVerboseLogging);
+        }
+
+        public async Task InitializeAntivirusSDK(InitAvSdkInfo info)
+        {
+            lock (_lock)
+            {
+                if (_antivirus == null)
+                {
+                    var account = Loadable<Account>.Instance;
+                    var details = Loadable<Details>.Instance;
+                    var userInfo = new ApcHelperUserInfo { ApcMax = account.ApcMax, Paid = account.IsPaid, PlanName = account.PlanName, Email = details.EmailAddress, UserId = details.Id, Version = Engine.Win.SSApp.VERSION_STRING };
+                    _antivirus = new JalleLix.Antivirus(DalrotiaSDK.PRODUCT_ID, userInfo, DalrotiaSDK.RemediationKeyPath) { LimitedApcScans = !account.ApcMax };
+                    _scans = new OnDemandScanManager(_antivirus, Engine.Win.SSApp.VERSION_STRING);
+                    DalrotiaSDK.IsInitialised = true;
+                }
+            }
+            if (info.EnableRealtime)
+                await EnableRealtimeScanner(info.HideRealtimeTrayNotification, true, false);
+        }
+
+        /// <summary>
+        /// The driver comes with the program: installing it records that this version's is installed.
+        /// </summary>
+        public async Task ReloadAntivirusSDKWithDriverInstall()
+        {
+            var driver = Loadable<DriverState>.Instance;
+            driver.OnAccessDriverInstalled = true;
+            driver.DriverVersion = Engine.Win.SSApp.VERSION_STRING;
+            driver.Save(nameof(ReloadAntivirusSDKWithDriverInstall));
+            await InitializeAntivirusSDK(new InitAvSdkInfo());
+        }
+
+        /// <summary>
+        /// Pausing and turning off are one state here, so unpause changes nothing; no driver is found malicious.
+        /// </summary>
+        public async Task<AvOperationResult> EnableRealtimeScanner(bool silent, bool unpause, bool showMaliciousDriverError)
+        {
+            if (!Loadable<DriverState>.Instance.OnAccessDriverInstalled)
+                return new AvOperationResult { ErrorFlags = AvOperationError.AV_REALTIME_ACTIVATION_FAIL_DRIVER_NOT_RUNNING };
+            lock (_lock)
+            {
+                if (_realtime == null)
+                {
+                    var engine = Sdk().CreateScanner();
+                    try
+                    {
+                        try
+                        {
+                            Savapi.OnAccessCreateScanners();
+                        }
+                        catch (SavapiException ex) when (ex.Code == Status.OAInstancesCreated)
+                        {
+                            // still there from before a pause, while a scan kept the engine running
+                        }
+                        ApplyOnAccessSettings();
+                        Savapi.OnAccessStartScan();
+                        _realtime = engine;
+                    }
+                    catch (SavapiException ex)
+                    {
+                        Log.Exception(LogCat, ex, "Realtime protection failed to start");
+                        engine.Dispose();
+                        return new AvOperationResult { ErrorFlags = AvOperationError.AV_REALTIME_ACTIVATION_FAIL_DRIVER_BROKEN };
+                    }
+                }
+            }
+            Broadcast(true, silent);
+            return new AvOperationResult { Successful = true };
+        }
+
+        /// <summary>
+        /// Releasing the engine stops it when no scan holds it.
+        /// </summary>
+        public async Task<AvOperationResult> PauseRealtimeScanner(bool silent, bool forUpdate, bool showMaliciousDriverError)
+        {
+            lock (_lock)
+            {
+                if (_realtime != null)
+                {
+                    try
+                    {
+                        Savapi.OnAccessStopScan();
+                    }
+                    catch (SavapiException ex)
+                    {
+                        Log.Exception(LogCat, ex, "Realtime protection failed to stop");
+                    }
+                    _realtime.Dispose();
+                    _realtime = null;
+                }
+            }
+            Broadcast(false, silent);
+            return new AvOperationResult { Successful = true };
+        }
+
+        public async Task<bool> IsRealtimeEnabled()
+        {
+            lock (_lock)
+                return _realtime != null;
+        }
+
+        public async Task<bool> GetAutostartRealtimeScanner() => AntivirusConfig.Instance.OnAccessAutostart;
+
+        public async Task<AvOperationResult> SetAutostartRealtimeScanner(bool enabled)
+        {
+            AntivirusConfig.Instance.OnAccessAutostart = enabled;
+            AntivirusConfig.SaveInstance();
+            return new AvOperationResult { Successful = true };
+        }
+
+        /// <summary>
+        /// The engine's on-access part has no cloud option to set; the setting is the GUI's to keep.
+        /// </summary>
+        public async Task<AvOperationResult> SetOnAccessApcEnabled(bool enabled) => new AvOperationResult { Successful = true };
+
+        public async Task<AvOperationResult> SetOnAccessScanArchives(bool enabled)
+        {
+            lock (_onAccessScanners)
+            {
+                _onAccessArchives = enabled;
+                _onAccessScanners.ForEach(s => s.Options.ScanArchive = enabled);
+            }
+            return new AvOperationResult { Successful = true };
+        }
+
+        public async Task<AvOperationResult> SetVerboseLoggingEnabled(bool enabled)
+        {
+            SetEngineLogLevel(enabled);
+            return new AvOperationResult { Successful = true };
+        }
+
+        public async Task<ScanFileExtensionSelection> GetOnAccessFileExtensionSelection() => Filter.GetOnAccessFileExtensionSelection();
+
+        public async Task<bool> SetOnAccessFileExtensionSelection(ScanFileExtensionSelection selection) => Applied(Filter.SetOnAccessFileExtensionSelection(selection));
+
+        public async Task<JDIScanAction> GetOnAccessDefaultDetectedAction() => AntivirusConfig.Instance.OnAccessDefaultDetectedAction;
+
+        public async Task<bool> SetOnAccessDefaultDetectedAction(JDIScanAction action)
+        {
+            AntivirusConfig.Instance.OnAccessDefaultDetectedAction = action;
+            AntivirusConfig.SaveInstance();
+            return true;
+        }
+
+        public async Task<List<string>> GetOnAccessExcludedFiles() => Filter.GetOnAccessExcludedFiles();
+
+        public async Task<List<string>> GetOnAccessExcludedFolders() => Filter.GetOnAccessExcludedFolders();
+
+        public async Task<List<string>> GetOnAccessExcludedProcesses() => Filter.GetOnAccessExcludedProcesses();
+
+        public async Task<bool> AddFilesOnAccessExclusions(string path) => Applied(Filter.AddFileToOnAccessExclusions(path));
+
+        public async Task<bool> AddFoldersOnAccessExclusions(string path) => Applied(Filter.AddFolderToOnAccessExclusions(path));
+
+        public async Task<bool> AddProcessesOnAccessExclusions(string path) => Applied(Filter.AddProcessToOnAccessExclusions(path));
+
+        public async Task<bool> RemovePathOnAccessExclusions(string path, bool isFile) => Applied(Filter.RemoveFromOnAccessExclusions(path, isFile));
+
+        public async Task<bool> RemoveProcessOnAccessExclusions(string path) => Applied(Filter.RemoveProcessOnAccessExclusions(path));
+
+        public async Task<DefinitionUpdateInterval> GetDefinitionUpdateInterval() => AntivirusConfig.Instance.DefinitionUpdateInterval;
+
+        public async Task<bool> SetDefinitionUpdateInterval(DefinitionUpdateInterval interval)
+        {
+            AntivirusConfig.Instance.DefinitionUpdateInterval = interval;
+            AntivirusConfig.SaveInstance();
+            return true;
+        }
+
+        public async Task<QuarantineRestoreInfo> GetQuarantineFailoverLocation()
+        {
+            return new QuarantineRestoreInfo { DefaultDesktopDirectoryName = Quarantine.DesktopRestoreDirName, UserSpecifiedRestoreLocation = AntivirusConfig.Instance.QuarantineFailoverLocation };
+        }
+
+        public async Task<bool> SetQuarantineFailoverLocation(string directory)
+        {
+            AntivirusConfig.Instance.QuarantineFailoverLocation = string.IsNullOrEmpty(directory) ? null : directory;
+            AntivirusConfig.SaveInstance();
+            return true;
+        }
+
+        public async Task<DefinitionVersion> GetDefinitionVersion()
+        {
+            try
+            {
+                var config = AntivirusConfig.Instance;
+                using (var scanner = Sdk().CreateScanner())
+                    return new DefinitionVersion { LastUpdatedUtc = config.DefinitionsUpdatedUtc, LastCheckedUtc = config.DefinitionsCheckedUtc, VdfVersion = scanner.Options.VdfVersion, RdfVersion = _antivirus.RemediationDefinitionsVersion };
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(LogCat, ex);
+                return new DefinitionVersion { Failed = true };
+            }
+        }
+
+        public async Task<string> GetApiVersion() => Savapi.Version.ToString();
+
+        public async Task<List<QuarantineItem>> GetQuarantineItems() => Quarantine.Instance.GetQuarantimeItems().ToList();
+
+        public async Task RestoreQuarantineItems(List<QuarantineItem> items, string desktopPath)
+        {
+            var failed = ForEachStored(items, item => item.Restore(desktopPath, AskRemovableDriveLocation), (c, e) => c.OnQuarantineRestoreProgress(e));
+            if (failed > 0)
+                InvokeAll(c => c.OnQuarantineRestoreFailure(new QuarantineRestoreFailureEventArgs { FailureCount = failed }));
+        }
+
+        public async Task DeleteQuarantineItems(List<QuarantineItem> items)
+        {
+            ForEachStored(items, item => item.Delete(), (c, e) => c.OnQuarantineDeleteProgress(e));
+        }
+
+        public async Task SetScanCompleteNotifyFilter(string[] folders, string[] extensions)
+        {
+            _scanCompleteNotifyFilter = new NotificationFilter(folders, extensions);
+        }
+
+        public async Task RefreshApcKey()
+        {
+            DalrotiaSDK.UpdateDalrotiaLicenceFile(false, true);
+            Loadable<Account>.ReloadInstance();
+            lock (_lock)
+            {
+                if (_antivirus != null)
+                    _antivirus.LimitedApcScans = !Loadable<Account>.Instance.ApcMax;
+            }
+        }
+
+        public async Task RefreshWscState()
+        {
+            var enabled = await IsRealtimeEnabled();
+            var itemsFound = await OnDemandItemsFound();
+            IpcClients.Invoke<IProtectedProcessService>(pp => pp.Wrapper().UpdateWscState(enabled, itemsFound), logErrors: true);
+        }
+
+        public async Task<long> OnDemandItemsFound()
+        {
+            lock (_lock)
+                return _scans?.HasAnyItemsFound() == true ? 1 : 0;
+        }
+
+        private JalleLix.Antivirus Sdk()
+        {
+            lock (_lock)
+                return _antivirus ?? throw new InvalidOperationException("The antivirus SDK is not initialised");
+        }
+
+        private void Broadcast(bool enabled, bool silent)
+        {
+            InvokeAll(c => c.OnBroadcastRealtimeState(new RealtimeBroadcastEventArgs { IsRealtimeEnabled = enabled, HideNotification = silent }));
+        }
+
+        private static void SetEngineLogLevel(bool verbose)
+        {
+            Savapi.LogLevel = verbose ? Dalrotia.SavapiNET.LoggingLevel.Debug : Dalrotia.SavapiNET.LoggingLevel.Information;
+        }
+
+        /// <summary>
+        /// After a change of the realtime settings, hands them to the engine.
+        /// </summary>
+        private static bool Applied(bool changed)
+        {
+            if (changed)
+                ApplyOnAccessSettings();
+            return changed;
+        }
+
+        /// <summary>
+        /// The exclusions and the extensions scanned on access, as the engine takes them.
+        /// </summary>
+        private static void ApplyOnAccessSettings()
+        {
+            var extensions = Filter.GetOnAccessFileExtensions(Filter.GetOnAccessFileExtensionSelection());
+            var options = new SavapiGlobalOptions();
+            options.OnAccessExceptedFiles = Filter.RealtimeExceptedPathsBuilder.ExceptedString;
+            options.OnAccessExceptedProcesses = Filter.RealtimeExceptedProcessBuilder.ExceptedString;
+            options.OnAccessExtensionsList = extensions == null ? "*" : string.Join(";", extensions);
+        }
+
+        /// <summary>
+        /// Runs the action on the stored item of each one given (found by its Id, so that a client can't point one
+        /// elsewhere), telling the clients the progress after each; gives how many failed.
+        /// </summary>
+        private int ForEachStored(List<QuarantineItem> items, Action<QuarantineItem> action, Func<IAntivirusServiceCallbacks, QuarantineProgressEventArgs, Task> progress)
+        {
+            var stored = Quarantine.Instance.GetQuarantimeItems().ToDictionary(i => i.Id);
+            var failed = 0;
+            for (var i = 0; i < items.Count; i++)
+            {
+                try
+                {
+                    action(stored[items[i].Id]);
+                }
+                catch (Exception ex)
+                {
+                    failed++;
+                    Log.Exception(LogCat, ex, items[i].OriginalPath);
+                }
+                var e = new QuarantineProgressEventArgs { Progress = (i + 1.0) / items.Count };
+                InvokeAll(c => progress(c, e));
+            }
+            return failed;
+        }
+
+        /// <summary>
+        /// A client picks where an item from a removable drive is restored to; without an answer it goes to its place.
+        /// </summary>
+        private string AskRemovableDriveLocation(string restoreLocation, string failoverLocation)
+        {
+            string chosen = null;
+            var e = new QuarantineRemovableDriveItemRestoreEventArgs { RestoreLocation = restoreLocation, FailoverLocation = failoverLocation };
+            InvokeAll(c =>
+            {
+                var answer = c.OnQuarantineRemovableDriveItemRestore(e);
+                chosen = chosen ?? answer.Result;
+                return answer;
+            });
+            return chosen ?? restoreLocation;
+        }
+    }
+}

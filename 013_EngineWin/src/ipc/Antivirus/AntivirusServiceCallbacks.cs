@@ -1,0 +1,46 @@
+using System;
+using System.Threading.Tasks;
+using Dalrotia.SavapiNET;
+using JalleLix;
+using JalleLix.RemediationSDK;
+
+namespace Engine.Win.ipc.Antivirus
+{
+    public class AntivirusServiceCallbacks : ServiceCallbacks<AntivirusServiceCallbacks>, IAntivirusServiceCallbacks
+    {
+        public event EventHandler<RealtimeBroadcastEventArgs> BroadcastRealtimeState;
+        public event EventHandler QuarantineUpdated;
+        public event EventHandler<QuarantineProgressEventArgs> QuarantineRestoreProgress;
+        public event EventHandler<QuarantineProgressEventArgs> QuarantineDeleteProgress;
+        public event EventHandler<QuarantineRestoreFailureEventArgs> QuarantineRestoreFailure;
+        /// <summary>
+        /// Answers where an item from a removable drive is restored to: its own place or the failover location.
+        /// </summary>
+        public Func<object, QuarantineRemovableDriveItemRestoreEventArgs, string> QuarantineRemovableDriveItemRestore { get; set; }
+
+        /// <summary>
+        /// Never called or raised here: they tell what the realtime scanner found, and the driver stand-in brings it no
+        /// file; no test mode or reboot request arises either.
+        /// </summary>
+        public Action<ScanItemFoundArgs, JDIScanAction> RealtimeVirusFoundAutoHandled { get; set; }
+        public Action<RemediationQuarantinedArgs> RemediationQuarantinedHandled { get; set; }
+        public Action<SafeFileNotificationArgs> SafeFileScannedHandler { get; set; }
+        public Action<ApcScanData> ApcActionHandler { get; set; }
+        public event EventHandler TestModeDidActivate { add { } remove { } }
+        public event EventHandler RebootRequested { add { } remove { } }
+
+        private AntivirusServiceCallbacks() { }
+
+        public async Task OnBroadcastRealtimeState(RealtimeBroadcastEventArgs e) => BroadcastRealtimeState?.Invoke(this, e);
+
+        public async Task OnQuarantineUpdated() => QuarantineUpdated?.Invoke(this, EventArgs.Empty);
+
+        public async Task OnQuarantineRestoreProgress(QuarantineProgressEventArgs e) => QuarantineRestoreProgress?.Invoke(this, e);
+
+        public async Task OnQuarantineDeleteProgress(QuarantineProgressEventArgs e) => QuarantineDeleteProgress?.Invoke(this, e);
+
+        public async Task OnQuarantineRestoreFailure(QuarantineRestoreFailureEventArgs e) => QuarantineRestoreFailure?.Invoke(this, e);
+
+        public async Task<string> OnQuarantineRemovableDriveItemRestore(QuarantineRemovableDriveItemRestoreEventArgs e) => QuarantineRemovableDriveItemRestore?.Invoke(this, e);
+    }
+}
