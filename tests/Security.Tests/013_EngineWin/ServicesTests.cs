@@ -5,17 +5,21 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Branding.Desktop;
+using Engine.Win;
 using Engine.Win.ipc;
+using Engine.Win.ipc.Antivirus;
 using Engine.Win.ipc.Applications;
 using Engine.Win.ipc.JunkShredder;
 using Engine.Win.ipc.SSApp;
 using Engine.Win.ipc.StartupPrograms;
 using Engine.Win.ipc.UrlBlock;
 using Engine.Win.ipc.VPN;
+using JalleLix;
 using Localization;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Security.Tests.CyleRia;
+using Security.Tests.JalleLix;
 using Security.Tests.SystemToolsWindows;
 using SystemToolsWindows.Applications;
 using SystemToolsWindows.DiskCleaner;
@@ -142,6 +146,86 @@ namespace Security.Tests.EngineWin
                 Assert.Equal("Ipc App", uninstalled.Single().DisplayName);
             }
             finally { SingletonServiceHelper<ApplicationsService, IApplicationsService, IApplicationsServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void Quarantine_TheItemsAScanFoundAreListed_OneRestoredOnceAndAnotherDeleted()
+        {
+            _ = Av.Antivirus;
+            var folder = TestEnvironment.NewFolder("av-ipc");
+            var restored = Av.Write(folder, "a/eicar.com", Av.Eicar);
+            var deleted = Av.Write(folder, "b/eicar.com", Av.Eicar);
+            var scans = new Av.Scans();
+            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { folder } };
+            Av.Within(30, () => scans.Manager.EndCustomScan(scans.Manager.BeginCustomScan(info)));
+            scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+            foreach (var found in scans.Found)
+                Quarantine.Instance.MoveFileToQuarantine(found.FilePath, found.MalwareName, found.MalwareType);
+            var heard = new List<string>();
+            var callbacks = AntivirusServiceCallbacks.Instance;
+            callbacks.QuarantineRestoreProgress += (s, e) => heard.Add("restored " + e.Progress);
+            callbacks.QuarantineDeleteProgress += (s, e) => heard.Add("deleted " + e.Progress);
+            callbacks.QuarantineRestoreFailure += (s, e) => heard.Add("failed " + e.FailureCount);
+            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
+            try
+            {
+                List<QuarantineItem> listed = null, after = null;
+                Call<IAntivirusService>(av =>
+                {
+                    listed = av.Wrapper().GetQuarantineItems().Where(i => i.OriginalPath.StartsWith(folder)).OrderBy(i => i.OriginalPath).ToList();
+                    var desktop = TestEnvironment.NewFolder("desktop");
+                    av.Wrapper().RestoreQuarantineItems(listed.Take(1).ToList(), desktop);
+                    // Restored already, so no longer in the quarantine: it fails.
+                    av.Wrapper().RestoreQuarantineItems(listed.Take(1).ToList(), desktop);
+                    av.Wrapper().DeleteQuarantineItems(listed.Skip(1).ToList());
+                    after = av.Wrapper().GetQuarantineItems();
+                });
+                Assert.Equal(new[] { restored, deleted }, listed.Select(i => i.OriginalPath));
+                Assert.All(listed, i => Assert.Equal("Eicar-Test-Signature", i.MalwareName));
+                Assert.Equal(Av.Eicar, File.ReadAllText(restored));
+                Assert.False(File.Exists(deleted));
+                Assert.DoesNotContain(after, i => listed.Any(l => l.Id == i.Id));
+                Assert.Equal(new[] { "restored 1", "restored 1", "failed 1", "deleted 1" }, heard);
+            }
+            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void Realtime_NeedsTheDriver_IsOnWhenEnabledAndOffWhenPaused_AndAnOnAccessExclusionIsKept()
+        {
+            _ = Av.Antivirus;
+            Loadable<DriverState>.Instance.OnAccessDriverInstalled = false;
+            var broadcast = new List<bool>();
+            AntivirusServiceCallbacks.Instance.BroadcastRealtimeState += (s, e) => broadcast.Add(e.IsRealtimeEnabled);
+            var excluded = Path.Combine(TestEnvironment.NewFolder("av-exclusion"), "tool.exe");
+            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
+            try
+            {
+                AvOperationResult withoutDriver = null, enabled = null;
+                var states = new List<bool>();
+                var added = false;
+                List<string> files = null;
+                Call<IAntivirusService>(av =>
+                {
+                    av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo());
+                    withoutDriver = av.Wrapper().EnableRealtimeScanner(silent: false, unpause: true);
+                    av.Wrapper().ReloadAntivirusSDKWithDriverInstall();
+                    enabled = av.Wrapper().EnableRealtimeScanner(silent: false, unpause: true);
+                    states.Add(av.Wrapper().IsRealtimeEnabled());
+                    av.Wrapper().PauseRealtimeScanner(false, false, false);
+                    states.Add(av.Wrapper().IsRealtimeEnabled());
+                    added = av.Wrapper().AddFilesOnAccessExclusions(excluded);
+                    files = av.Wrapper().GetOnAccessExcludedFiles();
+                });
+                Assert.False(withoutDriver.Successful);
+                Assert.Equal(AvOperationError.AV_REALTIME_ACTIVATION_FAIL_DRIVER_NOT_RUNNING, withoutDriver.ErrorFlags);
+                Assert.True(enabled.Successful);
+                Assert.Equal(new[] { true, false }, states);
+                Assert.Equal(new[] { true, false }, broadcast);
+                Assert.True(added);
+                Assert.Contains(excluded, files);
+            }
+            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
         }
 
         [Fact]

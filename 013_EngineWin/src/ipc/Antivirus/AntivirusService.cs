@@ -307,7 +307,7 @@ namespace Engine.Win.ipc.Antivirus
 
         private static void SetEngineLogLevel(bool verbose)
         {
-            Savapi.LogLevel = verbose ? Dalrotia.SavapiNET.LoggingLevel.Debug : Dalrotia.SavapiNET.LoggingLevel.Information;
+            Savapi.LogLevel = verbose ? Dalrotia.SavapiNET.LoggingLevel.Debug : Dalrotia.SavapiNET.LoggingLevel.Warning;
         }
 
         /// <summary>
