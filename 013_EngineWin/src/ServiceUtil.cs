@@ -6,7 +6,8 @@ namespace Engine.Win
     public static class ServiceUtil
     {
         /// <summary>
-        /// Whether the service (by default the program's own) is running; a service that isn't installed is not.
+        /// Whether the service (by default the program's own) is running; a service that isn't installed is not, nor
+        /// is any where no service manager answers (Mono's ServiceController throws NotImplementedException).
         /// </summary>
         public static bool IsRunning(string serviceName = null)
         {
@@ -15,7 +16,7 @@ namespace Engine.Win
                 using (var service = new ServiceController(serviceName ?? GlobalIdentifiers.SERVICE_NAME))
                     return service.Status == ServiceControllerStatus.Running;
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
             {
                 return false;
             }

@@ -11,8 +11,6 @@ namespace Utilizr
 
         public static bool IsNotNullOrEmpty(this string value) => !string.IsNullOrEmpty(value);
 
-        public static bool In(this string value, params string[] values) => Array.IndexOf(values, value) >= 0;
-
         /// <summary>
         /// The version the text starts with ("1.2.3 beta" gives 1.2.3), or null when it holds none.
         /// </summary>

@@ -8,11 +8,11 @@ namespace Utilizr.Extensions
         /// <summary>
         /// WaitOne that also counts a mutex abandoned by a thread that ended as acquired.
         /// </summary>
-        public static bool SafeWaitOne(this WaitHandle handle, int millisecondsTimeout)
+        public static bool SafeWaitOne(this WaitHandle handle, int millisecondsTimeout = Timeout.Infinite, bool exitContext = false)
         {
             try
             {
-                return handle.WaitOne(millisecondsTimeout);
+                return handle.WaitOne(millisecondsTimeout, exitContext);
             }
             catch (AbandonedMutexException)
             {

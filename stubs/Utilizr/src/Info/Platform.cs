@@ -1,6 +1,8 @@
 // Stand-in for Utilizr.Info.Platform (the maker's platform helpers): which OS the program runs on.
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace Utilizr.Info
 {
@@ -34,5 +36,24 @@ namespace Utilizr.Info
         public static bool IsWin8AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 2);
 
         public static bool IsWin10AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(10, 0);
+
+        /// <summary>
+        /// Windows 10 October 2018 Update (RS5, build 17763) or later.
+        /// </summary>
+        public static bool IsRS5OrHigher => IsWindows && Environment.OSVersion.Version >= new Version(10, 0, 17763);
+
+        public static string OSVersionHuman => RuntimeInformation.OSDescription;
+
+        /// <summary>
+        /// The .NET Framework versions the registry lists as set up (none where the registry doesn't).
+        /// </summary>
+        public static string[] DotNetFrameworksInstalled
+        {
+            get
+            {
+                using (var ndp = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP"))
+                    return ndp?.GetSubKeyNames().Where(name => name.StartsWith("v")).ToArray() ?? new string[0];
+            }
+        }
     }
 }

@@ -28,6 +28,9 @@ namespace Utilizr.Logging
         private static string _path;
         private static string _fileName;
 
+        // Lines still buffered are written when the process ends, Environment.Exit included.
+        static LogC() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Flush();
+
         public static string FileName
         {
             get => _fileName ?? AppInfo.AppName;

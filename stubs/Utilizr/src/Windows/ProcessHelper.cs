@@ -9,6 +9,19 @@ namespace Utilizr.Windows
     public static class ProcessHelper
     {
         /// <summary>
+        /// The name the program's service runs under (its executable's name).
+        /// </summary>
+        public const string SERVICE_PROCESS_NAME = "SecurityService";
+
+        /// <summary>
+        /// The running processes of that name (as Process.ProcessName gives it).
+        /// </summary>
+        public static IEnumerable<WMIProcessInfo> GetRunningProcesses(string processName)
+        {
+            return GetRunningProcesses().Where(p => p.Process.ProcessName == processName).ToList();
+        }
+
+        /// <summary>
         /// The running processes; ExecutablePath is null where the process can't be read.
         /// </summary>
         public static IEnumerable<WMIProcessInfo> GetRunningProcesses()

@@ -1,0 +1,22 @@
+// Stand-in for Utilizr.Util.SwitchesBase (the maker's base of a program's command-line switches).
+using System;
+using System.Linq;
+
+namespace Utilizr.Util
+{
+    public abstract class SwitchesBase
+    {
+        /// <summary>
+        /// The program's command line without the program itself.
+        /// </summary>
+        protected static string[] GetArgs() => Environment.GetCommandLineArgs().Skip(1).ToArray();
+
+        /// <summary>
+        /// The value of the first "name=value" argument, or null when there is none.
+        /// </summary>
+        protected string ExtractValueFromArg(string name, string[] args)
+        {
+            return args.FirstOrDefault(a => a.StartsWith(name + "=", StringComparison.Ordinal))?.Substring(name.Length + 1);
+        }
+    }
+}
