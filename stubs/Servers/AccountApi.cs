@@ -71,7 +71,7 @@ namespace Security.Servers
                 return;
             }
 
-            var trialDays = (bool?)body["requestTrial"] == true ? (int?)body["requestTrialLength"] ?? 0 : 0;
+            var trialDays = (bool?)body["requestTrial"] == true ? Math.Min((int?)body["requestTrialLength"] ?? 0, _accounts.TrialDaysOnOffer) : 0;
             var account = _accounts.Create(email, (string)body["name"], password, trialDays);
             if (account == null)
             {

@@ -27,7 +27,7 @@ namespace Security.Servers
         public DateTime Expiry { get; }
 
         /// <summary>
-        /// The stand-in takes no payment: every account stays on the free plan or its evaluation trial.
+        /// The stand-in takes no payment: every account stays on the free plan or the evaluation trial it was granted.
         /// </summary>
         public string PlanCode => TrialDays > 0 ? "wtrial360" : "wtrial";
         public string PlanName => TrialDays > 0 ? "Evaluation" : "Free";
@@ -56,6 +56,11 @@ namespace Security.Servers
     {
         private readonly Dictionary<string, Account> _byEmail = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _challenges = new HashSet<string>();
+
+        /// <summary>
+        /// The longest evaluation trial granted to a sign-up that asks for one: none, unless a test's own call sets it.
+        /// </summary>
+        public int TrialDaysOnOffer { get; set; }
         private readonly Dictionary<string, Account> _vpnTokens = new Dictionary<string, Account>();
 
         /// <summary>

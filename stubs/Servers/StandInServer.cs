@@ -31,13 +31,15 @@ namespace Security.Servers
         {
             Port = port != 0 ? port : FreePort();
             _listener.Prefixes.Add(Url);
-            var accounts = new Accounts();
+            Accounts = new Accounts();
             HashLookup = new HashLookup();
             UpdateApi = new UpdateApi();
-            _services = new IService[] { UpdateApi, new AccountApi(accounts), new VpnApi(accounts), new BlogFeed(), HashLookup };
+            _services = new IService[] { UpdateApi, new AccountApi(Accounts), new VpnApi(Accounts), new BlogFeed(), HashLookup };
         }
 
         public int Port { get; }
+
+        public Accounts Accounts { get; }
 
         public HashLookup HashLookup { get; }
 

@@ -45,6 +45,7 @@ namespace Security.Tests.CyleRia
         [Fact]
         public void SignedQueries_AnswerFromTheAccount_AndNeedAToken()
         {
+            StandIn.Server.Accounts.TrialDaysOnOffer = 14;
             var client = StandIn.SignUp(requestTrial: true);
 
             var plan = client.ExecuteRequest(new GetPlanRequest()).Result;
