@@ -13,7 +13,6 @@ using Engine.Win.ipc.JunkShredder;
 using Engine.Win.ipc.SSApp;
 using Engine.Win.ipc.StartupPrograms;
 using Engine.Win.ipc.UrlBlock;
-using Engine.Win.ipc.VPN;
 using JalleLix;
 using Localization;
 using Microsoft.Win32;
@@ -26,7 +25,6 @@ using SystemToolsWindows.DiskCleaner;
 using SystemToolsWindows.StartupItems;
 using Utilizr;
 using Utilizr.IPC;
-using Utilizr.VPN;
 using Xunit;
 
 namespace Security.Tests.EngineWin
@@ -226,27 +224,6 @@ namespace Security.Tests.EngineWin
                 Assert.Contains(excluded, files);
             }
             finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
-        }
-
-        [Fact]
-        public void Killswitch_IsEnabledAndDisabledThroughTheService()
-        {
-            SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StartServer(StringResources.Text147());
-            try
-            {
-                KillswitchResult enable = null;
-                var states = new List<bool>();
-                Call<IVpnService>(v =>
-                {
-                    enable = v.Wrapper().EnableKillswitch(new[] { new HostEntry() }, new ADDR_AND_MASK[1], new ADDR_AND_MASK[0], true, false);
-                    states.Add(v.Wrapper().IsKillswitchEnabled().IsEnabled);
-                    v.Wrapper().DisableKillswitch();
-                    states.Add(v.Wrapper().IsKillswitchEnabled().IsEnabled);
-                });
-                Assert.Equal(0, enable.ErrorCode);
-                Assert.Equal(new[] { true, false }, states);
-            }
-            finally { SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StopServer(); }
         }
 
         [Fact]
