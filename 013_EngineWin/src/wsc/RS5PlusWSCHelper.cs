@@ -9,9 +9,7 @@ namespace Engine.Win.wsc
     public enum WscHelperState
     {
         On,
-        Off,
-        Snoozed,
-        Expired
+        Off
     }
 
     /// <summary>
