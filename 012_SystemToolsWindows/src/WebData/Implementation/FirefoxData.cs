@@ -420,9 +420,9 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public override void ClearHistory()
         {
-            // Deletes only bookmarks of type 1 before removing places, so folders and separators
-            // survive. Visits and input history go before moz_places.
-            string sqlCommand = "DELETE FROM moz_bookmarks where type=1;delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places;";
+            // Bookmarks and the places they point at are kept, with no visits left. Visits and
+            // input history go before moz_places.
+            string sqlCommand = "delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places where id not in (select fk from moz_bookmarks where fk not null);update moz_places set visit_count = 0;";
 
             try
             {
