@@ -14,8 +14,6 @@ namespace System.Data.SQLite
 
         public void Open() => Inner.Open();
 
-        public void Close() => Inner.Close();
-
         public void Dispose() => Inner.Dispose();
     }
 

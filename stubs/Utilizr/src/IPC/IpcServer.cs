@@ -11,7 +11,7 @@ using Utilizr.Logging;
 
 namespace Utilizr.IPC
 {
-    public class IpcServer : IDisposable
+    public class IpcServer
     {
         private const string LogCat = "ipc";
 
@@ -67,8 +67,6 @@ namespace Utilizr.IPC
                 _open.Clear();
             }
         }
-
-        public void Dispose() => Stop();
 
         private NamedPipeServerStream NewPipe()
         {

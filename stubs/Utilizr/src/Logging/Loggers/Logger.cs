@@ -15,10 +15,6 @@ namespace Utilizr.Logging.Loggers
         private readonly LoggingLevel _level;
         private readonly bool _propagate;
 
-        public Logger() : this(null)
-        {
-        }
-
         public Logger(string name, LoggingLevel level = LoggingLevel.LogEverything, bool propagate = true)
         {
             _name = name;
