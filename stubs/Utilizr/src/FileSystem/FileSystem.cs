@@ -28,7 +28,6 @@ namespace Utilizr.FileSystem
             {
                 dwFileAttributes = (uint)info.Attributes,
                 ftCreationTime = ToFileTime(info.CreationTimeUtc),
-                ftLastAccessTime = ToFileTime(info.LastAccessTimeUtc),
                 ftLastWriteTime = ToFileTime(info.LastWriteTimeUtc),
                 nFileSizeHigh = (uint)(size >> 32),
                 nFileSizeLow = (uint)(size & 0xFFFFFFFF),

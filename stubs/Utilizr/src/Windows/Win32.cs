@@ -32,16 +32,11 @@ namespace Utilizr.Windows
         {
             public uint dwFileAttributes;
             public FILETIME ftCreationTime;
-            public FILETIME ftLastAccessTime;
             public FILETIME ftLastWriteTime;
             public uint nFileSizeHigh;
             public uint nFileSizeLow;
-            public uint dwReserved0;
-            public uint dwReserved1;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string cFileName;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
-            public string cAlternateFileName;
         }
 
         public enum GET_FILEEX_INFO_LEVELS
@@ -52,32 +47,18 @@ namespace Utilizr.Windows
         [StructLayout(LayoutKind.Sequential)]
         public struct WIN32_FILE_ATTRIBUTE_DATA
         {
-            public uint dwFileAttributes;
             public FILETIME ftCreationTime;
-            public FILETIME ftLastAccessTime;
-            public FILETIME ftLastWriteTime;
-            public uint nFileSizeHigh;
-            public uint nFileSizeLow;
         }
 
         /// <summary>
-        /// The attributes, times and size of a file or folder; false when it does not exist.
+        /// The creation time of a file or folder; false when it does not exist.
         /// </summary>
         public static bool GetFileAttributesEx(string path, GET_FILEEX_INFO_LEVELS level, out WIN32_FILE_ATTRIBUTE_DATA data)
         {
             data = default;
             try
             {
-                var find = FileSystem.FileSystem.OpenPath(path, out _);
-                data = new WIN32_FILE_ATTRIBUTE_DATA
-                {
-                    dwFileAttributes = find.dwFileAttributes,
-                    ftCreationTime = find.ftCreationTime,
-                    ftLastAccessTime = find.ftLastAccessTime,
-                    ftLastWriteTime = find.ftLastWriteTime,
-                    nFileSizeHigh = find.nFileSizeHigh,
-                    nFileSizeLow = find.nFileSizeLow,
-                };
+                data.ftCreationTime = FileSystem.FileSystem.OpenPath(path, out _).ftCreationTime;
                 return true;
             }
             catch (FileNotFoundException)
