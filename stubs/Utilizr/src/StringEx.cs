@@ -1,6 +1,5 @@
 // Stand-in for Utilizr.StringEx (the maker's string helpers).
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using Utilizr.Crypto;
 
@@ -22,11 +21,7 @@ namespace Utilizr
         /// <summary>
         /// SHA-256 of the UTF-8 text, as lower-case hex.
         /// </summary>
-        public static string HashSHA256(string text)
-        {
-            using (var sha = SHA256.Create())
-                return Hash.ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
-        }
+        public static string HashSHA256(string text) => Hash.SHA256(Encoding.UTF8.GetBytes(text));
 
         /// <summary>
         /// The name a path ends in (its file's or folder's own name), whichever separator it uses.
