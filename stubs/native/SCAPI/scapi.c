@@ -325,7 +325,6 @@ int32_t amswscRegisterRemediation(const char *remediation_exe, const char *displ
 int32_t amswscUnregisterRemediation(void) { REQUIRE_INIT("amswscUnregisterRemediation"); return unregister_kind(AMS); }
 int32_t amswscShutdownProtectedService(void) { REQUIRE_INIT("amswscShutdownProtectedService"); return S_OK; }
 int32_t amswscPrepareUninstall(void) { REQUIRE_INIT("amswscPrepareUninstall"); return S_OK; }
-int32_t amswscMarkAuthenticationRequired(void) { REQUIRE_INIT("amswscMarkAuthenticationRequired"); return S_OK; }
 
 int32_t amswscUpdateStatus(int32_t state, int32_t up_to_date)
 {
