@@ -72,7 +72,7 @@ namespace Security.Servers
             }
 
             var trialDays = (bool?)body["requestTrial"] == true ? Math.Min((int?)body["requestTrialLength"] ?? 0, _accounts.TrialDaysOnOffer) : 0;
-            var account = _accounts.Create(email, (string)body["name"], password, trialDays);
+            var account = _accounts.Create(email, password, trialDays);
             if (account == null)
             {
                 Error(exchange, 409, "An account with this email exists");
@@ -122,11 +122,12 @@ namespace Security.Servers
                     Reply(exchange, account, new { name = account.PlanName, planCode = account.PlanCode, expiry = account.Expiry });
                     break;
                 case "GET addon/get":
+                    // Billing answers unpaid: no add-on is ever bought.
                     var addons = (JObject)_addons.DeepClone();
                     foreach (var addon in addons.PropertyValues())
                     {
-                        addon["userHas"] = account.Addons.Contains((string)addon["planCode"]);
-                        addon["userCanBuy"] = !account.Addons.Contains((string)addon["planCode"]);
+                        addon["userHas"] = false;
+                        addon["userCanBuy"] = true;
                     }
                     Reply(exchange, account, new { addons });
                     break;

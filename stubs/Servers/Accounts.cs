@@ -12,17 +12,15 @@ namespace Security.Servers
         private readonly byte[] _salt = Accounts.NewBytes(16);
         private readonly byte[] _passwordHash;
 
-        public Account(string email, string name, string password, int trialDays)
+        public Account(string email, string password, int trialDays)
         {
             Email = email;
-            Name = name;
             _passwordHash = HashPassword(password);
             TrialDays = trialDays;
             Expiry = DateTime.UtcNow.AddDays(trialDays);
         }
 
         public string Email { get; }
-        public string Name { get; }
         public int TrialDays { get; }
         public DateTime Expiry { get; }
 
@@ -32,11 +30,6 @@ namespace Security.Servers
         public string PlanCode => TrialDays > 0 ? "wtrial360" : "wtrial";
         public string PlanName => TrialDays > 0 ? "Evaluation" : "Free";
         public bool Paid => false;
-
-        /// <summary>
-        /// Plan codes of the add-ons bought; none, as billing answers unpaid.
-        /// </summary>
-        public HashSet<string> Addons { get; } = new HashSet<string>();
 
         /// <summary>
         /// VPN traffic used (bytes) per device that asked for a licence.
@@ -92,13 +85,13 @@ namespace Security.Servers
         /// <summary>
         /// Null when the email is taken.
         /// </summary>
-        public Account Create(string email, string name, string password, int trialDays)
+        public Account Create(string email, string password, int trialDays)
         {
             lock (_byEmail)
             {
                 if (_byEmail.ContainsKey(email))
                     return null;
-                return _byEmail[email] = new Account(email, name, password, trialDays);
+                return _byEmail[email] = new Account(email, password, trialDays);
             }
         }
 
