@@ -9,24 +9,18 @@ namespace JalleLix.RealtimeExcepted
     public class ExceptedEntry
     {
         public string Path { get; }
-        public bool IsFile { get; }
-        public bool IsProcess { get; }
-        /// <summary>
-        /// False for the entries the program always sets, true for the user's.
-        /// </summary>
-        public bool UserSet { get; }
 
-        private ExceptedEntry(string path, bool isFile, bool isProcess, bool userSet)
+        private ExceptedEntry(string path)
         {
             Path = path;
-            IsFile = isFile;
-            IsProcess = isProcess;
-            UserSet = userSet;
         }
 
-        public static ExceptedEntry AbsoluteEntry(string path, bool isFile) => new ExceptedEntry(path, isFile, false, false);
+        /// <summary>
+        /// The exception string holds only the path, so whether it is a file (or set by the user) changes nothing.
+        /// </summary>
+        public static ExceptedEntry AbsoluteEntry(string path, bool isFile) => new ExceptedEntry(path);
 
-        public static ExceptedEntry ProcessEntry(string path, bool userSet) => new ExceptedEntry(path, true, true, userSet);
+        public static ExceptedEntry ProcessEntry(string path, bool userSet) => new ExceptedEntry(path);
     }
 
     /// <summary>
