@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -79,16 +80,25 @@ namespace Security.Tests.JalleLix
     
 
         [Fact]
-        public void QuickScan_OfTheProfileAndTheRunningProcesses_RunsToItsEnd()
+        public void QuickScan_OfTheRunningProcesses_ReportsAnInfectedExecutable()
         {
+            // A program that runs with the test signature appended to it.
+            var program = Path.Combine(files, "infected-sleep");
+            File.Copy("/bin/sleep", program);
+            File.AppendAllText(program, Av.Eicar);
             var scans = new Av.Scans();
-            var profile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { profile }, ScanRunningProcesses = true };
+            var info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanRunningProcesses = true };
+            using (var process = Process.Start(new ProcessStartInfo(program, "60") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Av.Within(60, () => scans.Manager.EndQuickScan(scans.Manager.BeginQuickScan(info)));
+                    scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
+                }
+                finally { process.Kill(); }
+            }
 
-            Av.Within(120, () => scans.Manager.EndQuickScan(scans.Manager.BeginQuickScan(info)));
-            scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
-
-            Assert.True(scans.Last.FilesScanned > 0);
+            Assert.Contains(program, scans.Found.Select(f => f.FilePath));
         }
 
         [Fact]
