@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.SavapiNET;
+using Security.Tests.JalleLix;
 using Xunit;
 
 namespace Security.Tests.DalrotiaSavapiNET
@@ -16,7 +17,6 @@ namespace Security.Tests.DalrotiaSavapiNET
     /// </summary>
     public class SavapiTests : IDisposable
     {
-        private static readonly string Eicar = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$" + "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
         private static readonly string Shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "savapi");
         private readonly string sdk = TestEnvironment.NewFolder("savapi");
         private readonly string files = TestEnvironment.NewFolder("scan");
@@ -41,11 +41,6 @@ namespace Security.Tests.DalrotiaSavapiNET
             return path;
         }
 
-        private static void Within(int seconds, Action action)
-        {
-            Assert.True(Task.Run(action).Wait(seconds * 1000), "still running after " + seconds + " s");
-        }
-
         [Fact]
         public void Initialize_ReportsVersion_AndScannerTellsEicarFromCleanFile()
         {
@@ -59,7 +54,7 @@ namespace Security.Tests.DalrotiaSavapiNET
                 scanner.OnReportFileStatus += (s, e) => reports.Add(e.FileStatusData);
                 Assert.Equal(new Version(1, 2, 3, 4), Savapi.Version);
                 Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("clean.txt", "nothing to see")));
-                Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("eicar.com", Eicar)));
+                Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("eicar.com", Av.Eicar)));
             }
             Savapi.OnLoggerMessage -= onLog;
 
@@ -76,7 +71,7 @@ namespace Security.Tests.DalrotiaSavapiNET
             Savapi.Initialize(1);
             Write("a.txt", "a");
             Write("b.txt", "b");
-            Write("eicar.com", Eicar);
+            Write("eicar.com", Av.Eicar);
             var reports = new ConcurrentQueue<FileStatusData>();
             var aborting = 0;
             Task abort = null;
@@ -94,15 +89,15 @@ namespace Security.Tests.DalrotiaSavapiNET
                     Thread.Sleep(100);
                 };
 
-                Within(10, () => pool.ScanDirectory(files));
+                Av.Within(10, () => pool.ScanDirectory(files));
                 Assert.Equal(3, reports.Select(r => r.FileDetails.Name).Distinct().Count());
                 Assert.Equal(3, reports.Count);
                 Assert.Single(reports, r => r.ScanAnswer == ScanStatus.Infected);
 
                 while (reports.TryDequeue(out _)) { }
                 aborting = 1;
-                Within(10, () => pool.ScanDirectory(files));
-                Within(10, () => abort.Wait());
+                Av.Within(10, () => pool.ScanDirectory(files));
+                Av.Within(10, () => abort.Wait());
                 Assert.Empty(reports);
             }
         }
@@ -188,7 +183,7 @@ namespace Security.Tests.DalrotiaSavapiNET
                 var second = moduleFolders();
                 Assert.Equal(2, second.Length);
                 Assert.Empty(second.Intersect(first));
-                Assert.Equal(Status.Ok, scanner.ScanFile(Write("eicar.com", Eicar)));
+                Assert.Equal(Status.Ok, scanner.ScanFile(Write("eicar.com", Av.Eicar)));
             }
             Assert.Empty(moduleFolders());
 

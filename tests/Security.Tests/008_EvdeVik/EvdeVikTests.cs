@@ -5,6 +5,7 @@ using System.Threading;
 using EvdeVik;
 using Security.Servers;
 using Security.Tests.CyleRia;
+using Security.Tests.JalleLix;
 using Utilizr;
 using Utilizr.Crypto;
 using Xunit;
@@ -17,7 +18,6 @@ namespace Security.Tests.EvdeVik
     /// </summary>
     public class EvdeVikTests
     {
-        private static readonly string Eicar = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$" + "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
         private readonly HashLookup cloud = StandIn.Server.HashLookup;
         private readonly string files = TestEnvironment.NewFolder("evdevik");
 
@@ -53,7 +53,7 @@ namespace Security.Tests.EvdeVik
             var second = Helper().ScanFile(bad, false);
             Assert.Equal((true, "Trojan.Test", first.Expires), (second.MalwareFound, second.MalwareName, second.Expires));
             // A file under 1 KiB is not looked up at all.
-            Assert.False(Helper().ScanFile(Write(Eicar, 0), true).MalwareFound);
+            Assert.False(Helper().ScanFile(Write(Av.Eicar, 0), true).MalwareFound);
             Assert.Equal(requests, cloud.HashChecks);
         }
 
@@ -62,7 +62,7 @@ namespace Security.Tests.EvdeVik
         {
             var requests = cloud.HashChecks;
 
-            var result = Helper().ScanFile(Write(Eicar), true);
+            var result = Helper().ScanFile(Write(Av.Eicar), true);
 
             Assert.Equal((true, "Eicar-Test-Signature"), (result.MalwareFound, result.MalwareName));
             // The lookup asking for the upload, the poll answered IN_PROGRESS, the poll with the verdict.
