@@ -671,6 +671,7 @@ namespace JalleLix
     [Serializable, System.Runtime.Serialization.DataContract]
     public class QuarantineRestoreFailureEventArgs : EventArgs
     {
+        [System.Runtime.Serialization.DataMember]
         public int FailureCount { get; set; }
 
         public QuarantineRestoreFailureEventArgs(int failureCount)

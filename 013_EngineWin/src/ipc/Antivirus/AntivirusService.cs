@@ -64,7 +64,7 @@ namespace Engine.Win.ipc.Antivirus
                     var account = Loadable<Account>.Instance;
                     var details = Loadable<Details>.Instance;
                     var userInfo = new ApcHelperUserInfo { ApcMax = account.ApcMax, Paid = account.IsPaid, PlanName = account.PlanName, Email = details.EmailAddress, UserId = details.Id, Version = Engine.Win.SSApp.VERSION_STRING };
-                    _antivirus = new JalleLix.Antivirus(DalrotiaSDK.PRODUCT_ID, userInfo, DalrotiaSDK.RemediationKeyPath) { LimitedApcScans = !account.ApcMax };
+                    _antivirus = new JalleLix.Antivirus(DalrotiaSDK.PRODUCT_ID, userInfo, DalrotiaSDK.RemediationKeyPath) { LimitedApcScans = !account.ApcMax, ApcAction = data => InvokeAll(c => c.OnApcAction(data)) };
                     _scans = new OnDemandScanManager(_antivirus, Engine.Win.SSApp.VERSION_STRING);
                     DalrotiaSDK.IsInitialised = true;
                 }
@@ -257,7 +257,7 @@ namespace Engine.Win.ipc.Antivirus
         {
             var failed = ForEachStored(items, item => item.Restore(desktopPath, AskRemovableDriveLocation), (c, e) => c.OnQuarantineRestoreProgress(e));
             if (failed > 0)
-                InvokeAll(c => c.OnQuarantineRestoreFailure(new QuarantineRestoreFailureEventArgs { FailureCount = failed }));
+                InvokeAll(c => c.OnQuarantineRestoreFailure(new QuarantineRestoreFailureEventArgs(failed)));
         }
 
         public async Task DeleteQuarantineItems(List<QuarantineItem> items)
@@ -342,16 +342,18 @@ namespace Engine.Win.ipc.Antivirus
             var failed = 0;
             for (var i = 0; i < items.Count; i++)
             {
+                var ok = true;
                 try
                 {
                     action(stored[items[i].Id]);
                 }
                 catch (Exception ex)
                 {
+                    ok = false;
                     failed++;
                     Log.Exception(LogCat, ex, items[i].OriginalPath);
                 }
-                var e = new QuarantineProgressEventArgs { Progress = (i + 1.0) / items.Count };
+                var e = new QuarantineProgressEventArgs(stored.TryGetValue(items[i].Id, out var item) ? item : items[i], default, (i + 1.0) / items.Count, ok);
                 InvokeAll(c => progress(c, e));
             }
             return failed;
@@ -363,7 +365,7 @@ namespace Engine.Win.ipc.Antivirus
         private string AskRemovableDriveLocation(string restoreLocation, string failoverLocation)
         {
             string chosen = null;
-            var e = new QuarantineRemovableDriveItemRestoreEventArgs { RestoreLocation = restoreLocation, FailoverLocation = failoverLocation };
+            var e = new QuarantineRemovableDriveItemRestoreEventArgs(restoreLocation, failoverLocation);
             InvokeAll(c =>
             {
                 var answer = c.OnQuarantineRemovableDriveItemRestore(e);

@@ -25,9 +25,13 @@ namespace Engine.Win.ipc.Antivirus
         public Action<ScanItemFoundArgs, JDIScanAction> RealtimeVirusFoundAutoHandled { get; set; }
         public Action<RemediationQuarantinedArgs> RemediationQuarantinedHandled { get; set; }
         public Action<SafeFileNotificationArgs> SafeFileScannedHandler { get; set; }
-        public Action<ApcScanData> ApcActionHandler { get; set; }
         public event EventHandler TestModeDidActivate { add { } remove { } }
         public event EventHandler RebootRequested { add { } remove { } }
+
+        /// <summary>
+        /// Told each later stage of a cloud check the engine makes during a scan.
+        /// </summary>
+        public Action<ApcScanData> ApcActionHandler { get; set; }
 
         private AntivirusServiceCallbacks() { }
 
@@ -40,6 +44,8 @@ namespace Engine.Win.ipc.Antivirus
         public async Task OnQuarantineDeleteProgress(QuarantineProgressEventArgs e) => QuarantineDeleteProgress?.Invoke(this, e);
 
         public async Task OnQuarantineRestoreFailure(QuarantineRestoreFailureEventArgs e) => QuarantineRestoreFailure?.Invoke(this, e);
+
+        public async Task OnApcAction(ApcScanData data) => ApcActionHandler?.Invoke(data);
 
         public async Task<string> OnQuarantineRemovableDriveItemRestore(QuarantineRemovableDriveItemRestoreEventArgs e) => QuarantineRemovableDriveItemRestore?.Invoke(this, e);
     }

@@ -88,6 +88,10 @@ namespace Engine.Win.ipc.Antivirus
         /// Where an item from a removable drive is restored to; null leaves it to the service.
         /// </summary>
         Task<string> OnQuarantineRemovableDriveItemRestore(QuarantineRemovableDriveItemRestoreEventArgs e);
+        /// <summary>
+        /// A stage of a cloud check the engine made (upload started, result downloaded).
+        /// </summary>
+        Task OnApcAction(Dalrotia.SavapiNET.ApcScanData data);
     }
 
     public class InitAvSdkInfo
@@ -144,25 +148,6 @@ namespace Engine.Win.ipc.Antivirus
     {
         public bool IsRealtimeEnabled { get; set; }
         public bool HideNotification { get; set; }
-    }
-
-    public class QuarantineProgressEventArgs : EventArgs
-    {
-        /// <summary>
-        /// From 0 to 1.
-        /// </summary>
-        public double Progress { get; set; }
-    }
-
-    public class QuarantineRestoreFailureEventArgs : EventArgs
-    {
-        public int FailureCount { get; set; }
-    }
-
-    public class QuarantineRemovableDriveItemRestoreEventArgs : EventArgs
-    {
-        public string RestoreLocation { get; set; }
-        public string FailoverLocation { get; set; }
     }
 
     public class IAntivirusServiceWrapper
