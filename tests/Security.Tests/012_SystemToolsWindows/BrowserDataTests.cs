@@ -55,16 +55,16 @@ namespace Security.Tests.SystemToolsWindows
             using (var key = Registry.LocalMachine.CreateSubKey(StartupProgramsTests.ShellFolders))
                 key.SetValue("Common AppData", Path.Combine(root, "ProgramData"));
 
-            foreach (var (dir, visits, cookies, logins, download, cache) in new[]
+            foreach (var (dir, visits, logins, download, cache) in new[]
             {
-                ("Local/Google/Chrome/User Data/Default", "visit_count, last_visit_time", "Cookies/Cookies", "signon_realm", "current_path", "Cache"),
-                ("Local/Microsoft/Edge/User Data/Default", "visit_count, last_visit_time", "Network/Cookies", "origin_url", "target_path", "Cache/Cache_Data"),
+                ("Local/Google/Chrome/User Data/Default", "visit_count, last_visit_time", "signon_realm", "current_path", "Cache"),
+                ("Local/Microsoft/Edge/User Data/Default", "visit_count, last_visit_time", "origin_url", "target_path", "Cache/Cache_Data"),
             })
             {
                 var profile = Path.Combine(root, dir);
                 Sql(Path.Combine(profile, "History"), $"CREATE TABLE urls(url, {visits}); INSERT INTO urls VALUES ('https://a.example/', 3, 13300000000000000), ('https://b.example/', 1, 13300000000000001);" +
                                                       $"CREATE TABLE downloads({download}, url); INSERT INTO downloads VALUES ('/dl/a.zip', 'https://a.example/a.zip');");
-                Sql(Path.Combine(profile, cookies), $"CREATE TABLE cookies(host_key, name, {(dir.Contains("Edge") ? "last_access_utc" : "path")}); INSERT INTO cookies VALUES ('.a.example', 'id', '/'), ('.b.example', 'sid', '/');");
+                Sql(Path.Combine(profile, "Network/Cookies"), $"CREATE TABLE cookies(host_key, name, {(dir.Contains("Edge") ? "last_access_utc" : "path")}); INSERT INTO cookies VALUES ('.a.example', 'id', '/'), ('.b.example', 'sid', '/');");
                 Sql(Path.Combine(profile, "Login Data"), $"CREATE TABLE logins({logins}, username_value); INSERT INTO logins VALUES ('https://a.example/', 'ann');");
                 Put(Path.Combine(profile, cache, "f_000001"));
                 Put(Path.Combine(profile, "GPUCache/data_0"));
