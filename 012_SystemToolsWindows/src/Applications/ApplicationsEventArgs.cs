@@ -217,7 +217,8 @@ namespace SystemToolsWindows.Applications
         public string GenerateUninstallCommand(out string targetExe, out string targetArgs)
         {
             string cmd = UninstallStringOptimal;
-            Regex rx = new Regex("(.+\\.exe)\\s(.*)", RegexOptions.IgnoreCase);
+            // The program may be quoted, as installers write it: "C:\Program Files\App\unins000.exe" /SILENT
+            Regex rx = new Regex("\"?([^\"]+\\.exe)\"?\\s(.*)", RegexOptions.IgnoreCase);
             var match = rx.Match(cmd);
             targetExe = match.Groups[1].Value;
             targetArgs = match.Groups[2].Value;

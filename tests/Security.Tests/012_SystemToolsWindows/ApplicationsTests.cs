@@ -30,8 +30,9 @@ namespace Security.Tests.SystemToolsWindows
         {
             TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("apps");
-            var uninstaller = Path.Combine(root, "uninst.exe");
-            Entry(Registry.LocalMachine, Uninstall + "Machine App", "DisplayName", "Machine App", "DisplayVersion", "1.0", "Publisher", "Maker", "UninstallString", uninstaller + " /S");
+            var uninstaller = Path.Combine(root, "Program Files", "unins000.exe");
+            Directory.CreateDirectory(Path.GetDirectoryName(uninstaller));
+            Entry(Registry.LocalMachine, Uninstall + "Machine App", "DisplayName", "Machine App", "DisplayVersion", "1.0", "Publisher", "Maker", "UninstallString", $"\"{uninstaller}\" /S");
             Entry(Registry.LocalMachine, Uninstall + "{11111111-2222-3333-4444-555555555555}", "DisplayName", "Msi App", "DisplayVersion", "2.0", "UninstallString", "MsiExec.exe /X{11111111-2222-3333-4444-555555555555}");
             using (var msi = Registry.LocalMachine.OpenSubKey(Uninstall + "{11111111-2222-3333-4444-555555555555}", true))
                 msi.SetValue("WindowsInstaller", 1, RegistryValueKind.DWord);
@@ -39,14 +40,14 @@ namespace Security.Tests.SystemToolsWindows
             Entry(Registry.Users, Sid + @"\" + Uninstall + "User App", "DisplayName", "User App", "DisplayVersion", "3.0", "QuietUninstallString", "u.exe /quiet");
             var entryFolder = Directory.GetDirectories(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "machine app", SearchOption.AllDirectories).Single();
             File.WriteAllText(uninstaller, "#!/bin/sh\n[ \"$1\" = /S ] && rm -r '" + entryFolder + "'\n");
-            Process.Start("chmod", "+x " + uninstaller).WaitForExit();
+            Process.Start("chmod", $"+x \"{uninstaller}\"").WaitForExit();
 
             var manager = new ApplicationsManagement { FoundDelayMS = 0 };
             var found = new List<ApplicationsEventArgs>();
             manager.ItemFound += (s, e) => found.Add(e);
             AsyncHelper.EndExecute(manager.StartScanning(Sid));
 
-            Assert.Equal(new[] { "Machine App 1.0 Maker " + uninstaller + " /S", "Msi App 2.0  MsiExec.exe /X{11111111-2222-3333-4444-555555555555}", "User App 3.0  u.exe /quiet" },
+            Assert.Equal(new[] { $"Machine App 1.0 Maker \"{uninstaller}\" /S", "Msi App 2.0  MsiExec.exe /X{11111111-2222-3333-4444-555555555555}", "User App 3.0  u.exe /quiet" },
                          found.Select(a => $"{a.DisplayName} {a.DisplayVersion} {a.Publisher} {a.UninstallStringOptimal}").OrderBy(a => a));
 
             AsyncHelper.EndExecute(manager.SetProgramsToUninstall(found.Where(a => a.DisplayName == "Machine App").ToList()));
