@@ -109,7 +109,7 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void ApplicationsScan_ListsTheProgram_AndTheUninstallWorkersReportReachesTheClient()
+        public void ApplicationsScan_ListsTheProgram_RefusesASecondWhileItRuns_AndTheUninstallWorkersReportReachesTheClient()
         {
             TestEnvironment.CleanSlate();
             const string sid = "S-1-5-21-1302";
@@ -122,14 +122,23 @@ namespace Security.Tests.EngineWin
             var found = new List<ApplicationsEventArgs>();
             var uninstalled = new List<ApplicationsEventArgs>();
             var callbacks = ApplicationsServiceCallbacks.Instance;
-            callbacks.ApplicationsItemFound += (s, e) => found.Add(e);
+            var started = 0;
+            var scanning = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            callbacks.ApplicationsScanStarted += (s, e) => Interlocked.Increment(ref started);
+            // The first item holds the scan until the second has been refused.
+            callbacks.ApplicationsItemFound += (s, e) => { found.Add(e); scanning.Set(); release.Wait(30000); };
             callbacks.ApplicationsItemUninstalled += (s, e) => uninstalled.Add(e);
             var scanned = Signal(h => callbacks.ApplicationsScanComplete += h);
             SingletonServiceHelper<ApplicationsService, IApplicationsService, IApplicationsServiceCallbacks>.StartServer(StringResources.Text144());
             try
             {
                 Call<IApplicationsService>(a => a.Wrapper().StartScan(sid));
+                Assert.True(scanning.Wait(30000));
+                Assert.ThrowsAny<Exception>(() => Call<IApplicationsService>(a => a.Wrapper().StartScan(sid)));
+                release.Set();
                 Assert.True(scanned.Wait(30000));
+                Assert.Equal(1, started);
                 var app = found.Single(a => a.DisplayName == "Ipc App");
                 Assert.Equal("ipc-uninst.exe /S", app.UninstallStringOptimal);
 

@@ -23,8 +23,8 @@ namespace Engine.Win.ipc.Applications
 
         public async Task StartScan(string sid)
         {
-            InvokeAll(c => c.OnApplicationsScanStarted());
             _manager.StartScanning(sid, ar => InvokeAll(c => c.OnApplicationsScanComplete()));
+            InvokeAll(c => c.OnApplicationsScanStarted());
         }
 
         public async Task AbortScan() => _manager.StopWork = true;

@@ -20,8 +20,8 @@ namespace Engine.Win.ipc.JunkShredder
 
         public async Task StartScan(DiskCleanerInfo info, bool includeDownloads)
         {
-            InvokeAll(c => c.OnDiskScanStarted());
             _manager.StartDiskScan(info, includeDownloads, ar => InvokeAll(c => c.OnDiskScanComplete()));
+            InvokeAll(c => c.OnDiskScanStarted());
         }
 
         public async Task QueueCleanChunk(List<DiskItem> items) => _manager.QueueDiskCleanChunk(items);

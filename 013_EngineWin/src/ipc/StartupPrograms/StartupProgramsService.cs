@@ -19,8 +19,8 @@ namespace Engine.Win.ipc.StartupPrograms
 
         public async Task Scan(string sid)
         {
-            InvokeAll(c => c.OnStartupProgramsScanStarted());
             _manager.StartScanning(sid, ar => InvokeAll(c => c.OnStartupProgramsScanComplete()));
+            InvokeAll(c => c.OnStartupProgramsScanStarted());
         }
 
         /// <summary>
