@@ -68,10 +68,11 @@ namespace Dalrotia.SavapiNET
         public ScannerUserData userData;
 
         /// <summary>
-        /// Static, so one raised reload event reaches every subscribed scanner; Dispose sets it to
-        /// null, which drops the handlers of all scanners, not just this one.
+        /// Static, so one raised reload event reaches every subscribed scanner; Dispose removes only
+        /// this scanner's handler.
         /// </summary>
         public static EventHandler<ReloadEngineEventArgs> EngineReload;
+        private EventHandler<ReloadEngineEventArgs> engineReloadHandler;
 
         public TaskDoneMonitor SetTaskDoneMonitor { set => taskDoneMonitor = value; }
 
@@ -164,7 +165,7 @@ namespace Dalrotia.SavapiNET
                 // Only scanners that own their instance respond to reload events.
                 if (!isOnAccessScanner && Savapi.EngineReloadHandling == EngineReloadHandling.AcceptEngineReload)
                 {
-                    EngineReload += (object sender, ReloadEngineEventArgs args) =>
+                    EngineReload += engineReloadHandler = (object sender, ReloadEngineEventArgs args) =>
                     {
                         switch (args.ReloadEvent)
                         {
@@ -590,7 +591,7 @@ namespace Dalrotia.SavapiNET
                     {
                         isLastScanner = true;
                     }
-                    EngineReload = null;
+                    EngineReload -= engineReloadHandler;
                     instanceMutex?.Dispose();
                 }
             }

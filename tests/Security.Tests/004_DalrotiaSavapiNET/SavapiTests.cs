@@ -125,7 +125,7 @@ namespace Security.Tests.DalrotiaSavapiNET
         }
 
         [Fact]
-        public void Update_InstallsNewSignatures_AndTheReloadedScannerDetectsThem()
+        public void Update_InstallsNewSignatures_AndAScannerKeptOpenThroughTheReloadDetectsThem()
         {
             const string marker = "SECURITY-TEST-NEW-SIGNATURE";
             var file = Write("new.bin", marker);
@@ -148,6 +148,7 @@ namespace Security.Tests.DalrotiaSavapiNET
                     scanner.OnReportFileStatus += (s, e) => reports.Add(e.FileStatusData);
                     scanner.Options.ArchiveMaxSize = 1024;
                     scanner.ScanFile(file);
+                    Savapi.CreateScanner().Dispose(); // another scanner closes before the update
 
                     Savapi.Updater.UpdateEngine(Path.Combine(Shipped, "SavapiUpdate"), update);
                     Assert.True(reloaded.Wait(10000), "engine not reloaded");
