@@ -1,5 +1,4 @@
 // Stand-in for Utilizr.Windows.CertificateHelper (the maker's reader of a file's Authenticode signature).
-using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -8,16 +7,15 @@ namespace Utilizr.Windows
     public static class CertificateHelper
     {
         /// <summary>
-        /// The signer's certificate, or null for an unsigned file; publisher is the company the file's version
-        /// information names.
+        /// The signer's certificate, or null for an unsigned file; thumbprint is that certificate's (null when unsigned).
         /// </summary>
-        public static X509Certificate2 GetDigitalCertificate(string path, out string publisher)
+        public static X509Certificate2 GetDigitalCertificate(string path, out string thumbprint)
         {
-            publisher = null;
+            thumbprint = null;
             try
             {
                 var certificate = new X509Certificate2(X509Certificate.CreateFromSignedFile(path));
-                publisher = FileVersionInfo.GetVersionInfo(path).CompanyName;
+                thumbprint = certificate.Thumbprint;
                 return certificate;
             }
             catch (CryptographicException)
