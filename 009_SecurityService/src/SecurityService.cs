@@ -1,14 +1,19 @@
 using System;
+using System.Collections;
+using System.Configuration.Install;
 using System.Linq;
 using System.ServiceProcess;
+using Engine.Win;
 using Microsoft.Win32;
 using Utilizr.Logging;
+using Utilizr.VPN;
 
 namespace SecurityService
 {
     /// <summary>
-    /// The service program: with run-service it is the worker that hosts the IPC servers for its protected parent;
-    /// otherwise it runs as the monitor service.
+    /// The service program: disable-killswitch turns the VPN killswitch off; install, uninstall and uninstall-for-install
+    /// register or remove the service; with run-service it is the worker that hosts the IPC servers for its protected
+    /// parent; otherwise it runs as the monitor service.
     /// </summary>
     public static class SecurityService
     {
@@ -16,10 +21,30 @@ namespace SecurityService
 
         public static void Main(string[] args)
         {
-            if (ServiceSwitches.Instance.RunService)
+            var switches = ServiceSwitches.Instance;
+            if (switches.DisableKillswitch)
+                Killswitch.Disable();
+            else if (switches.PerformInstall || switches.PerformUninstall || switches.PerformUninstallForInstall)
+                Install(switches.PerformInstall);
+            else if (switches.RunService)
                 SecurityServiceImpl.RunService(args);
             else
                 ServiceBase.Run(new SecurityServiceMonitor());
+        }
+
+        /// <summary>
+        /// Registers this program with the service manager as the service ServiceUtil watches, or removes it, through
+        /// the framework's installers; a failed install is rolled back.
+        /// </summary>
+        private static void Install(bool install)
+        {
+            var installer = new TransactedInstaller { Context = new InstallContext(null, new[] { "/assemblypath=" + typeof(SecurityService).Assembly.Location }) };
+            installer.Installers.Add(new ServiceProcessInstaller { Account = ServiceAccount.LocalSystem });
+            installer.Installers.Add(new ServiceInstaller { ServiceName = GlobalIdentifiers.SERVICE_NAME, StartType = ServiceStartMode.Automatic });
+            if (install)
+                installer.Install(new Hashtable());
+            else
+                installer.Uninstall(null);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Utilizr.VPN;
 using Xunit;
 
 namespace Security.Tests.SecurityService
@@ -58,6 +59,19 @@ namespace Security.Tests.SecurityService
             (exitCode, home) = Run("");
             Assert.Equal(0, exitCode);
             Assert.EndsWith("[monitor_service] Starting up", LogLines(home, "monitor_service.log").Single());
+        }
+
+        [Fact]
+        public void DisableKillswitch_TurnsTheKillswitchOffAndEnds()
+        {
+            Killswitch.Enable(null, null, null, true, false);
+            global::SecurityService.ServiceSwitches.Instance.DisableKillswitch = true;
+            try
+            {
+                global::SecurityService.SecurityService.Main(new string[0]);
+            }
+            finally { global::SecurityService.ServiceSwitches.Instance.DisableKillswitch = false; }
+            Assert.False(Killswitch.IsEnabled);
         }
     }
 }
