@@ -154,6 +154,9 @@ namespace Security.Servers
         public void Reply(int status, object value)
         {
             var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value));
+            // Mono's listener drops a kept-alive connection after 15 s idle, which races a client reusing it just then
+            // (the connection is reset under the request): each reply closes its connection instead.
+            _context.Response.KeepAlive = false;
             _context.Response.StatusCode = status;
             _context.Response.ContentType = "application/json";
             _context.Response.ContentLength64 = bytes.Length;

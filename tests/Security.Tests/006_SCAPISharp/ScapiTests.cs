@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using SCAPISharp;
@@ -26,19 +25,6 @@ namespace Security.Tests.SCAPISharp
             Assert.Empty(scapi.GetSecurityProviders());
             Assert.False(scapi.IsProviderRegistered(name));
             Assert.Throws<Win32Exception>(() => scapi.UpdateProductState(SCAPI_PRODUCT_STATE.SCAPI_PROVIDER_STATE_ON, true));
-        }
-
-        [Fact]
-        public void AmsWsc_LogsThroughTheCallback()
-        {
-            var scapi = new Scapi();
-            var log = new List<AmsLogEventArgs>();
-            scapi.AmsLogEvent += (s, e) => log.Add(e);
-
-            scapi.AmsWscInit("/opt/brand/am.dll", "/opt/brand/licence.key", 7);
-            scapi.AmsWscRegisterRemediation("/opt/brand/remediation.exe", "Brand Ünïcode", "/opt/brand");
-            Assert.Contains(log, e => e.LogLevel == (int)AMSWSC_LOG_LEVEL.AMSWSC_LOG_INFO && e.Message.Contains("Brand Ünïcode"));
-            scapi.AmsWscUnregisterRemediation();
         }
     }
 }

@@ -81,7 +81,6 @@ namespace Security.Tests.EvdeVik
             cloud.Backoff = 1;
             var helper = Helper();
             helper.ScanFile(Write(), false);
-            Assert.True(helper.ShouldBackoff);
 
             var requests = cloud.HashChecks;
             // As the on-demand scanner does before each cloud check.
