@@ -173,7 +173,7 @@ namespace Security.Tests.JalleLix
             Directory.CreateDirectory(Path.Combine(files, "PF/Google/Chrome"));
             using (var key = Registry.Users.CreateSubKey(sid + @"\" + SystemToolsWindows.StartupProgramsTests.ShellFolders))
                 key.SetValue("Local AppData", Path.Combine(files, "Local"));
-            var cookies = Path.Combine(files, "Local/Google/Chrome/User Data/Default/Cookies/Cookies");
+            var cookies = Path.Combine(files, "Local/Google/Chrome/User Data/Default/Network/Cookies");
             Directory.CreateDirectory(Path.GetDirectoryName(cookies));
             using (var connection = new SQLiteConnection("Data Source=" + cookies))
             {
