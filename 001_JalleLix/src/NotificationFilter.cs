@@ -20,7 +20,7 @@ namespace JalleLix
             path = path.ToLowerInvariant();
             var extension = System.IO.Path.GetExtension(path).Trim('.');
             var dir = PathHelper.GetDirectoryName(path);
-            if (dir != null && !_pathFilter.Any(i => i.StartsWith(dir)))
+            if (dir != null && !_pathFilter.Any(i => dir.StartsWith(i)))
             {
                 return false;
             }

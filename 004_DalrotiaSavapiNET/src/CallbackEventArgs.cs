@@ -57,14 +57,22 @@ namespace Dalrotia.SavapiNET
     }
 
     /// <summary>
-    /// Raised for a file the on-access scanner checked; the action chosen is returned to the engine.
+    /// Raised for a file the on-access scanner checked, with its status; the action chosen is returned to the engine.
     /// </summary>
     public class OnAccessFileResultEventArgs : EventArgs
     {
         public OnAccessScanAction OnAccessScanAction { get; set; }
 
+        public FileStatusData FileStatusData { get; private set; }
+
         internal OnAccessFileResultEventArgs(CallbackData callbackData)
         {
+            if (callbackData.Type != CallbackTypes.OnAccessFileResult)
+            {
+                throw new ArgumentException();
+            }
+
+            FileStatusData = (FileStatusData)Marshal.PtrToStructure(callbackData.Data.OnAccessFileResult, typeof(FileStatusData));
         }
     }
 

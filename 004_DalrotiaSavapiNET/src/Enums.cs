@@ -151,7 +151,8 @@ namespace Dalrotia.SavapiNET
 
     public enum OnAccessScanAction
     {
-        Allow
+        Allow,
+        Deny
     }
 
     public enum ScanStatus

@@ -75,6 +75,7 @@ namespace Dalrotia.SavapiNET
         [FieldOffset(0)] public IntPtr Error;
         [FieldOffset(0)] public IntPtr ArchiveOpen;
         [FieldOffset(0)] public IntPtr ApcScan;
+        [FieldOffset(0)] public IntPtr OnAccessFileResult;
     }
 
     [StructLayout(LayoutKind.Sequential)]

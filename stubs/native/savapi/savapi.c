@@ -2,9 +2,11 @@
  * Stand-in for the native scan engine library (libsavapi) that Dalrotia.SavapiNET wraps.
  * It keeps the engine's state in memory: the signatures read from the *.vdf files of the definitions folder
  * ("version", "date" and "<name> <bytes in hex>" lines, see signatures.vdf), each instance with its own options,
- * callbacks and the signatures of the engine it was created on, the global options, and the on-access state
- * (no file-system driver exists here, so no on-access scan ever runs). A scan reads the file and reports it
- * through the file status callback: infected with the name of the first signature whose bytes it holds, else clean.
+ * callbacks and the signatures of the engine it was created on, the global options, and the on-access state. A scan
+ * reads the file and reports it through the file status callback: infected with the name of the first signature whose
+ * bytes it holds, else clean. While on-access scanning is started, the file-system driver's stand-in (driver.c) hands
+ * over each file written in the folders it watches: it is scanned on an on-access instance and reported through that
+ * instance's on-access file result callback, whose answer (allow or deny) is logged.
  */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -16,12 +18,14 @@
 #include <string.h>
 #include <sys/stat.h>
 #include <unistd.h>
+#include "driver.h"
 
-/* The numbers of the wrapper's Status, CallbackTypes, Options, LoggingLevel, EngineModuleType and ScanStatus. */
+/* The numbers of the wrapper's Status, CallbackTypes, Options, LoggingLevel, EngineModuleType, ScanStatus and
+ * OnAccessScanAction. */
 enum { OK = 0, INVALID_PARAMETER = 1, ALREADY_INITIALIZED = 2, NOT_INITIALIZED = 3, BUFFER_TOO_SMALL = 4,
        VDF_NOT_FOUND = 8, ABORTED = 31, FILE_OPEN = 33, FILE_READ = 34, FILE_WRITE = 35, DIR_NOT_EXISTS = 39,
        OA_NOT_INITIALIZED = 2000, OA_NO_INSTANCES_CREATED = 2002, OA_INSTANCES_CREATED = 2003,
-       OA_NO_SCAN_IN_PROGRESS = 2004, OA_SCAN_IN_PROGRESS = 2005 };
+       OA_NO_SCAN_IN_PROGRESS = 2004, OA_SCAN_IN_PROGRESS = 2005, OA_DRIVERS = 2009 };
 enum { CB_FILE_STATUS, CB_ERROR, CB_PRE_SCAN, CB_ARCHIVE_OPEN, CB_PROGRESS, CB_CONTENT, CB_SCAN_DETAILS,
        CB_OA_FILE_RESULT, CB_APC_SCAN, CB_COUNT };
 enum { OPT_SAVAPI, OPT_AVE_VERSION, OPT_VDF_VERSION, OPT_VDF_DATE, OPT_VDFSIGCOUNT, OPT_PID, OPT_MALWARE_NAMES_FILE,
@@ -29,6 +33,7 @@ enum { OPT_SAVAPI, OPT_AVE_VERSION, OPT_VDF_VERSION, OPT_VDF_DATE, OPT_VDFSIGCOU
 enum { LOG_DEBUG, LOG_INFORMATION, LOG_CONFIGURATION, LOG_WARNING, LOG_ERROR };
 enum { MODULE_ENGINE, MODULE_VDF };
 enum { CLEAN, INFECTED };
+enum { OA_ALLOW, OA_DENY };
 enum { SIGNAL_STOP, CHUNK = 65536, MAX_OA_INSTANCES = 64 };
 #define VERSION_STRING "1.2.3.4"
 
@@ -69,6 +74,8 @@ static InstanceCallback oa_uninit;
 static SignatureSet *current;
 static char *global_options[GLOBAL_OPT_COUNT];
 static char malware_names_file[4096];
+/* The folder of the key file (the SDK folder), where the driver stand-in's setting file is. */
+static char engine_folder[4096];
 static LogCallback log_callback;
 static int log_level;
 static void *log_user_data;
@@ -192,6 +199,7 @@ int SAVAPI_set_log_callback(LogCallback callback, int level, int user_data)
 
 int SAVAPI_initialize(GlobalInitProperties *props)
 {
+    const char *slash;
     SignatureSet *set;
     if (initialized)
         return ALREADY_INITIALIZED;
@@ -199,6 +207,8 @@ int SAVAPI_initialize(GlobalInitProperties *props)
         return VDF_NOT_FOUND;
     current = set;
     initialized = 1;
+    slash = props->key_file ? strrchr(props->key_file, '/') : NULL;
+    snprintf(engine_folder, sizeof engine_folder, "%.*s", slash ? (int)(slash - props->key_file) : 1, slash ? props->key_file : ".");
     log_message(LOG_INFORMATION, "engine started with %d signatures from %s", set->count, props->vdf_dir);
     return OK;
 }
@@ -281,6 +291,8 @@ int SAVAPI_uninitialize(void)
     int i;
     if (!initialized)
         return NOT_INITIALIZED;
+    if (oa_scanning)
+        driver_stop();
     for (i = 0; i < oa_count; i++) {
         if (oa_uninit)
             oa_uninit(oa_instances[i]);
@@ -376,7 +388,8 @@ static int apc_set_report_info(void *instance, void *report_data)
     return -1;
 }
 
-int SAVAPI_scan(Instance *inst, const char *path)
+/* Reports the file's status through the callback of the type given; *answer is what the callback returned. */
+static int scan(Instance *inst, const char *path, int report, int *answer)
 {
     FileDetails file = { path, 0 };
     const Signature *hit = NULL;
@@ -417,9 +430,23 @@ int SAVAPI_scan(Instance *inst, const char *path)
         FileStatusData status = { file, hit ? INFECTED : CLEAN, { hit ? hit->name : NULL, NULL, hit != NULL, NULL } };
         if (hit)
             log_message(LOG_WARNING, "%s found in %s", hit->name, path);
-        call(inst, CB_FILE_STATUS, &status);
+        *answer = call(inst, report, &status);
     }
     return OK;
+}
+
+int SAVAPI_scan(Instance *inst, const char *path)
+{
+    int answer;
+    return scan(inst, path, CB_FILE_STATUS, &answer);
+}
+
+void on_access_scan(const char *path)
+{
+    static unsigned next;
+    int answer = OA_ALLOW;
+    if (oa_count && scan(oa_instances[next++ % oa_count], path, CB_OA_FILE_RESULT, &answer) == OK)
+        log_message(answer == OA_DENY ? LOG_WARNING : LOG_DEBUG, "on-access %s: %s", answer == OA_DENY ? "deny" : "allow", path);
 }
 
 int SAVAPI_extract_malware_names(const char *dir)
@@ -474,10 +501,14 @@ int SAVAPI_OA_create_instances(InstanceCallback init, InstanceCallback uninit)
 
 int SAVAPI_OA_start_scan(void)
 {
+    char settings[4200];
     if (!oa_count)
         return OA_NO_INSTANCES_CREATED;
     if (oa_scanning)
         return OA_SCAN_IN_PROGRESS;
+    snprintf(settings, sizeof settings, "%s/onaccess.conf", engine_folder);
+    if (driver_start(settings))
+        return OA_DRIVERS;
     oa_scanning = 1;
     return OK;
 }
@@ -486,6 +517,7 @@ int SAVAPI_OA_stop_scan(void)
 {
     if (!oa_scanning)
         return OA_NO_SCAN_IN_PROGRESS;
+    driver_stop();
     oa_scanning = 0;
     return OK;
 }

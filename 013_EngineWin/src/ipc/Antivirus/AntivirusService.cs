@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CyleRia.User;
@@ -8,6 +9,8 @@ using Engine.Win.ipc.ProtectedProcess;
 using EvdeVik;
 using JalleLix;
 using Utilizr;
+using Utilizr.Conversion;
+using Utilizr.Crypto;
 using Utilizr.Logging;
 
 namespace Engine.Win.ipc.Antivirus
@@ -15,8 +18,8 @@ namespace Engine.Win.ipc.Antivirus
     /// <summary>
     /// The antivirus for the clients: 001's engine host over 004's engine, realtime protection through the engine's
     /// on-access part, 001's settings, exclusions and quarantine. The file-system driver that brings the on-access part
-    /// its files is a device: its stand-in keeps only whether it is installed (DriverState) and scanning (the engine
-    /// stand-in), and brings no file.
+    /// its files is a device: DriverState keeps whether it is installed, and its stand-in in the engine stand-in watches
+    /// the user's folders while on-access scanning is started.
     /// </summary>
     public class AntivirusService : DuplexService<IAntivirusServiceCallbacks>, IAntivirusService
     {
@@ -30,9 +33,13 @@ namespace Engine.Win.ipc.Antivirus
         private Scanner _realtime;
         private bool _onAccessArchives = Loadable<SharedDesktop.Settings>.Instance.OnAccessScannerScanArchives;
         /// <summary>
-        /// For the realtime scanner's clean results, which the driver stand-in never brings.
+        /// Which of the realtime scanner's clean results the clients hear of.
         /// </summary>
         private NotificationFilter _scanCompleteNotifyFilter;
+        /// <summary>
+        /// Infected files realtime protection left in place (report only), counted for Security Center while they stay.
+        /// </summary>
+        private readonly HashSet<string> _realtimeThreats = new HashSet<string>();
 
         public AntivirusService()
         {
@@ -43,11 +50,13 @@ namespace Engine.Win.ipc.Antivirus
             Savapi.OnAccessScannerInitCallback += (s, e) =>
             {
                 e.scanner.Options.ScanArchive = _onAccessArchives;
+                e.scanner.OnAccessFileResult += OnAccessFileResult;
                 lock (_onAccessScanners)
                     _onAccessScanners.Add(e.scanner);
             };
             Savapi.OnAccessScannerUninitCallback += (s, e) =>
             {
+                e.scanner.OnAccessFileResult -= OnAccessFileResult;
                 lock (_onAccessScanners)
                     _onAccessScanners.Remove(e.scanner);
             };
@@ -290,8 +299,71 @@ namespace Engine.Win.ipc.Antivirus
 
         public async Task<long> OnDemandItemsFound()
         {
+            long realtime;
+            lock (_realtimeThreats)
+                realtime = _realtimeThreats.Count(File.Exists);
             lock (_lock)
-                return _scans?.HasAnyItemsFound() == true ? 1 : 0;
+                return (_scans?.HasAnyItemsFound() == true ? 1 : 0) + realtime;
+        }
+
+        /// <summary>
+        /// The on-access scanners' result for each file the driver brings. Excluded files and files the user allowed
+        /// (restored ones) pass. An infected file is denied and gets the action cached for it, else the on-access detected
+        /// action (quarantine, or report only), which is cached; the clients hear the find and the action taken. A clean
+        /// file in the scan-complete notify filter is announced to them.
+        /// </summary>
+        private void OnAccessFileResult(object sender, OnAccessFileResultEventArgs e)
+        {
+            var status = e.FileStatusData;
+            var path = status.FileDetails.Name;
+            try
+            {
+                if (Filter.IsWhitelistedOnAccessPath(path) || OnAccessCache.IsWhitelisted(path))
+                    return;
+                if (status.ScanAnswer != ScanStatus.Infected && status.ScanAnswer != ScanStatus.Suspicious)
+                {
+                    lock (_realtimeThreats)
+                        _realtimeThreats.Remove(path);
+                    if (_scanCompleteNotifyFilter?.IsMatch(path) == true)
+                        InvokeAll(c => c.OnSafeFileScanned(new SafeFileNotificationArgs(Path.GetFileName(path), File.GetCreationTimeUtc(path).ToUnixTimestamp(), File.GetLastWriteTimeUtc(path).ToUnixTimestamp())));
+                    return;
+                }
+
+                e.OnAccessScanAction = OnAccessScanAction.Deny;
+                var found = new ScanItemFoundArgs(status);
+                var action = OnAccessCache.TryGetCachedAction(path, out var cached) && cached.ActionToTake != JDIScanAction.None ? cached.ActionToTake : AntivirusConfig.Instance.OnAccessDefaultDetectedAction;
+                var firstKiloBytes = new byte[1024];
+                using (var file = File.OpenRead(path))
+                    file.Read(firstKiloBytes, 0, firstKiloBytes.Length);
+                OnAccessCache.SetCachedAction(new OnAccessCacheItem(path, Hash.MD5(firstKiloBytes), File.GetCreationTimeUtc(path).ToUnixTimestamp(), action));
+
+                var taken = JDIScanAction.JDIActionJustReport;
+                if (action == JDIScanAction.Quarntine || action == JDIScanAction.JDIActionDeleteAndReport)
+                {
+                    try
+                    {
+                        Quarantine.Instance.MoveFileToQuarantine(path, found.MalwareName, found.MalwareType);
+                        taken = JDIScanAction.Quarntine;
+                    }
+                    catch (Exception)
+                    {
+                        // logged by the quarantine; the file stays and is reported
+                    }
+                }
+                lock (_realtimeThreats)
+                {
+                    if (taken == JDIScanAction.Quarntine)
+                        _realtimeThreats.Remove(path);
+                    else
+                        _realtimeThreats.Add(path);
+                }
+                _antivirus?.ThreatLogger.Info($"Realtime detection: {path}, {found.MalwareName}, {taken}");
+                InvokeAll(c => c.OnRealtimeVirusFoundAutoHandled(found, taken));
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(LogCat, ex, path);
+            }
         }
 
         private JalleLix.Antivirus Sdk()

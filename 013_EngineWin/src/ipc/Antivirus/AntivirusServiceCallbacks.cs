@@ -19,12 +19,19 @@ namespace Engine.Win.ipc.Antivirus
         public Func<object, QuarantineRemovableDriveItemRestoreEventArgs, string> QuarantineRemovableDriveItemRestore { get; set; }
 
         /// <summary>
-        /// Never called or raised here: they tell what the realtime scanner found, and the driver stand-in brings it no
-        /// file; no test mode or reboot request arises either.
+        /// Told what realtime protection found and the action it took.
         /// </summary>
         public Action<ScanItemFoundArgs, JDIScanAction> RealtimeVirusFoundAutoHandled { get; set; }
-        public Action<RemediationQuarantinedArgs> RemediationQuarantinedHandled { get; set; }
+        /// <summary>
+        /// Told of a file in the scan-complete notify filter that realtime protection scanned clean.
+        /// </summary>
         public Action<SafeFileNotificationArgs> SafeFileScannedHandler { get; set; }
+
+        /// <summary>
+        /// Never called or raised here: the remediation SDK refuses every remediation (no licence), so it quarantines
+        /// no further file; no test mode or reboot request arises either.
+        /// </summary>
+        public Action<RemediationQuarantinedArgs> RemediationQuarantinedHandled { get; set; }
         public event EventHandler TestModeDidActivate { add { } remove { } }
         public event EventHandler RebootRequested { add { } remove { } }
 
@@ -46,6 +53,10 @@ namespace Engine.Win.ipc.Antivirus
         public async Task OnQuarantineRestoreFailure(QuarantineRestoreFailureEventArgs e) => QuarantineRestoreFailure?.Invoke(this, e);
 
         public async Task OnApcAction(ApcScanData data) => ApcActionHandler?.Invoke(data);
+
+        public async Task OnRealtimeVirusFoundAutoHandled(ScanItemFoundArgs found, JDIScanAction action) => RealtimeVirusFoundAutoHandled?.Invoke(found, action);
+
+        public async Task OnSafeFileScanned(SafeFileNotificationArgs e) => SafeFileScannedHandler?.Invoke(e);
 
         public async Task<string> OnQuarantineRemovableDriveItemRestore(QuarantineRemovableDriveItemRestoreEventArgs e) => QuarantineRemovableDriveItemRestore?.Invoke(this, e);
     }

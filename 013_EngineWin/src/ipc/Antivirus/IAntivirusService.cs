@@ -72,7 +72,7 @@ namespace Engine.Win.ipc.Antivirus
         /// </summary>
         Task RefreshWscState();
         /// <summary>
-        /// More than 0 while a scan's found items have not been dealt with.
+        /// More than 0 while a scan's found items have not been dealt with, or files realtime protection reported stay.
         /// </summary>
         Task<long> OnDemandItemsFound();
     }
@@ -92,6 +92,14 @@ namespace Engine.Win.ipc.Antivirus
         /// A stage of a cloud check the engine made (upload started, result downloaded).
         /// </summary>
         Task OnApcAction(Dalrotia.SavapiNET.ApcScanData data);
+        /// <summary>
+        /// Realtime protection found the file and took the action (Quarntine, or JDIActionJustReport).
+        /// </summary>
+        Task OnRealtimeVirusFoundAutoHandled(ScanItemFoundArgs found, JDIScanAction action);
+        /// <summary>
+        /// A file in the scan-complete notify filter was scanned clean on access.
+        /// </summary>
+        Task OnSafeFileScanned(SafeFileNotificationArgs e);
     }
 
     public class InitAvSdkInfo
