@@ -23,6 +23,11 @@ namespace SharedDesktop
         /// </summary>
         public bool OnAccessScannerScanArchives { get; set; }
 
+        /// <summary>
+        /// How long the password vault stays unlocked without use; zero or less keeps it unlocked.
+        /// </summary>
+        public long PwdVaultAutoLockMilliseconds { get; set; } = 15 * 60 * 1000;
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.DataDirectory, "Settings.json");

@@ -1,4 +1,6 @@
+using CyleRia.Api;
 using GetText;
+using Utilizr;
 using Utilizr.Logging;
 
 namespace Engine.Win
@@ -13,6 +15,11 @@ namespace Engine.Win
         public static class AppState
         {
             private const string LogCat = "app-state";
+
+            /// <summary>
+            /// Whether the user is signed in to the account.
+            /// </summary>
+            public static bool IsLoggedIn => Loadable<ApiCredentials>.Instance.IsLoggedIn;
 
             /// <summary>
             /// Takes up the user's language. No translation catalogues ship, so the texts stay in English.

@@ -1,5 +1,6 @@
 using PasswordExtension.IPC;
 using System;
+using Utilizr;
 using System.IO;
 using System.Diagnostics;
 using Utilizr.Async;

@@ -5,6 +5,11 @@ namespace Utilizr.Windows
 {
     public static class CertificateUtil
     {
+        /// <summary>
+        /// The certificate the file is signed with, or null for an unsigned file.
+        /// </summary>
+        public static X509Certificate2 GetCertifacte(string path) => CertificateHelper.GetDigitalCertificate(path, out _);
+
         public static string GetPublisher(X509Certificate2 certificate) => certificate.GetNameInfo(X509NameType.SimpleName, false);
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 
 namespace Utilizr.Windows
@@ -37,6 +38,29 @@ namespace Utilizr.Windows
                 {
                 }
                 yield return new WMIProcessInfo { Process = process, ExecutablePath = path };
+            }
+        }
+
+        public static WMIProcessInfo GetRunningParentProcess() => GetRunningParentProcess(Process.GetCurrentProcess().Id);
+
+        /// <summary>
+        /// The process that started the process pid (its parent id read from /proc/&lt;pid&gt;/stat), or null when
+        /// there is none or it has ended.
+        /// </summary>
+        public static WMIProcessInfo GetRunningParentProcess(int pid)
+        {
+            try
+            {
+                var stat = File.ReadAllText($"/proc/{pid}/stat");
+                var parentId = int.Parse(stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1]);
+                if (parentId <= 0)
+                    return null;
+                var parent = Process.GetProcessById(parentId);
+                return new WMIProcessInfo { Process = parent, ExecutablePath = Processes.GetProcessFilename(parent) };
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
 
