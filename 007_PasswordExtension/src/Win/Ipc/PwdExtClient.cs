@@ -100,7 +100,7 @@ namespace PasswordExtension.Win.Ipc
                     {
                         IsAttemptingToConnect = true;
 
-                        string launchString = "/restarted --silent --minimize" + " \"" + exe + "\"";
+                        string launchString = "\"" + exe + "\" " + "/restarted --silent --minimize";
 
                         const uint CREATE_NEW_CONSOLE = 0x00000010;
                         const uint CREATE_UNICODE_ENVIRONMENT = 0x00000400;

@@ -1,6 +1,7 @@
 // Stand-in for Utilizr.Windows.Processes (the maker's process helpers over Win32 process handles), over Process.
 using System;
 using System.Diagnostics;
+using Utilizr.Logging;
 
 namespace Utilizr.Windows
 {
@@ -25,20 +26,28 @@ namespace Utilizr.Windows
 
         /// <summary>
         /// Starts the command line's program (its first word, or the quoted text at its start) with the rest as its
-        /// arguments, as CreateProcess reads a command line. There are no user tokens or creation flags here: the
-        /// program runs as this process's user. A program that can't start throws Win32Exception.
+        /// arguments, as CreateProcess reads a command line, and tells whether it started. There are no user tokens or
+        /// creation flags here: the program runs as this process's user.
         /// </summary>
-        public static void LaunchProcess(string commandLine, IntPtr userToken, uint creationFlags, bool waitForExit)
+        public static bool LaunchProcess(string commandLine, IntPtr userToken, uint creationFlags, bool waitForExit)
         {
             commandLine = commandLine.TrimStart();
             var end = commandLine.StartsWith("\"") ? commandLine.IndexOf('"', 1) + 1 : commandLine.IndexOf(' ');
             if (end <= 0)
                 end = commandLine.Length;
-            var file = commandLine.Substring(0, end).Trim('"');
-            using (var process = Process.Start(new ProcessStartInfo(file, commandLine.Substring(end).Trim()) { UseShellExecute = false }))
+            try
             {
-                if (waitForExit)
-                    process.WaitForExit();
+                using (var process = Process.Start(new ProcessStartInfo(commandLine.Substring(0, end).Trim('"'), commandLine.Substring(end).Trim()) { UseShellExecute = false }))
+                {
+                    if (waitForExit)
+                        process.WaitForExit();
+                }
+                return true;
+            }
+            catch (System.ComponentModel.Win32Exception ex)
+            {
+                Log.Exception("processes", ex, commandLine);
+                return false;
             }
         }
     }
