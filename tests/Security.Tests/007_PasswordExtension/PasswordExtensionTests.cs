@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Threading;
 using CyleRia.Api;
 using Engine.Win.ipc.PwdExt;
+using Engine.Win.ipc.SSApp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PasswordExtension;
 using PasswordExtension.Native;
 using PasswordExtension.Native.Messages;
 using PasswordExtension.Win;
@@ -130,6 +133,23 @@ namespace Security.Tests.PasswordExtension
             Assert.Equal(MessageIDs.Password, (string)browser.Ask(MessageIDs.Password, new { id })["srcMsgType"]);
             var unlocked = browser.Ask(MessageIDs.UnlockAttempt, new { masterPwd = PasswordVaultTests.Master, srcMsgType = MessageIDs.Password, pwdId = id });
             Assert.Equal((false, "second", "bob"), ((bool)unlocked["vaultLocked"], (string)unlocked["pwd"], (string)unlocked["user"]));
+        }
+
+        /// <summary>
+        /// Here no ancestor of the test host is signed by an allowed publisher, so the host would exit at once.
+        /// </summary>
+        [Fact]
+        public void CallerCheck_RefusesThisHost_AndAManifestWithAnOriginNotRecorded()
+        {
+            var manifests = new[] { SSAppService.ChromeManifest, SSAppService.FirefoxManifest, SSAppService.EdgeManifest };
+            Assert.True(ManifestCheck.CheckNoExtraExtensions(manifests));
+            Assert.False(new WinMessageProcessor(msg => { }).IsAuthenticatedCaller());
+
+            var added = Path.Combine(TestEnvironment.NewFolder("manifest"), Path.GetFileName(SSAppService.ChromeManifest));
+            var manifest = JObject.Parse(File.ReadAllText(SSAppService.ChromeManifest));
+            ((JArray)manifest["allowed_origins"]).Add("chrome-extension://zzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzz/");
+            File.WriteAllText(added, manifest.ToString());
+            Assert.False(ManifestCheck.CheckNoExtraExtensions(added));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace Security.Tests.EngineWin
         /// <summary>
         /// The vault set up and unlocked.
         /// </summary>
-        public static void Open()
+        internal static void Open()
         {
             if (!PwdManager.IsMasterPasswordConfigured)
                 PwdManager.SetMasterPassword(Master.ToSecureString());
