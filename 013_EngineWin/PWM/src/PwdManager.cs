@@ -74,7 +74,7 @@ namespace PWM
         public static bool VerifyMasterPassword(SecureString password) => Read(v => v.Verifier != null && v.Verifier == Hash.SHA256(DeriveKey(password, v.Salt)));
 
         /// <summary>
-        /// Encrypts every password again under the new master password.
+        /// Encrypts every password again under the new master password; a locked vault stays locked.
         /// </summary>
         public static void ChangePassword(SecureString oldPassword, SecureString newPassword)
         {
@@ -85,10 +85,13 @@ namespace PWM
                 if (vault.Verifier != Hash.SHA256(oldKey))
                     throw new InvalidCredentialException("The master password is wrong.");
                 var passwords = vault.Entries.ToDictionary(e => e, e => Decrypt(oldKey, e.Cipher));
+                var wasLocked = _key == null;
                 SetKey(newPassword);
                 foreach (var pair in passwords)
                     pair.Key.Cipher = Encrypt(_key, pair.Value);
                 Save();
+                if (wasLocked)
+                    _key = null;
             }
             Log.Info(LogCat, "Master password changed");
         }
