@@ -1,5 +1,6 @@
 using PasswordExtension.IPC;
 using System;
+using Utilizr;
 using System.IO;
 using System.Diagnostics;
 using Utilizr.Async;
@@ -99,7 +100,7 @@ namespace PasswordExtension.Win.Ipc
                     {
                         IsAttemptingToConnect = true;
 
-                        string launchString = "/restarted --silent --minimize" + " \"" + exe + "\"";
+                        string launchString = "\"" + exe + "\" " + "/restarted --silent --minimize";
 
                         const uint CREATE_NEW_CONSOLE = 0x00000010;
                         const uint CREATE_UNICODE_ENVIRONMENT = 0x00000400;
