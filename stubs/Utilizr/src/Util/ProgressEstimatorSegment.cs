@@ -1,0 +1,13 @@
+// Stand-in for Utilizr.Util.ProgressEstimatorSegment (the maker's): one step of a job and how long it is expected to take.
+namespace Utilizr.Util
+{
+    public class ProgressEstimatorSegment
+    {
+        public ProgressEstimatorSegment(long expectedMs)
+        {
+            ExpectedMs = expectedMs;
+        }
+
+        public long ExpectedMs { get; }
+    }
+}
