@@ -17,11 +17,17 @@ namespace SharedDesktop
         NotSet,
         Enable,
         Disabled,
+        // The names the GUI uses.
+        Recommended = Enable,
+        AlwaysDisabled = Disabled,
     }
     public enum ClientWindowClosingAction
     {
         CloseToSystemTray,
-        QuitBrand
+        QuitBrand,
+        // The names the GUI uses.
+        Hide = CloseToSystemTray,
+        Exit = QuitBrand
 
     }
 }

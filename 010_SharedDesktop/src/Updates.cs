@@ -24,6 +24,12 @@ namespace SharedDesktop
         /// </summary>
         public int CheckIntervalMinutes { get; set; } = 24 * 60;
 
+        /// <summary>
+        /// Where an update is downloaded and unpacked; what is left there is removed after the update.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string WorkingDirectory => Path.Combine(AppInfo.UpdatesDirectory, "Working");
+
         protected override string getLoadPath()
         {
             return Path.Combine(AppInfo.UpdatesDirectory, "Updates.json");

@@ -20,12 +20,19 @@ namespace SharedDesktop
     {
         Quick,
         Full,
-        Smart
+        Smart,
+        // The names the GUI uses.
+        QuickScan = Quick,
+        FullScan = Full,
+        SmartScan = Smart
     }
 
     public enum OpenVpnProtocol
     {
         UDP,
         TCP,
+        // The names the GUI uses.
+        Udp = UDP,
+        Tcp = TCP,
     }
 }

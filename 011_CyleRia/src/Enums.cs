@@ -240,6 +240,17 @@ namespace CyleRia
         /// A trailing comma is allowed here, so a new member can be appended after this line.
         /// </summary>
         MAC_DASHBOARD_TRIAL_EXPIRED_BANNER,
+        // The names the GUI uses.
+        None = NOT_SPECIFIED, DASHBOARD, GUI_Windows_Login, Guest, SHIELD_APP, SMARTDEFENSE_WIN, SUBSCRIPTION, SUBSCRIPTION_ACTIVATION, PasswordVault,
+        TrayNotification, TrayNotificationNag, threatDetection, FIRST_THREAT_NOTIFICATION = WIN_GUIV2_TRAY_NOTIFICATION_FIRST_THREAT,
+        UNINSTALL_CONFIRM_OFFER = WIN_GUIV2_UNINSTALL_OFFER, WIN_PROTECT_SMARTSCAN, STARTUP_MANAGER_LOCKED, JUNK_SHREDDER_LIGHTBOX,
+        JS_REVO_CLEAN, JS_REVO_CLEAN_UPGRADE, JS_SCAN_AND_CLEAN, JS_SCAN_AND_CLEAN_UPGRADE,
+        ORIGIN_APPUNINSTALLERPAYWALLBUYNOW, ORIGIN_LEFTNAV_APPINSTALLER, ORIGIN_UPGRADE_BUTTON,
+        POST_MANAGE_FREE_USER_LIGHTBOX_BUY, POST_MANAGE_FREE_USER_LIGHTBOX_UPGRADE, POST_MANAGE_TRIAL_USER_LIGHTBOX_BUY, POST_MANAGE_TRIAL_USER_LIGHTBOX_UPGRADE,
+        VPN_IN_APP_BOUGHT = WIN_GUIV2_VPN_ADDON_INAPP_PURCHASE_BOUGHT, VPN_IN_APP_FAILED = WIN_GUIV2_VPN_ADDON_INAPP_PURCHASE_FAILED,
+        VPN_IN_APP_PROCESSING = WIN_GUIV2_VPN_ADDON_INAPP_PURCHASE_BOUGHT_STILL_PROCESSING, VPN_ADDON_EXPIRED = WIN_GUIV2_VPN_ADDON_EXPIRED, VPN_PROMO_UPGRADE,
+        AddonExpiredNotification, AdblockExpirationNotification, IdentityExpirationNotification, VaultExpirationNotification,
+        Evaluation_Cookies_Nag, Evaluation_Cookies_Nag_Secondary, FreeScanTrial_Cookies_Nag, FreeScanTrial_Cookies_Nag_Secondary, Free_User_Tracking_Cookies_Paywall,
     }
 
     public enum SS_URL_ACTION
@@ -251,6 +262,14 @@ namespace CyleRia
         /// <summary>
         /// Implicit numbering makes renewal equal to 1.
         /// </summary>
-        renewal
+        renewal,
+        // The names the GUI uses.
+        None = NONE,
+        DEFAULT,
+        PAYNEW,
+        PAYRENEW,
+        SIGN_IN_TO_SERVICE,
+        SingleProductCheckout,
+        BUY_FROM_UNINSTALL_CONFIRM_LGI
     }
 }

@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using GetText;
 using GUI.Win.Annotations;
+using JetBrains.Annotations;
 
 namespace GUI.Win.Controls
 {

@@ -1,4 +1,3 @@
-using SharedDesktop.Util;
 
 namespace GUI.Win.Model
 {

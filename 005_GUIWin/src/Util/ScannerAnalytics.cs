@@ -138,7 +138,12 @@ namespace GUI.Win.Util
 			JunkCleanup = 6,
 			DuplicateFinder = 7,
 			DuplicateFinderCustom = 8,
-			ApplicationUninstaller = 9
+			ApplicationUninstaller = 9,
+			MalwareCookie = 10,
+			Startup = StartupPrograms,
+			PrivacyAdvisor = BrowserCleanup,
+			JunkCleaner = JunkCleanup,
+			DuplicateFileFinder = DuplicateFinder
 		}
 
 	}

@@ -7,7 +7,6 @@ using Engine.Win.ipc.Applications;
 using SharedDesktop;
 using CyleRia.User;
 using SystemToolsWindows.Applications;
-using SystemToolsWindows.Startup;
 using Utilizr;
 using Utilizr.Async;
 using Utilizr.Conversion;

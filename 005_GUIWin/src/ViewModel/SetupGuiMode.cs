@@ -9,6 +9,7 @@ namespace GUI.Win.ViewModel
         IntroAnimation,
         AnonymousComplete,
         AnonymousCompleteLoginToPaid,
-        AnonymousCompleteLoginToPaidSetup
+        AnonymousCompleteLoginToPaidSetup,
+        Login = LoginSignup
     }
 }

@@ -7,6 +7,11 @@ namespace SharedDesktop.Model
     {
         Notify,
         Unlocked,
-        Discard
+        Discard,
+        // The choices the GUI offers.
+        Cancel,
+        Ignore,
+        Skip,
+        Autoclick
     }
 }

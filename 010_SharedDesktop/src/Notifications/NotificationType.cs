@@ -24,7 +24,17 @@ namespace SharedDesktop.Notifications
         NewFeatureRenewal,
         WebShield,
         GameMode,
-        RemovableDriveConnection
+        RemovableDriveConnection,
+        // The names the GUI uses.
+        VPN = Vpn,
+        GamingModePauseResume = GameMode,
+        Default,
+        AccountStatus,
+        Addons,
+        GetMoreOut,
+        Nag,
+        TaskComplete,
+        Upsell
     };
 
 }

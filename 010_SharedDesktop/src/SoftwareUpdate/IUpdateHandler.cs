@@ -53,5 +53,6 @@ namespace SharedDesktop.SoftwareUpdate
         UpdatingRegistry,
         CleaningUp,
         Restarting,
+        InstallkFinished,
     }
 }

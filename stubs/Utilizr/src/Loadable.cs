@@ -44,6 +44,22 @@ namespace Utilizr
             Instance.Save();
         }
 
+        /// <summary>
+        /// Saves the shared instance on the thread pool.
+        /// </summary>
+        public static void SaveInstanceAsync() => Instance.SaveAsync();
+
+        /// <summary>
+        /// Raised after the object has been written.
+        /// </summary>
+        public event EventHandler Saved;
+
+        /// <summary>
+        /// The file the object is kept in.
+        /// </summary>
+        [JsonIgnore]
+        public string LoadPath => getLoadPath();
+
         [JsonIgnore]
         public virtual string EmbeddedResourceName => null;
 
@@ -65,12 +81,30 @@ namespace Utilizr
             var path = getLoadPath();
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
+            Saved?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
-        /// Saves on the thread pool.
+        /// Saves on the thread pool; completed gets the exception that stopped the save, or null.
         /// </summary>
-        public void SaveAsync() => System.Threading.Tasks.Task.Run(() => Save());
+        public void SaveAsync(string reason = null, Action<Exception> completed = null)
+        {
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                Exception error = null;
+                try
+                {
+                    Save(reason);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    if (completed == null)
+                        throw;
+                }
+                completed?.Invoke(error);
+            });
+        }
 
         private static T Load()
         {

@@ -7,7 +7,7 @@ using Utilizr.Info;
 
 namespace Branding.Desktop
 {
-    public class Config : Loadable<Config>
+    public partial class Config : Loadable<Config>
     {
         /// <summary>
         /// The resource name comes from StringTable, so it is decoded on first use and cached.
@@ -41,6 +41,11 @@ namespace Branding.Desktop
 
         [Newtonsoft.Json.JsonIgnore]
         public bool IsPriviVanBrand => BrandID == BrandID.ZensaRel;
+
+        /// <summary>
+        /// Set in the brand's settings for the brand that is the ad blocker's own.
+        /// </summary>
+        public bool IsTotalAdblockBrand { get; set; }
 
         [Newtonsoft.Json.JsonIgnore]
         public string BrandCancelEmail => StringTable.GetCancelEmailPrefix() + BrandDisplayName.ToLowerInvariant() + StringTable.GetCancelEmailSuffix();

@@ -5,6 +5,7 @@ namespace GUI.Win.View.SmartScan
     /// </summary>
     public enum InlineView
     {
-        Results, Working, Complete, Error
+        Results, Working, Complete, Error,
+        Done = Complete, Manage, RescanRequired
     }
 }

@@ -8,7 +8,9 @@ namespace GUI.Win.ViewModel.SmartScan
         White,
         Red,
         Orange,
-        Yellow
+        Yellow,
+        Normal = White,
+        Warning = Orange
     }
 
     public enum SmartScanResultsBanner

@@ -20,7 +20,7 @@ namespace Utilizr.Async
         /// </summary>
         public static IAsyncResult BeginExecute(Action action, bool keepThread) => BeginExecute(action);
 
-        public static void EndExecute(IAsyncResult result)
+        public static void EndExecute(this IAsyncResult result)
         {
             AsyncHelper<object>.EndExecute(result);
         }

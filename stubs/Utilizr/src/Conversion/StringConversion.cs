@@ -6,5 +6,10 @@ namespace Utilizr.Conversion
     public static class StringConversion
     {
         public static bool In(this string value, params string[] values) => Array.IndexOf(values, value) >= 0;
+
+        /// <summary>
+        /// Whether the value is among these.
+        /// </summary>
+        public static bool In(this string[] values, string value) => Array.IndexOf(values, value) >= 0;
     }
 }

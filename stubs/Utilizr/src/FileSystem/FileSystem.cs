@@ -49,7 +49,7 @@ namespace Utilizr.FileSystem
             return kind == DateTimeKind.Local ? utc.ToLocalTime() : utc;
         }
 
-        public static int ToUnixTimestamp(FILETIME time) => Conversion.DateTimeConversion.ToUnixTimestamp(ToDateTime(time, DateTimeKind.Utc));
+        public static int ToUnixTimestamp(FILETIME time) => Conversion.DateTimeExtensions.ToUnixTimestamp(ToDateTime(time, DateTimeKind.Utc));
 
         public static FileAttributes ToFileAttributes(uint attributes) => (FileAttributes)attributes;
 

@@ -16,6 +16,7 @@ namespace Utilizr.Logging
         Warning,
         Error,
         DEBUG = Debug,
+        DebugLevel = Debug,
     }
 
     /// <summary>
@@ -52,6 +53,8 @@ namespace Utilizr.Logging
 
         internal static void Write(LoggingLevel level, string category, string message)
         {
+            if (level < Log.Level)
+                return;
             var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}]{(category == null ? "" : " [" + category + "]")} {message}";
             lock (_lock)
             {
@@ -84,6 +87,16 @@ namespace Utilizr.Logging
 
     public static class Log
     {
+        /// <summary>
+        /// Lines below this level are not written; a program's debug switch lowers it to Debug.
+        /// </summary>
+        public static LoggingLevel Level { get; set; } = LoggingLevel.Info;
+
+        /// <summary>
+        /// The caller ("Type.Method"), written beside an exception to tell where it was caught.
+        /// </summary>
+        public static string Wrap() => Util.Stack.CallerInfo();
+
         public static void BasicConfigure(string logFilePath)
         {
             LogC.ConfiguredPath = logFilePath;

@@ -18,5 +18,13 @@ namespace Utilizr.Util
         {
             return args.FirstOrDefault(a => a.StartsWith(name + "=", StringComparison.Ordinal))?.Substring(name.Length + 1);
         }
+
+        /// <summary>
+        /// The items of a comma-separated value, without empty ones; null when there is no value.
+        /// </summary>
+        protected static string[] SplitCommanSeparatedArgValue(string value)
+        {
+            return value?.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Trim()).Where(v => v.Length > 0).ToArray();
+        }
     }
 }

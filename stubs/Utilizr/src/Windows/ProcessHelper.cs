@@ -47,5 +47,15 @@ namespace Utilizr.Windows
         {
             return GetRunningProcesses().Where(p => string.Equals(p.ExecutablePath, path, StringComparison.OrdinalIgnoreCase)).ToList();
         }
+
+        /// <summary>
+        /// Starts the program again with the given arguments and ends this process.
+        /// </summary>
+        public static void Relaunch(string[] args = null)
+        {
+            var arguments = string.Join(" ", (args ?? new string[0]).Select(a => "\"" + a + "\""));
+            Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, arguments);
+            Environment.Exit(0);
+        }
     }
 }

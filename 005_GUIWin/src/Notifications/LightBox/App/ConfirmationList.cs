@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Controls;
-using GUI.Win.Extensions;
 using GUI.Win.Model;
 using GetText;
 using PropertyChanged;

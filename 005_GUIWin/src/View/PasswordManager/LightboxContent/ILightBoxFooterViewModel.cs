@@ -1,6 +1,7 @@
 using GetText;
 using System.Windows.Input;
 using GUI.Win.Annotations;
+using JetBrains.Annotations;
 
 namespace GUI.Win.View.PasswordManager.LightboxContent
 {

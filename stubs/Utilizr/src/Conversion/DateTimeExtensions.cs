@@ -3,7 +3,7 @@ using System;
 
 namespace Utilizr.Conversion
 {
-    public static class DateTimeConversion
+    public static class DateTimeExtensions
     {
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
@@ -17,7 +17,7 @@ namespace Utilizr.Conversion
             return (int)(value.ToUniversalTime() - Epoch).TotalSeconds;
         }
 
-        public static DateTime ToDateTime(this long timestamp, DateTimeKind kind)
+        public static DateTime ToDateTime(this long timestamp, DateTimeKind kind = DateTimeKind.Utc)
         {
             var utc = Epoch.AddSeconds(timestamp);
             return kind == DateTimeKind.Local ? utc.ToLocalTime() : utc;
