@@ -79,5 +79,8 @@ namespace CyleRia.Api.Requests
         /// </summary>
         [JsonProperty( "showVpnAddonRateUsLightbox" )]
         public bool ShowVpnAddonRateUsLightbox { get; set; }
+
+        [JsonIgnore]
+        public bool ShowVpnAddonRatingLightBox => ShowVpnAddonRateUsLightbox;
     }
 }
