@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
 using Utilizr.Info;
@@ -21,6 +22,23 @@ namespace Security.Tests
             var path = Path.Combine(Path.GetTempPath(), "security-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        /// <summary>
+        /// Runs a built program under Mono with the given home (HOME, XDG_DATA_HOME, TMPDIR and the Mono registry in
+        /// it) and gives its exit code.
+        /// </summary>
+        public static int RunUnderMono(string exe, string args, string home)
+        {
+            var start = new ProcessStartInfo("mono", $"\"{exe}\" {args}") { UseShellExecute = false };
+            foreach (var name in new[] { "HOME", "XDG_DATA_HOME", "TMPDIR", "MONO_REGISTRY_PATH" })
+                start.EnvironmentVariables[name] = home;
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var process = Process.Start(start))
+            {
+                Assert.True(process.WaitForExit(60000));
+                return process.ExitCode;
+            }
         }
 
         /// <summary>

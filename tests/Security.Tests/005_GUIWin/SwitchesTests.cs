@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -11,19 +10,7 @@ namespace Security.Tests.GUIWin
     /// </summary>
     public class SwitchesTests
     {
-        private static int Run(string home, string args)
-        {
-            var exe = typeof(global::GUI.Win.Util.Switches).Assembly.Location;
-            var start = new ProcessStartInfo("mono", $"\"{exe}\" {args}") { UseShellExecute = false };
-            foreach (var name in new[] { "HOME", "XDG_DATA_HOME", "TMPDIR", "MONO_REGISTRY_PATH" })
-                start.EnvironmentVariables[name] = home;
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var process = Process.Start(start))
-            {
-                Assert.True(process.WaitForExit(60000));
-                return process.ExitCode;
-            }
-        }
+        private static int Run(string home, string args) => TestEnvironment.RunUnderMono(typeof(global::GUI.Win.Util.Switches).Assembly.Location, args, home);
 
         [Fact]
         public void CustomScanSwitches_AreStoredForTheRunningCopy_ListsAppendedAndFlagsReplaced()

@@ -14,15 +14,7 @@ namespace Security.Tests.SecurityService
         {
             var home = TestEnvironment.NewFolder("service");
             var exe = typeof(global::SecurityService.ServiceSwitches).Assembly.Location;
-            var start = new ProcessStartInfo("mono", $"\"{exe}\" {args}") { UseShellExecute = false };
-            foreach (var name in new[] { "HOME", "XDG_DATA_HOME", "TMPDIR", "MONO_REGISTRY_PATH" })
-                start.EnvironmentVariables[name] = home;
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var process = Process.Start(start))
-            {
-                Assert.True(process.WaitForExit(60000));
-                return (process.ExitCode, home);
-            }
+            return (TestEnvironment.RunUnderMono(exe, args, home), home);
         }
 
         private static string[] LogLines(string home, string file) => File.ReadAllLines(Path.Combine(home, "SecurityService", "Logs", file));
