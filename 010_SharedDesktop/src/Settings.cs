@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Utilizr;
 using Utilizr.Info;
@@ -22,6 +23,25 @@ namespace SharedDesktop
         /// Whether realtime protection looks into archives.
         /// </summary>
         public bool OnAccessScannerScanArchives { get; set; }
+
+        /// <summary>
+        /// Silent mode holds back every notification; the others switch one kind of notification on or off.
+        /// </summary>
+        public bool EnableSilentMode { get; set; }
+        public bool ShowMarketingMessages { get; set; } = true;
+        public bool ShowAntivirusMessages { get; set; } = true;
+        public bool ShowVpnMessages { get; set; } = true;
+        public bool ShowWebShieldAlerts { get; set; } = true;
+        public bool ShowGamingModeNotifications { get; set; } = true;
+        public bool ShowUsbDriveScanRequestNotifications { get; set; } = true;
+
+        /// <summary>
+        /// The scheduled scan: how often it comes due, which scan it is, and when it last came due (UTC), which the
+        /// schedule counts from.
+        /// </summary>
+        public ScheduledScanInterval ScheduledScanInterval { get; set; } = ScheduledScanInterval.Never;
+        public ScheduledScanType ScheduledScanType { get; set; }
+        public DateTime ScheduledScanLastDueUtc { get; set; }
 
         protected override string getLoadPath()
         {

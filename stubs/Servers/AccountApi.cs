@@ -1,4 +1,5 @@
-// Stand-in for the account API (sign-up, sign-in, plan, add-ons, trial, device licence, VPN account) under /api/.
+// Stand-in for the account API (sign-up, sign-in, plan, add-ons and their purchase, trial, device licence, VPN host and
+// account) under /api/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -130,6 +131,19 @@ namespace Security.Servers
                         addon["userCanBuy"] = true;
                     }
                     Reply(exchange, account, new { addons });
+                    break;
+                case "POST addon/getpurchasetoken":
+                    Reply(exchange, account, new { result = true, requestPurchaseToken = Accounts.NewToken() });
+                    break;
+                case "POST addon/purchase":
+                    Error(exchange, 402, "Payment declined: the stand-in's billing takes no payment");
+                    break;
+                case "GET total-password/purchased":
+                    Reply(exchange, account, new { isConfigured = false, purchaseDate = (DateTime?)null });
+                    break;
+                case "GET dalrotia/getDalrotiaHost":
+                    // The VPN API is served beside this one.
+                    Reply(exchange, account, new { host = exchange.Request.Url.GetLeftPart(UriPartial.Authority) + "/" });
                     break;
                 case "GET user/get-trial":
                     Reply(exchange, account, new { days = account.TrialDays });

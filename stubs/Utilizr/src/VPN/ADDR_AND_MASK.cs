@@ -3,5 +3,13 @@ namespace Utilizr.VPN
 {
     public struct ADDR_AND_MASK
     {
+        public ADDR_AND_MASK(string address, string mask)
+        {
+            Address = address;
+            Mask = mask;
+        }
+
+        public string Address { get; }
+        public string Mask { get; }
     }
 }

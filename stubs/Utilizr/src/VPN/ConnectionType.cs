@@ -3,5 +3,7 @@ namespace Utilizr.VPN
 {
     public enum ConnectionType
     {
+        Ikev2,
+        OpenVpn,
     }
 }

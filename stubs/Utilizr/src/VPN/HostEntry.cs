@@ -3,5 +3,13 @@ namespace Utilizr.VPN
 {
     public class HostEntry
     {
+        public HostEntry(string hostname, string address)
+        {
+            Hostname = hostname;
+            Address = address;
+        }
+
+        public string Hostname { get; }
+        public string Address { get; }
     }
 }

@@ -82,7 +82,7 @@ namespace GUI.Win.Notifications.LightBox.Account
             // the click.
             AppState.WebsiteLinks.LoginToWebsite(SS_URL.overviewOutOfDevices_revoke, origin: SS_URL_ORIGIN.SMARTDEFENSE_WIN);
             _closeAction?.Invoke();
-            AppCenterHelper.TrackEvent("YouCanLightBoxClicked", origin: AccountTypeFilter.AnonymousWithNoSubscriptions);
+            AppCenterHelper.TrackEvent("YouCanLightBoxClicked", mask: AccountTypeFilter.AnonymousWithNoSubscriptions);
         }
 
 

@@ -1,0 +1,24 @@
+using System.ComponentModel;
+
+namespace SharedDesktop.Notifications.EventArgs
+{
+    /// <summary>
+    /// What a toast notification shows, named by its key; the toast binds to it, so it tells of its changes.
+    /// </summary>
+    public abstract class AbstractToastNotificationEventArgs : System.EventArgs, INotifyPropertyChanged
+    {
+        protected AbstractToastNotificationEventArgs(string key)
+        {
+            Key = key;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Key { get; }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

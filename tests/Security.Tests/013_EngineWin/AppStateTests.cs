@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Branding.Desktop;
+using CyleRia;
+using CyleRia.User;
+using Engine.Win;
+using Security.Tests.CyleRia;
+using SharedDesktop;
+using Utilizr;
+using Utilizr.Rest;
+using Xunit;
+using static Engine.Win.SSApp;
+
+namespace Security.Tests.EngineWin
+{
+    /// <summary>
+    /// The GUI's state against the stand-in account and VPN APIs, as the GUI calls it.
+    /// </summary>
+    public class AppStateTests : IDisposable
+    {
+        private readonly string _apiUrl = Loadable<Config>.Instance.ApiServiceUrl;
+
+        public AppStateTests()
+        {
+            Loadable<Config>.Instance.ApiServiceUrl = StandIn.Url + "api/";
+            AppState.LogOut(doReset: true);
+        }
+
+        public void Dispose()
+        {
+            AppState.LogOut(doReset: true);
+            Loadable<Config>.Instance.ApiServiceUrl = _apiUrl;
+        }
+
+        private static string SignUp(bool requestTrial = false)
+        {
+            var email = $"{Guid.NewGuid():N}@example.com";
+            AppState.EndCreateAccount(AppState.CreateAccountAsync("Test User", email, StandIn.Password, requestTrial, 14, null));
+            return email;
+        }
+
+        /// <summary>
+        /// Records the name of each AppState event raised while the test runs.
+        /// </summary>
+        private static List<string> Heard(Action test)
+        {
+            var heard = new List<string>();
+            var handlers = typeof(AppState).GetEvents().Select(e => (Event: e, Handler: (EventHandler)((s, a) => { lock (heard) heard.Add(e.Name); }))).ToList();
+            handlers.ForEach(h => h.Event.AddEventHandler(null, h.Handler));
+            try
+            {
+                test();
+            }
+            finally
+            {
+                handlers.ForEach(h => h.Event.RemoveEventHandler(null, h.Handler));
+            }
+            return heard;
+        }
+
+        [Fact]
+        public void SignUp_LogOut_AndSignIn_KeepTheAccount_AndRaiseItsEvents_AWrongPasswordSignsNobodyIn()
+        {
+            StandIn.Server.Accounts.TrialDaysOnOffer = 14;
+            var toTrial = new[] { nameof(AppState.AccountTypeChanged), nameof(AppState.AccountSwitchedFreeToTrial), nameof(AppState.TotalPasswordConfigureChanged), nameof(AppState.AccountDataUpdated) };
+            string email = null;
+
+            Assert.Equal(toTrial, Heard(() => email = SignUp(requestTrial: true)));
+            Assert.True(AppState.IsLoggedIn && Account.Instance.IsEvaluationTrialAndNotExpired);
+            Assert.Equal(email, Details.Instance.EmailAddress);
+
+            Assert.Equal(new[] { nameof(AppState.LoggedOut) }, Heard(() => AppState.LogOut(doReset: true)));
+            Assert.False(AppState.IsLoggedIn);
+            Assert.Null(Account.Instance.PlanCode);
+
+            var wrong = Assert.Throws<ApiException>(() => AppState.EndLoginAsync(AppState.LoginAsync(email, "wrong horse", null)));
+            Assert.Equal(401, wrong.StatusCode);
+            Assert.False(AppState.IsLoggedIn);
+
+            Assert.Equal(toTrial, Heard(() => AppState.EndLoginAsync(AppState.LoginAsync(email, StandIn.Password, null))));
+            Assert.True(AppState.IsLoggedIn);
+            Assert.Equal(email, Details.Instance.EmailAddress);
+        }
+
+        [Fact]
+        public void BuyingAnAddon_IsAnsweredUnpaid()
+        {
+            SignUp();
+            var vpn = Loadable<AddonStatus>.Instance.GetAddonWithInAppPurchaseChecks(PlanCodes.Vpn);
+
+            Assert.Equal(402, Assert.Throws<ApiException>(() => AppState.AddonManager.BuyAddon(vpn)).StatusCode);
+            Assert.False(Account.Instance.HasVpn);
+        }
+
+        [Fact]
+        public void VpnServiceProvider_ListsTheVpnApisServers_HandsThemToVpnLocationList_AndLicensesTheDevice()
+        {
+            SignUp();
+            var provider = AppState.VpnServiceProvider;
+            var updates = 0;
+            EventHandler updated = (s, e) => updates++;
+            provider.LocationsUpdated += updated;
+            try
+            {
+                foreach (var request in provider.PostLoginRequests())
+                    Assert.True(request.AsyncWaitHandle.WaitOne(20000));
+            }
+            finally
+            {
+                provider.LocationsUpdated -= updated;
+            }
+
+            Assert.Equal(4, updates);
+            var servers = provider.CurrentServers(new[] { "30" }).OrderBy(s => s.SortAscValue).ToList();
+            Assert.Equal(new[] { "UNITED KINGDOM", "UNITED STATES", "GERMANY" }, servers.Select(s => s.DisplayNameUpper));
+            Assert.True(servers[0].IsNearest && servers[1].IsFavourite);
+            Assert.Equal(new[] { "gb-lon.vpn.test" }, servers[0].Ikev2Hostnames);
+            Assert.Equal(new[] { "DE", "GB", "US" }, Loadable<VpnLocationList>.Instance.Locations.Select(l => l.CountryCode).OrderBy(c => c));
+            Assert.True(provider.PreConnectAttempt(ex => throw ex, false));
+        }
+
+        [Fact]
+        public void ScanScheduler_RaisesTheScheduledScanOnceItsIntervalHasPassed_CountingFromWhenItLastCameDue()
+        {
+            var settings = Loadable<SharedDesktop.Settings>.Instance;
+            settings.ScheduledScanInterval = ScheduledScanInterval.Weekly;
+            settings.ScheduledScanType = ScheduledScanType.Full;
+            settings.ScheduledScanLastDueUtc = DateTime.MinValue;
+            var due = new List<ScheduledScanType>();
+            Action<ScheduledScanType> heard = due.Add;
+            AppState.ScanScheduler.ScanDue += heard;
+            try
+            {
+                var start = DateTime.UtcNow;
+                AppState.ScanScheduler.CheckSchedule(start);
+                AppState.ScanScheduler.CheckSchedule(start.AddDays(6));
+                Assert.Empty(due);
+
+                AppState.ScanScheduler.CheckSchedule(start.AddDays(7));
+                AppState.ScanScheduler.CheckSchedule(start.AddDays(13));
+                Assert.Equal(ScheduledScanType.Full, Assert.Single(due));
+            }
+            finally
+            {
+                AppState.ScanScheduler.ScanDue -= heard;
+                settings.ScheduledScanInterval = ScheduledScanInterval.Never;
+            }
+        }
+    }
+}
