@@ -36,6 +36,7 @@ namespace Engine.Win
             private static APIClient _apiClient;
             private static VpnServiceProvider _vpnServiceProvider;
             private static Action _vpnServiceProviderInitialised;
+            private static readonly Lazy<ScanScheduler> _scanScheduler = new Lazy<ScanScheduler>(() => new ScanScheduler());
 
             /// <summary>
             /// Takes up the user's language. No translation catalogues ship, so the texts stay in English.
@@ -93,7 +94,10 @@ namespace Engine.Win
 
             public static NotificationManager NotificationManager { get; } = new NotificationManager();
 
-            public static ScanScheduler ScanScheduler { get; } = new ScanScheduler();
+            /// <summary>
+            /// Made on first use, so that only the process that runs the scans looks at the schedule.
+            /// </summary>
+            public static ScanScheduler ScanScheduler => _scanScheduler.Value;
 
             public static IVPNController VPNController { get; } = new VpnController();
 

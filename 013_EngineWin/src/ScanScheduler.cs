@@ -24,13 +24,16 @@ namespace Engine.Win
 
         /// <summary>
         /// Raises ScanDue when a whole interval has passed since the scheduled scan last came due, and counts the next
-        /// interval from now. A schedule that has never come due counts from now.
+        /// interval from now. A schedule that has never come due counts from now. A scan is not due while nobody hears
+        /// ScanDue.
         /// </summary>
         public void CheckSchedule(DateTime nowUtc)
         {
             ScheduledScanType due;
             lock (_lock)
             {
+                if (ScanDue == null)
+                    return;
                 var settings = Loadable<SharedDesktop.Settings>.Instance;
                 var last = settings.ScheduledScanLastDueUtc;
                 if (settings.ScheduledScanInterval == ScheduledScanInterval.Never || (last != DateTime.MinValue && NextDue(last, settings.ScheduledScanInterval) > nowUtc))

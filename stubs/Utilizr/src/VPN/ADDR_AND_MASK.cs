@@ -9,7 +9,7 @@ namespace Utilizr.VPN
             Mask = mask;
         }
 
-        public string Address { get; }
-        public string Mask { get; }
+        public string Address { get; set; }
+        public string Mask { get; set; }
     }
 }
