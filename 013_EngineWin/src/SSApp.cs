@@ -32,11 +32,11 @@ namespace Engine.Win
         public static class AppState
         {
             private const string LogCat = "app-state";
-            private static readonly object _lock = new object();
-            private static APIClient _apiClient;
-            private static VpnServiceProvider _vpnServiceProvider;
-            private static Action _vpnServiceProviderInitialised;
-            private static readonly Lazy<ScanScheduler> _scanScheduler = new Lazy<ScanScheduler>(() => new ScanScheduler());
+
+            /// <summary>
+            /// Whether the user is signed in to the account.
+            /// </summary>
+            public static bool IsLoggedIn => Loadable<ApiCredentials>.Instance.IsLoggedIn;
 
             /// <summary>
             /// Takes up the user's language. No translation catalogues ship, so the texts stay in English.
@@ -46,10 +46,11 @@ namespace Engine.Win
                 Log.Info(LogCat, "Language: " + L.CurrentLanguage);
             }
 
-            /// <summary>
-            /// Signed in while the account API's token is kept.
-            /// </summary>
-            public static bool IsLoggedIn => Loadable<ApiCredentials>.Instance.IsLoggedIn;
+            private static readonly object _lock = new object();
+            private static APIClient _apiClient;
+            private static VpnServiceProvider _vpnServiceProvider;
+            private static Action _vpnServiceProviderInitialised;
+            private static readonly Lazy<ScanScheduler> _scanScheduler = new Lazy<ScanScheduler>(() => new ScanScheduler());
 
             public static event EventHandler LoggedOut;
             /// <summary>

@@ -70,10 +70,13 @@ namespace Engine.Win.Vpn
         {
             if (response?.Regions == null)
                 return;
-            var locations = VpnRegionList.Instance.Regions
-                .Select(r => new VpnLocation { Id = r.Id, CountryCode = r.Name != null && CountryCodes.Value.TryGetValue(r.Name, out var code) ? code : null })
-                .ToArray();
-            Loadable<VpnLocationList>.Instance.Update(locations);
+            lock (_lock)
+            {
+                var locations = VpnRegionList.Instance.Regions
+                    .Select(r => new VpnLocation { Id = r.Id, CountryCode = r.Name != null && CountryCodes.Value.TryGetValue(r.Name, out var code) ? code : null })
+                    .ToArray();
+                Loadable<VpnLocationList>.Instance.Update(locations);
+            }
             LocationsUpdated?.Invoke(this, EventArgs.Empty);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Branding.Desktop;
 using CyleRia;
 using CyleRia.User;
@@ -99,7 +100,7 @@ namespace Security.Tests.EngineWin
             SignUp();
             var provider = AppState.VpnServiceProvider;
             var updates = 0;
-            EventHandler updated = (s, e) => updates++;
+            EventHandler updated = (s, e) => Interlocked.Increment(ref updates);
             provider.LocationsUpdated += updated;
             try
             {
