@@ -1,5 +1,5 @@
-// Stand-in for the account API (sign-up, sign-in, plan, add-ons and their purchase, trial, device licence, VPN host and
-// account) under /api/.
+// Stand-in for the account API (sign-up, sign-in, plan, add-ons and their purchase, password product, trial, device licence,
+// VPN host and account) under /api/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
