@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -231,6 +232,90 @@ namespace Security.Tests.EngineWin
                 Assert.Equal(new[] { true, false }, broadcast);
                 Assert.True(added);
                 Assert.Contains(excluded, files);
+            }
+            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
+        }
+
+        /// <summary>
+        /// The malware page's scan over IPC: the client hears the scan of its id only.
+        /// </summary>
+        private sealed class OnDemandScan
+        {
+            public readonly OnDemandScanInfo Info;
+            public readonly ConcurrentQueue<OnDemandScanItemFoundArgs> Found = new ConcurrentQueue<OnDemandScanItemFoundArgs>();
+            public readonly ManualResetEventSlim Ended = new ManualResetEventSlim();
+            public OnDemandScanProgressEventArgs Last;
+            public OnDemandScanCompleteEventArgs Complete;
+
+            public OnDemandScan(string folder, EventHandler<OnDemandScanProgressEventArgs> progress = null)
+            {
+                _ = Av.Antivirus;
+                Info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { folder } };
+                var callbacks = AntivirusServiceCallbacks.Instance;
+                callbacks.ScannerFoundItem += (s, e) => { if (e.GUID == Info.ScannerId) Found.Enqueue(e); };
+                callbacks.ScannerProgress += (s, e) => { if (e.GUID == Info.ScannerId) { Last = e; progress?.Invoke(s, e); } };
+                callbacks.ScanComplete += (s, e) => { if (e.GUID == Info.ScannerId) { Complete = e; Ended.Set(); } };
+                SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
+                Call<IAntivirusService>(av =>
+                {
+                    av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo());
+                    av.Wrapper().StartCustomScan(Info);
+                });
+            }
+        }
+
+        [Fact]
+        public void OnDemandScan_ACustomScanReportsTheEicarFileAndEnds_QuarantiningTheFindDealsWithIt_AndAPathItDidntFindFails()
+        {
+            var folder = TestEnvironment.NewFolder("av-scan-ipc");
+            var eicar = Av.Write(folder, "eicar.com", Av.Eicar);
+            var clean = Av.Write(folder, "sub/clean.txt", "nothing to see");
+            try
+            {
+                var scan = new OnDemandScan(folder);
+                Assert.True(scan.Ended.Wait(30000));
+                Assert.Equal((false, null), (scan.Complete.Aborted, scan.Complete.Error));
+                var find = Assert.Single(scan.Found);
+                Assert.Equal((eicar, "Eicar-Test-Signature"), (find.FilePath, find.MalwareName));
+                Assert.Equal(2L, scan.Last.FilesScanned);
+
+                OnDemandItemsProcessedResult result = null;
+                long before = 0, after = 0;
+                List<QuarantineItem> quarantined = null;
+                Call<IAntivirusService>(av =>
+                {
+                    before = av.Wrapper().OnDemandItemsFound();
+                    result = av.Wrapper().ProcessOnDemandItemsFound(scan.Info.ScannerId, new Dictionary<string, JDIScanAction> { [find.FilePath] = JDIScanAction.Quarntine, [clean] = JDIScanAction.Quarntine });
+                    after = av.Wrapper().OnDemandItemsFound();
+                    quarantined = av.Wrapper().GetQuarantineItems();
+                });
+                Assert.Equal(new[] { clean }, result.FailedPaths);
+                Assert.False(File.Exists(eicar));
+                Assert.True(File.Exists(clean));
+                Assert.Contains(quarantined, i => i.OriginalPath == eicar);
+                Assert.Equal(1, before - after);
+            }
+            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
+        }
+
+        [Fact]
+        public void OnDemandScan_AbortedWhileItRuns_EndsAndTellsTheClientSo()
+        {
+            var folder = TestEnvironment.NewFolder("av-abort-ipc");
+            for (var i = 0; i < 20; i++)
+                Av.Write(folder, i + ".txt", "file " + i);
+            var held = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            try
+            {
+                // The first progress holds the scan until it has been aborted.
+                var scan = new OnDemandScan(folder, (s, e) => { if (!held.IsSet) { held.Set(); release.Wait(30000); } });
+                Assert.True(held.Wait(30000));
+                Call<IAntivirusService>(av => av.Wrapper().AbortScan(scan.Info.ScannerId));
+                release.Set();
+                Assert.True(scan.Ended.Wait(30000));
+                Assert.True(scan.Complete.Aborted);
+                Assert.True(scan.Last.FilesScanned < 20);
             }
             finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
         }

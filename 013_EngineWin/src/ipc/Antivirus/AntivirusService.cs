@@ -9,6 +9,7 @@ using Engine.Win.ipc.ProtectedProcess;
 using EvdeVik;
 using JalleLix;
 using Utilizr;
+using Utilizr.Async;
 using Utilizr.Conversion;
 using Utilizr.Crypto;
 using Utilizr.Logging;
@@ -40,6 +41,10 @@ namespace Engine.Win.ipc.Antivirus
         /// Infected files realtime protection left in place (report only), counted for Security Center while they stay.
         /// </summary>
         private readonly HashSet<string> _realtimeThreats = new HashSet<string>();
+        /// <summary>
+        /// What each on-demand scan found, until the finds are dealt with.
+        /// </summary>
+        private readonly Dictionary<Guid, List<ScanItemFoundArgs>> _found = new Dictionary<Guid, List<ScanItemFoundArgs>>();
 
         public AntivirusService()
         {
@@ -75,6 +80,8 @@ namespace Engine.Win.ipc.Antivirus
                     var userInfo = new ApcHelperUserInfo { ApcMax = account.ApcMax, Paid = account.IsPaid, PlanName = account.PlanName, Email = details.EmailAddress, UserId = details.Id, Version = Engine.Win.SSApp.VERSION_STRING };
                     _antivirus = new JalleLix.Antivirus(DalrotiaSDK.PRODUCT_ID, userInfo, DalrotiaSDK.RemediationKeyPath) { LimitedApcScans = !account.ApcMax, ApcAction = data => InvokeAll(c => c.OnApcAction(data)) };
                     _scans = new OnDemandScanManager(_antivirus, Engine.Win.SSApp.VERSION_STRING);
+                    _scans.ScannerProgress += (s, e) => InvokeAll(c => c.OnScannerProgress(e));
+                    _scans.ScannerFoundItem += OnScannerFoundItem;
                     DalrotiaSDK.IsInitialised = true;
                 }
             }
@@ -306,6 +313,46 @@ namespace Engine.Win.ipc.Antivirus
                 return (_scans?.HasAnyItemsFound() == true ? 1 : 0) + realtime;
         }
 
+        public async Task StartQuickScan(OnDemandScanInfo info) => StartScan(info, Scans().BeginQuickScan);
+
+        public async Task StartFullSystemScan(OnDemandScanInfo info) => StartScan(info, Scans().BeginFullSystemScan);
+
+        public async Task StartCustomScan(OnDemandScanInfo info) => StartScan(info, Scans().BeginCustomScan);
+
+        public async Task PauseResumeScan(bool isPaused, Guid scannerId) => Scans().PauseResumeScan(isPaused, scannerId);
+
+        public async Task AbortScan(Guid scannerId) => Scans().AbortScan(scannerId);
+
+        public async Task<OnDemandItemsProcessedResult> ProcessOnDemandItemsFound(Guid scannerId, Dictionary<string, JDIScanAction> actions)
+        {
+            var scans = Scans();
+            List<ScanItemFoundArgs> found;
+            lock (_found)
+            {
+                if (_found.TryGetValue(scannerId, out found))
+                    _found.Remove(scannerId);
+            }
+            var result = new OnDemandItemsProcessedResult();
+            foreach (var action in actions)
+            {
+                try
+                {
+                    var item = (found ?? new List<ScanItemFoundArgs>()).First(f => f.FilePath == action.Key);
+                    if (action.Value == JDIScanAction.Quarntine || action.Value == JDIScanAction.JDIActionDeleteAndReport)
+                        result.RebootRequired |= Quarantine.Instance.MoveFileToQuarantine(item.FilePath, item.MalwareName, item.MalwareType).RebootRequired;
+                    else if (action.Value == JDIScanAction.None)
+                        Filter.AddFileToOnDemandExclusions(item.FilePath);
+                }
+                catch (Exception ex)
+                {
+                    Log.Exception(LogCat, ex, action.Key);
+                    result.FailedPaths.Add(action.Key);
+                }
+            }
+            scans.ClearOnDemandItemsFound(scannerId);
+            return result;
+        }
+
         /// <summary>
         /// The on-access scanners' result for each file the driver brings. Excluded files and files the user allowed
         /// (restored ones) pass. An infected file is denied and gets the action cached for it, else the on-access detected
@@ -364,6 +411,54 @@ namespace Engine.Win.ipc.Antivirus
             {
                 Log.Exception(LogCat, ex, path);
             }
+        }
+
+        /// <summary>
+        /// A find is kept (the service acts only on files a scan found) before the clients hear of it.
+        /// </summary>
+        private void OnScannerFoundItem(object sender, OnDemandScanItemFoundArgs e)
+        {
+            lock (_found)
+            {
+                if (!_found.TryGetValue(e.GUID, out var found))
+                    _found[e.GUID] = found = new List<ScanItemFoundArgs>();
+                found.Add(e);
+            }
+            InvokeAll(c => c.OnScannerFoundItem(e));
+        }
+
+        /// <summary>
+        /// At the scan's end the clients hear whether it was aborted or failed; a scan that found nothing has nothing
+        /// left to deal with, so its scanner goes.
+        /// </summary>
+        private void StartScan(OnDemandScanInfo info, Func<OnDemandScanInfo, AsyncCallback, IAsyncResult> begin)
+        {
+            var scans = Scans();
+            begin(info, ar =>
+            {
+                var e = new OnDemandScanCompleteEventArgs { GUID = info.ScannerId, Aborted = scans.IsScanAborted(info.ScannerId) };
+                try
+                {
+                    AsyncHelper.EndExecute(ar);
+                }
+                catch (Exception ex)
+                {
+                    Log.Exception(LogCat, ex, "On-demand scan failed");
+                    e.Error = ex.Message;
+                }
+                bool found;
+                lock (_found)
+                    found = _found.ContainsKey(info.ScannerId);
+                if (!found)
+                    scans.ClearOnDemandItemsFound(info.ScannerId);
+                InvokeAll(c => c.OnScanComplete(e));
+            });
+        }
+
+        private OnDemandScanManager Scans()
+        {
+            lock (_lock)
+                return _scans ?? throw new InvalidOperationException("The antivirus SDK is not initialised");
         }
 
         private JalleLix.Antivirus Sdk()

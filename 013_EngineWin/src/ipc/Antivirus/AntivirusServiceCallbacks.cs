@@ -40,6 +40,13 @@ namespace Engine.Win.ipc.Antivirus
         /// </summary>
         public Action<ApcScanData> ApcActionHandler { get; set; }
 
+        /// <summary>
+        /// An on-demand scan's progress, finds and end; each carries the scan's GUID.
+        /// </summary>
+        public event EventHandler<OnDemandScanProgressEventArgs> ScannerProgress;
+        public event EventHandler<OnDemandScanItemFoundArgs> ScannerFoundItem;
+        public event EventHandler<OnDemandScanCompleteEventArgs> ScanComplete;
+
         private AntivirusServiceCallbacks() { }
 
         public async Task OnBroadcastRealtimeState(RealtimeBroadcastEventArgs e) => BroadcastRealtimeState?.Invoke(this, e);
@@ -57,6 +64,12 @@ namespace Engine.Win.ipc.Antivirus
         public async Task OnRealtimeVirusFoundAutoHandled(ScanItemFoundArgs found, JDIScanAction action) => RealtimeVirusFoundAutoHandled?.Invoke(found, action);
 
         public async Task OnSafeFileScanned(SafeFileNotificationArgs e) => SafeFileScannedHandler?.Invoke(e);
+
+        public async Task OnScannerProgress(OnDemandScanProgressEventArgs e) => ScannerProgress?.Invoke(this, e);
+
+        public async Task OnScannerFoundItem(OnDemandScanItemFoundArgs e) => ScannerFoundItem?.Invoke(this, e);
+
+        public async Task OnScanComplete(OnDemandScanCompleteEventArgs e) => ScanComplete?.Invoke(this, e);
 
         public async Task<string> OnQuarantineRemovableDriveItemRestore(QuarantineRemovableDriveItemRestoreEventArgs e) => QuarantineRemovableDriveItemRestore?.Invoke(this, e);
     }

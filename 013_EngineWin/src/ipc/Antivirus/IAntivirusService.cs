@@ -75,6 +75,31 @@ namespace Engine.Win.ipc.Antivirus
         /// More than 0 while a scan's found items have not been dealt with, or files realtime protection reported stay.
         /// </summary>
         Task<long> OnDemandItemsFound();
+        /// <summary>
+        /// An on-demand scan of the places the info names (its ScanFolders, ScanFiles, the running processes, the
+        /// cookies), under the info's ScannerId. Each returns once the scan has started; its progress, finds and end
+        /// reach the clients through the callbacks.
+        /// </summary>
+        Task StartQuickScan(OnDemandScanInfo info);
+        /// <summary>
+        /// Every fixed drive, in place of the info's ScanFolders.
+        /// </summary>
+        Task StartFullSystemScan(OnDemandScanInfo info);
+        /// <summary>
+        /// Only the info's folders and files; every file in them is scanned, whatever the global exclusions and extensions.
+        /// </summary>
+        Task StartCustomScan(OnDemandScanInfo info);
+        Task PauseResumeScan(bool isPaused, Guid scannerId);
+        /// <summary>
+        /// The scan ends at once; OnScanComplete tells it was aborted.
+        /// </summary>
+        Task AbortScan(Guid scannerId);
+        /// <summary>
+        /// Deals with the files a scan found, each by the action given for its path: Quarntine (or
+        /// JDIActionDeleteAndReport) moves it to the quarantine, None allows it (added to the on-demand exclusions),
+        /// JDIActionJustReport leaves it. A path the scan didn't find fails. The scan's finds then count as dealt with.
+        /// </summary>
+        Task<OnDemandItemsProcessedResult> ProcessOnDemandItemsFound(Guid scannerId, Dictionary<string, JDIScanAction> actions);
     }
 
     public interface IAntivirusServiceCallbacks : ICallbackContext
@@ -100,6 +125,9 @@ namespace Engine.Win.ipc.Antivirus
         /// A file in the scan-complete notify filter was scanned clean on access.
         /// </summary>
         Task OnSafeFileScanned(SafeFileNotificationArgs e);
+        Task OnScannerProgress(OnDemandScanProgressEventArgs e);
+        Task OnScannerFoundItem(OnDemandScanItemFoundArgs e);
+        Task OnScanComplete(OnDemandScanCompleteEventArgs e);
     }
 
     public class InitAvSdkInfo
@@ -156,6 +184,25 @@ namespace Engine.Win.ipc.Antivirus
     {
         public bool IsRealtimeEnabled { get; set; }
         public bool HideNotification { get; set; }
+    }
+
+    public class OnDemandScanCompleteEventArgs : EventArgs
+    {
+        public Guid GUID { get; set; }
+        public bool Aborted { get; set; }
+        /// <summary>
+        /// Why the scan failed; null when it ran to its end or was aborted.
+        /// </summary>
+        public string Error { get; set; }
+    }
+
+    public class OnDemandItemsProcessedResult
+    {
+        public List<string> FailedPaths { get; set; } = new List<string>();
+        /// <summary>
+        /// A file in use leaves its place only at the next restart.
+        /// </summary>
+        public bool RebootRequired { get; set; }
     }
 
     public class IAntivirusServiceWrapper
@@ -236,6 +283,18 @@ namespace Engine.Win.ipc.Antivirus
         public void RefreshWscState() => _svc.RefreshWscState().Wait();
 
         public long OnDemandItemsFound() => _svc.OnDemandItemsFound().Result;
+
+        public void StartQuickScan(OnDemandScanInfo info) => _svc.StartQuickScan(info).Wait();
+
+        public void StartFullSystemScan(OnDemandScanInfo info) => _svc.StartFullSystemScan(info).Wait();
+
+        public void StartCustomScan(OnDemandScanInfo info) => _svc.StartCustomScan(info).Wait();
+
+        public void PauseResumeScan(bool isPaused, Guid scannerId) => _svc.PauseResumeScan(isPaused, scannerId).Wait();
+
+        public void AbortScan(Guid scannerId) => _svc.AbortScan(scannerId).Wait();
+
+        public OnDemandItemsProcessedResult ProcessOnDemandItemsFound(Guid scannerId, Dictionary<string, JDIScanAction> actions) => _svc.ProcessOnDemandItemsFound(scannerId, actions).Result;
     }
 
     public static class AntivirusServiceExtensions
