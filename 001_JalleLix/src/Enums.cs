@@ -61,6 +61,16 @@ namespace JalleLix
         UpdateDaily = Daily
     }
 
+    /// <summary>
+    /// What an on-demand scan covers: the whole machine, a file, or a folder.
+    /// </summary>
+    public enum JDIOnDemandScanMode
+    {
+        WholeMachine,
+        FileTarget,
+        DirectoryTarget
+    }
+
     public enum CommitResult
     {
         OK,

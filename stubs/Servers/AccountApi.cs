@@ -148,6 +148,17 @@ namespace Security.Servers
                 case "GET user/get-trial":
                     Reply(exchange, account, new { days = account.TrialDays });
                     break;
+                case "POST user/send-trial":
+                    // Only a free account is offered the trial, and only when a test's own call put one on offer.
+                    var granted = account.TrialDays == 0 && _accounts.TrialDaysOnOffer > 0;
+                    if (granted)
+                        account.SetTrial(_accounts.TrialDaysOnOffer);
+                    Reply(exchange, account, new { result = granted });
+                    break;
+                case "POST user/revert-trial":
+                    account.SetTrial(0);
+                    Reply(exchange, account, new { result = true });
+                    break;
                 case "GET device/check-licence":
                     Reply(exchange, account, new { status = account.Paid });
                     break;

@@ -21,8 +21,17 @@ namespace Security.Servers
         }
 
         public string Email { get; }
-        public int TrialDays { get; }
-        public DateTime Expiry { get; }
+        public int TrialDays { get; private set; }
+        public DateTime Expiry { get; private set; }
+
+        /// <summary>
+        /// Starts an evaluation trial of that many days from now; none (the free plan) with 0.
+        /// </summary>
+        public void SetTrial(int days)
+        {
+            TrialDays = days;
+            Expiry = DateTime.UtcNow.AddDays(days);
+        }
 
         /// <summary>
         /// The stand-in takes no payment: every account stays on the free plan or the evaluation trial it was granted.

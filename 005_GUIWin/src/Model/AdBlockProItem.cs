@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Branding.Desktop;
 using Engine.Win.ipc;
 using Engine.Win.ipc.SSApp;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Util;
 using PropertyChanged;

@@ -1,9 +1,8 @@
 using GetText;
 using GUI.Win.Model;
 using GUI.Win.Util;
-using GUI.Win.ViewModel.Controls;
 using Newtonsoft.Json;
-using Utilizr.WPF;
+using Utilzr.WPF;
 
 namespace GUI.Win.ViewModel
 {

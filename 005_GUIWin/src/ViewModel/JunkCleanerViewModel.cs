@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
 using Branding.Desktop;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using Engine.Win.ipc;
 using Engine.Win.ipc.JunkShredder;
 using GUI.Win.Controls;

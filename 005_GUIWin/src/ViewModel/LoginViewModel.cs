@@ -957,7 +957,7 @@ namespace GUI.Win.ViewModel
                             // Any error message containing "ssl", in any case, is shown as a
                             // VPN/SSL settings problem with a support link instead of the raw
                             // message.
-                            if (ex.Message?.Contains("ssl", StringComparison.OrdinalIgnoreCase) ?? false)
+                            if (ex.Message?.IndexOf("ssl", StringComparison.OrdinalIgnoreCase) >= 0)
                             {
                                 ITranslatable errorMessage = L._i(Strings.VPNSettingsIssue, () => L.args(Environment.NewLine, Config.Instance.BrandDisplayName));
 

@@ -11,7 +11,7 @@ using Branding.Desktop;
 using Engine.Win;
 using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Model;
 using GUI.Win.Notifications;

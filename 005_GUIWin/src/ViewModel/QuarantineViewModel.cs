@@ -17,7 +17,7 @@ using GUI.Win.Util;
 using GUI.Win.Model;
 using GUI.Win.View;
 using GetText;
-using Utilzr.Async;
+using Utilizr.Async;
 using Utilzr.WPF.Model;
 using Utilzr.WPF.Util;
 using System.Threading;

@@ -17,7 +17,7 @@ using CyleRia;
 using CyleRia.User;
 using Utilizr;
 using Utilizr.Logging;
-using Utilizr.WPF;
+using Utilzr.WPF;
 
 namespace GUI.Win.ViewModel
 {

@@ -11,7 +11,7 @@ using SharedDesktop.Model;
 using Utilizr;
 using Utilizr.Extensions;
 using Utilizr.Logging;
-using Utilizr.WPF;
+using Utilzr.WPF;
 
 namespace GUI.Win.ViewModel
 {

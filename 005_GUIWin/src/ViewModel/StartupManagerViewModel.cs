@@ -7,7 +7,7 @@ using System.Windows.Input;
 using Branding.Desktop;
 using Engine.Win.ipc;
 using Engine.Win.ipc.StartupPrograms;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Controls;
 using GUI.Win.Model;

@@ -17,7 +17,7 @@ using Utilzr.WPF;
 using CyleRia.User;
 using Utilizr.Extensions;
 using Utilizr.Logging;
-using GUI.Win.Util.Mutexes;
+using static GUI.Win.Util.Mutexes;
 
 namespace GUI.Win.ViewModel
 {

@@ -8,7 +8,7 @@ using Branding.Desktop;
 using Engine.Win;
 using Engine.Win.ipc;
 using Engine.Win.ipc.VPN;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using Engine.Win.WIFIWatcher;
 using GetText;
 using GUI.Win.Notifications;

@@ -1,6 +1,6 @@
 using Engine.Win.ipc;
 using Engine.Win.ipc.UrlBlock;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Util;
 using SharedDesktop;

@@ -43,6 +43,17 @@ namespace SharedDesktop.UI
         public long IdProtectAddonOrderPlacedUtc { get; set; }
         public long AdBlockAddonOrderPlacedUtc { get; set; }
         public long PwdVaultAddonOrderPlacedUtc { get; set; }
+        /// <summary>
+        /// When the junk and browser cleaners' tips for paid users were last shown (UTC Unix seconds).
+        /// </summary>
+        public long JunkEncouragementPaidLastShown { get; set; }
+        public long BrowsersEncouragementPaidLastShown { get; set; }
+
+        /// <summary>
+        /// Whether the confirmation of a payment (of a paid plan, or of a temporary one) was shown.
+        /// </summary>
+        public bool PaymentConfirmationShownPaid { get; set; }
+        public bool PaymentConfirmationShownTemporary { get; set; }
 
         [JsonIgnore]
         public DateTime ExpiredAccountPopupShownUtc => ExpiredAccountPopupShown.ToDateTime();

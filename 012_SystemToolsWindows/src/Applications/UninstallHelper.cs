@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using Utilizr.Info;
 using Utilizr.Logging;
 using Utilizr.Windows;
 
@@ -39,6 +41,30 @@ namespace SystemToolsWindows.Applications
             }
         }
 
+        /// <summary>
+        /// Starts the worker program (a file in the program's folder) as administrator with the arguments and waits up
+        /// to timeoutMs for it to end; workerName names it in the log. Started is false when it could not be started.
+        /// </summary>
+        public static ElevatedWorkerInfo StartElevatedWorker(int timeoutMs, string workerName, string arguments, string workerFileName)
+        {
+            var info = new ElevatedWorkerInfo();
+            try
+            {
+                var path = Path.Combine(AppInfo.AppDirectory, workerFileName);
+                Log.Info(LogCat, "Starting {0}: {1} {2}", workerName, path, arguments);
+                using (var process = Process.Start(new ProcessStartInfo(path, arguments ?? string.Empty) { UseShellExecute = true, Verb = "runas" }))
+                {
+                    info.Started = process != null;
+                    info.TimeoutOnWaitForExit = process != null && !process.WaitForExit(timeoutMs);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(LogCat, ex, "{0} did not start", workerName);
+            }
+            return info;
+        }
+
         private static bool Uninstall(ApplicationsEventArgs program, string userSID, int timeoutMs)
         {
             try
@@ -74,5 +100,14 @@ namespace SystemToolsWindows.Applications
                 return false;
             }
         }
+    }
+
+    /// <summary>
+    /// Whether the elevated worker started, and whether the wait for its end timed out.
+    /// </summary>
+    public class ElevatedWorkerInfo
+    {
+        public bool Started { get; set; }
+        public bool TimeoutOnWaitForExit { get; set; }
     }
 }

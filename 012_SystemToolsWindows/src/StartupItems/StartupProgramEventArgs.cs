@@ -23,6 +23,21 @@ namespace SystemToolsWindows.StartupItems
         public bool StateChangeSuccessful { get; set; }
 
         /// <summary>
+        /// The program's icon (image file bytes) as the GUI shows it.
+        /// </summary>
+        public byte[] IconData { get; set; }
+
+        /// <summary>
+        /// Marked in the GUI to be disabled with the others chosen.
+        /// </summary>
+        public bool PendingDelete { get; set; }
+
+        /// <summary>
+        /// Puts IsEnabled back after a change of state that did not take.
+        /// </summary>
+        public void RevertEnabledState() => IsEnabled = !IsEnabled;
+
+        /// <summary>
         /// The same program registered in the same places, whatever its state or display details.
         /// </summary>
         public override bool Equals(object obj)

@@ -21,9 +21,31 @@ namespace Mindscape.Raygun4Net
 
         public RaygunIdentifierMessage UserInfo { get; set; }
 
+        /// <summary>
+        /// The user the reports are about, when no UserInfo is given.
+        /// </summary>
+        public string User { get; set; }
+
         public void Send(Exception exception)
         {
             Send(exception, null, null);
+        }
+
+        /// <summary>
+        /// Sends the report on a pool thread; a failure to write it is lost, as one to send it would be.
+        /// </summary>
+        public void SendInBackground(Exception exception, IList<string> tags, IDictionary userCustomData)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try
+                {
+                    Send(exception, tags, userCustomData);
+                }
+                catch (Exception)
+                {
+                }
+            });
         }
 
         public void Send(Exception exception, IList<string> tags, IDictionary userCustomData)
@@ -33,7 +55,7 @@ namespace Mindscape.Raygun4Net
                 OccurredOn = DateTime.UtcNow,
                 MachineName = Environment.MachineName,
                 ApplicationVersion,
-                User = UserInfo,
+                User = UserInfo ?? (User == null ? null : new RaygunIdentifierMessage(User)),
                 Tags = tags,
                 UserCustomData = userCustomData,
                 Error = new { ClassName = exception.GetType().FullName, exception.Message, Details = exception.ToString() }

@@ -33,6 +33,11 @@ namespace Utilizr
         }
 
         /// <summary>
+        /// Drops the actions asked for within the interval but the last, which is guaranteed to run (as ExecuteActionWait).
+        /// </summary>
+        public void ExecuteActionDropGuarantee(Action action) => ExecuteActionWait(action);
+
+        /// <summary>
         /// Runs the action now unless one ran within the interval; then it waits for the interval's end and replaces
         /// any action still waiting, so the last one always runs.
         /// </summary>

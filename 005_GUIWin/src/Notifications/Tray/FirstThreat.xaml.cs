@@ -163,7 +163,7 @@ namespace GUI.Win.Notifications.Tray
 
 		private void Resolve(object parameter = null)
 		{
-			Engine.Win.SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.MYAVIRA_LOGIN_AND_REDIRECT, SS_URL_ORIGIN.FIRST_THREAT_NOTIFICATION, SS_URL_ACTION.DEFAULT);
+			Engine.Win.SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.account_signin_index, SS_URL_ORIGIN.FIRST_THREAT_NOTIFICATION, SS_URL_ACTION.DEFAULT);
 			OnCloseNotification();
 			OnActioned();
 		}

@@ -24,10 +24,11 @@ using Utilzr.WPF;
 using Utilzr.WPF.Util;
 using Trinet.Core.IO.Ntfs;
 using Engine.Win;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using Branding.Desktop;
 using CyleRia.User;
 using SharedDesktop;
+using Action = System.Action;
 
 namespace GUI.Win.ViewModel.Settings
 {

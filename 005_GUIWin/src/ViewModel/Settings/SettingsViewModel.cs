@@ -1,4 +1,4 @@
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GetText.Wpf;
 using GUI.Win.Model;

@@ -125,6 +125,19 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public void Open(string url) => Process.Start(ProcessName, url);
 
+        /// <summary>
+        /// Whether the user's choice of program for web links (the http UserChoice ProgId) is this browser's
+        /// (UserChoiceRegistryValue begins it); null when no choice is recorded.
+        /// </summary>
+        public bool? IsDefaultBrowser()
+        {
+            using (var key = RegistryHelper.GetKeyFromPath(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice", _userSID))
+            {
+                var progId = key?.GetValue("ProgId") as string;
+                return progId == null ? (bool?)null : progId.StartsWith(UserChoiceRegistryValue, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
         private Process[] Processes() => Process.GetProcessesByName(Path.GetFileNameWithoutExtension(ProcessName));
 
         /// <summary>

@@ -13,11 +13,20 @@ namespace Utilizr.Extensions
                 action(item);
         }
 
-        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source) => new ObservableCollection<T>(source);
-
         /// <summary>
         /// A shallow copy: a new list holding the same items.
         /// </summary>
         public static List<T> Clone<T>(this List<T> list) => new List<T>(list);
+    }
+
+    public static class ObservableCollectionEx
+    {
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source) => new ObservableCollection<T>(source);
+
+        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                collection.Add(item);
+        }
     }
 }

@@ -33,6 +33,13 @@ namespace Utilizr.Info
 
         public static bool IsVistaAndHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 0);
 
+        public static bool IsWin7OrHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 1);
+
+        /// <summary>
+        /// Windows 8 or 8.1 (6.2, 6.3).
+        /// </summary>
+        public static bool IsWin8Variant => IsWindows && Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor >= 2;
+
         public static bool IsWin8AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(6, 2);
 
         public static bool IsWin10AndHigher => IsWindows && Environment.OSVersion.Version >= new Version(10, 0);

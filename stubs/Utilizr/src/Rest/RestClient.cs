@@ -68,6 +68,22 @@ namespace Utilizr.Rest
             return Task.Run(() => ExecuteRequest(request));
         }
 
+        /// <summary>
+        /// Sends the request on a background thread and calls callback when the reply is in; EndExecuteRequest gives it.
+        /// </summary>
+        public IAsyncResult BeginExecuteRequest<TResponse>(AbstractRequest<TResponse> request, AsyncCallback callback)
+        {
+            return Async.AsyncHelper<TResponse>.BeginExecute(() => ExecuteRequest(request), callback);
+        }
+
+        /// <summary>
+        /// The reply to a request begun with a callback; throws what sending it threw (ApiException outside 2xx).
+        /// </summary>
+        public TResponse EndExecuteRequest<TResponse>(IAsyncResult result, AbstractRequest<TResponse> request)
+        {
+            return Async.AsyncHelper<TResponse>.EndExecute(result);
+        }
+
         private TResponse Send<TResponse>(AbstractRequest<TResponse> request)
         {
             var url = request.ApplyRequestSpecificQueryParameters(new Uri(new Uri(ServiceUrl), request.Endpoint).ToString());

@@ -16,6 +16,11 @@ namespace Utilizr.Threading
         /// </summary>
         public static GlobalEventWaitHandle New(bool initialState, string name, EventResetMode mode) => new GlobalEventWaitHandle(initialState, name, mode);
 
+        /// <summary>
+        /// The event itself, for waits on several handles.
+        /// </summary>
+        public WaitHandle WaitHandle => this;
+
         public bool SafeWaitOne(int millisecondsTimeout = Timeout.Infinite, bool exitContext = false) => Extensions.WaitHandleExtensions.SafeWaitOne(this, millisecondsTimeout, exitContext);
     }
 }

@@ -106,16 +106,16 @@ namespace Utilizr.Util
         }
 
         /// <summary>
-        /// Stops estimating; with complete set, the percent goes to 1.
+        /// Stops estimating; with success set, the percent goes to 1.
         /// </summary>
-        public void Finished(bool complete = false)
+        public void Finished(bool success = false)
         {
             lock (_lock)
             {
                 _timer?.Dispose();
                 _timer = null;
                 _segmentTime.Stop();
-                if (complete)
+                if (success)
                     Percent = 1;
             }
         }

@@ -3,9 +3,9 @@ namespace Utilizr.Util
 {
     public class ProgressEstimatorSegment
     {
-        public ProgressEstimatorSegment(long expectedMs)
+        public ProgressEstimatorSegment(long duration)
         {
-            ExpectedMs = expectedMs;
+            ExpectedMs = duration;
         }
 
         public long ExpectedMs { get; }

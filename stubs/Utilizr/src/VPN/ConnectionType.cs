@@ -5,5 +5,7 @@ namespace Utilizr.VPN
     {
         Ikev2,
         OpenVpn,
+        IKEv2 = Ikev2,
+        OpenVPN = OpenVpn,
     }
 }

@@ -23,6 +23,21 @@ namespace Utilizr.Windows
         }
 
         /// <summary>
+        /// The user's Downloads folder, or null when it can't be told.
+        /// </summary>
+        public static string SafeGetDownloadsFolder()
+        {
+            try
+            {
+                return GetPath(KnownFolder.UserDownloads);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The Program Files folders Windows names in %ProgramFiles% and %ProgramFiles(x86)%; elsewhere the framework's.
         /// </summary>
         public static string GetProgramFiles() => Environment.GetEnvironmentVariable("ProgramFiles") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);

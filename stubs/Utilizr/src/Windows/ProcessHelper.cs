@@ -41,6 +41,21 @@ namespace Utilizr.Windows
             }
         }
 
+        /// <summary>
+        /// The executable of the running process pid, or null when it has ended or can't be read.
+        /// </summary>
+        public static string GetProcessFullPath(int pid)
+        {
+            try
+            {
+                return Processes.GetProcessFilename(Process.GetProcessById(pid));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public static WMIProcessInfo GetRunningParentProcess() => GetRunningParentProcess(Process.GetCurrentProcess().Id);
 
         /// <summary>

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CyleRia.Api;
 using CyleRia.Api.Requests;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Annotations;
 using PropertyChanged;
