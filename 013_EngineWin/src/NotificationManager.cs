@@ -44,11 +44,11 @@ namespace Engine.Win
         }
 
         /// <summary>
-        /// False in silent mode, else as OnShowTrayNotification.
+        /// False in silent mode (unless the notification overrides it), else as OnShowTrayNotification.
         /// </summary>
         public bool ShowNotification(AbstractToastNotificationEventArgs notification)
         {
-            if (Loadable<SharedDesktop.Settings>.Instance.EnableSilentMode)
+            if (Loadable<SharedDesktop.Settings>.Instance.EnableSilentMode && !notification.OverrideSilentMode)
             {
                 Log.Info(LogCat, $"Not shown in silent mode: {notification.Key}");
                 return false;

@@ -5,7 +5,6 @@ using System.Linq;
 using GetText;
 using Utilizr.Logging;
 using Utilzr.WPF;
-using GUI.Win.View.Controls.MainControls;
 
 namespace GUI.Win.ViewModel
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows.Media;
 using GetText;
-using GUI.Win.View.Controls.MainControls;
 using GUI.Win.ViewModel.SmartScan;
 using Utilizr;
 using Utilizr.Logging;

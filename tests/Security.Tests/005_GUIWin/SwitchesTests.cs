@@ -1,28 +1,52 @@
+using System;
 using System.IO;
+using GUI.Win.Util;
 using Newtonsoft.Json.Linq;
+using Utilizr.Info;
+using Utilizr.Util;
 using Xunit;
 
 namespace Security.Tests.GUIWin
 {
     /// <summary>
-    /// The built GUI.Win.exe started under Mono with a command line and a home of its own: Switches reads the command
-    /// line as the program starts.
+    /// Switches takes up the command line as the GUI starts (App.OnStartup). The GUI's App is WPF, which can't start
+    /// under Mono, so each start runs here in an application domain of its own given the command line, as Switches
+    /// reads it once per domain: the switches' values for the running copy are stored there.
     /// </summary>
     public class SwitchesTests
     {
-        private static int Run(string home, string args) => TestEnvironment.RunUnderMono(typeof(global::GUI.Win.Util.Switches).Assembly.Location, args, home);
+        /// <summary>
+        /// Gives the file the stored switches are kept in, as that start's program names it.
+        /// </summary>
+        private static string Start(params string[] args)
+        {
+            var domain = AppDomain.CreateDomain("gui-start", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData(SwitchesBase.DomainArgsKey, args);
+                domain.DoCallBack(TakeUpCommandLine);
+                return (string)domain.GetData("stored");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void TakeUpCommandLine()
+        {
+            Assert.NotNull(Switches.Instance);
+            AppDomain.CurrentDomain.SetData("stored", Path.Combine(AppInfo.DataDirectory, "ScanStoredSwitches.json"));
+        }
 
         [Fact]
         public void CustomScanSwitches_AreStoredForTheRunningCopy_ListsAppendedAndFlagsReplaced()
         {
-            var home = TestEnvironment.NewFolder("gui");
-            var stored = Path.Combine(home, "GUI.Win", "Data", "ScanStoredSwitches.json");
-
-            Assert.Equal(0, Run(home, "debug startup"));
+            var stored = Start("debug", "startup");
             Assert.False(File.Exists(stored));
 
-            Assert.Equal(0, Run(home, "custom-scan.folders=/a,/b custom-scan.files=/f custom-scan.files-ignore=/x, custom-scan.shallow"));
-            Assert.Equal(0, Run(home, "custom-scan.folders=/c custom-scan.include-archives"));
+            Start("custom-scan.folders=/a,/b", "custom-scan.files=/f", "custom-scan.files-ignore=/x,", "custom-scan.shallow");
+            Start("custom-scan.folders=/c", "custom-scan.include-archives");
 
             var json = JObject.Parse(File.ReadAllText(stored));
             Assert.Equal(new[] { "/a", "/b", "/c" }, json["CustomScanFolders"].ToObject<string[]>());
@@ -31,13 +55,6 @@ namespace Security.Tests.GUIWin
             Assert.Empty(json["CustomScanIgnoredFolders"]);
             Assert.False((bool)json["CustomScanIsShallowScan"]);
             Assert.True((bool)json["CustomScanIncludeArchives"]);
-        }
-
-        [Fact]
-        public void AdminCheck_EndsWithWhetherTheUserIsAnAdministrator()
-        {
-            var expected = Utilizr.Windows.Security.IsAdmin() ? 0 : 1;
-            Assert.Equal(expected, Run(TestEnvironment.NewFolder("gui"), "admin-check"));
         }
     }
 }

@@ -16,6 +16,12 @@ namespace SharedDesktop.Notifications.EventArgs
 
         public string Key { get; }
 
+        /// <summary>
+        /// Whether it is shown in silent mode, and while a program runs full screen (game mode), all the same.
+        /// </summary>
+        public virtual bool OverrideSilentMode => false;
+        public virtual bool OverrideGameMode => false;
+
         protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

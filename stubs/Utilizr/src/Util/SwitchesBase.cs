@@ -7,9 +7,15 @@ namespace Utilizr.Util
     public abstract class SwitchesBase
     {
         /// <summary>
-        /// The program's command line without the program itself.
+        /// The name of the application-domain data that holds the command line of a program hosted in a domain of its own
+        /// (AppDomain.ExecuteAssembly hands its arguments to Main only).
         /// </summary>
-        protected static string[] GetArgs() => Environment.GetCommandLineArgs().Skip(1).ToArray();
+        public const string DomainArgsKey = "CommandLineArgs";
+
+        /// <summary>
+        /// The program's command line without the program itself: its domain's, when it was given one, else the process's.
+        /// </summary>
+        protected static string[] GetArgs() => AppDomain.CurrentDomain.GetData(DomainArgsKey) as string[] ?? Environment.GetCommandLineArgs().Skip(1).ToArray();
 
         /// <summary>
         /// The value of the first "name=value" argument, or null when there is none.

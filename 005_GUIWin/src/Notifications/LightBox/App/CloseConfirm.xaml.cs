@@ -1,4 +1,3 @@
-using GUI.Win.Extensions;
 using PropertyChanged;
 using SharedDesktop;
 using System;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GetText;
 using PropertyChanged;
-using GUI.Win.Extensions;
 using Utilzr.WPF;
 using at = aga.ati;
 
