@@ -31,7 +31,6 @@ using Utilizr.Rest;
 using Utilizr.VPN;
 using Utilzr.WPF.Util;
 using Utilizr.Windows;
-using webshield.client.RestApi;
 using Action = System.Action;
 
 namespace GUI.Win.Notifications

@@ -164,7 +164,7 @@ namespace GUI.Win.ViewModel
 
         public string Stream
         {
-            get { return Loadable<Settings>.Instance.ReleaseStream; }
+            get { return Loadable<SharedDesktop.Settings>.Instance.ReleaseStream; }
         }
 
         /// <summary>

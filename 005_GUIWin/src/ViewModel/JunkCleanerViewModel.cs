@@ -19,8 +19,6 @@ using GUI.Win.Util;
 using GUI.Win.View;
 using GUI.Win.View.SmartScan;
 using GUI.Win.ViewModel.SmartScan;
-using GUI.Win.ViewModel.Subscriptions;
-using GUI.Win.ViewModel.VPN;
 using GetText;
 using SharedDesktop;
 using SharedDesktop.Model;

@@ -27,7 +27,6 @@ using System.Threading;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using Trinet.Core.IO.Ntfs;
 using Timer = System.Timers.Timer;
 using Action = System.Action;
 using System.Windows.Threading;

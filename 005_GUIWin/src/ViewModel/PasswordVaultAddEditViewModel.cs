@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using GUI.Win.Controller;
-using GUI.Win.View.Assets;
 using GUI.Win.View.PasswordManager.LightboxContent;
 using GUI.Win.View.PasswordManager.LightboxContent.Account;
 using Newtonsoft.Json;

@@ -928,7 +928,7 @@ namespace GUI.Win.ViewModel
 
         public void DismissSmartScanResults(object parameter = null)
         {
-            SmartScanViewModel.Instance.Reset(hasRemovedItems: false);
+            SmartScanViewModel.Instance.Reset(suppressStateChange: false);
             MainWindowViewModel.Instance.CurrentView = NavItemVm;
         }
 
@@ -1347,8 +1347,8 @@ namespace GUI.Win.ViewModel
                 Seed.ati.tp(), 
                 L._i(Seed.ati.tQ()), 
                 L._i(Seed.ati.tq()),
-                which: SharedDesktop.Notifications.NotificationType.Warning,
-                lightBoxTimeoutMs: 20000);
+                notificationType: SharedDesktop.Notifications.NotificationType.Warning,
+                timeoutMs: 20000);
         }
        
 

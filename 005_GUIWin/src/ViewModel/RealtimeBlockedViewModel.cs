@@ -10,7 +10,6 @@ using GetText;
 using GUI.Win.Model;
 using GUI.Win.Util;
 using GUI.Win.View;
-using Microsoft.Toolkit.Uwp.Notifications;
 using SharedDesktop;
 using SharedDesktop.Website;
 using CyleRia;
@@ -189,7 +188,7 @@ namespace GUI.Win.ViewModel
 		/// </summary>
 		public bool ShowWindow(string appCenterTrackingType)
 		{
-			if (!Settings.Instance.ShowAntivirusMessages)
+			if (!SharedDesktop.Settings.Instance.ShowAntivirusMessages)
 			{
 				return false;
 			}

@@ -3,7 +3,6 @@ using JalleLix;
 using GetText;
 using GUI.Win.View;
 using SharedDesktop.Notifications.EventArgs;
-using SharedDesktop.Util;
 using Utilizr.Logging;
 
 namespace GUI.Win.ViewModel

@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using GetText;
 using GUI.Win.Controls;
 using GUI.Win.Model;
-using GUI.Win.ViewModel.ComplianceChecker.LocalizationDataModels;
-using GUI.Win.ViewModel.ComplianceChecker.ProgressChecks;
 using GUI.Win.ViewModel.SmartScan;
 using SharedDesktop;
 using SharedDesktop.Model;

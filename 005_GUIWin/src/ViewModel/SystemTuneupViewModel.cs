@@ -1,9 +1,7 @@
 using GetText;
 using System.Windows;
-using GUI.Win.Analytics;
 using GUI.Win.Util;
 using GUI.Win.View;
-using SharedDesktop.Helpers;
 
 namespace GUI.Win.ViewModel
 {

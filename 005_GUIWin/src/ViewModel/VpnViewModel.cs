@@ -31,7 +31,6 @@ using Utilizr.Async;
 using Utilizr.Info;
 using Utilizr.Logging;
 using Utilizr.VPN;
-using Utilizr.VPN.Win;
 using Utilzr.WPF;
 using Utilzr.WPF.Model;
 using Utilzr.WPF.Util;

@@ -17,7 +17,6 @@ using Engine.Win.UrlBlock;
 using SharedDesktop.Website;
 using GUI.Win.Notifications;
 using Utilzr.WPF.Model;
-using Webshield.Client;
 using GUI.Win.View;
 using GUI.Win.Notifications.LightBox.App;
 

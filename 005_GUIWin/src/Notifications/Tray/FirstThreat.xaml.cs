@@ -8,7 +8,6 @@ using GUI.Win.ViewModel;
 using GUI.Win.ViewModel.Settings;
 using GUI.Win.ViewModel.SmartScan;
 using SharedDesktop.Notifications.EventArgs;
-using SharedDesktop.Notifications.Toasts;
 using SharedDesktop.Website;
 using CyleRia;
 using CyleRia.Api.Requests;

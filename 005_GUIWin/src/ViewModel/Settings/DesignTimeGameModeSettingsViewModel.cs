@@ -1,27 +1,11 @@
 using GetText;
-using GUI.Win.Util.GameMode;
-using GUI.Win.Util.Settings;
-using GUI.Win.View.Editions;
 using Engine.Win;
-using GUI.Win.Converters;
 using GUI.Win.Model;
-using GUI.Win.WPFNativeHelpers;
-using PasswordExtension.Win;
-using SharedDesktop.Widgets;
 using CyleRia;
-using GUI.Win.Commands;
-using GUI.Win.Util.VPN;
-using Utilizr.Settings.SharedSettings;
 using System.Windows.Interop;
-using GUI.Win.Authentication;
-using GUI.Win.ViewModel.Toolbox;
-using Utilzr.WPF.Converters;
-using VpnFiltering.Wrappers;
 using Branding;
 using GUI.Win.Util;
 using static GUI.Win.Model.CategoriesWithSubItems;
-using Dalrotia.OE.VpnFiltering;
-using ServiceReferenceWrappers;
 using Utilizr;
 using Microsoft.Win32;
 

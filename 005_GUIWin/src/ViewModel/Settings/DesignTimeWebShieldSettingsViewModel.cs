@@ -3,17 +3,14 @@ using SharedDesktop;
 using System.Windows;
 using Utilizr;
 using Utilzr.WPF;
-using SharedDesktop.WgLib;
 using Utilizr.Extensions;
 using Utilzr.WPF.Util;
 using static GUI.Win.ViewModel.Settings.SettingsViewModel;
 using GUI.Win.View.Settings;
 using CyleRia;
 using CyleRia.User;
-using CyleRia.Networking;
 using GUI.Win.Model;
 using Branding.Desktop;
-using Engine.Desktop;
 
 namespace GUI.Win.ViewModel.Settings
 {

@@ -1,13 +1,10 @@
 using Branding.Desktop;
 using SharedDesktop;
-using SharedDesktop.Util;
 using Utilzr;
 using Utilzr.WPF;
 using Utilzr.WPF.Util;
 using GetText;
 using GUI.Win.View.Settings;
-using GUI.Win.ViewModel.Settings.Base;
-using SharedDesktop.Util.Extensions;
 using System;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using Branding.Desktop;
 using SharedDesktop;
 using SharedDesktop.Model;
-using SharedDesktop.Util;
 using Utilzr;
 using Utilzr.WPF;
 using Utilzr.WPF.Util;
@@ -9,8 +8,6 @@ using GetText;
 using PasswordManager;
 using GUI.Win.Model;
 using GUI.Win.View.Settings;
-using GUI.Win.ViewModel.Settings.Base;
-using SharedDesktop.Util.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;

@@ -11,9 +11,7 @@ using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
 using GUI.Win.Controls;
 using GUI.Win.Model;
-using GUI.Win.Properties;
 using GUI.Win.Util;
-using GUI.Win.ViewModel.Menu;
 using GUI.Win.View.Settings;
 using GetText;
 using Microsoft.Win32;
@@ -22,7 +20,6 @@ using Utilizr.Async;
 using Utilizr.Logging;
 using Utilzr.WPF;
 using Utilzr.WPF.Util;
-using Trinet.Core.IO.Ntfs;
 using Engine.Win;
 using static Engine.Win.SSApp;
 using Branding.Desktop;
@@ -236,7 +233,7 @@ namespace GUI.Win.ViewModel.Settings
 				OnPropertyChanged("RealtimeEnabled");
 				// A successful change keeps the new value with no further work. Only the failure
 				// branch below acts.
-				ProtectionStatusViewModel.Instance.SetRealtimeStatusAsync(value, forceCheckAdmin: false, disableLastOn: false, doAnimation: false, doVerificationCheck: false, delegate(bool success)
+				ProtectionStatusViewModel.Instance.SetRealtimeStatusAsync(value, isInitializing: false, showNotification: false, force: false, ipcWaitForUnlock: false, callback: delegate(bool success)
 				{
 					if (!success)
 					{

@@ -3,11 +3,7 @@ using GetText;
 using GetText.Wpf;
 using GUI.Win.Model;
 using GUI.Win.Notifications.LightBox.App;
-using GUI.Win.ViewModel.Notifications;
 using SharedDesktop;
-using SharedDesktop.Antivirus.App;
-using SharedDesktop.PasswordsManager.App;
-using CyleRia.API.Https;
 using CyleRia.User;
 using System;
 using System.Collections.Generic;
@@ -18,7 +14,6 @@ using Utilzr.WPF.Model;
 using Utilzr.WPF.Util;
 using GUI.Win.View.Settings;
 using Branding.Desktop;
-using Engine.Desktop;
 
 namespace GUI.Win.ViewModel.Settings
 {

@@ -1,12 +1,8 @@
 using GetText;
 using GUI.Win.Model;
-using GUI.Win.Services.Windscribe;
-using GUI.Win.ViewModel.Help;
-using GUI.Win.ViewModel.Sidebar.Ver2;
 using Newtonsoft.Json;
 using SharedDesktop;
 using SharedDesktop.Website;
-using CyleRia.Networking;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,7 +17,6 @@ using Utilzr.WPF.Util;
 using GUI.Win.View.Settings;
 using CyleRia.User;
 using System.ComponentModel;
-using Engine.Desktop;
 using Branding.Desktop;
 
 namespace GUI.Win.ViewModel.Settings

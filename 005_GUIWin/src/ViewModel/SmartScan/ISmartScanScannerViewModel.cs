@@ -10,7 +10,6 @@ using Utilizr;
 
 using GetText;
 using SharedDesktop.Model;
-using CyleRia.Api.Responses;
 using GUI.Win.Controls;
 using GUI.Win.View.SmartScan;
 using GUI.Win.Model;

@@ -2,7 +2,6 @@ using System;
 using GetText;
 using System.Runtime.CompilerServices;
 using SharedDesktop.Model;
-using CyleRia.Api.Responses;
 using GUI.Win.View.SmartScan;
 using GUI.Win.Controls;
 using PropertyChanged;

@@ -20,10 +20,6 @@ using Utilzr.WPF.Util;
 using GUI.Win.ViewModel.Settings;
 using SystemToolsWindows;
 using Utilizr.Logging;
-using Utilizr.Settings.SharedSettings;
-using Utilzr.NotifyIcon;
-using Utilzr.NotifyIcon.Win;
-using Utilzr.WPF.Toast;
 using Color = GUI.Win.View.SmartScan.InlineViewButtonColour;
 
 namespace GUI.Win.ViewModel.SmartScan

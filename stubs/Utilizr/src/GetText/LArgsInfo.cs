@@ -3,7 +3,7 @@ namespace GetText
 {
     public class LArgsInfo
     {
-        public LArgsInfo(object[] args) { Args = args; }
+        public LArgsInfo(params object[] args) { Args = args; }
 
         public object[] Args { get; }
     }
