@@ -11,7 +11,7 @@ using Branding.Desktop;
 using Engine.Win;
 using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Model;
 using GUI.Win.Notifications;
@@ -928,7 +928,7 @@ namespace GUI.Win.ViewModel
 
         public void DismissSmartScanResults(object parameter = null)
         {
-            SmartScanViewModel.Instance.Reset(hasRemovedItems: false);
+            SmartScanViewModel.Instance.Reset(suppressStateChange: false);
             MainWindowViewModel.Instance.CurrentView = NavItemVm;
         }
 
@@ -1347,8 +1347,8 @@ namespace GUI.Win.ViewModel
                 Seed.ati.tp(), 
                 L._i(Seed.ati.tQ()), 
                 L._i(Seed.ati.tq()),
-                which: SharedDesktop.Notifications.NotificationType.Warning,
-                lightBoxTimeoutMs: 20000);
+                notificationType: SharedDesktop.Notifications.NotificationType.Warning,
+                timeoutMs: 20000);
         }
        
 

@@ -10,14 +10,13 @@ using GetText;
 using GUI.Win.Model;
 using GUI.Win.Util;
 using GUI.Win.View;
-using Microsoft.Toolkit.Uwp.Notifications;
 using SharedDesktop;
 using SharedDesktop.Website;
 using CyleRia;
 using CyleRia.User;
 using Utilizr;
 using Utilizr.Logging;
-using Utilizr.WPF;
+using Utilzr.WPF;
 
 namespace GUI.Win.ViewModel
 {
@@ -189,7 +188,7 @@ namespace GUI.Win.ViewModel
 		/// </summary>
 		public bool ShowWindow(string appCenterTrackingType)
 		{
-			if (!Settings.Instance.ShowAntivirusMessages)
+			if (!SharedDesktop.Settings.Instance.ShowAntivirusMessages)
 			{
 				return false;
 			}

@@ -3,15 +3,13 @@ using System.Collections.ObjectModel;
 using GetText;
 using GUI.Win.Controls;
 using GUI.Win.Model;
-using GUI.Win.ViewModel.ComplianceChecker.LocalizationDataModels;
-using GUI.Win.ViewModel.ComplianceChecker.ProgressChecks;
 using GUI.Win.ViewModel.SmartScan;
 using SharedDesktop;
 using SharedDesktop.Model;
 using Utilizr;
 using Utilizr.Extensions;
 using Utilizr.Logging;
-using Utilizr.WPF;
+using Utilzr.WPF;
 
 namespace GUI.Win.ViewModel
 {

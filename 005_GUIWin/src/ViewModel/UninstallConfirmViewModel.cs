@@ -4,10 +4,8 @@ using System.Threading;
 using System.Windows.Input;
 using GetText;
 using CyleRia;
-using CyleRia.Api.Websites;
 using System;
 using Engine.Win;
-using GUI.Win.Windows;
 using SharedDesktop;
 using SharedDesktop.UI;
 using SharedDesktop.Website;
@@ -17,7 +15,7 @@ using Utilzr.WPF;
 using CyleRia.User;
 using Utilizr.Extensions;
 using Utilizr.Logging;
-using GUI.Win.Util.Mutexes;
+using static GUI.Win.Util.Mutexes;
 
 namespace GUI.Win.ViewModel
 {

@@ -1,6 +1,6 @@
 using Engine.Win.ipc;
 using Engine.Win.ipc.UrlBlock;
-using Engine.Win.SSApp;
+using static Engine.Win.SSApp;
 using GetText;
 using GUI.Win.Util;
 using SharedDesktop;
@@ -17,7 +17,6 @@ using Engine.Win.UrlBlock;
 using SharedDesktop.Website;
 using GUI.Win.Notifications;
 using Utilzr.WPF.Model;
-using Webshield.Client;
 using GUI.Win.View;
 using GUI.Win.Notifications.LightBox.App;
 

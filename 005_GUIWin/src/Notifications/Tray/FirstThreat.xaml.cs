@@ -8,7 +8,6 @@ using GUI.Win.ViewModel;
 using GUI.Win.ViewModel.Settings;
 using GUI.Win.ViewModel.SmartScan;
 using SharedDesktop.Notifications.EventArgs;
-using SharedDesktop.Notifications.Toasts;
 using SharedDesktop.Website;
 using CyleRia;
 using CyleRia.Api.Requests;
@@ -163,7 +162,7 @@ namespace GUI.Win.Notifications.Tray
 
 		private void Resolve(object parameter = null)
 		{
-			Engine.Win.SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.MYAVIRA_LOGIN_AND_REDIRECT, SS_URL_ORIGIN.FIRST_THREAT_NOTIFICATION, SS_URL_ACTION.DEFAULT);
+			Engine.Win.SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.account_signin_index, SS_URL_ORIGIN.FIRST_THREAT_NOTIFICATION, SS_URL_ACTION.DEFAULT);
 			OnCloseNotification();
 			OnActioned();
 		}
