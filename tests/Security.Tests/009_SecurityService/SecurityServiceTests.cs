@@ -25,8 +25,9 @@ namespace Security.Tests.SecurityService
         {
             using (var parent = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false }))
             {
-                var path = parent.MainModule.FileName;
                 var (exitCode, home) = Run($"run-service run-service.parent-id={parent.Id}");
+                // Read once the worker has run: right after the start the child may not have become sleep yet.
+                var path = parent.MainModule.FileName;
                 parent.Kill();
                 Assert.Equal(0, exitCode);
                 // Nothing past the check ran: no server was started, and the last line is the check's.
