@@ -1147,7 +1147,7 @@ namespace GUI.Win.Notifications
                 return false; // not until 36 hours after install
             }
 
-            bool junkCleanerInProgress = (JunkCleanerViewModel.Instance.ProgressState != ProgressState.NotStarted);
+            bool junkCleanerInProgress = (JunkCleanerViewModel.Instance.ProgressState != Controls.OperationControlState.Stopped);
 
             if (!UIState.Instance.JunkEncouragementShown
                 && !junkCleanerInProgress)
@@ -1166,7 +1166,7 @@ namespace GUI.Win.Notifications
                 return false; // not until 60 hours after install
             }
 
-            bool browserCleanerInProgress = (BrowsersViewModel.Instance.ProgressState != ProgressState.NotStarted);
+            bool browserCleanerInProgress = (BrowsersViewModel.Instance.ProgressState != Controls.OperationControlState.Stopped);
 
             if (!UIState.Instance.BrowsersEncouragementShown
                 && !browserCleanerInProgress)
@@ -1204,8 +1204,8 @@ namespace GUI.Win.Notifications
                 return false; // not until 30 days after install
             }
 
-            bool junkCleanerInProgress = (JunkCleanerViewModel.Instance.ProgressState != ProgressState.NotStarted);
-            bool browserCleanerInProgress = (BrowsersViewModel.Instance.ProgressState != ProgressState.NotStarted);
+            bool junkCleanerInProgress = (JunkCleanerViewModel.Instance.ProgressState != Controls.OperationControlState.Stopped);
+            bool browserCleanerInProgress = (BrowsersViewModel.Instance.ProgressState != Controls.OperationControlState.Stopped);
 
             var uiState = UIState.Instance;
 

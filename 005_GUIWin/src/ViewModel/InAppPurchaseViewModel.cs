@@ -15,6 +15,7 @@ using Utilizr.Async;
 using Utilizr.Extensions;
 using Utilizr.Logging;
 using Utilizr.Util;
+using Utilizr.Windows;
 using Utilzr.WPF;
 using Engine.Win;
 using Action = System.Action;

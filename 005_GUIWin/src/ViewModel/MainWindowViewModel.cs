@@ -6,8 +6,11 @@ using System.Windows;
 using System.Windows.Input;
 using Branding.Desktop;
 using CyleRia;
+using CyleRia.User;
 using Engine.Win;
+using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
+using Engine.Win.ipc.SSApp;
 using GetText;
 using GUI.Win.Notifications.LightBox.Account;
 using GUI.Win.Notifications.LightBox.App;
@@ -327,7 +330,11 @@ namespace GUI.Win.ViewModel
             if (SSApp.AppState.IsLoggedIn)
                 LoggedIn(false);
             else
+            {
                 ShowLogin();
+                if (!LoginViewModel.Instance.DoTokenSignup())
+                    LoginViewModel.Instance.DoAutoSignup();
+            }
         }
 
         private void ShowLogin()
@@ -335,6 +342,7 @@ namespace GUI.Win.ViewModel
             IsAppReady = false;
             _appReady.Reset();
             CurrentLightBox = new LightBoxInfo(new Login(), false, false, true);
+            LoginViewModel.Instance.SetLightBoxInfo(CurrentLightBox);
         }
 
         /// <summary>
@@ -346,6 +354,8 @@ namespace GUI.Win.ViewModel
             if (CurrentLightBox.Content is Login)
                 CloseCurrentLightBox();
             _startSmartScanWhenReady = startSmartScan;
+            if (Loadable<Account>.Instance.IsPaid && !Loadable<Account>.Instance.DeviceIsLicenced)
+                ShowOutOfDevicesLightbox();
             ProtectionStatusViewModel.Instance.Initialise(this, _ => Ready());
         }
 
@@ -431,6 +441,50 @@ namespace GUI.Win.ViewModel
 
         [DllImport("shell32.dll")]
         private static extern int SHQueryUserNotificationState(out int state);
+
+        #endregion
+
+        #region Account and app lightboxes
+
+        public ICommand AboutCommand => new RelayCommand(o => ShowAboutLightbox());
+        public ICommand CheckForUpdatesCommand => new RelayCommand(o => ShowAutoUpdateLightbox(true));
+        public ICommand RevertTrialCommand => new RelayCommand(o => ShowRevertTrialLightbox());
+
+        public void ShowAboutLightbox()
+        {
+            CurrentLightBox = new LightBoxInfo(new About(), true, true, true);
+        }
+
+        /// <summary>
+        /// Asks the service for a newer version (userInitiated: the user asked) and shows the check's and the update's
+        /// progress, which the service reports through its callbacks.
+        /// </summary>
+        public void ShowAutoUpdateLightbox(bool userInitiated)
+        {
+            var vm = new AutoUpdateViewModel(userInitiated, CloseCurrentLightBox);
+            var lightBox = new LightBoxInfo(new AutoUpdate { DataContext = vm }, true, false, true, vm.Dispose);
+            vm.UpdateLightBoxCloseButton(lightBox);
+            CurrentLightBox = lightBox;
+            IpcClients.Invoke<ISSAppService>(app => app.Wrapper().CheckForUpdates("gui", userInitiated, false), logErrors: true);
+        }
+
+        /// <summary>
+        /// Returns an evaluation trial to the free account; its close button is hidden while the request runs.
+        /// </summary>
+        public void ShowRevertTrialLightbox()
+        {
+            LightBoxInfo lightBox = null;
+            lightBox = new LightBoxInfo(new RevertTrial(CloseCurrentLightBox, hasClose => lightBox.HasClose = hasClose), true, true, true);
+            CurrentLightBox = lightBox;
+        }
+
+        /// <summary>
+        /// The paid plan's devices are all in use: the page where another one can be revoked.
+        /// </summary>
+        public void ShowOutOfDevicesLightbox()
+        {
+            CurrentLightBox = new LightBoxInfo(new OutOfDevices(CloseCurrentLightBox), true, true, true);
+        }
 
         #endregion
     }

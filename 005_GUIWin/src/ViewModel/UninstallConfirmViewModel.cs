@@ -15,6 +15,7 @@ using Utilzr.WPF;
 using CyleRia.User;
 using Utilizr.Extensions;
 using Utilizr.Logging;
+using Utilizr.Windows;
 using static GUI.Win.Util.Mutexes;
 
 namespace GUI.Win.ViewModel
@@ -155,7 +156,7 @@ namespace GUI.Win.ViewModel
                     // The offer file is opened through cmd "start" so the shell picks the handler
                     // for the .ITB extension; the empty quoted argument is the window title, so
                     // the quoted file path is not taken as the title.
-                    Shell.Exec("cmd.exe", "/c start \"\" \"" + file + "\"");
+                    Shell.Exec("cmd.exe", null, false, "/c start \"\" \"" + file + "\"");
                     // The file is deleted after a short pause, giving the started handler time to
                     // open it first; any failure here is swallowed and removal is still aborted.
                     Thread.Sleep(500);

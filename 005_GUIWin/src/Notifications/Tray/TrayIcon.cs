@@ -30,6 +30,12 @@ namespace GUI.Win.Notifications.Tray
             [typeof(RemovableDriveConnectedNotificationEventArgs)] = args => new RemovableDriveConnected((RemovableDriveConnectedNotificationEventArgs)args),
             [typeof(EvalutationUpgradeOfferEventArgs)] = args => new FreeEditionTrialOffer((EvalutationUpgradeOfferEventArgs)args),
             [typeof(SafeFileScannedNotificationViewModel)] = args => new SafeFile((SafeFileScannedNotificationViewModel)args),
+            [typeof(DefaultNotificationEventArgs)] = args => Toast.Default((DefaultNotificationEventArgs)args),
+            [typeof(DefaultActionableNotificationEventArgs)] = args => Toast.DefaultActionable((DefaultActionableNotificationEventArgs)args),
+            [typeof(ExpiredNotificationArgs)] = args => Toast.Expired((ExpiredNotificationArgs)args),
+            [typeof(EvaluationTrayNotificationArgs)] = args => Toast.EvaluationTray((EvaluationTrayNotificationArgs)args),
+            [typeof(UrlEventNotificationArgs)] = args => Toast.UrlEvent((UrlEventNotificationArgs)args),
+            [typeof(VpnAutoConnectedNotificationArgs)] = args => Toast.VpnAutoConnected((VpnAutoConnectedNotificationArgs)args),
         };
 
         private readonly List<Window> _shown = new List<Window>();

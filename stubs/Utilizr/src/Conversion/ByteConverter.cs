@@ -1,5 +1,5 @@
-// Stand-in for Utilizr.Conversion.ByteConverter and the maker's number-to-text extensions: sizes, rates and prices as
-// people read them.
+// Stand-in for Utilizr.Conversion.ByteConverter and the maker's number-to-text extensions: sizes and rates as people
+// read them, and prices (Utilizr.Extensions, where their callers look for them).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -29,6 +29,28 @@ namespace Utilizr.Conversion
             return Scale(bitsPerSecond, 1000, BitRateUnits, decimalPlaces);
         }
 
+        private static string Scale(long value, double step, string[] units, int decimalPlaces)
+        {
+            double scaled = Math.Abs(value);
+            var unit = 0;
+            while (scaled >= step && unit < units.Length - 1)
+            {
+                scaled /= step;
+                unit++;
+            }
+            var text = (Math.Sign(value) * scaled).ToString(unit == 0 ? "0" : "0." + new string('#', Math.Max(0, decimalPlaces)), CultureInfo.CurrentCulture);
+            return text + " " + units[unit];
+        }
+    }
+}
+
+namespace Utilizr.Extensions
+{
+    /// <summary>
+    /// Prices as people read them.
+    /// </summary>
+    public static class CurrencyExtensions
+    {
         /// <summary>
         /// The amount in the currency of that ISO code with the currency's symbol where a culture of this machine knows
         /// it (else after the code), with decimals places or the currency's usual; null without a currency.
@@ -57,19 +79,6 @@ namespace Utilizr.Conversion
             {
                 return null;
             }
-        }
-
-        private static string Scale(long value, double step, string[] units, int decimalPlaces)
-        {
-            double scaled = Math.Abs(value);
-            var unit = 0;
-            while (scaled >= step && unit < units.Length - 1)
-            {
-                scaled /= step;
-                unit++;
-            }
-            var text = (Math.Sign(value) * scaled).ToString(unit == 0 ? "0" : "0." + new string('#', Math.Max(0, decimalPlaces)), CultureInfo.CurrentCulture);
-            return text + " " + units[unit];
         }
     }
 }
