@@ -48,9 +48,9 @@ namespace GUI.Win.Model
         public ITranslatable ScannerName { get; }
         public ISmartScanScannerViewModel ScannerViewModel { get; }
         /// <summary>
-        /// Any state other than Ready counts as scanning.
+        /// Any state other than Stopped counts as scanning.
         /// </summary>
-        public bool IsScanning => ScannerViewModel.ProgressState != SmartScanProgressStates.Ready;
+        public bool IsScanning => ScannerViewModel.ProgressState != GUI.Win.Controls.OperationControlState.Stopped;
         public bool IsScanningOrFinishAnimationRunning => IsScanning || HasScannedAndAnimationRunning;
         /// <summary>
         /// True for this scan segment has run and the animation (if any) has finished

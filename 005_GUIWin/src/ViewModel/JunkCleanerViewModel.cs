@@ -182,6 +182,7 @@ namespace GUI.Win.ViewModel
         public ITranslatable ScanProgressCurrentLabel { get; } = L._("Currently scanning:");
         public ITranslatable NoResultsButtonText { get; } = L._("OK");
         public ITranslatable ResultsHelpTooltip { get; } = L._("Uncheck files that you do not want removed.");
+        public ITranslatable ScanResultsCleanButtonText { get; } = L._("Clean");
         public bool ScanProgressControlsEnabled { get; } = true;
         #endregion
 

@@ -41,7 +41,7 @@ namespace GUI.Win.ViewModel.SmartScan
                 // JunkBytes is read inside the lambda, so the size is formatted at render time.
                 // For example, 1536 bytes is formatted by ByteConverter rather than stored as
                 // text.
-                return L._i(S.String_JunkToRemove, () => L.args(ByteConverter.ToBytesString(JunkBytes)));
+                return L._i(S.String_JunkToRemove, () => L.args(Utilizr.Conversion.ByteConverter.ToBytesString(JunkBytes)));
             }
         }
 

@@ -565,7 +565,7 @@ namespace GUI.Win.ViewModel.SmartScan
                 return;
             }
 
-            if (Loadable<InstallOptions>.Instance.OEM)
+            if (Loadable<SharedDesktop.InstallOptions>.Instance.OEM)
             {
                 return;
             }

@@ -3,7 +3,6 @@ using GetText;
 using GUI.Win.Model;
 using GUI.Win.Util;
 using GUI.Win.View;
-using GUI.Win.View.Cleanup;
 using GUI.Win.View.SmartScan;
 using SystemToolsWindows.StartupItems;
 using System;

@@ -167,3 +167,16 @@ namespace Utilizr.Logging
         }
     }
 }
+
+namespace Utilizr
+{
+    /// <summary>
+    /// Logging from an object, under its type's name as the category.
+    /// </summary>
+    public static class LogExtensions
+    {
+        public static void Info(this object owner, string message) => Logging.Log.Info(owner.GetType().Name, message);
+
+        public static void Exception(this object owner, System.Exception ex, string message = null) => Logging.Log.Exception(owner.GetType().Name, ex, message);
+    }
+}
