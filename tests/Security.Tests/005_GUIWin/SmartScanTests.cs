@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Engine.Win.ipc;
+using Engine.Win.ipc.JunkShredder;
+using Engine.Win.ipc.StartupPrograms;
+using GetText;
+using GUI.Win.Controls;
+using GUI.Win.Model;
+using GUI.Win.ViewModel.SmartScan;
+using Localization;
+using Microsoft.Win32;
+using Security.Tests.SystemToolsWindows;
+using SharedDesktop.Model;
+using SystemToolsWindows.DiskCleaner;
+using Xunit;
+
+namespace Security.Tests.GUIWin
+{
+    /// <summary>
+    /// The smart scan runs each page's scan as a segment (SmartScanSegmentProgressInfo), which waits for the page's scan
+    /// in the service and then for the progress view's finish animation. The pages' view models (JunkCleanerViewModel,
+    /// StartupManagerViewModel) are WPF and can't load under Mono, so here each segment's scanner does what those pages
+    /// do for it: it starts its scan in the real service over IPC (as the service host starts it), ends on the
+    /// service's scan-complete callback and reports the service going away as a fault.
+    /// </summary>
+    public class SmartScanTests
+    {
+        private sealed class ServiceScanner<TSvc> : ISmartScanServiceScannerViewModel where TSvc : class
+        {
+            private readonly Action<TSvc> _start;
+            private OperationControlState _state;
+            private bool _scanned;
+
+            public ServiceScanner(Action<TSvc> start, Action<EventHandler> onScanComplete, Action<EventHandler> onDisconnected)
+            {
+                _start = start;
+                onScanComplete((s, e) => Complete());
+                onDisconnected((s, e) =>
+                {
+                    ServiceFaulted?.Invoke(this, EventArgs.Empty);
+                    Complete();
+                });
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event EventHandler ScanCompleted;
+            public event EventHandler ServiceFaulted;
+            public event EventHandler<SmartScanEventArgs> SmartScanError { add { } remove { } }
+            public event EventHandler<PercentEventArgs> ProgressPercentChanged { add { } remove { } }
+
+            public string ScannerKeyName => typeof(TSvc).Name;
+            public HealthStatus HealthStatus => default;
+            public bool HasScanned => _scanned;
+            public bool HasScannedAndFoundIssues => false;
+            public bool HasScannedAndFoundNoIssues => _scanned;
+            public bool HasScannedAsSegmentInCurrentSmartScan => _scanned;
+            public bool IsSmartScanSegmentSatisfied => true;
+            public double ProgressPercent => 0;
+            public OperationControlState ProgressState => _state;
+            public ObservableCollection<DataPointInfo> ScanProgressDataPoints { get; } = new ObservableCollection<DataPointInfo>();
+
+            public void ResetValues()
+            {
+                _scanned = false;
+                Changed(nameof(HasScannedAsSegmentInCurrentSmartScan));
+            }
+
+            public void StartScanAsSmartScanSegment()
+            {
+                _state = OperationControlState.Started;
+                Changed(nameof(ProgressState));
+                IpcClients.Invoke(_start, ar =>
+                {
+                    try { IpcClients.EndInvoke(ar); }
+                    catch (Exception) { /* the service went away: its disconnection ends the scan */ }
+                });
+            }
+
+            public void StopScan(object parameter = null) { }
+
+            private void Complete()
+            {
+                if (_state == OperationControlState.Stopped)
+                    return;
+                _scanned = true;
+                Changed(nameof(HasScannedAsSegmentInCurrentSmartScan));
+                _state = OperationControlState.Stopped;
+                Changed(nameof(ProgressState));
+                ScanCompleted?.Invoke(this, EventArgs.Empty);
+            }
+
+            private void Changed(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+
+        private static DiskCleanerInfo JunkIn(string root) =>
+            new DiskCleanerInfo("S-1-5-21-1500", Path.Combine(root, "Windows"), Path.Combine(root, "U", "Temp"), Path.Combine(root, "U", "Local"), Path.Combine(root, "U"), root, 2);
+
+        private static ServiceScanner<IJunkShredderService> JunkScanner(DiskCleanerInfo info) =>
+            new ServiceScanner<IJunkShredderService>(j => j.Wrapper().StartScan(info, false),
+                h => JunkShredderServiceCallbacks.Instance.DiskScanComplete += h, h => JunkShredderServiceCallbacks.Instance.Disconnected += h);
+
+        private static Thread ScanAndWait(SmartScanSegmentProgressInfo segment)
+        {
+            var thread = new Thread(segment.ScanAndWait) { IsBackground = true };
+            thread.Start();
+            return thread;
+        }
+
+        private static SmartScanSegmentProgressInfo Segment(string key, ISmartScanScannerViewModel scanner) =>
+            new SmartScanSegmentProgressInfo(key, scanner, "", "", new L(key), new L(key), true);
+
+        [Fact]
+        public void JunkAndStartupSegments_WaitForTheirScansInTheServices_ThenForTheFinishAnimation()
+        {
+            TestEnvironment.CleanSlate();
+            var root = TestEnvironment.NewFolder("smartscan-junk");
+            var junkFile = Path.GetFullPath(DiskCleanerTests.Put(root, "U/Temp/old.tmp", 100, 30));
+            const string sid = "S-1-5-21-1501";
+            using (var key = Registry.Users.CreateSubKey(sid + @"\SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+                key.SetValue("SmartApp", "\"" + StartupProgramsTests.Program(Path.Combine(TestEnvironment.NewFolder("smartscan-startup"), "smart.exe")) + "\"");
+            var junkFound = new List<string>();
+            var startupFound = new List<string>();
+            JunkShredderServiceCallbacks.Instance.DiskItemFound += (s, e) => { lock (junkFound) junkFound.Add(Path.GetFullPath(e.Item.FilePath.Replace('\\', '/'))); };
+            StartupProgramsServiceCallbacks.Instance.StartupProgramsItemFound += (s, e) => { lock (startupFound) startupFound.Add(e.Name); };
+            var startup = new ServiceScanner<IStartupProgramService>(s => s.Wrapper().Scan(sid),
+                h => StartupProgramsServiceCallbacks.Instance.StartupProgramsScanComplete += h, h => StartupProgramsServiceCallbacks.Instance.Disconnected += h);
+            var segments = new[] { Segment("JunkClean", JunkScanner(JunkIn(root))), Segment("StartupManager", startup) };
+            var completed = new List<int>();
+            SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StartServer(StringResources.Text145());
+            SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StartServer(StringResources.Text146());
+            try
+            {
+                // As the smart scan runs them: one after another, each from its place in the list.
+                for (var i = 0; i < segments.Length; i++)
+                {
+                    var segment = segments[i];
+                    segment.ScanIndex = i;
+                    segment.ResetValues();
+                    segment.ScanComplete += (s, e) => completed.Add(e.Index);
+                    var run = ScanAndWait(segment);
+
+                    Assert.True(SpinWait.SpinUntil(() => segment.HasScannedAndAnimationRunning, 30000));
+                    Assert.False(segment.IsScanning);
+                    Assert.False(run.Join(300));
+                    segment.LinkAnimationCommand.Execute(null);
+                    Assert.True(run.Join(5000));
+                    Assert.True(segment.HasScanned);
+                    Assert.False(segment.HasError);
+                }
+                Assert.Equal(new[] { 0, 1 }, completed);
+                Assert.Contains(junkFile, junkFound);
+                Assert.Contains("SmartApp", startupFound);
+            }
+            finally
+            {
+                SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer();
+                SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StopServer();
+            }
+        }
+
+        [Fact]
+        public void ASegmentWhoseServiceGoesAwayMidScan_EndsInError_WithoutWaitingForTheAnimation()
+        {
+            TestEnvironment.CleanSlate();
+            var root = TestEnvironment.NewFolder("smartscan-fault");
+            DiskCleanerTests.Put(root, "U/Temp/old.tmp", 100, 30);
+            // The service waits for each callback, so holding the first find holds its scan.
+            var holding = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            EventHandler<DiskItemFoundEventArgs> hold = (s, e) => { holding.Set(); release.Wait(30000); };
+            JunkShredderServiceCallbacks.Instance.DiskItemFound += hold;
+            var segment = Segment("JunkClean", JunkScanner(JunkIn(root)));
+            var finished = new ManualResetEventSlim();
+            EventHandler scanEnded = (s, e) => finished.Set();
+            JunkShredderServiceCallbacks.Instance.DiskScanComplete += scanEnded;
+            SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StartServer(StringResources.Text145());
+            try
+            {
+                var run = ScanAndWait(segment);
+                Assert.True(holding.Wait(30000));
+
+                SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer();
+
+                Assert.True(run.Join(30000));
+                Assert.True(segment.HasError);
+                Assert.False(segment.HasScanned);
+            }
+            finally
+            {
+                SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer();
+                JunkShredderServiceCallbacks.Instance.DiskItemFound -= hold;
+                release.Set();
+                // The held scan ends here, not in a later test that waits for a scan of its own.
+                finished.Wait(30000);
+                JunkShredderServiceCallbacks.Instance.DiskScanComplete -= scanEnded;
+            }
+        }
+    }
+}
