@@ -136,6 +136,7 @@ namespace GUI.Win
                 public static ITranslatable SettingsButtonToolTip { get; } = L._i("Settings");
                 public static ITranslatable HelpButtonToolTip { get; } = L._i("Help");
                 public const string CouldNotOpenUrl = "Could not open the page: ";
+                public static ITranslatable HidePasswordButtonToolTip { get; } = L._i("Hide password");
             }
         }
     }

@@ -38,4 +38,12 @@ namespace GUI.Win
         public const string preferencesIcon = "Preferences";
         public const string IconVPN = "Vpn";
     }
+
+    /// <summary>
+    /// Names of the images of the VPN brand's catalogue that the pages show.
+    /// </summary>
+    public static class FullCatalogImagesWindscribe
+    {
+        public const string IconAccessibilitySettings = "AccessibilitySettings";
+    }
 }

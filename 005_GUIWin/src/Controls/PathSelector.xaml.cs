@@ -18,7 +18,8 @@ namespace GUI.Win.Controls
 
     /// <summary>
     /// A list of paths (files, folders or programs, as Mode says) that the user adds to through the system's file
-    /// dialog and removes from: the path picked goes to AddCommand, the path selected to RemoveCommand. AllowAdditionalPaths,
+    /// dialog and removes from: the path picked goes to AddCommand, the path selected to RemoveCommand, each after it is
+    /// added to or removed from Paths when that is a list (a single folder's list is left to the command). AllowAdditionalPaths,
     /// when given, is asked before the dialog opens (e.g. for an administrator check).
     /// </summary>
     public partial class PathSelector : UserControl
@@ -54,14 +55,20 @@ namespace GUI.Win.Controls
             if (AllowAdditionalPaths != null && !AllowAdditionalPaths())
                 return;
             var path = PickPath();
-            if (!string.IsNullOrEmpty(path) && AddCommand?.CanExecute(path) != false)
-                AddCommand?.Execute(path);
+            if (string.IsNullOrEmpty(path) || AddCommand?.CanExecute(path) == false)
+                return;
+            if (Mode != PathSelectorMode.SingleFolder && Paths is IList paths && !paths.Contains(path))
+                paths.Add(path);
+            AddCommand?.Execute(path);
         }
 
         private void Remove_Click(object sender, RoutedEventArgs e)
         {
-            if (PathList.SelectedItem is string path && RemoveCommand?.CanExecute(path) != false)
-                RemoveCommand?.Execute(path);
+            if (!(PathList.SelectedItem is string path) || RemoveCommand?.CanExecute(path) == false)
+                return;
+            if (Mode != PathSelectorMode.SingleFolder && Paths is IList paths)
+                paths.Remove(path);
+            RemoveCommand?.Execute(path);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using GUI.Win.View.PasswordManager.LightboxContent;
-using GUI.Win.View.PasswordManager.LightboxContent.Account;
 using Newtonsoft.Json;
 using PWM;
 using Utilizr;

@@ -5,7 +5,6 @@ using CyleRia;
 using System.Windows.Interop;
 using Branding;
 using GUI.Win.Util;
-using static GUI.Win.Model.CategoriesWithSubItems;
 using Utilizr;
 using Microsoft.Win32;
 

@@ -695,15 +695,15 @@ namespace GUI.Win.ViewModel.Settings
 			ExcludedOnAccessProcesses = new ObservableCollection<string>();
 			QuarantineFallbackFolders = new ObservableCollection<string>();
 			OnAccessFileExtensions = new List<ScanFileExtensionSelectionWrapper>();
-			// One wrapper for every ScanFileExtensionSelection value, in enum order. LoadState and
+			// One wrapper for every ScanFileExtensionSelection value (each once: the GUI's names are aliases), in enum order. LoadState and
 			// rollbacks look entries up with First, so every value the service can return must be
 			// in this list.
-			foreach (ScanFileExtensionSelection value2 in Enum.GetValues(typeof(ScanFileExtensionSelection)))
+			foreach (ScanFileExtensionSelection value2 in Enum.GetValues(typeof(ScanFileExtensionSelection)).Cast<ScanFileExtensionSelection>().Distinct())
 			{
 				OnAccessFileExtensions.Add(new ScanFileExtensionSelectionWrapper(value2));
 			}
 			DefinitionUpdateIntervals = new List<DefinitionIntervalSelectionItem>();
-			foreach (DefinitionUpdateInterval value in Enum.GetValues(typeof(DefinitionUpdateInterval)))
+			foreach (DefinitionUpdateInterval value in Enum.GetValues(typeof(DefinitionUpdateInterval)).Cast<DefinitionUpdateInterval>().Distinct())
 			{
 				// Automatic is skipped here and added after the loop, so it always sits last in
 				// the list whatever its position in the enum.

@@ -153,14 +153,14 @@ namespace GUI.Win.ViewModel.Settings
             View = new LazyUI(() => new VpnSettings());
             TipLinkCommand = new RelayCommand(LinkCommand);
 
-            // Only IKEv2 and OpenVPN are offered. The list is sorted by translated name once,
+            // Only IKEv2 and OpenVPN are offered, each once (their other names give the same values). The list is sorted by translated name once,
             // here. A later locale change refreshes names but does not re-sort.
             VpnProtocols = ((IEnumerable<ConnectionType>)Enum.GetValues(typeof(ConnectionType)))
-                .Where(i => i == ConnectionType.IKEv2 || i == ConnectionType.OpenVPN)
+                .Where(i => i == ConnectionType.IKEv2 || i == ConnectionType.OpenVPN).Distinct()
                 .Select(p => new ProtocolWrapper<ConnectionType>(p))
                 .OrderBy(p => p.DisplayName.Translation).ToObservableCollection();
 
-            OpenVpnProtocols = ((IEnumerable<OpenVpnProtocol>)Enum.GetValues(typeof(OpenVpnProtocol)))
+            OpenVpnProtocols = ((IEnumerable<OpenVpnProtocol>)Enum.GetValues(typeof(OpenVpnProtocol))).Distinct()
                 .Select(p => new ProtocolWrapper<OpenVpnProtocol>(p))
                 .OrderBy(p => p.DisplayName.Translation).ToObservableCollection();
 
