@@ -296,7 +296,7 @@ namespace JalleLix
             lock (this)
                 _onAccessExtensionsCustom = extensions?.ToArray();
         }
-        public JDIScanAction OnAccessDefaultDetectedAction { get; set; }
+        public JDIScanAction OnAccessDefaultDetectedAction { get; set; } = JDIScanAction.JDIActionJustReport;
 
         //process exclusions
         public List<string> GetOnAccessExcludedProcesses()
