@@ -363,10 +363,9 @@ namespace GUI.Win.ViewModel
 
 		void ShowError(Exception ex)
 		{ 
-			// The first placeholder gets Environment.NewLine, not the entry title, and the second
-			// gets the exception message.
-			var t = InEditMode ? L._i(@"Cannot save password for {{{0}}}.  Failed with:<LineBreak/>{1}", () => L.args(Environment.NewLine, ex.Message)) :
-				L._i(@"Cannot create password for {{{0}}}.  Failed with:<LineBreak/>{1}", () => L.args(Environment.NewLine, ex.Message));
+			// The first placeholder gets the entry title, and the second the exception message.
+			var t = InEditMode ? L._i(@"Cannot save password for {{{0}}}.  Failed with:<LineBreak/>{1}", () => L.args(PwdEntry.Title, ex.Message)) :
+				L._i(@"Cannot create password for {{{0}}}.  Failed with:<LineBreak/>{1}", () => L.args(PwdEntry.Title, ex.Message));
 
 			PasswordVaultVm.ShowError(t);
 		}
