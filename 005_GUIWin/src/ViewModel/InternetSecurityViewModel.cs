@@ -28,6 +28,7 @@ namespace GUI.Win.ViewModel
             AddIdProtectMenu();
             // Eligibility is checked again on each save, so the entry can appear after startup.
             IdProtectStatus.Instance.Saved += (s, e) => AddIdProtectMenu();
+            SSApp.AppState.AccountDataUpdated += (s, e) => IdentityViewModel.RefreshStatus();
             SSApp.AppState.LoggedOut += (s, e) => RemoveIdProtectMenu();
         }
 

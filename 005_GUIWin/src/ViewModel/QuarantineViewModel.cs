@@ -190,7 +190,7 @@ namespace GUI.Win.ViewModel
         {
             NavItemVm = new NavigationItemViewModel(SiteInfoConstants.QuarantineUrl, L._i("Quarantine"), L._i("40-60% of systems are already infected. %1$s found infected files - what's next?"),
                 NavCategory.Security, true, "quarantined-threats.png");
-            NavItemVm.View = new LazyUI(() => new Quarantine { DataContext = this });
+            NavItemVm.View = new LazyUI(() => new View.Quarantine { DataContext = this });
             NavItemVm.PreNavItemShown = () =>
             {
                 // Reloading while a restore or delete is running is skipped. That work ends in a

@@ -556,6 +556,7 @@ namespace GUI.Win.ViewModel
                     Log.Exception(LogCat, ex);
                 }
             };
+            MainWindowViewModel.AppReady += (s, e) => ListenForPublicWifi();
             AppState.AccountDataUpdated += (s, e) => 
             {
                 NavItemVm.ShowAddonPadlock = !Account.Instance.HasVpn;
@@ -713,6 +714,8 @@ namespace GUI.Win.ViewModel
                 OnPropertyChanged(nameof(IsLightboxDisplayed));
             }
         }
+
+        public bool IsLightboxDisplayed => CurrentLightBox?.Show == true;
 
         public void ShowInAppUpgradeLightBox(Addon addon, Action closedCallback)
         {
