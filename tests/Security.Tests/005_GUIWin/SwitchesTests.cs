@@ -42,6 +42,7 @@ namespace Security.Tests.GUIWin
         [Fact]
         public void CustomScanSwitches_AreStoredForTheRunningCopy_ListsAppendedAndFlagsReplaced()
         {
+            TestEnvironment.CleanSlate();
             var stored = Start("debug", "startup");
             Assert.False(File.Exists(stored));
 
