@@ -24,19 +24,6 @@ namespace Security.Tests.GUIWin
         private static void CallAv(Action<IAntivirusServiceWrapper> call) => IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => call(av.Wrapper())));
 
         /// <summary>
-        /// Run in a domain of its own, so the service reads its settings afresh.
-        /// </summary>
-        private static void LoadTheDetectedActionAsTheProtectionPageDoes()
-        {
-            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
-            try
-            {
-                CallAv(av => AppDomain.CurrentDomain.SetData("action", av.GetOnAccessDefaultDetectedAction()));
-            }
-            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
-        }
-
-        /// <summary>
         /// The real-time protection page (ProtectionSettingsViewModel) loads by picking the service's answers out of
         /// the choices it offers, and sends each change to the service, which a later load reads back.
         /// </summary>
@@ -44,14 +31,6 @@ namespace Security.Tests.GUIWin
         public void ProtectionSettings_AFreshServiceAnswersAnActionThePageOffers_AndEachChangeReachesTheService()
         {
             TestEnvironment.CleanSlate();
-            var domain = AppDomain.CreateDomain("fresh-av", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(LoadTheDetectedActionAsTheProtectionPageDoes);
-                Assert.Equal(JDIScanAction.JDIActionJustReport, (JDIScanAction)domain.GetData("action"));
-            }
-            finally { AppDomain.Unload(domain); }
-
             _ = Av.Antivirus;
             var failover = TestEnvironment.NewFolder("failover");
             SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
@@ -59,11 +38,14 @@ namespace Security.Tests.GUIWin
             {
                 var applied = new bool[4];
                 ScanFileExtensionSelection extensions = 0;
-                JDIScanAction action = 0;
+                JDIScanAction fresh = 0, action = 0;
                 DefinitionUpdateInterval interval = 0;
                 QuarantineRestoreInfo custom = null, reverted = null;
                 CallAv(av =>
                 {
+                    // Listing the exclusions, as the page's load does, has the service read its settings afresh: none are stored.
+                    av.GetOnAccessExcludedFiles();
+                    fresh = av.GetOnAccessDefaultDetectedAction();
                     applied = new[]
                     {
                         av.SetOnAccessFileExtensionSelection(ScanFileExtensionSelection.IncludeCustomTypes),
@@ -78,6 +60,7 @@ namespace Security.Tests.GUIWin
                     av.SetQuarantineFailoverLocation(null);
                     reverted = av.GetQuarantineFailoverLocation();
                 });
+                Assert.Equal(JDIScanAction.JDIActionJustReport, fresh);
                 Assert.All(applied, Assert.True);
                 Assert.Equal(ScanFileExtensionSelection.IncludeCustomTypes, extensions);
                 Assert.Equal(JDIScanAction.JDIActionDeleteAndReport, action);
