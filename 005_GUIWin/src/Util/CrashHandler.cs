@@ -39,7 +39,7 @@ namespace GUI.Win.Util
             catch (Exception) { }
 
             RaygunClient client = new RaygunClient("YOUR_RAYGUN_API_KEY");
-            client.ApplicationVersion = SSApp.VERSION_STRING + " (UdpateChannel: " + Loadable<SharedDesktop.Settings>.Instance.ReleaseStream + ")";
+            client.ApplicationVersion = SSApp.VERSION_STRING + " (UdpateChannel: " + ")";
 
             Dictionary<string, object> customData = new Dictionary<string, object>();
             // User details are read under their own try, so a failing lookup leaves the report
