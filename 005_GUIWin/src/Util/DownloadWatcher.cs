@@ -9,7 +9,7 @@ namespace GUI.Win.Util
     /// Tells when a download lands in the user's Downloads folder: a file made there, or renamed there from a browser's
     /// partial download (.crdownload, .part, .partial, .tmp, .download), which are not downloads yet.
     /// </summary>
-    public class DownloadWatcher : IDisposable
+    public class DownloadWatcher
     {
         private const string LogCat = "download-watcher";
         private static readonly string[] PartialExtensions = { ".crdownload", ".part", ".partial", ".tmp", ".download" };
@@ -17,15 +17,6 @@ namespace GUI.Win.Util
         private FileSystemWatcher _watcher;
 
         public event EventHandler FileDownloaded;
-
-        public bool IsWatching
-        {
-            get
-            {
-                lock (_lock)
-                    return _watcher != null;
-            }
-        }
 
         /// <summary>
         /// Starts watching the Downloads folder; nothing when it is watched already or there is none.
@@ -58,8 +49,6 @@ namespace GUI.Win.Util
                 _watcher = null;
             }
         }
-
-        public void Dispose() => StopWatching();
 
         private void Landed(string path)
         {

@@ -85,17 +85,6 @@ namespace GUI.Win.ViewModel
 
         public ICommand UnlockCommand { get; }
 
-        public bool IsUnlocking
-        {
-            get => _isUnlocking;
-            private set
-            {
-                if (_isUnlocking == value) return;
-                _isUnlocking = value;
-                OnPropertyChanged(nameof(IsUnlocking));
-            }
-        }
-
         public ITranslatable UnlockHeaderText => L._i("Your vault is locked");
 
         public ITranslatable UnlockWatermarkText => L._i("Master password");
@@ -220,9 +209,9 @@ namespace GUI.Win.ViewModel
 
             lock (this)
             {
-                if (IsUnlocking)
+                if (_isUnlocking)
                     return;
-                IsUnlocking = true;
+                _isUnlocking = true;
             }
 
             var password = typed.ToSecureString();
@@ -251,7 +240,7 @@ namespace GUI.Win.ViewModel
                 {
                     password.Dispose();
                     lock (this)
-                        IsUnlocking = false;
+                        _isUnlocking = false;
                 }
             });
         }

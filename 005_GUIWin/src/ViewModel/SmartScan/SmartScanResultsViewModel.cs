@@ -21,7 +21,6 @@ namespace GUI.Win.ViewModel.SmartScan
         private bool _resetScrollViewToTop;
 
         public SmartScanRecommendationsViewModel RecommendationViewModel { get; }
-        public CookieResultsViewModel CookieViewModel { get; }
         public JunkResultsViewModel JunkViewModel { get; }
         public StartupResultsViewModel StartupViewModel { get; }
         public BrowserResultsViewModel BrowserViewModel { get; }
@@ -68,12 +67,11 @@ namespace GUI.Win.ViewModel.SmartScan
         {
             CloseLightBoxCommand = new RelayCommand(CloseLightBox);
             RecommendationViewModel = new SmartScanRecommendationsViewModel();
-            CookieViewModel = new CookieResultsViewModel();
             JunkViewModel = new JunkResultsViewModel();
             StartupViewModel = new StartupResultsViewModel();
             BrowserViewModel = new BrowserResultsViewModel();
             DuplicateViewModel = new DuplicateResultsViewModel();
-            Sections = new List<ISmartScanResultsViewModel> { RecommendationViewModel, CookieViewModel, JunkViewModel, StartupViewModel, BrowserViewModel, DuplicateViewModel }
+            Sections = new List<ISmartScanResultsViewModel> { RecommendationViewModel, new CookieResultsViewModel(), JunkViewModel, StartupViewModel, BrowserViewModel, DuplicateViewModel }
                 .OrderBy(p => p.Index).ToList();
             SectionsWithResults = new ObservableCollection<ISmartScanResultsViewModel>(Sections.Where(p => p.HasResults));
 

@@ -14,14 +14,12 @@ namespace GUI.Win.Notifications.LightBox.App
         public CookieViewer(Browser browser, List<CookieInfo> cookies, ICommand closeCommand, ITranslatable title)
         {
             InitializeComponent();
-            Browser = browser;
             Cookies = cookies;
             CloseCommand = closeCommand;
             Title = title;
             LayoutRoot.DataContext = this;
         }
 
-        public Browser Browser { get; }
         public List<CookieInfo> Cookies { get; }
         public ICommand CloseCommand { get; }
         public ITranslatable Title { get; }

@@ -19,7 +19,6 @@ namespace GUI.Win.Notifications.LightBox.App
                                   SS_URL_ORIGIN origin, string image, Action close)
         {
             InitializeComponent();
-            KeyName = keyName;
             Title = title;
             Heading = heading;
             Text = text;
@@ -27,7 +26,7 @@ namespace GUI.Win.Notifications.LightBox.App
             Image = image;
             UpgradeCommand = new RelayCommand(o =>
             {
-                AppCenterHelper.TrackEvent(KeyName + " paywall upgrade");
+                AppCenterHelper.TrackEvent(keyName + " paywall upgrade");
                 SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.UPGRADE, origin);
                 close?.Invoke();
             });
@@ -35,7 +34,6 @@ namespace GUI.Win.Notifications.LightBox.App
             LayoutRoot.DataContext = this;
         }
 
-        public string KeyName { get; }
         public ITranslatable Title { get; }
         public ITranslatable Heading { get; }
         public ITranslatable Text { get; }

@@ -4,7 +4,7 @@ using GetText;
 namespace GUI.Win.Notifications.LightBox.App
 {
     /// <summary>
-    /// One button of a message box lightbox: its text, what it does and its colour.
+    /// One button of a message box lightbox: its text and what it does (the colour the callers give is art, not shown).
     /// </summary>
     public class SSMessageBoxButton
     {
@@ -12,11 +12,9 @@ namespace GUI.Win.Notifications.LightBox.App
         {
             Text = text;
             Command = command;
-            Colour = colour;
         }
 
         public ITranslatable Text { get; }
         public ICommand Command { get; }
-        public SSMessageBoxButtonColour Colour { get; }
     }
 }
