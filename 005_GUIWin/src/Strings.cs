@@ -1,7 +1,7 @@
-using Branding.Desktop;
+using CyleRia;
+using Engine.Win;
 using GetText;
 using SharedDesktop.Website;
-using Utilizr;
 
 namespace GUI.Win
 {
@@ -90,11 +90,9 @@ namespace GUI.Win
         /// </summary>
         public static class Url
         {
-            public static string Eula => Page(SS_URL.Url_legal_eula);
+            public static string Eula => SSApp.AppState.WebsiteLinks.GetFullLoginLink(SS_URL.Url_legal_eula, SS_URL_ORIGIN.GUI_Windows_Login);
 
-            public static string Privacy => Page(SS_URL.Url_legal_privacy);
-
-            private static string Page(SS_URL page) => Loadable<Config>.Instance.BrandUrl + page.ToString().ToLowerInvariant();
+            public static string Privacy => SSApp.AppState.WebsiteLinks.GetFullLoginLink(SS_URL.Url_legal_privacy, SS_URL_ORIGIN.GUI_Windows_Login);
         }
 
         /// <summary>
