@@ -95,8 +95,6 @@ namespace GUI.Win.ViewModel
         public ICommand ScanProgressResumeCommand { get; }
         public ICommand ScanProgressStopCommand { get; }
         public ICommand ScanProgressShowIntroCommand { get; }
-        public ICommand AddScanFolderCommand { get; }
-        public ICommand RemoveScanFolderCommand { get; }
         public ICommand AutoSelectCommand { get; }
         public ICommand ScanResultsCleanCommand { get; }
         public ICommand CleanDoneButtonCommand { get; }
@@ -293,12 +291,6 @@ namespace GUI.Win.ViewModel
             ScanProgressStopCommand = new RelayCommand(StopScan);
             ScanProgressPauseCommand = new RelayCommand(o => { _management.IsPaused = true; ProgressState = OperationControlState.Paused; _progressEstimator.Pause(); });
             ScanProgressResumeCommand = new RelayCommand(o => { _management.IsPaused = false; ProgressState = OperationControlState.Started; _progressEstimator.Resume(); });
-            AddScanFolderCommand = new RelayCommand(o =>
-            {
-                if (o is string folder && !ScanFolders.Contains(folder, StringComparer.OrdinalIgnoreCase))
-                    ScanFolders.Add(folder);
-            });
-            RemoveScanFolderCommand = new RelayCommand(o => ScanFolders.Remove(o as string));
             AutoSelectCommand = new RelayCommand(o => AutoSelect(SelectedAutoSelectCriteria));
             ScanResultsCleanCommand = new RelayCommand(o => DeleteSelected());
             CleanDoneButtonCommand = new RelayCommand(CleanDoneButton);
