@@ -14,7 +14,7 @@ namespace GUI.Win
     /// that end the process, the uninstall retention offer, the clean-up after an update and the hand-off to a copy
     /// already running), reports crashes, readies the app's state and the password-extension service that the browser
     /// extension's host talks to, starts the scheduled notifications and shows the main window (with the login over it
-    /// while signed out); a start with the hidden switch stays by the clock until it is asked to show.
+    /// while signed out); a start with the hidden switch keeps the window hidden until another start asks to show it.
     /// </summary>
     public partial class App : Application
     {
