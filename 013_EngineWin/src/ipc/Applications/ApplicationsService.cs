@@ -21,10 +21,14 @@ namespace Engine.Win.ipc.Applications
             _manager.UninstallWorkerCompleting += (s, e) => InvokeAll(c => c.OnApplicationsUninstallWorkerCompleting());
         }
 
+        /// <summary>
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// </summary>
         public async Task StartScan(string sid)
         {
+            if (!_manager.IsBusy)
+                InvokeAll(c => c.OnApplicationsScanStarted());
             _manager.StartScanning(sid, ar => InvokeAll(c => c.OnApplicationsScanComplete()));
-            InvokeAll(c => c.OnApplicationsScanStarted());
         }
 
         public async Task AbortScan() => _manager.StopWork = true;

@@ -18,10 +18,14 @@ namespace Engine.Win.ipc.JunkShredder
             _manager.ItemDeleted += (s, e) => InvokeAll(c => c.OnDiskItemDeleted(e));
         }
 
+        /// <summary>
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// </summary>
         public async Task StartScan(DiskCleanerInfo info, bool includeDownloads)
         {
+            if (!_manager.IsBusy)
+                InvokeAll(c => c.OnDiskScanStarted());
             _manager.StartDiskScan(info, includeDownloads, ar => InvokeAll(c => c.OnDiskScanComplete()));
-            InvokeAll(c => c.OnDiskScanStarted());
         }
 
         public async Task QueueCleanChunk(List<DiskItem> items) => _manager.QueueDiskCleanChunk(items);

@@ -17,10 +17,14 @@ namespace Engine.Win.ipc.StartupPrograms
             _manager.StartupItemFound += (s, e) => InvokeAll(c => c.OnStartupProgramsItemFound(e));
         }
 
+        /// <summary>
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// </summary>
         public async Task Scan(string sid)
         {
+            if (!_manager.IsBusy)
+                InvokeAll(c => c.OnStartupProgramsScanStarted());
             _manager.StartScanning(sid, ar => InvokeAll(c => c.OnStartupProgramsScanComplete()));
-            InvokeAll(c => c.OnStartupProgramsScanStarted());
         }
 
         /// <summary>
