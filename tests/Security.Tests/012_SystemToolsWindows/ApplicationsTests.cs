@@ -26,7 +26,7 @@ namespace Security.Tests.SystemToolsWindows
         }
 
         [Fact]
-        public void StartScanning_ListsUserAndMachineProgramsOnce_AndTheChosenProgramsUninstallCommandRuns()
+        public void StartScanning_ListsUserAndMachineProgramsOnce_AndTheUninstallerRunsTheChosenProgramsQuotedCommand()
         {
             TestEnvironment.CleanSlate();
             var root = TestEnvironment.NewFolder("apps");
@@ -53,9 +53,9 @@ namespace Security.Tests.SystemToolsWindows
             AsyncHelper.EndExecute(manager.SetProgramsToUninstall(found.Where(a => a.DisplayName == "Machine App").ToList()));
             var chosen = manager.GetProgramsToUninstall().Single();
             Assert.Equal(1, chosen.OverallSteps);
-            chosen.GenerateUninstallCommand(out var exe, out var args);
-            using (var run = Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false }))
-                run.WaitForExit();
+            // As the uninstall worker (Switches) runs the chosen programs.
+            new UninstallHelper(new[] { chosen }).StartUninstalling(null, null, false, Sid, 30000);
+            Assert.True(chosen.HasUninstalledSuccessfully);
 
             found.Clear();
             AsyncHelper.EndExecute(manager.StartScanning(Sid));
