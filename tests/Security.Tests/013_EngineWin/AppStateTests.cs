@@ -99,20 +99,21 @@ namespace Security.Tests.EngineWin
         {
             SignUp();
             var provider = AppState.VpnServiceProvider;
-            var updates = 0;
-            EventHandler updated = (s, e) => Interlocked.Increment(ref updates);
+            var updates = new CountdownEvent(4);
+            EventHandler updated = (s, e) => updates.Signal();
             provider.LocationsUpdated += updated;
             try
             {
-                foreach (var request in provider.PostLoginRequests())
-                    Assert.True(request.AsyncWaitHandle.WaitOne(20000));
+                // As the VPN page does when it is shown; forced, as another test may have left a fresh list.
+                AppState.RequestFreshVpnCredentials();
+                provider.RequestServersCheck(true);
+                Assert.True(updates.Wait(20000));
             }
             finally
             {
                 provider.LocationsUpdated -= updated;
             }
 
-            Assert.Equal(4, updates);
             var servers = provider.CurrentServers(new[] { "30" }).OrderBy(s => s.SortAscValue).ToList();
             Assert.Equal(new[] { "UNITED KINGDOM", "UNITED STATES", "GERMANY" }, servers.Select(s => s.DisplayNameUpper));
             Assert.True(servers[0].IsNearest && servers[1].IsFavourite);
