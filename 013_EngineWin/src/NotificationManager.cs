@@ -73,7 +73,7 @@ namespace Engine.Win
         public bool ShowUrlEventNotification(string host, ITranslatable friendlyCategory, string address, int port, string processName, string path, string category, bool isWarning)
         {
             return CanShowTrayNotification(NotificationType.WebShield)
-                   && ShowNotification(new UrlEventNotificationArgs(host, friendlyCategory, address, port, processName, path, category, isWarning));
+                   && ShowNotification(new UrlEventNotificationArgs(host, friendlyCategory, processName, category, isWarning));
         }
 
         /// <summary>
@@ -88,25 +88,19 @@ namespace Engine.Win
 
     public class UrlEventNotificationArgs : AbstractToastNotificationEventArgs
     {
-        public UrlEventNotificationArgs(string host, ITranslatable friendlyCategory, string address, int port, string processName, string path, string category, bool isWarning)
+        public UrlEventNotificationArgs(string host, ITranslatable friendlyCategory, string processName, string category, bool isWarning)
             : base(isWarning ? "webshield_url_warning" : "webshield_url_blocked")
         {
             Host = host;
             FriendlyCategory = friendlyCategory;
-            Address = address;
-            Port = port;
             ProcessName = processName;
-            ProcessPath = path;
             Category = category;
             IsWarning = isWarning;
         }
 
         public string Host { get; }
         public ITranslatable FriendlyCategory { get; }
-        public string Address { get; }
-        public int Port { get; }
         public string ProcessName { get; }
-        public string ProcessPath { get; }
         public string Category { get; }
         public bool IsWarning { get; }
     }

@@ -42,7 +42,7 @@ namespace Engine.Win.WIFIWatcher
             foreach (var name in added)
             {
                 Log.Info(LogCat, "Wireless connection on " + name);
-                ConnectionDetected?.Invoke(this, new WifiConnectionEventArgs(name, null));
+                ConnectionDetected?.Invoke(this, new WifiConnectionEventArgs(null));
             }
         }
 
@@ -56,13 +56,10 @@ namespace Engine.Win.WIFIWatcher
 
     public class WifiConnectionEventArgs : EventArgs
     {
-        public WifiConnectionEventArgs(string interfaceName, bool? secureConnection)
+        public WifiConnectionEventArgs(bool? secureConnection)
         {
-            InterfaceName = interfaceName;
             SecureConnection = secureConnection;
         }
-
-        public string InterfaceName { get; }
 
         /// <summary>
         /// Whether the network is encrypted; null when that can't be told.
