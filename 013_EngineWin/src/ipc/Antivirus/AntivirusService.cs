@@ -34,6 +34,11 @@ namespace Engine.Win.ipc.Antivirus
         private Scanner _realtime;
         private bool _onAccessArchives = Loadable<SharedDesktop.Settings>.Instance.OnAccessScannerScanArchives;
         /// <summary>
+        /// Whether realtime protection lets the engine ask the cloud about files; when off, the on-access scanners answer
+        /// the engine's cloud check at once, so it carries on without cloud analysis.
+        /// </summary>
+        private bool _onAccessApc = Loadable<SharedDesktop.Settings>.Instance.OnAccessScanCloudFiles;
+        /// <summary>
         /// Which of the realtime scanner's clean results the clients hear of.
         /// </summary>
         private NotificationFilter _scanCompleteNotifyFilter;
@@ -56,12 +61,14 @@ namespace Engine.Win.ipc.Antivirus
             {
                 e.scanner.Options.ScanArchive = _onAccessArchives;
                 e.scanner.OnAccessFileResult += OnAccessFileResult;
+                e.scanner.OnApcScan += OnAccessApcScan;
                 lock (_onAccessScanners)
                     _onAccessScanners.Add(e.scanner);
             };
             Savapi.OnAccessScannerUninitCallback += (s, e) =>
             {
                 e.scanner.OnAccessFileResult -= OnAccessFileResult;
+                e.scanner.OnApcScan -= OnAccessApcScan;
                 lock (_onAccessScanners)
                     _onAccessScanners.Remove(e.scanner);
             };
@@ -182,7 +189,17 @@ namespace Engine.Win.ipc.Antivirus
         /// <summary>
         /// The engine's on-access part has no cloud option to set; the setting is the GUI's to keep.
         /// </summary>
-        public async Task<AvOperationResult> SetOnAccessApcEnabled(bool enabled) => new AvOperationResult { Successful = true };
+        public async Task<AvOperationResult> SetOnAccessApcEnabled(bool enabled)
+        {
+            _onAccessApc = enabled;
+            return new AvOperationResult { Successful = true };
+        }
+
+        private void OnAccessApcScan(object sender, ApcScanEventArgs e)
+        {
+            if (!_onAccessApc)
+                e.ApcScanResult = ApcScanResult.Success;
+        }
 
         public async Task<AvOperationResult> SetOnAccessScanArchives(bool enabled)
         {
