@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Input;
 using GUI.Win.Notifications.LightBox.App;
 using GUI.Win.ViewModel;
 using SharedDesktop;
@@ -19,6 +20,15 @@ namespace GUI.Win
             InitializeComponent();
             Title = Loadable<Branding.Desktop.Config>.Instance.BrandDisplayName;
             DataContext = MainWindowViewModel.Instance;
+        }
+
+        /// <summary>
+        /// A click on the lightbox's background, not on its content, closes it when the lightbox allows that.
+        /// </summary>
+        private void LightBoxBackgroundClicked(object sender, MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource == sender && MainWindowViewModel.Instance.CurrentLightBox.BackgroundIsClickable)
+                MainWindowViewModel.Instance.CloseCurrentLightBox();
         }
 
         protected override void OnClosing(CancelEventArgs e)
