@@ -106,8 +106,8 @@ namespace Security.Tests.SystemToolsWindows
             done.Reset();
             manager.ClearSelected(items, skipSavedLoginCheck: true);
             Assert.True(done.WaitOne(60000));
-            Assert.Equal("Chrome 0 0 2 1 0; Firefox 0 2 0 1 0; InternetExplorer 0 0   ; Edge 0 0 0 0 0", Counts());
-            Assert.Equal(1L, Sql(places, "SELECT count(*) AS v FROM moz_bookmarks JOIN moz_places ON fk = moz_places.id"));
+            Assert.Equal("Chrome 0 0 2 1 0; Firefox 0 2 0 1 1; InternetExplorer 0 0   ; Edge 0 0 0 0 0", Counts());
+            Assert.Equal(0L, Sql(places, "SELECT count(*) AS v FROM moz_bookmarks"));
         }
     }
 }

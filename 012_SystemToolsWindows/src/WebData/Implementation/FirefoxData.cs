@@ -329,8 +329,8 @@ namespace SystemToolsWindows.WebData.Implementation
 
             try
             {
-                // A true result with a null path makes Path.Join yield relative folders, which
-                // simply are not found.
+                // A true result with a null path makes Path.Combine throw, which the catch
+                // below logs.
                 if (this.GetFirefoxLocalAppDataPath(out string pathPrefix))
                 {
                     addFiles(Path.Combine(pathPrefix, "cache2\\entries"));
@@ -420,9 +420,9 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public override void ClearHistory()
         {
-            // Bookmarks and the places they point at are kept, with no visits left. Visits and
-            // input history go before moz_places.
-            string sqlCommand = "delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places where id not in (select fk from moz_bookmarks where fk not null);update moz_places set visit_count = 0;";
+            // Deletes only bookmarks of type 1 before removing places, so folders and separators
+            // survive. Visits and input history go before moz_places.
+            string sqlCommand = "DELETE FROM moz_bookmarks where type=1;delete from moz_historyvisits;delete from moz_inputhistory;delete from moz_places;";
 
             try
             {
@@ -488,8 +488,9 @@ namespace SystemToolsWindows.WebData.Implementation
             {
                 // Quotes are doubled because the file name is spliced into SQL literals.
                 var fileName = PathHelper.GetFileName(downloadedFile).Replace("'", "''");
-                // The third statement removes visits whose place no longer exists.
-                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url LIKE 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content LIKE 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
+                // '=' does not expand the '%', so a match needs a URL literally equal to that
+                // text. The third statement removes visits whose place no longer exists.
+                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url = 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content = 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
                 try
                 {
                     foreach (string firefoxSQLiteFile in HistorySQLiteFiles)
