@@ -178,9 +178,7 @@ namespace Security.Servers
         {
             string Part(object value) => Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var token = Part(new { alg = "none", typ = "JWT" }) + "." + Part(new { jti = 1, data = account.Email, iat = now, exp = now + 3600 }) + "." + Accounts.NewToken();
-            _accounts.AddVpnToken(token, account);
-            return token;
+            return Part(new { alg = "none", typ = "JWT" }) + "." + Part(new { jti = 1, data = account.Email, iat = now, exp = now + 3600 }) + "." + Accounts.NewToken();
         }
 
         internal static void Reply(Exchange exchange, Account account, object response)

@@ -40,11 +40,6 @@ namespace Security.Servers
         public string PlanName => TrialDays > 0 ? "Evaluation" : "Free";
         public bool Paid => false;
 
-        /// <summary>
-        /// VPN traffic used (bytes) per device that asked for a licence.
-        /// </summary>
-        public Dictionary<string, long> DeviceTraffic { get; } = new Dictionary<string, long>();
-
         public bool CheckPassword(string password) => password != null && HashPassword(password).SequenceEqual(_passwordHash);
 
         private byte[] HashPassword(string password)
@@ -63,7 +58,6 @@ namespace Security.Servers
         /// The longest evaluation trial granted to a sign-up that asks for one: none, unless a test's own call sets it.
         /// </summary>
         public int TrialDaysOnOffer { get; set; }
-        private readonly Dictionary<string, Account> _vpnTokens = new Dictionary<string, Account>();
 
         /// <summary>
         /// The account that signed in last. Signed requests reach here without the account's email (the client sends
@@ -108,16 +102,6 @@ namespace Security.Servers
         {
             Session = account;
             return NewToken();
-        }
-
-        public void AddVpnToken(string token, Account account)
-        {
-            lock (_vpnTokens) _vpnTokens[token] = account;
-        }
-
-        public Account ByVpnToken(string token)
-        {
-            lock (_vpnTokens) return token != null && _vpnTokens.TryGetValue(token, out var account) ? account : null;
         }
 
         public static string NewToken() => BitConverter.ToString(NewBytes(16)).Replace("-", "").ToLowerInvariant();

@@ -34,7 +34,7 @@ namespace Security.Servers
             Accounts = new Accounts();
             HashLookup = new HashLookup();
             UpdateApi = new UpdateApi();
-            _services = new IService[] { UpdateApi, new AccountApi(Accounts), new VpnApi(Accounts), new BlogFeed(), HashLookup };
+            _services = new IService[] { UpdateApi, new AccountApi(Accounts), new VpnApi(), new BlogFeed(), HashLookup };
         }
 
         public int Port { get; }

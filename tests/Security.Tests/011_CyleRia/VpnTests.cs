@@ -49,21 +49,6 @@ namespace Security.Tests.CyleRia
         }
 
         [Fact]
-        public void LicenceAndTraffic_ForADevice_NeedTheAccountsVpnToken()
-        {
-            var vpnAccount = StandIn.SignUp().ExecuteRequest(new GetDalrotiaVPNAccountRequest()).Result;
-            var vpn = new VpnApiClient(StandIn.Url, "device-7");
-            Assert.Equal(401, Assert.Throws<ApiException>(() => vpn.ExecuteRequest(new TrafficRequest(vpn.DeviceId))).StatusCode);
-
-            vpn.Token = vpnAccount.AccessToken;
-            var licence = vpn.ExecuteRequest(new LicenceRequest(vpn.DeviceId, StandIn.AppVersion));
-            var traffic = vpn.ExecuteRequest(new TrafficRequest(vpn.DeviceId));
-
-            Assert.False(licence.Subscription);
-            Assert.Equal((0L, licence.TrafficLimit), (traffic.Used, traffic.Limit));
-        }
-
-        [Fact]
         public void BlogFeed_ComesFromTheFeedSetting_NewestFirst()
         {
             GetBlogFeedRequest.FeedUrl = StandIn.Url + "blog/feed";

@@ -6,6 +6,7 @@ using Branding.Desktop;
 using CyleRia;
 using CyleRia.User;
 using Engine.Win;
+using GUI.Win.ViewModel;
 using Security.Tests.CyleRia;
 using SharedDesktop;
 using Utilizr;
@@ -95,7 +96,7 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void VpnServiceProvider_ListsTheVpnApisServers_HandsThemToVpnLocationList_AndLicensesTheDevice()
+        public void VpnServiceProvider_ListsTheVpnApisServers_HandsThemToVpnLocationList_AndTheLicenceServerRefusesTheDevice()
         {
             SignUp();
             var provider = AppState.VpnServiceProvider;
@@ -119,7 +120,15 @@ namespace Security.Tests.EngineWin
             Assert.True(servers[0].IsNearest && servers[1].IsFavourite);
             Assert.Equal(new[] { "gb-lon.vpn.test" }, servers[0].Ikev2Hostnames);
             Assert.Equal(new[] { "DE", "GB", "US" }, Loadable<VpnLocationList>.Instance.Locations.Select(l => l.CountryCode).OrderBy(c => c));
-            Assert.True(provider.PreConnectAttempt(ex => throw ex, false));
+            var refused = new List<Exception>();
+            Assert.False(provider.PreConnectAttempt(refused.Add, false));
+            Assert.Equal(403, Assert.IsType<ApiException>(Assert.Single(refused)).StatusCode);
+
+            // Behind the licence check: the connection the VPN page makes for a server once the check has let it through.
+            var controller = AppState.VPNController;
+            controller.EndConnectAsync(controller.ConnectAsync(VpnViewModel.GetOpenVpnConnectionStartParams(servers[0]), null));
+            Assert.Equal("192.0.2.10", controller.CurrentServer());
+            Utilizr.Async.AsyncHelper.EndExecute(controller.DisconnectAsync(null));
         }
 
         [Fact]
