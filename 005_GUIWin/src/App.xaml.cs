@@ -1,10 +1,13 @@
 using System;
 using System.Windows;
+using Branding.Desktop;
 using Engine.Win;
 using Engine.Win.ipc.PwdExt;
 using GUI.Win.Notifications;
 using GUI.Win.Util;
 using GUI.Win.ViewModel;
+using Utilizr;
+using Utilizr.Info;
 using Utilizr.Logging;
 
 namespace GUI.Win
@@ -24,6 +27,7 @@ namespace GUI.Win
         {
             base.OnStartup(e);
 
+            AppInfo.AppName = Loadable<Config>.Instance.BrandName;
             Switches.CheckForAdmin();
             Switches.CheckForUninstallWorker();
             if (Switches.IsUninstallConfirm)

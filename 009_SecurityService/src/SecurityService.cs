@@ -3,8 +3,11 @@ using System.Collections;
 using System.Configuration.Install;
 using System.Linq;
 using System.ServiceProcess;
+using Branding.Desktop;
 using Engine.Win;
 using Microsoft.Win32;
+using Utilizr;
+using Utilizr.Info;
 using Utilizr.Logging;
 using Utilizr.VPN;
 
@@ -21,6 +24,9 @@ namespace SecurityService
 
         public static void Main(string[] args)
         {
+            // The program's data folder, which the GUI keeps the sign-in and settings in; the worker keeps its own log.
+            AppInfo.AppName = Loadable<Config>.Instance.BrandName;
+            LogC.FileName = nameof(SecurityService);
             var switches = ServiceSwitches.Instance;
             if (switches.DisableKillswitch)
                 Killswitch.Disable();

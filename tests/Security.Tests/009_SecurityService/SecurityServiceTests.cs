@@ -18,7 +18,7 @@ namespace Security.Tests.SecurityService
             return (TestEnvironment.RunUnderMono(exe, args, home), home);
         }
 
-        private static string[] LogLines(string home, string file) => File.ReadAllLines(Path.Combine(home, "SecurityService", "Logs", file));
+        private static string[] LogLines(string home, string file) => File.ReadAllLines(Path.Combine(home, "Security", "Logs", file));
 
         [Fact]
         public void RunService_ForAnUnsignedParent_EndsAtTheThumbprintCheck()
