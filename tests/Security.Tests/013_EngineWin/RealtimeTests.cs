@@ -99,12 +99,17 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void ReportOnly_LeavesTheFileAndReportsIt_CountedForSecurityCenterWhileItStays()
+        public void ReportOnly_LeavesTheFileAndReportsIt_CountedForSecurityCenterWhileItStays_WhateverWasDoneAtThatPathBefore()
         {
-            using (var realtime = new Realtime(JDIScanAction.JDIActionJustReport))
+            using (var realtime = new Realtime(JDIScanAction.JDIActionDeleteAndReport))
             {
                 long before = 0, found = 0, gone = 0;
-                realtime.Call(av => before = av.OnDemandItemsFound());
+                realtime.Quarantined(Av.Write(realtime.Folder, "eicar.com", Av.Eicar));
+                realtime.Call(av =>
+                {
+                    av.SetOnAccessDefaultDetectedAction(JDIScanAction.JDIActionJustReport);
+                    before = av.OnDemandItemsFound();
+                });
                 var path = Av.Write(realtime.Folder, "eicar.com", Av.Eicar);
                 var heard = realtime.Next();
                 Assert.Equal(Tuple.Create(path, JDIScanAction.JDIActionJustReport), Tuple.Create(heard.Item1.FilePath, heard.Item2));
@@ -117,16 +122,21 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void AFileInAnExcludedFolder_IsNotReported()
+        public void AFileInAnExcludedFolder_OrWithAnExtensionTheSelectionLeavesOut_IsNotReported()
         {
             using (var realtime = new Realtime(JDIScanAction.JDIActionDeleteAndReport, "excluded"))
             {
                 var excluded = Path.Combine(realtime.Folder, "excluded");
-                realtime.Call(av => Assert.True(av.AddFoldersOnAccessExclusions(excluded)));
+                realtime.Call(av =>
+                {
+                    Assert.True(av.AddFoldersOnAccessExclusions(excluded));
+                    av.SetOnAccessFileExtensionSelection(ScanFileExtensionSelection.Smart);
+                });
                 var skipped = Av.Write(excluded, "eicar.com", Av.Eicar);
+                var text = Av.Write(realtime.Folder, "eicar.txt", Av.Eicar);
                 var watched = Av.Write(realtime.Folder, "eicar.com", Av.Eicar);
                 realtime.Quarantined(watched);
-                Assert.True(File.Exists(skipped));
+                Assert.True(File.Exists(skipped) && File.Exists(text));
             }
         }
 

@@ -11,7 +11,6 @@ using JalleLix;
 using Utilizr;
 using Utilizr.Async;
 using Utilizr.Conversion;
-using Utilizr.Crypto;
 using Utilizr.Logging;
 
 namespace Engine.Win.ipc.Antivirus
@@ -187,11 +186,12 @@ namespace Engine.Win.ipc.Antivirus
         }
 
         /// <summary>
-        /// The engine's on-access part has no cloud option to set; the setting is the GUI's to keep.
+        /// The engine's on-access part has no cloud option to set: the on-access scanners answer its cloud check.
         /// </summary>
         public async Task<AvOperationResult> SetOnAccessApcEnabled(bool enabled)
         {
             _onAccessApc = enabled;
+            KeepSetting(s => s.OnAccessScanCloudFiles = enabled);
             return new AvOperationResult { Successful = true };
         }
 
@@ -208,12 +208,14 @@ namespace Engine.Win.ipc.Antivirus
                 _onAccessArchives = enabled;
                 _onAccessScanners.ForEach(s => s.Options.ScanArchive = enabled);
             }
+            KeepSetting(s => s.OnAccessScannerScanArchives = enabled);
             return new AvOperationResult { Successful = true };
         }
 
         public async Task<AvOperationResult> SetVerboseLoggingEnabled(bool enabled)
         {
             SetEngineLogLevel(enabled);
+            KeepSetting(s => s.EnableVerboseLogging = enabled);
             return new AvOperationResult { Successful = true };
         }
 
@@ -372,8 +374,8 @@ namespace Engine.Win.ipc.Antivirus
 
         /// <summary>
         /// The on-access scanners' result for each file the driver brings. Excluded files and files the user allowed
-        /// (restored ones) pass. An infected file is denied and gets the action cached for it, else the on-access detected
-        /// action (quarantine, or report only), which is cached; the clients hear the find and the action taken. A clean
+        /// (restored ones) pass. An infected file is denied and gets the action the user chose for it, else the on-access
+        /// detected action (quarantine, or report only); the clients hear the find and the action taken. A clean
         /// file in the scan-complete notify filter is announced to them.
         /// </summary>
         private void OnAccessFileResult(object sender, OnAccessFileResultEventArgs e)
@@ -396,10 +398,6 @@ namespace Engine.Win.ipc.Antivirus
                 e.OnAccessScanAction = OnAccessScanAction.Deny;
                 var found = new ScanItemFoundArgs(status);
                 var action = OnAccessCache.TryGetCachedAction(path, out var cached) && cached.ActionToTake != JDIScanAction.None ? cached.ActionToTake : AntivirusConfig.Instance.OnAccessDefaultDetectedAction;
-                var firstKiloBytes = new byte[1024];
-                using (var file = File.OpenRead(path))
-                    file.Read(firstKiloBytes, 0, firstKiloBytes.Length);
-                OnAccessCache.SetCachedAction(new OnAccessCacheItem(path, Hash.MD5(firstKiloBytes), File.GetCreationTimeUtc(path).ToUnixTimestamp(), action));
 
                 var taken = JDIScanAction.JDIActionJustReport;
                 if (action == JDIScanAction.Quarntine || action == JDIScanAction.JDIActionDeleteAndReport)
@@ -487,6 +485,17 @@ namespace Engine.Win.ipc.Antivirus
         private void Broadcast(bool enabled, bool silent)
         {
             InvokeAll(c => c.OnBroadcastRealtimeState(new RealtimeBroadcastEventArgs { IsRealtimeEnabled = enabled, HideNotification = silent }));
+        }
+
+        /// <summary>
+        /// Keeps a realtime setting in the settings a new service reads at start; they are read again first, as the GUI
+        /// saves the same file.
+        /// </summary>
+        private static void KeepSetting(Action<SharedDesktop.Settings> set)
+        {
+            Loadable<SharedDesktop.Settings>.ReloadInstance();
+            set(Loadable<SharedDesktop.Settings>.Instance);
+            Loadable<SharedDesktop.Settings>.SaveInstance();
         }
 
         private static void SetEngineLogLevel(bool verbose)
