@@ -110,6 +110,41 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
+        public void StartupScan_AskedTwiceAtOnce_StartsOnce_AndTheClientHearsOneStart()
+        {
+            const string sid = "S-1-5-21-1303";
+            var started = 0;
+            var second = new ManualResetEventSlim();
+            System.Threading.Tasks.Task secondCall = null;
+            var scanned = Signal(h => StartupProgramsServiceCallbacks.Instance.StartupProgramsScanComplete += h);
+            EventHandler heard = (s, e) =>
+            {
+                if (Interlocked.Increment(ref started) > 1)
+                {
+                    second.Set();
+                    return;
+                }
+                // The second request comes while the client hears of the first start; the first starts before it is answered.
+                secondCall = System.Threading.Tasks.Task.Run(() => Call<IStartupProgramService>(p => p.Wrapper().Scan(sid)));
+                second.Wait(3000);
+            };
+            StartupProgramsServiceCallbacks.Instance.StartupProgramsScanStarted += heard;
+            SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StartServer(StringResources.Text146());
+            try
+            {
+                Call<IStartupProgramService>(p => p.Wrapper().Scan(sid));
+                Assert.True(scanned.Wait(30000));
+                Assert.IsType<IPCException>(Assert.Throws<AggregateException>(() => secondCall.Wait(30000)).InnerException.InnerException);
+                Assert.Equal(1, started);
+            }
+            finally
+            {
+                StartupProgramsServiceCallbacks.Instance.StartupProgramsScanStarted -= heard;
+                SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StopServer();
+            }
+        }
+
+        [Fact]
         public void ApplicationsScan_ListsTheProgram_RefusesASecondWhileItRuns_AndTheUninstallWorkersReportReachesTheClient()
         {
             TestEnvironment.CleanSlate();

@@ -22,13 +22,17 @@ namespace Engine.Win.ipc.Applications
         }
 
         /// <summary>
-        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy:
+        /// the check and the start are one step.
         /// </summary>
         public async Task StartScan(string sid)
         {
-            if (!_manager.IsBusy)
-                InvokeAll(c => c.OnApplicationsScanStarted());
-            _manager.StartScanning(sid, ar => InvokeAll(c => c.OnApplicationsScanComplete()));
+            lock (_manager)
+            {
+                if (!_manager.IsBusy)
+                    InvokeAll(c => c.OnApplicationsScanStarted());
+                _manager.StartScanning(sid, ar => InvokeAll(c => c.OnApplicationsScanComplete()));
+            }
         }
 
         public async Task AbortScan() => _manager.StopWork = true;

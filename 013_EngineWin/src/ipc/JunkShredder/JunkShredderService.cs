@@ -19,13 +19,17 @@ namespace Engine.Win.ipc.JunkShredder
         }
 
         /// <summary>
-        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy:
+        /// the check and the start are one step.
         /// </summary>
         public async Task StartScan(DiskCleanerInfo info, bool includeDownloads)
         {
-            if (!_manager.IsBusy)
-                InvokeAll(c => c.OnDiskScanStarted());
-            _manager.StartDiskScan(info, includeDownloads, ar => InvokeAll(c => c.OnDiskScanComplete()));
+            lock (_manager)
+            {
+                if (!_manager.IsBusy)
+                    InvokeAll(c => c.OnDiskScanStarted());
+                _manager.StartDiskScan(info, includeDownloads, ar => InvokeAll(c => c.OnDiskScanComplete()));
+            }
         }
 
         public async Task QueueCleanChunk(List<DiskItem> items) => _manager.QueueDiskCleanChunk(items);

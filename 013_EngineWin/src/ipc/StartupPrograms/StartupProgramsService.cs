@@ -18,13 +18,17 @@ namespace Engine.Win.ipc.StartupPrograms
         }
 
         /// <summary>
-        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy.
+        /// The clients hear that the scan started before any of its items, and not for one the manager refuses while busy:
+        /// the check and the start are one step.
         /// </summary>
         public async Task Scan(string sid)
         {
-            if (!_manager.IsBusy)
-                InvokeAll(c => c.OnStartupProgramsScanStarted());
-            _manager.StartScanning(sid, ar => InvokeAll(c => c.OnStartupProgramsScanComplete()));
+            lock (_manager)
+            {
+                if (!_manager.IsBusy)
+                    InvokeAll(c => c.OnStartupProgramsScanStarted());
+                _manager.StartScanning(sid, ar => InvokeAll(c => c.OnStartupProgramsScanComplete()));
+            }
         }
 
         /// <summary>
