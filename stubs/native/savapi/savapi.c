@@ -9,6 +9,7 @@
  * instance's on-access file result callback, whose answer (allow or deny) is logged.
  */
 #define _GNU_SOURCE
+#include <ctype.h>
 #include <dirent.h>
 #include <errno.h>
 #include <pthread.h>
@@ -16,6 +17,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <sys/stat.h>
 #include <unistd.h>
 #include "driver.h"
@@ -28,6 +30,7 @@ enum { OK = 0, INVALID_PARAMETER = 1, ALREADY_INITIALIZED = 2, NOT_INITIALIZED =
        OA_NO_SCAN_IN_PROGRESS = 2004, OA_SCAN_IN_PROGRESS = 2005, OA_DRIVERS = 2009 };
 enum { CB_FILE_STATUS, CB_ERROR, CB_PRE_SCAN, CB_ARCHIVE_OPEN, CB_PROGRESS, CB_CONTENT, CB_SCAN_DETAILS,
        CB_OA_FILE_RESULT, CB_APC_SCAN, CB_COUNT };
+enum { G_OA_EXTENSIONS_LIST, G_OA_EXCEPTED_FILES };
 enum { OPT_SAVAPI, OPT_AVE_VERSION, OPT_VDF_VERSION, OPT_VDF_DATE, OPT_VDFSIGCOUNT, OPT_PID, OPT_MALWARE_NAMES_FILE,
        OPT_COUNT = 128, GLOBAL_OPT_COUNT = 32 };
 enum { LOG_DEBUG, LOG_INFORMATION, LOG_CONFIGURATION, LOG_WARNING, LOG_ERROR };
@@ -441,11 +444,58 @@ int SAVAPI_scan(Instance *inst, const char *path)
     return scan(inst, path, CB_FILE_STATUS, &answer);
 }
 
+/* Whether the list (entries joined by ';') has an entry that matches the subject. */
+static int list_has(const char *list, const char *subject, int (*match)(const char *entry, size_t length, const char *subject))
+{
+    while (list && *list) {
+        const char *end = strchr(list, ';');
+        size_t length = end ? (size_t)(end - list) : strlen(list);
+        if (length && match(list, length, subject))
+            return 1;
+        list = end ? end + 1 : NULL;
+    }
+    return 0;
+}
+
+static int extension_matches(const char *entry, size_t length, const char *extension)
+{
+    return (length == 1 && *entry == '*') || (strlen(extension) == length && !strncasecmp(entry, extension, length));
+}
+
+/* An entry names a file, or a folder and so what it holds; a "\*" at its end stands for what the folder holds. Windows
+ * paths: '\' is a separator and case does not count. */
+static int path_matches(const char *entry, size_t length, const char *path)
+{
+    size_t i;
+    if (length >= 2 && entry[length - 1] == '*' && (entry[length - 2] == '\\' || entry[length - 2] == '/'))
+        length -= 2;
+    for (i = 0; i < length; i++)
+        if (tolower((unsigned char)(entry[i] == '\\' ? '/' : entry[i])) != tolower((unsigned char)path[i]))
+            return 0;
+    return path[length] == '\0' || path[length] == '/';
+}
+
+/* The on-access part skips a file whose extension is not in the global extension list (all with "*", or when none was
+ * given) or whose path is excepted. The excepted processes are kept but not read: the driver stand-in is not told which
+ * process wrote a file. */
+static int on_access_skips(const char *path)
+{
+    const char *name = strrchr(path, '/'), *dot = strrchr(name ? name : path, '.');
+    int skip;
+    pthread_mutex_lock(&lock);
+    skip = (global_options[G_OA_EXTENSIONS_LIST] && !list_has(global_options[G_OA_EXTENSIONS_LIST], dot ? dot + 1 : "", extension_matches))
+        || list_has(global_options[G_OA_EXCEPTED_FILES], path, path_matches);
+    pthread_mutex_unlock(&lock);
+    return skip;
+}
+
 void on_access_scan(const char *path)
 {
     static unsigned next;
     int answer = OA_ALLOW;
-    if (oa_count && scan(oa_instances[next++ % oa_count], path, CB_OA_FILE_RESULT, &answer) == OK)
+    if (on_access_skips(path))
+        log_message(LOG_DEBUG, "on-access skipped: %s", path);
+    else if (oa_count && scan(oa_instances[next++ % oa_count], path, CB_OA_FILE_RESULT, &answer) == OK)
         log_message(answer == OA_DENY ? LOG_WARNING : LOG_DEBUG, "on-access %s: %s", answer == OA_DENY ? "deny" : "allow", path);
 }
 
