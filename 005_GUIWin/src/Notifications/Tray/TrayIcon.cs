@@ -13,9 +13,9 @@ using Utilzr.WPF;
 namespace GUI.Win.Notifications.Tray
 {
     /// <summary>
-    /// The program's place by the clock: the toasts that the notification manager hands it (held back in game mode
-    /// unless a toast overrides it), each in a small window at the bottom right of the screen until it closes, and the
-    /// way out of the program.
+    /// The program's toasts: those that the notification manager hands it (held back in game mode unless a toast
+    /// overrides it), each in a small window at the bottom right of the screen until it closes, and the way out of the
+    /// program.
     /// </summary>
     public class TrayIcon
     {

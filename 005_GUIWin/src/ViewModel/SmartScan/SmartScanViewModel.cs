@@ -653,7 +653,7 @@ namespace GUI.Win.ViewModel.SmartScan
                 };
 
                 var lb = new SmartScanCompleteLightbox(free, items, MalwareScanViewModel.Instance.MalwareResultsTotal, MainWindowViewModel.Instance.CloseCurrentLightBox);
-                // force makes this lightbox replace whatever lightbox is currently open.
+                // Set directly, so this lightbox replaces whatever lightbox is currently open.
                 MainWindowViewModel.Instance.CurrentLightBox = new LightBoxInfo(lb, cancelIsClickable: true, backgroundIsClickable: true, contentHasOwnButtons: true);
 
                 AppCenterHelper.TrackEvent("AdvertismentTriggers", null, mask: AccountTypeFilter.Free, eventMayTakeLongTime: true);
