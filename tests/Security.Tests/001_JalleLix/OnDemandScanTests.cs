@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CyleRia.User;
 using System.Data.SQLite;
 using JalleLix;
@@ -35,47 +34,6 @@ namespace Security.Tests.JalleLix
             Assert.Equal(new[] { eicar }, scans.Found.Select(f => f.FilePath).ToArray());
             Assert.Equal(("Eicar-Test-Signature", ScanItemCategory.MALWARE), (scans.Found.Single().MalwareName, scans.Found.Single().Category));
             Assert.Equal((2L, 1, 1), (scans.Last.FilesScanned, scans.Last.InfectedCount, scans.Last.TotalThreatCount));
-        }
-    
-
-        [Fact]
-        public void PauseHoldsAScanUntilResumed_AbortScanStopsOne_AndAbortAnyScanStopsTheRest()
-        {
-            for (var i = 0; i < 20; i++)
-                Av.Write(files, i + ".txt", "file " + i);
-            var scans = new Av.Scans();
-            var paused = new HashSet<Guid>();
-            // Each scan is paused at its first progress, before it has queued a file.
-            scans.Manager.ScannerProgress += (s, e) =>
-            {
-                lock (paused)
-                    if (paused.Add(e.GUID))
-                        scans.Manager.PauseResumeScan(true, e.GUID);
-            };
-            IAsyncResult Begin(out Guid id)
-            {
-                var info = new OnDemandScanInfo { ScannerId = id = Guid.NewGuid(), ScanFolders = new List<string> { files } };
-                var result = scans.Manager.BeginCustomScan(info);
-                Assert.True(SpinWait.SpinUntil(() => { lock (paused) return paused.Contains(info.ScannerId); }, 5000));
-                return result;
-            }
-
-            var a = Begin(out var idA);
-            Thread.Sleep(500);
-            Assert.False(a.IsCompleted);
-            scans.Manager.PauseResumeScan(false, idA);
-            Av.Within(30, () => scans.Manager.EndCustomScan(a));
-            Assert.Equal(20, scans.Last.FilesScanned);
-            scans.Manager.ClearOnDemandItemsFound(idA);
-
-            var b = Begin(out var idB);
-            var c = Begin(out _);
-            scans.Manager.AbortScan(idB);
-            Assert.True(scans.Manager.IsScanAborted(idB));
-            scans.Manager.AbortAnyScan();
-            Av.Within(30, () => { scans.Manager.EndCustomScan(b); scans.Manager.EndCustomScan(c); });
-            Assert.False(scans.Manager.OnAnyDemandScanRunning);
-            Assert.True(scans.Last.FilesScanned < 20);
         }
     
 

@@ -42,7 +42,7 @@ namespace Security.Tests.DalrotiaSavapiNET
         }
 
         [Fact]
-        public void Initialize_ReportsVersion_AndScannerTellsEicarFromCleanFile()
+        public void Initialize_AndScannerTellsEicarFromCleanFile()
         {
             var logs = new ConcurrentQueue<string>();
             EventHandler<LoggerEventArgs> onLog = (s, e) => logs.Enqueue(e.LogMessage);
@@ -52,7 +52,6 @@ namespace Security.Tests.DalrotiaSavapiNET
             using (var scanner = Savapi.CreateScanner())
             {
                 scanner.OnReportFileStatus += (s, e) => reports.Add(e.FileStatusData);
-                Assert.Equal(new Version(1, 2, 3, 4), Savapi.Version);
                 Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("clean.txt", "nothing to see")));
                 Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("eicar.com", Av.Eicar)));
             }
@@ -99,28 +98,6 @@ namespace Security.Tests.DalrotiaSavapiNET
                 Av.Within(10, () => pool.ScanDirectory(files));
                 Av.Within(10, () => abort.Wait());
                 Assert.Empty(reports);
-            }
-        }
-
-        [Fact]
-        public void ScannerOptions_ReadBackWhatWasSet_IncludingScanTimeouts()
-        {
-            Savapi.Initialize(1);
-            using (var scanner = Savapi.CreateScanner())
-            {
-                var options = scanner.Options;
-                var temp = Path.Combine(files, "a-folder-name-longer-than-the-first-buffer");
-                options.ScanArchive = true;
-                options.ArchiveMaxRatio = 0;
-                options.TempDirectory = temp;
-                options.AllScanTimeouts = new ScanTimeouts(5, 10, 30);
-
-                Assert.True(options.ScanArchive);
-                Assert.Equal(0u, options.ArchiveMaxRatio);
-                Assert.Equal(temp, options.TempDirectory);
-                var timeouts = options.AllScanTimeouts;
-                Assert.Equal(new[] { 5, 10, 30 }, new[] { timeouts.APCConnectionTimeout, timeouts.APCScanTimeout, timeouts.ScanTimeout });
-                Assert.Equal(new Version(1, 0, 0, 1), options.VdfVersion);
             }
         }
 

@@ -37,11 +37,12 @@ namespace Security.Tests.SystemToolsWindows
             File.WriteAllText(path, text);
         }
 
-        [Fact]
-        public void ScanAsync_CountsEachBrowsersData_ClearSelected_RemovesExactlyTheSelectedCategories()
+        /// <summary>
+        /// Lays out under root the data of each browser as it keeps it (Chrome, Edge, Firefox, Internet Explorer's cookie
+        /// files) for the user Sid; gives Firefox's places database.
+        /// </summary>
+        private static string LayOut(string root)
         {
-            TestEnvironment.CleanSlate();
-            var root = TestEnvironment.NewFolder("browsers");
             Environment.SetEnvironmentVariable("ProgramFiles", Path.Combine(root, "PF"));
             Directory.CreateDirectory(Path.Combine(root, "PF/Google/Chrome"));
             Directory.CreateDirectory(Path.Combine(root, "PF/Microsoft/Edge/Application"));
@@ -84,7 +85,14 @@ namespace Security.Tests.SystemToolsWindows
             Put(Path.Combine(firefox, "addons.json"), "{\"addons\":[{\"id\":\"blocker@x\",\"location\":\"app-profile\",\"active\":true,\"userPermissions\":{\"permissions\":[]},\"defaultLocale\":{\"name\":\"Blocker\"}}]}");
             Put(Path.Combine(root, "Local/Mozilla/Firefox/Profiles/p.default/cache2/entries/c1"));
             Put(Path.Combine(root, "ProgramData/Microsoft/Windows/INetCookies/ann@site.txt"), "id\n1\nsite.example/\n");
+            return places;
+        }
 
+        [Fact]
+        public void ScanAsync_CountsEachBrowsersData_ClearSelected_RemovesExactlyTheSelectedCategories()
+        {
+            TestEnvironment.CleanSlate();
+            var places = LayOut(TestEnvironment.NewFolder("browsers"));
             var browsers = WebDataManagement.Create(Sid).Browsers;
             var manager = new BrowserManagement();
             List<BrowserManagerItem> items = null;

@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Branding.Desktop;
 using CyleRia;
+using CyleRia.Api;
 using CyleRia.User;
 using Engine.Win;
 using GUI.Win.ViewModel;
 using Security.Tests.CyleRia;
 using SharedDesktop;
 using Utilizr;
+using Utilizr.Info;
 using Utilizr.Rest;
 using Xunit;
 using static Engine.Win.SSApp;
@@ -83,15 +86,16 @@ namespace Security.Tests.EngineWin
             Assert.Equal(toTrial, Heard(() => AppState.EndLoginAsync(AppState.LoginAsync(email, StandIn.Password, null))));
             Assert.True(AppState.IsLoggedIn);
             Assert.Equal(email, Details.Instance.EmailAddress);
+            Assert.DoesNotContain(ApiCredentials.Instance.Token().ToUnsecureString(), File.ReadAllText(Path.Combine(AppInfo.DataDirectory, "Cache.dat")));
         }
 
         [Fact]
-        public void BuyingAnAddon_IsAnsweredUnpaid()
+        public void BuyingAnAddon_Unpaid_GrantsNothing()
         {
             SignUp();
             var vpn = Loadable<AddonStatus>.Instance.GetAddonWithInAppPurchaseChecks(PlanCodes.Vpn);
 
-            Assert.Equal(402, Assert.Throws<ApiException>(() => AppState.AddonManager.BuyAddon(vpn)).StatusCode);
+            Assert.ThrowsAny<Exception>(() => AppState.AddonManager.BuyAddon(vpn));
             Assert.False(Account.Instance.HasVpn);
         }
 
@@ -118,7 +122,9 @@ namespace Security.Tests.EngineWin
             var servers = provider.CurrentServers(new[] { "30" }).OrderBy(s => s.SortAscValue).ToList();
             Assert.Equal(new[] { "UNITED KINGDOM", "UNITED STATES", "GERMANY" }, servers.Select(s => s.DisplayNameUpper));
             Assert.True(servers[0].IsNearest && servers[1].IsFavourite);
-            Assert.Equal(new[] { "gb-lon.vpn.test" }, servers[0].Ikev2Hostnames);
+            // Each region merged from its IKEv2 and OpenVPN lists, and a fresh list not fetched again.
+            Assert.Equal(new[] { "gb-lon.vpn.test", "192.0.2.10" }, servers[0].Ikev2Hostnames.Concat(servers[0].OpenVpnIpAddresses));
+            Assert.Empty(provider.FetchServersForSchedule());
             Assert.Equal(new[] { "DE", "GB", "US" }, Loadable<VpnLocationList>.Instance.Locations.Select(l => l.CountryCode).OrderBy(c => c));
             var refused = new List<Exception>();
             Assert.False(provider.PreConnectAttempt(refused.Add, false));

@@ -80,7 +80,7 @@ namespace Security.Tests.EngineWin
             try
             {
                 PwdManager.Unlock(Master.ToSecureString(), 1000);
-                Assert.False(locked.Wait(200));
+                Assert.False(PwdManager.IsLocked);
                 Assert.True(locked.Wait(5000));
                 Assert.True(PwdManager.IsLocked);
             }

@@ -77,7 +77,7 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void AnInfectedFileWritten_IsQuarantined_AndTheClientHearsIt_ButOnceRestoredItIsLeftAlone()
+        public void AnInfectedFileWritten_IsQuarantined_AndTheClientHearsIt()
         {
             var updated = new ManualResetEventSlim();
             AntivirusServiceCallbacks.Instance.QuarantineUpdated += (s, e) => updated.Set();
@@ -85,16 +85,9 @@ namespace Security.Tests.EngineWin
             {
                 var path = Av.Write(realtime.Folder, "eicar.com", Av.Eicar);
                 var heard = realtime.Next();
-                Assert.Equal(path, heard.Item1.FilePath);
-                Assert.Equal("Eicar-Test-Signature", heard.Item1.MalwareName);
-                Assert.Equal(JDIScanAction.Quarntine, heard.Item2);
+                Assert.Equal((path, "Eicar-Test-Signature", JDIScanAction.Quarntine), (heard.Item1.FilePath, heard.Item1.MalwareName, heard.Item2));
                 Assert.False(File.Exists(path));
                 Assert.True(updated.Wait(5000));
-
-                realtime.Call(av => av.RestoreQuarantineItems(av.GetQuarantineItems().Where(i => i.OriginalPath == path).ToList(), TestEnvironment.NewFolder("desktop")));
-                var later = Av.Write(realtime.Folder, "later.com", Av.Eicar);
-                realtime.Quarantined(later);
-                Assert.Equal(Av.Eicar, File.ReadAllText(path));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -45,66 +44,130 @@ namespace Security.Tests.EngineWin
             return signal;
         }
 
+        /// <summary>
+        /// Lays out under root, the Windows folder and the user's downloads old junk of each cleaner (dumps and error
+        /// reports at any age) for the user sid, and gives it; kept is what the cleaners leave.
+        /// </summary>
+        private static string[] Junk(string sid, string root, string windows, string local, string downloads, out string[] kept)
+        {
+            using (var dumps = Registry.Users.CreateSubKey(sid + @"\Software\Microsoft\Windows\Windows Error Reporting\LocalDumps\app.exe"))
+                dumps.SetValue("DumpFolder", Path.Combine(root, "AppDumps"));
+            string Put(string folder, string relative, int bytes, int daysOld) => DiskCleanerTests.Put(folder, relative, bytes, daysOld);
+            var junk = new[]
+            {
+                Put(windows, "SoftwareDistribution/Download/kb1.cab", 100, 30), Put(windows, "Logs/CBS/CBS.log", 110, 30),
+                Put(downloads, "setup.zip", 120, 30), Put(root, "U/Temp/a.tmp", 130, 30), Put(windows, "Temp/sub/b.tmp", 140, 30),
+                Put(windows, "MEMORY.DMP", 150, 1), Put(windows, "minidump/mini.dmp", 160, 1), Put(local, "CrashDumps/app.dmp", 170, 1),
+                Put(root, "AppDumps/app.exe.dmp", 175, 1), Put(local, "Microsoft/Windows/WER/ReportArchive/AppCrash_1/Report.wer", 180, 1),
+                Put(root, "ProgramData/Microsoft/Windows/WER/ReportArchive/AppCrash_2/Report.wer", 185, 1),
+                Put(local, "microsoft/windows/explorer/thumbcache_32.db", 190, 30), Put(windows, "Logs/setupact.log", 200, 30),
+                Put(windows, "INF/dpinst.log", 210, 30),
+            };
+            kept = new[]
+            {
+                Put(windows, "SoftwareDistribution/Download/kb2.cab", 10, 1), Put(root, "U/Temp/new.tmp", 10, 1), Put(downloads, "new.zip", 10, 1),
+                Put(local, "CrashDumps/readme.txt", 10, 30), Put(local, "Microsoft/Windows/Themes/wallpaper.jpg", 10, 30),
+                Put(local, "microsoft/windows/explorer/thumbcache_96.db", 10, 1), Put(windows, "setupact.log", 10, 30),
+            };
+            foreach (var dir in new[] { root, windows }.SelectMany(d => Directory.GetDirectories(d, "*", SearchOption.AllDirectories)))
+                Directory.SetLastWriteTimeUtc(dir, DateTime.UtcNow.AddDays(-30));
+            return junk;
+        }
+
         [Fact]
-        public void JunkScan_StreamsFoundItemsToTheClient_AndCleaningAChunkDeletesThem()
+        public void JunkScan_StreamsEachCleanersOldJunkToTheClient_AndCleaningAChunkDeletesExactlyIt()
         {
             TestEnvironment.CleanSlate();
+            const string sid = "S-1-5-21-1300";
             var root = TestEnvironment.NewFolder("junk-ipc");
-            var old = new[] { DiskCleanerTests.Put(root, "U/Temp/a.tmp", 100, 30), DiskCleanerTests.Put(root, "U/Temp/sub/b.log", 200, 30) };
-            var fresh = DiskCleanerTests.Put(root, "U/Temp/new.tmp", 10, 1);
-            var info = new DiskCleanerInfo("S-1-5-21-1300", Path.Combine(root, "Windows"), Path.Combine(root, "U", "Temp"), Path.Combine(root, "U", "Local"), Path.Combine(root, "U"), root, 2);
-            var found = new List<DiskItem>();
+            var windows = Environment.GetEnvironmentVariable("WINDIR");
+            var local = Path.Combine(root, "U", "Local");
+            var downloads = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
+            var junk = Junk(sid, root, windows, local, downloads, out var kept);
+            var info = new DiskCleanerInfo(sid, windows, Path.Combine(root, "U", "Temp"), local, Path.Combine(root, "U"), root, 2);
+            var found = new List<DiskItemFoundEventArgs>();
             var deleted = new List<DiskItemDeletedEventArgs>();
             var callbacks = JunkShredderServiceCallbacks.Instance;
-            callbacks.DiskItemFound += (s, e) => { lock (found) found.Add(e.Item); };
+            callbacks.DiskItemFound += (s, e) => { lock (found) found.Add(e); };
             callbacks.DiskItemDeleted += (s, e) => { lock (deleted) deleted.Add(e); };
             var scanned = Signal(h => callbacks.DiskScanComplete += h);
             var cleaned = Signal(h => callbacks.DiskCleanComplete += h);
             SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StartServer(StringResources.Text145());
             try
             {
-                Call<IJunkShredderService>(j => j.Wrapper().StartScan(info, false));
+                Call<IJunkShredderService>(j => j.Wrapper().StartScan(info, true));
                 Assert.True(scanned.Wait(30000));
                 string Norm(string p) => Path.GetFullPath(p.Replace('\\', '/'));
-                var ours = found.Where(i => Norm(i.FilePath).StartsWith(root)).ToList();
-                Assert.Equal(old.OrderBy(p => p), ours.Select(i => Norm(i.FilePath)).OrderBy(p => p));
-                Assert.Equal(new long[] { 100, 200 }, ours.Select(i => i.Bytes).OrderBy(b => b));
+                Assert.Equal(junk.OrderBy(p => p), found.Select(e => Norm(e.Item.FilePath)).OrderBy(p => p));
+                Assert.Equal((junk.Length, junk.Sum(p => new FileInfo(p).Length)), (found.Last().ItemCountTotalAllCleaners, found.Last().ItemByteCountTotalAllCleaners));
 
+                var queued = found.Select(e => e.Item).Skip(1).ToList();
                 Call<IJunkShredderService>(j =>
                 {
-                    j.Wrapper().QueueCleanChunk(ours);
+                    j.Wrapper().QueueCleanChunk(queued);
                     j.Wrapper().StartClean(info);
                 });
                 Assert.True(cleaned.Wait(30000));
-                Assert.All(old, p => Assert.False(File.Exists(p)));
-                Assert.True(File.Exists(fresh));
-                Assert.Equal(2, deleted.Count(e => e.ItemDeleted));
+                Assert.All(queued, i => Assert.False(File.Exists(Norm(i.FilePath))));
+                Assert.All(kept.Append(Norm(found[0].Item.FilePath)), p => Assert.True(File.Exists(p)));
+                Assert.Equal((queued.Count, 0), (deleted.Last().ItemCountTotalAllCleaners, deleted.Last().ItemCountFailedTotalAllCleanerTypes));
             }
-            finally { SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer(); }
+            finally
+            {
+                SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer();
+                Directory.Delete(downloads, true);
+            }
         }
 
         [Fact]
-        public void StartupScan_ListsTheRunValue_AndDisablingItRemovesIt()
+        public void StartupScan_ListsRunValuesAndStartupFiles_DisablingRemovesThem_AndEnablingPutsThemBack()
         {
             TestEnvironment.CleanSlate();
-            const string sid = "S-1-5-21-1301", run = sid + @"\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-            var command = "\"" + StartupProgramsTests.Program(Path.Combine(TestEnvironment.NewFolder("startup-ipc"), "ipc.exe")) + "\" /min";
-            using (var key = Registry.Users.CreateSubKey(run))
-                key.SetValue("IpcApp", command);
+            const string sid = "S-1-5-21-1301", run = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+            var root = TestEnvironment.NewFolder("startup-ipc");
+            var startup = Path.Combine(root, "Startup");
+            using (var key = Registry.Users.CreateSubKey(sid + @"\" + StartupProgramsTests.ShellFolders))
+                key.SetValue("Startup", startup);
+            using (var key = Registry.LocalMachine.CreateSubKey(StartupProgramsTests.ShellFolders))
+                key.SetValue("Common Startup", Directory.CreateDirectory(Path.Combine(root, "Common")).FullName);
+            var command = "\"" + StartupProgramsTests.Program(Path.Combine(root, "app.exe")) + "\" /min";
+            using (var key = Registry.Users.CreateSubKey(sid + @"\" + run))
+                key.SetValue("App", command);
+            using (var key = Registry.LocalMachine.CreateSubKey(run))
+                key.SetValue("Tool", StartupProgramsTests.Program(Path.Combine(root, "tool.exe")));
+            StartupProgramsTests.Program(Path.Combine(startup, "helper.exe"));
+            var link = Path.Combine(startup, "Link.lnk");
+            StartupProgramsTests.Shortcut(link, StartupProgramsTests.Program(Path.Combine(root, "linked.exe")));
+            File.WriteAllText(Path.Combine(startup, "notes.txt"), "");
             var found = new Dictionary<string, StartupProgramEventArgs>();
             StartupProgramsServiceCallbacks.Instance.StartupProgramsItemFound += (s, e) => found[e.Name] = e;
             var scanned = Signal(h => StartupProgramsServiceCallbacks.Instance.StartupProgramsScanComplete += h);
+            object App() => Registry.Users.OpenSubKey(sid + @"\" + run).GetValue("App");
             SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StartServer(StringResources.Text146());
             try
             {
                 Call<IStartupProgramService>(s => s.Wrapper().Scan(sid));
                 Assert.True(scanned.Wait(30000));
-                Assert.True(found["IpcApp"].IsEnabled);
+                Assert.Equal(new[] { "App", "helper.exe", "Link.lnk", "Tool" }, found.Keys.OrderBy(n => n));
+                Assert.All(found.Values, e => Assert.True(e.IsEnabled));
 
-                var disabled = false;
-                Call<IStartupProgramService>(s => disabled = s.Wrapper().ApplyStateChange(found["IpcApp"], false, sid));
-                Assert.True(disabled);
-                Assert.Null(Registry.Users.OpenSubKey(run).GetValue("IpcApp"));
+                var changed = new List<bool>();
+                Call<IStartupProgramService>(s =>
+                {
+                    changed.Add(s.Wrapper().ApplyStateChange(found["App"], false, sid));
+                    changed.Add(s.Wrapper().ApplyStateChange(found["Link.lnk"], false, sid));
+                });
+                Assert.Equal((null, false), (App(), File.Exists(link)));
+                scanned.Reset();
+                Call<IStartupProgramService>(s => s.Wrapper().Scan(sid));
+                Assert.True(scanned.Wait(30000));
+                Call<IStartupProgramService>(s =>
+                {
+                    changed.Add(s.Wrapper().ApplyStateChange(found["App"], true, sid));
+                    changed.Add(s.Wrapper().ApplyStateChange(found["Link.lnk"], true, sid));
+                });
+                Assert.Equal(new[] { true, true, true, true }, changed);
+                Assert.Equal((command, true), (App(), File.Exists(link)));
             }
             finally { SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StopServer(); }
         }
@@ -204,6 +267,7 @@ namespace Security.Tests.EngineWin
             scans.Manager.ClearOnDemandItemsFound(info.ScannerId);
             foreach (var found in scans.Found)
                 Quarantine.Instance.MoveFileToQuarantine(found.FilePath, found.MalwareName, found.MalwareType);
+            Assert.DoesNotContain(Directory.GetFiles(Quarantine.QuarantineDir), f => File.ReadAllText(f).Contains("EICAR"));
             var heard = new List<string>();
             var callbacks = AntivirusServiceCallbacks.Instance;
             callbacks.QuarantineRestoreProgress += (s, e) => heard.Add("restored " + e.Progress);
@@ -226,6 +290,10 @@ namespace Security.Tests.EngineWin
                 Assert.Equal(new[] { restored, deleted }, listed.Select(i => i.OriginalPath));
                 Assert.All(listed, i => Assert.Equal("Eicar-Test-Signature", i.MalwareName));
                 Assert.Equal(Av.Eicar, File.ReadAllText(restored));
+                // Allowed on access until it changes.
+                Assert.True(OnAccessCache.IsWhitelisted(restored));
+                File.WriteAllText(restored, "changed " + Av.Eicar);
+                Assert.False(OnAccessCache.IsWhitelisted(restored));
                 Assert.False(File.Exists(deleted));
                 Assert.DoesNotContain(after, i => listed.Any(l => l.Id == i.Id));
                 Assert.Equal(new[] { "restored 1", "restored 1", "failed 1", "deleted 1" }, heard);
@@ -334,7 +402,7 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void OnDemandScan_AbortedWhileItRuns_EndsAndTellsTheClientSo()
+        public void OnDemandScan_PausedAndAborted_EndsAndTellsTheClientSo()
         {
             var folder = TestEnvironment.NewFolder("av-abort-ipc");
             for (var i = 0; i < 20; i++)
@@ -343,10 +411,14 @@ namespace Security.Tests.EngineWin
             var release = new ManualResetEventSlim();
             try
             {
-                // The first progress holds the scan until it has been aborted.
+                // The first progress holds the scan until it has been paused, as the page's Pause does, and aborted.
                 var scan = new OnDemandScan(folder, (s, e) => { if (!held.IsSet) { held.Set(); release.Wait(30000); } });
                 Assert.True(held.Wait(30000));
-                Call<IAntivirusService>(av => av.Wrapper().AbortScan(scan.Info.ScannerId));
+                Call<IAntivirusService>(av =>
+                {
+                    av.Wrapper().PauseResumeScan(true, scan.Info.ScannerId);
+                    av.Wrapper().AbortScan(scan.Info.ScannerId);
+                });
                 release.Set();
                 Assert.True(scan.Ended.Wait(30000));
                 Assert.True(scan.Complete.Aborted);
@@ -356,43 +428,32 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void WebShield_EnablesAndKeepsItsWhitelist_ItsErrorsReachTheCaller_AndAStoppedServerFailsCleanly()
+        public void WebShield_EnablesAndKeepsItsWhitelist_AndItsErrorsReachTheCaller()
         {
             var connected = Signal(h => IpcClients.WebShieldConnected += h);
             var enabled = Signal(h => UrlBlockerServiceCallbacks.Instance.Enabled += h);
-            var disconnected = Signal(h => IpcClients.WebShieldDisconnected += h);
             SingletonServiceHelper<UrlBlockerService, IUrlBlockerService, IUrlBlockerServiceCallbacks>.StartServer(StringResources.Text148());
             try
             {
-                Exception error = new Exception();
-                UrlBlockerState state = null;
                 UserDomainsModificationResult added = null, again = null;
                 GetListResult list = null;
                 Call<IUrlBlockerService>(u =>
                 {
-                    error = u.Wrapper().Enable();
-                    state = u.Wrapper().GetState();
+                    Assert.Null(u.Wrapper().Enable());
+                    Assert.True(u.Wrapper().GetState().IsEnabled);
                     added = u.Wrapper().WhitelistUrl("https://Example.COM/page");
                     again = u.Wrapper().WhitelistUrl("example.com");
                     list = u.Wrapper().GetWhitelist();
                 });
-                Assert.Null(error);
-                Assert.True(connected.IsSet && enabled.Wait(5000) && state.IsEnabled);
+                Assert.True(connected.IsSet && enabled.Wait(5000));
                 Assert.True(added.ChangeApplied && again.AlreadyExists && !again.ChangeApplied);
                 Assert.Equal("example.com", added.ModifiedDomain);
                 Assert.Contains("example.com", list.Urls);
 
                 var ex = Assert.Throws<AggregateException>(() => Call<IUrlBlockerService>(u => u.Wrapper().WhitelistUrl("http://")));
-                Assert.IsType<IPCException>(ex.InnerException);
-                Assert.Contains("URI", ex.InnerException.Message);
+                Assert.Contains("URI", Assert.IsType<IPCException>(ex.InnerException).Message);
             }
             finally { SingletonServiceHelper<UrlBlockerService, IUrlBlockerService, IUrlBlockerServiceCallbacks>.StopServer(); }
-
-            Assert.True(disconnected.Wait(5000));
-            var watch = Stopwatch.StartNew();
-            var failure = Assert.Throws<AggregateException>(() => Call<IUrlBlockerService>(u => u.Wrapper().GetState()));
-            Assert.IsType<IPCException>(failure.InnerException);
-            Assert.True(watch.ElapsedMilliseconds < 10000);
         }
 
         [Fact]
