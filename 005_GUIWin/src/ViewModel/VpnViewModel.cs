@@ -663,7 +663,7 @@ namespace GUI.Win.ViewModel
         }
 
         /// <summary>
-        /// Only paid accounts get a watcher. Each call creates a new one and replaces the field.
+        /// Only paid accounts get a watcher. Each call replaces the one before, which is disposed.
         /// </summary>
         public void ListenForPublicWifi()
         {
@@ -674,6 +674,7 @@ namespace GUI.Win.ViewModel
 
             try
             {
+                _wifiWatcher?.Dispose();
                 _wifiWatcher = new WifiWatcher();
 
                 _wifiWatcher.ConnectionDetected += (s, e) =>
