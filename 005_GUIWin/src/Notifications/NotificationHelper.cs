@@ -31,6 +31,7 @@ using Utilizr.Rest;
 using Utilizr.VPN;
 using Utilzr.WPF.Util;
 using Utilizr.Windows;
+using webshield.client.RestApi;
 using Action = System.Action;
 
 namespace GUI.Win.Notifications

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Utilizr.IPC;
+using webshield.client.RestApi;
 
 namespace Engine.Win.ipc.UrlBlock
 {
@@ -36,6 +37,8 @@ namespace Engine.Win.ipc.UrlBlock
     {
         Task OnEnabled();
         Task OnDisabled();
+        Task OnUrlBlocked(UrlEventArgs e);
+        Task OnUrlWarning(UrlEventArgs e);
     }
 
     public class UrlBlockerState
@@ -55,21 +58,6 @@ namespace Engine.Win.ipc.UrlBlock
         public bool ChangeApplied { get; set; }
         public bool AlreadyExists { get; set; }
         public string ModifiedDomain { get; set; }
-    }
-
-    /// <summary>
-    /// A site the web shield blocked or warned about, and the process that asked for it.
-    /// </summary>
-    public class UrlEventArgs : EventArgs
-    {
-        public string Host { get; set; }
-        public string Address { get; set; }
-        public int Port { get; set; }
-        public string Category { get; set; }
-        public bool IsWarning { get; set; }
-        public int ProcessId { get; set; }
-        public string ProcessName { get; set; }
-        public string ProcessPath { get; set; }
     }
 
     public class IUrlBlockerServiceWrapper

@@ -8,10 +8,17 @@ using webshield.client;
 namespace Engine.Win.ipc.UrlBlock
 {
     /// <summary>
-    /// Drives the URL filter for the clients and tells them when it is turned on or off.
+    /// Drives the URL filter for the clients and tells them when it is turned on or off, and of each request it blocked
+    /// or warned of.
     /// </summary>
     public class UrlBlockerService : DuplexService<IUrlBlockerServiceCallbacks>, IUrlBlockerService
     {
+        public UrlBlockerService()
+        {
+            UrlFilter.UrlBlocked += (s, e) => InvokeAll(c => c.OnUrlBlocked(e));
+            UrlFilter.UrlWarning += (s, e) => InvokeAll(c => c.OnUrlWarning(e));
+        }
+
         public async Task<Exception> Enable()
         {
             var error = Apply(UrlFilter.Start);

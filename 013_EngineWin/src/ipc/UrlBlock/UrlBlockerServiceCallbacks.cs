@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using webshield.client.RestApi;
 
 namespace Engine.Win.ipc.UrlBlock
 {
@@ -7,16 +8,17 @@ namespace Engine.Win.ipc.UrlBlock
     {
         public event EventHandler Enabled;
         public event EventHandler Disabled;
-        /// <summary>
-        /// Never raised here: the stand-in filter sees no traffic.
-        /// </summary>
-        public event EventHandler<UrlEventArgs> UrlBlocked { add { } remove { } }
-        public event EventHandler<UrlEventArgs> UrlWarning { add { } remove { } }
+        public event EventHandler<UrlEventArgs> UrlBlocked;
+        public event EventHandler<UrlEventArgs> UrlWarning;
 
         private UrlBlockerServiceCallbacks() { }
 
         public async Task OnEnabled() => Enabled?.Invoke(this, EventArgs.Empty);
 
         public async Task OnDisabled() => Disabled?.Invoke(this, EventArgs.Empty);
+
+        public async Task OnUrlBlocked(UrlEventArgs e) => UrlBlocked?.Invoke(this, e);
+
+        public async Task OnUrlWarning(UrlEventArgs e) => UrlWarning?.Invoke(this, e);
     }
 }
