@@ -172,24 +172,27 @@ namespace GUI.Win.ViewModel
         /// </summary>
         public void ShowErrorLightbox(ITranslatable message, string url = null, Action terminateCallback = null, Action onClosed = null)
         {
-            var warning = new Warning { Message = message, ButtonMessage = url == null ? L._i("OK") : L._i("More information") };
-            warning.ButtonCommand = new RelayCommand(o =>
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
             {
-                if (url != null)
-                    SSApp.AppState.WebsiteLinks.OpenBrowser(url);
-                CloseErrorLightBox();
-            });
-            Log.Info(LogCat, "Error shown: " + message?.English);
-            ErrorLightBox = new LightBoxInfo(warning, terminateCallback == null, terminateCallback == null, true, () =>
-            {
-                onClosed?.Invoke();
-                terminateCallback?.Invoke();
+                var warning = new Warning { Message = message, ButtonMessage = url == null ? L._i("OK") : L._i("More information") };
+                warning.ButtonCommand = new RelayCommand(o =>
+                {
+                    if (url != null)
+                        SSApp.AppState.WebsiteLinks.OpenBrowser(url);
+                    CloseErrorLightBox();
+                });
+                Log.Info(LogCat, "Error shown: " + message?.English);
+                ErrorLightBox = new LightBoxInfo(warning, terminateCallback == null, terminateCallback == null, true, () =>
+                {
+                    onClosed?.Invoke();
+                    terminateCallback?.Invoke();
+                });
             });
         }
 
         public void ShowMessageBoxLightbox(ITranslatable title, ITranslatable message, List<SSMessageBoxButton> buttons)
         {
-            ErrorLightBox = new LightBoxInfo(new SSMessageBox(title, message, buttons), false, false, true);
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => ErrorLightBox = new LightBoxInfo(new SSMessageBox(title, message, buttons), false, false, true));
         }
 
         /// <summary>
@@ -206,9 +209,12 @@ namespace GUI.Win.ViewModel
         public void ShowFreeUserPaywallLightBox(string keyName, ITranslatable title, ITranslatable heading, ITranslatable text, ITranslatable buttonText,
                                                 SS_URL_ORIGIN origin, string image, Action closedCallback)
         {
-            var paywall = new FreeEditionPaywall(keyName, title, heading, text, buttonText, origin, image, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(paywall, true, true, true, closedCallback);
-            AppCenterHelper.TrackEvent(keyName + " paywall shown");
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                var paywall = new FreeEditionPaywall(keyName, title, heading, text, buttonText, origin, image, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(paywall, true, true, true, closedCallback);
+                AppCenterHelper.TrackEvent(keyName + " paywall shown");
+            });
         }
 
         /// <summary>
@@ -217,9 +223,12 @@ namespace GUI.Win.ViewModel
         public void ShowFreeOrTrialUserNagLightBox(ITranslatable title, ITranslatable heading, List<FreeAndTrialNagDataPoint> dataPoints, ITranslatable bodyText,
                                                    SS_URL_ORIGIN origin, SS_URL_ORIGIN secondaryOrigin, string keyName, params string[] args)
         {
-            var nag = new FreeAndTrialNag(title, heading, dataPoints, bodyText, origin, secondaryOrigin, keyName, args, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(nag, true, true, true);
-            AppCenterHelper.TrackEvent(keyName + " nag shown");
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                var nag = new FreeAndTrialNag(title, heading, dataPoints, bodyText, origin, secondaryOrigin, keyName, args, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(nag, true, true, true);
+                AppCenterHelper.TrackEvent(keyName + " nag shown");
+            });
         }
 
         /// <summary>
@@ -269,16 +278,19 @@ namespace GUI.Win.ViewModel
         /// </summary>
         public void ShowPostCleanLightbox(bool cleaned, string featureName = null)
         {
-            if (!cleaned || CurrentLightBox.Show)
-                return;
-            var name = featureName ?? Loadable<Config>.Instance.BrandDisplayName;
-            var confirm = new Confirm(L._i("{0} did its job", () => L.args(name)), L._i("Tell others what you think of {0}.", () => L.args(Loadable<Config>.Instance.BrandDisplayName)),
-                                      L._i("Write a review"), L._i("Not now"), () =>
-                                      {
-                                          SSApp.AppState.WebsiteLinks.GoToWebsite(SS_URL.EmbedContentReview);
-                                          CloseCurrentLightBox();
-                                      }, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(confirm, true, true, true);
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                if (!cleaned || CurrentLightBox.Show)
+                    return;
+                var name = featureName ?? Loadable<Config>.Instance.BrandDisplayName;
+                var confirm = new Confirm(L._i("{0} did its job", () => L.args(name)), L._i("Tell others what you think of {0}.", () => L.args(Loadable<Config>.Instance.BrandDisplayName)),
+                                          L._i("Write a review"), L._i("Not now"), () =>
+                                          {
+                                              SSApp.AppState.WebsiteLinks.GoToWebsite(SS_URL.EmbedContentReview);
+                                              CloseCurrentLightBox();
+                                          }, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(confirm, true, true, true);
+            });
         }
 
         /// <summary>
