@@ -5,6 +5,7 @@ using System.Windows;
 using Branding.Desktop;
 using CyleRia.User;
 using GUI.Win.ViewModel;
+using SharedDesktop;
 using Utilizr;
 using Utilizr.Info;
 using Utilizr.Logging;
@@ -38,11 +39,25 @@ namespace GUI.Win.Util
 
         /// <summary>
         /// Whether the account's plan lets the page's restricted feature be used: a paid plan always, an evaluation
-        /// trial or an expired one as the page allows, a free (or expired paid) plan as it allows. When it doesn't, the
-        /// page's paywall for a free or a trial user is shown, with the callback for its closing, and false returned.
+        /// trial or an expired one as the page allows, a free (or expired paid) plan as it allows; an add-on's page
+        /// needs the add-on too. When it doesn't, the page's lightbox (RestrictionPaywall) is shown and false returned.
         /// forceCheck reads the account anew from its file first.
         /// </summary>
         public static bool CanPreformRestrictionCheck(IRestrictedViewModel vm, bool forceCheck = true, Action freeUserPaywallClosed = null, Action trialUserPaywallClosed = null)
+        {
+            var paywall = RestrictionPaywall(vm, forceCheck, freeUserPaywallClosed, trialUserPaywallClosed);
+            if (paywall != null)
+                SafeInvoker.SafeInvoke(Application.Current.Dispatcher, paywall);
+            return paywall == null;
+        }
+
+        /// <summary>
+        /// What the check shows, or null when the feature may be used: the page's paywall for a free or a trial user,
+        /// with the callback for its closing; for an add-on's page the plan allows but without the add-on, the order
+        /// still processing when it was ordered within 24 hours, else the add-on's restore when it has expired, else
+        /// its purchase in the app when it can be bought there, else the feature's upgrade.
+        /// </summary>
+        public static Action RestrictionPaywall(IRestrictedViewModel vm, bool forceCheck = true, Action freeUserPaywallClosed = null, Action trialUserPaywallClosed = null)
         {
             if (forceCheck)
                 Loadable<Account>.ReloadInstance();
@@ -60,18 +75,24 @@ namespace GUI.Win.Util
             else
                 allowed = vm.AllowedOnFree;
 
+            Action paywall = null;
             if (!allowed)
+                paywall = trial ? () => vm.ShowTrialUserPaywallLightBox(trialUserPaywallClosed) : () => vm.ShowFreeUserPaywallLightBox(freeUserPaywallClosed);
+            else if (vm is IAddonViewModel addonVm && !addonVm.HasAddon)
             {
-                Log.Info(LogCat, $"{vm.GetType().Name} is restricted for this plan ({account.PlanCode})");
-                SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
-                {
-                    if (trial)
-                        vm.ShowTrialUserPaywallLightBox(trialUserPaywallClosed);
-                    else
-                        vm.ShowFreeUserPaywallLightBox(freeUserPaywallClosed);
-                });
+                var addon = Loadable<AddonStatus>.Instance.GetAddonWithInAppPurchaseChecks(addonVm.AddonPlanCode);
+                if (addonVm.HasOrderedAddonWithin24Hours)
+                    paywall = () => addonVm.ShowOrderPendingLightbox(freeUserPaywallClosed);
+                else if (addonVm.HasAddonExpired)
+                    paywall = () => addonVm.ShowAddonExpiredLightBox(freeUserPaywallClosed);
+                else if (addon != null)
+                    paywall = () => addonVm.ShowInAppUpgradeLightBox(addon, freeUserPaywallClosed);
+                else
+                    paywall = () => addonVm.ShowPremiumFeatureUpgradeLightBox(freeUserPaywallClosed);
             }
-            return allowed;
+            if (paywall != null)
+                Log.Info(LogCat, $"{vm.GetType().Name} is restricted for this account ({account.PlanCode})");
+            return paywall;
         }
 
         /// <summary>
