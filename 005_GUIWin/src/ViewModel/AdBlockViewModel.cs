@@ -68,7 +68,8 @@ namespace GUI.Win.ViewModel
         }
 
         /// <summary>
-        /// The extension's state is looked up only for an account with the add-on; without it the browsers are listed.
+        /// Lists the browsers with the extension's state in each, so one without it offers its Install (the add-on's
+        /// paywall for an account without the add-on).
         /// </summary>
         public void Refresh()
         {
@@ -78,8 +79,7 @@ namespace GUI.Win.ViewModel
                 var items = WebDataManagement.Create(UserEnvironment.UserSID).Browsers
                     .Select(b => new AdBlockProItem(b, config.BrandDisplayName, ExtensionId(b.WebBrowser)))
                     .ToList();
-                if (Account.Instance.HasAdBlockAndNotExpired)
-                    items.ForEach(i => i.UpdateState());
+                items.ForEach(i => i.UpdateState());
                 SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => Browsers = items);
             }, ar =>
             {
