@@ -12,6 +12,14 @@ namespace GUI.Win.View
         }
 
         /// <summary>
+        /// Connects or disconnects as the connection's state is at the click (the command changes with it unannounced).
+        /// </summary>
+        private void MainButton_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as VpnViewModel)?.ButtonCommand?.Execute(null);
+        }
+
+        /// <summary>
         /// The kill switch is turned on or off through the service; the box shows the state the page holds.
         /// </summary>
         private void Killswitch_Click(object sender, RoutedEventArgs e)
