@@ -1,5 +1,5 @@
 // Stand-in for the account API (sign-up, sign-in, plan, add-ons and their purchase, password product, trial, device licence,
-// VPN host and account) under /api/.
+// VPN host, account and OpenVPN configuration) under /api/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,10 +20,12 @@ namespace Security.Servers
         private readonly Accounts _accounts;
         private readonly Dictionary<string, string> _authHashes;
         private readonly JObject _addons;
+        private readonly VpnApi _vpn;
 
-        public AccountApi(Accounts accounts)
+        public AccountApi(Accounts accounts, VpnApi vpn)
         {
             _accounts = accounts;
+            _vpn = vpn;
             var data = JObject.Parse(StandInServer.ReadData("account.json"));
             _authHashes = data["authHashes"].ToObject<Dictionary<string, string>>();
             _addons = (JObject)data["addons"];
@@ -164,6 +166,9 @@ namespace Security.Servers
                     break;
                 case "GET dalrotia/getDalrotiaVpnAccount":
                     Reply(exchange, account, new { data = NewVpnToken(account), username = account.Email });
+                    break;
+                case "GET dalrotia/getDalrotiaConfig":
+                    Reply(exchange, account, new { config = _vpn.OpenVpnConfig() });
                     break;
                 default:
                     Error(exchange, 404, "No such endpoint");

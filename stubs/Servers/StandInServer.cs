@@ -34,7 +34,8 @@ namespace Security.Servers
             Accounts = new Accounts();
             HashLookup = new HashLookup();
             UpdateApi = new UpdateApi();
-            _services = new IService[] { UpdateApi, new AccountApi(Accounts), new VpnApi(), new BlogFeed(), HashLookup };
+            var vpn = new VpnApi();
+            _services = new IService[] { UpdateApi, new AccountApi(Accounts, vpn), vpn, new BlogFeed(), HashLookup };
         }
 
         public int Port { get; }

@@ -1,5 +1,8 @@
 // Stand-in for the VPN API (region lists, device licence, which it refuses to every device) under /v1/; it answers in bare JSON.
+// It also writes the OpenVPN configuration that the account API hands out for its regions.
 using System;
+using System.Linq;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Security.Servers
@@ -22,6 +25,18 @@ namespace Security.Servers
                 default:
                     return false;
             }
+        }
+
+        /// <summary>
+        /// An OpenVPN client configuration with a remote for each region (its address, port and protocol); the
+        /// connection names the one it takes.
+        /// </summary>
+        internal string OpenVpnConfig()
+        {
+            var config = new StringBuilder("client\ndev tun\nnobind\npersist-key\npersist-tun\nremote-random\n");
+            foreach (var region in _regions.Where(r => (string)r["id"] != "0"))
+                config.Append($"remote {region["ip"]} {region["port"]} {region["protocol"]}\n");
+            return config.ToString();
         }
 
         /// <summary>

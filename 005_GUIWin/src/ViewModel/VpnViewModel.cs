@@ -1035,9 +1035,9 @@ namespace GUI.Win.ViewModel
         {
             var ip = server.OpenVpnIpAddresses.Random();
             var protocol = SharedDesktop.Settings.Instance.OpenVpnProtocol;
-            // The port comes from the provider for the chosen protocol. The protocol is passed as
+            // The port comes from the provider for the chosen server. The protocol is passed as
             // its lowercased enum name.
-            var port = AppState.VpnServiceProvider.OpenVpnPort(protocol);
+            var port = AppState.VpnServiceProvider.OpenVpnPort(server);
 
             return new OpenVpnConnectionStartParams(ip, server)
             {

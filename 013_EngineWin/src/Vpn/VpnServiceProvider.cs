@@ -226,11 +226,11 @@ namespace Engine.Win.Vpn
         }
 
         /// <summary>
-        /// The port the servers offer for the protocol; OpenVPN's own port when none does.
+        /// The port the chosen server (its region) offers OpenVPN on; OpenVPN's own port when it names none.
         /// </summary>
-        public int OpenVpnPort(OpenVpnProtocol protocol)
+        public int OpenVpnPort(IVpnServer server)
         {
-            var port = VpnRegionList.Instance.Regions.FirstOrDefault(r => string.Equals(r.OpenVpnProtocol, protocol.ToString(), StringComparison.OrdinalIgnoreCase))?.OpenVpnPort;
+            var port = VpnRegionList.Instance.Regions.FirstOrDefault(r => r.Id == server.Id)?.OpenVpnPort;
             return port > 0 ? port.Value : 1194;
         }
     }

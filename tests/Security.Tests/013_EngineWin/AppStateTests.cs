@@ -128,6 +128,7 @@ namespace Security.Tests.EngineWin
             var controller = AppState.VPNController;
             controller.EndConnectAsync(controller.ConnectAsync(VpnViewModel.GetOpenVpnConnectionStartParams(servers[0]), null));
             Assert.Equal("192.0.2.10", controller.CurrentServer());
+            Assert.Equal(443, ((Utilizr.VPN.OpenVpnConnectionStartParams)VpnViewModel.GetOpenVpnConnectionStartParams(servers[1])).OpenVpnPort);
             Utilizr.Async.AsyncHelper.EndExecute(controller.DisconnectAsync(null));
         }
 
