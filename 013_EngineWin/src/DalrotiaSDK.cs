@@ -61,14 +61,17 @@ namespace Engine.Win
         }
 
         /// <summary>
-        /// Has the antivirus service initialise the SDK and, with enableRealtime, turn realtime protection on; a
-        /// realtime protection that fails to start goes to realtimeFailed. Blocks until done; throws what the service
-        /// threw.
+        /// Has the antivirus service initialise the SDK, installing the realtime protection's driver first when none is
+        /// recorded, and, with enableRealtime, turn realtime protection on; a realtime protection that fails to start
+        /// goes to realtimeFailed. Blocks until done; throws what the service threw.
         /// </summary>
         public static void InitialiseSDKWithGUIProcess(Action<double, SdkStatus> progress, bool enableRealtime, bool hideRealtimeTrayNotification, Action<AvOperationResult> realtimeFailed)
         {
             progress?.Invoke(0, SdkStatus.Initialising);
-            IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo())));
+            if (Loadable<DriverState>.Instance.OnAccessDriverInstalled)
+                IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo())));
+            else
+                IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().ReloadAntivirusSDKWithDriverInstall()));
             IsInitialised = true;
             if (enableRealtime)
             {
