@@ -20,14 +20,29 @@ namespace Engine.Win
 
         public bool CanShowTrayNotification(NotificationType notificationType)
         {
+            return !Loadable<SharedDesktop.Settings>.Instance.EnableSilentMode && IsTurnedOn(notificationType);
+        }
+
+        /// <summary>
+        /// Whether the switch in the notification settings for the kind lets it through: tips and special offers (the
+        /// upsells and offers), on-demand scans (the tasks started and finished), VPN, the vault's lock warning (a nag),
+        /// web shield, gaming mode and removable drives.
+        /// </summary>
+        private static bool IsTurnedOn(NotificationType notificationType)
+        {
             var settings = Loadable<SharedDesktop.Settings>.Instance;
-            if (settings.EnableSilentMode)
-                return false;
             switch (notificationType)
             {
                 case NotificationType.Marketing:
                 case NotificationType.NewFeatureUpsell:
+                case NotificationType.Upsell:
+                case NotificationType.GetMoreOut:
                     return settings.ShowMarketingMessages;
+                case NotificationType.TaskComplete:
+                    return settings.OnDemandScanStartedFinishedNotifcation;
+                case NotificationType.PwdVault:
+                case NotificationType.Nag:
+                    return settings.PwdVaultAutoLockNotifcation;
                 case NotificationType.Antivirus:
                     return settings.ShowAntivirusMessages;
                 case NotificationType.Vpn:
@@ -44,13 +59,19 @@ namespace Engine.Win
         }
 
         /// <summary>
-        /// False in silent mode (unless the notification overrides it), else as OnShowTrayNotification.
+        /// False in silent mode (unless the notification overrides it) or when its kind is switched off, else as
+        /// OnShowTrayNotification.
         /// </summary>
         public bool ShowNotification(AbstractToastNotificationEventArgs notification)
         {
             if (Loadable<SharedDesktop.Settings>.Instance.EnableSilentMode && !notification.OverrideSilentMode)
             {
                 Log.Info(LogCat, $"Not shown in silent mode: {notification.Key}");
+                return false;
+            }
+            if (!IsTurnedOn(notification.NotificationType))
+            {
+                Log.Info(LogCat, $"Not shown, its kind is switched off: {notification.Key}");
                 return false;
             }
             return OnShowTrayNotification(notification);
@@ -82,7 +103,8 @@ namespace Engine.Win
         /// </summary>
         public bool ShowVpnUnsecuredWifiConnectionAutoConnected(int? timeoutMs)
         {
-            return CanShowTrayNotification(NotificationType.Vpn) && ShowNotification(new VpnAutoConnectedNotificationArgs(timeoutMs));
+            return CanShowTrayNotification(NotificationType.Vpn) && Loadable<SharedDesktop.Settings>.Instance.VpnUnsecureWifiConnectionNotifcation
+                   && ShowNotification(new VpnAutoConnectedNotificationArgs(timeoutMs));
         }
     }
 

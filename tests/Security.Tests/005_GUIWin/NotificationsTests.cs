@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Engine.Win;
 using GetText;
+using GUI.Win.Notifications;
 using GUI.Win.Notifications.Args;
 using SharedDesktop.Notifications;
 using SharedDesktop.Notifications.EventArgs;
@@ -34,6 +35,7 @@ namespace Security.Tests.GUIWin
             AppState.NotificationManager.ShowTrayNotification -= Tray;
             _settings.EnableSilentMode = _silentMode;
             _settings.ShowWebShieldAlerts = _webShieldAlerts;
+            _settings.ShowMarketingMessages = _settings.ShowVpnMessages = true;
         }
 
         private void Tray(object sender, AbstractToastNotificationEventArgs args) => _shown.Add(args.Key);
@@ -56,6 +58,19 @@ namespace Security.Tests.GUIWin
             Assert.True(AppState.NotificationManager.ShowUrlEventNotification("risky.example", null, "127.0.0.1", 443, "browser", "/bin/browser", "malware", true));
 
             Assert.Equal(new[] { "trial offer", "webshield_url_warning" }, _shown);
+        }
+
+        [Fact]
+        public void TheUpsellAndTheVpnConnected_AreHeldBackWhileTheirSwitchesAreOff()
+        {
+            _settings.EnableSilentMode = false;
+            foreach (var on in new[] { false, true })
+            {
+                _settings.ShowMarketingMessages = _settings.ShowVpnMessages = on;
+                NotificationHelper.Instance.ShowVpnUpsellNotification();
+                NotificationHelper.Instance.VpnConnected(L._i("Connected"));
+            }
+            Assert.Equal(new[] { "Default Upsell: VPN", "VPN: Connected" }, _shown);
         }
     }
 }

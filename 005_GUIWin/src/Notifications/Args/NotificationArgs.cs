@@ -26,7 +26,7 @@ namespace GUI.Win.Notifications.Args
             OverrideGameMode = overrideGameMode;
         }
 
-        public NotificationType NotificationType { get; }
+        public override NotificationType NotificationType { get; }
         public ITranslatable Title { get; }
         public ITranslatable Text { get; }
         public bool HasRedBanner { get; }
@@ -66,7 +66,7 @@ namespace GUI.Win.Notifications.Args
             TimeoutMs = timeoutMs;
         }
 
-        public NotificationType NotificationType { get; }
+        public override NotificationType NotificationType { get; }
         public ITranslatable Title { get; }
         public ITranslatable Subtitle { get; }
         public DefaultNotificationForeground Foreground { get; }
@@ -109,6 +109,7 @@ namespace GUI.Win.Notifications.Args
 
         public string DrivePath { get; }
         public string DriveModel { get; }
+        public override NotificationType NotificationType => NotificationType.RemovableDriveConnection;
     }
 
     /// <summary>

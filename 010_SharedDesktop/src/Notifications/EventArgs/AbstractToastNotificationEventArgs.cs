@@ -17,6 +17,11 @@ namespace SharedDesktop.Notifications.EventArgs
         public string Key { get; }
 
         /// <summary>
+        /// The kind, whose switch in the notification settings holds it back.
+        /// </summary>
+        public virtual NotificationType NotificationType => NotificationType.Default;
+
+        /// <summary>
         /// Whether it is shown in silent mode, and while a program runs full screen (game mode), all the same.
         /// </summary>
         public virtual bool OverrideSilentMode => false;
