@@ -1,3 +1,4 @@
+using System;
 using Branding.Desktop;
 using System.Threading;
 using Utilizr.Threading;
@@ -131,6 +132,21 @@ namespace GUI.Win.Util
             WebShieldWhitelist = GlobalEventWaitHandle.New(false, WEBSHIELD_WHITELIST, EventResetMode.AutoReset);
             TesterInvalidateClient = GlobalEventWaitHandle.New(false, TESTER_INVALIDATE_CLIENT, EventResetMode.AutoReset);
             GenerateTroubleshootingData = GlobalEventWaitHandle.New(false, GENERATE_TROUBLESHOOTING_DATA, EventResetMode.AutoReset);
+        }
+
+        /// <summary>
+        /// Runs action on a thread of its own each time another copy of the program sets the event (see Switches).
+        /// </summary>
+        public static void Listen(GlobalEventWaitHandle handle, Action action)
+        {
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    if (handle.SafeWaitOne())
+                        action();
+                }
+            }) { IsBackground = true, Name = "hand-off" }.Start();
         }
 
     }

@@ -10,6 +10,7 @@ using CyleRia.User;
 using Engine.Win;
 using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
+using Engine.Win.ipc.PwdExt;
 using Engine.Win.ipc.SSApp;
 using GetText;
 using GUI.Win.Notifications.LightBox.Account;
@@ -65,6 +66,9 @@ namespace GUI.Win.ViewModel
                 CurrentView = PasswordVaultViewModel.Instance.NavGroupVm.NavItemVm;
                 OpenMainWindowAndBringIntoFocus(true);
             });
+            Mutexes.Listen(Mutexes.PwdVaultServer, PwdExtService.Start);
+            Mutexes.Listen(Mutexes.GenerateTroubleshootingData, TroubleshootingData.Generate);
+            Mutexes.Listen(Mutexes.WSCUpdate, () => IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().RefreshWscState(), logErrors: true));
         }
 
         #region Menu and pages
@@ -377,14 +381,7 @@ namespace GUI.Win.ViewModel
         /// </summary>
         private static void ListenForHandOff(Utilizr.Threading.GlobalEventWaitHandle handle, Action action)
         {
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    if (handle.SafeWaitOne())
-                        SafeInvoker.SafeInvoke(Application.Current.Dispatcher, action);
-                }
-            }) { IsBackground = true, Name = "hand-off" }.Start();
+            Mutexes.Listen(handle, () => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, action));
         }
 
         /// <summary>
