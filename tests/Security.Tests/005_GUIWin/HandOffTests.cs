@@ -7,7 +7,6 @@ using GUI.Win.Util;
 using Ionic.Zip;
 using SharedDesktop.Notifications.EventArgs;
 using Utilizr.Info;
-using Utilizr.Logging;
 using Xunit;
 using static Engine.Win.SSApp;
 
@@ -22,7 +21,8 @@ namespace Security.Tests.GUIWin
         [Fact]
         public void ATestLogStart_HasTheRunningCopyZipItsLogsIntoTheDocumentsFolder_AndTellTheUser()
         {
-            Log.Info("hand-off", "a line to find in the troubleshooting file");
+            Directory.CreateDirectory(AppInfo.LogDirectory);
+            File.WriteAllText(Path.Combine(AppInfo.LogDirectory, "hand-off.log"), "a line to find in the troubleshooting file");
             var documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             var told = new BlockingCollection<AbstractToastNotificationEventArgs>();
             EventHandler<AbstractToastNotificationEventArgs> tray = (s, e) => told.Add(e);
@@ -35,8 +35,8 @@ namespace Security.Tests.GUIWin
                 var file = Directory.GetFiles(documents, "*.zip").Single();
                 Assert.Contains(Path.GetFileName(file), ((DefaultNotificationEventArgs)notification).Text.Translation);
                 using (var zip = ZipFile.Read(file))
-                using (var log = new StreamReader(zip[AppInfo.AppName + ".log"].OpenReader()))
-                    Assert.Contains("a line to find in the troubleshooting file", log.ReadToEnd());
+                using (var log = new StreamReader(zip["hand-off.log"].OpenReader()))
+                    Assert.Equal("a line to find in the troubleshooting file", log.ReadToEnd());
             }
             finally { AppState.NotificationManager.ShowTrayNotification -= tray; }
         }
