@@ -61,5 +61,31 @@ namespace Security.Tests.GUIWin
             }
             finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
         }
+
+        [Fact]
+        public void AFileFoundTwice_IsQuarantinedOnce_AsThePageQuarantinesItsFinds()
+        {
+            _ = Av.Antivirus;
+            var folder = TestEnvironment.NewFolder("gui-malware-twice");
+            var eicar = Av.Write(folder, "eicar.com", Av.Eicar);
+            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
+            try
+            {
+                IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo())));
+                // The user chose the folder and the file in it (the page's custom scan), so the file is found twice.
+                var session = new MalwareScanSession(MalwareScanKind.Custom, MalwareScanSession.CustomScanInfo(new[] { folder }, new[] { eicar }, ScanStoredSwitches.Instance));
+                var ended = new ManualResetEventSlim();
+                session.Completed += (s, e) => ended.Set();
+                IpcClients.EndInvoke(session.Start());
+                Assert.True(ended.Wait(30000));
+                var results = session.Finds.Select(f => new MalwareScanResultItem(f)).ToList();
+                Assert.Equal(new[] { eicar, eicar }, results.Select(r => r.FilePath));
+
+                session.Process(results, JDIScanAction.Quarntine, out var failed);
+                Assert.Empty(failed);
+                Assert.False(File.Exists(eicar));
+            }
+            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
+        }
     }
 }
