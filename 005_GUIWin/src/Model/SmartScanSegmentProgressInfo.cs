@@ -100,6 +100,13 @@ namespace GUI.Win.Model
         }
 
         /// <summary>
+        /// Set by the view that plays the finish animation and runs LinkAnimationCommand (ScanProgress, built once the
+        /// dashboard shows the smart scan). Without it, a smart scan started elsewhere doesn't wait for an animation
+        /// that no view plays.
+        /// </summary>
+        public bool HasAnimationView { get; set; }
+
+        /// <summary>
         /// Without waitForAnimation this is always true, so HasScanned follows the scanner alone.
         /// </summary>
         private bool AnimationComplete => !_waitForAnimation || StoryboardFinished;
@@ -217,7 +224,8 @@ namespace GUI.Win.Model
                 }
 
                 // After an error the animation wait is skipped, so a failed segment does not block
-                // on a storyboard.
+                // on a storyboard; with no view to play it, the segment releases itself.
+                if(_waitForAnimation && !HasError && !HasAnimationView) LinkAnimationCommand.Execute(null);
                 if(_waitForAnimation && !HasError) _animationBlocker.WaitOne();
             }
             catch(Exception ex)

@@ -142,6 +142,8 @@ namespace Security.Tests.GUIWin
                     segment.ScanIndex = i;
                     segment.ResetValues();
                     segment.ScanComplete += (s, e) => completed.Add(e.Index);
+                    // The dashboard's progress view is there to play the finish animation.
+                    segment.HasAnimationView = true;
                     var run = ScanAndWait(segment);
 
                     Assert.True(SpinWait.SpinUntil(() => segment.HasScannedAndAnimationRunning, 30000));
@@ -161,6 +163,24 @@ namespace Security.Tests.GUIWin
                 SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer();
                 SingletonServiceHelper<StartupProgramsService, IStartupProgramService, IStartupProgramServiceCallbacks>.StopServer();
             }
+        }
+
+        [Fact]
+        public void ASmartScanStartedAwayFromTheDashboard_EndsEachSegmentWithItsScan()
+        {
+            TestEnvironment.CleanSlate();
+            var root = TestEnvironment.NewFolder("smartscan-away");
+            DiskCleanerTests.Put(root, "U/Temp/old.tmp", 100, 30);
+            var segment = Segment("JunkClean", JunkScanner(JunkIn(root)));
+            SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StartServer(StringResources.Text145());
+            try
+            {
+                // No progress view was built, so none plays the finish animation.
+                Assert.True(ScanAndWait(segment).Join(30000));
+                Assert.True(segment.HasScanned);
+                Assert.False(segment.HasError);
+            }
+            finally { SingletonServiceHelper<JunkShredderService, IJunkShredderService, IJunkShredderServiceCallbacks>.StopServer(); }
         }
 
         [Fact]

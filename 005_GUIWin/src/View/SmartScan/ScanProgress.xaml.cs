@@ -24,7 +24,10 @@ namespace GUI.Win.View.SmartScan
             if (e.NewValue is SmartScanViewModel vm)
             {
                 foreach (var segment in vm.Segments)
+                {
+                    segment.HasAnimationView = true;
                     segment.PropertyChanged += Segment_PropertyChanged;
+                }
             }
         }
 
