@@ -1479,8 +1479,8 @@ namespace GUI.Win.ViewModel
             {
                 var element = new ScheduledScan(scanType, hasSmartScanResults, MainWindowViewModel.Instance.CloseCurrentLightBox);
                 // The countdown cannot be cancelled by its cancel control, but a background click
-                // closes it.
-                MainWindowViewModel.Instance.CurrentLightBox = new LightBoxInfo(element, cancelIsClickable: false, backgroundIsClickable:true);
+                // closes it and stops the countdown.
+                MainWindowViewModel.Instance.CurrentLightBox = new LightBoxInfo(element, cancelIsClickable: false, backgroundIsClickable:true, onClosed: element.StopCountdown);
             });
         }
 

@@ -48,11 +48,16 @@ namespace GUI.Win.Notifications.LightBox.App
 
         public ITranslatable Message => HasSmartScanResults
             ? L._i("It starts in {0} seconds and replaces the results of your last smart scan.", () => L.args(_secondsLeft))
-            : L._i("It starts in {0} seconds; the threats found before that wait for you on the malware scan page.", () => L.args(_secondsLeft));
+            : L._i("It starts in {0} seconds; the threats found before that you have not dealt with are dismissed.", () => L.args(_secondsLeft));
 
         public ITranslatable StartNowText { get; } = L._i("Start now");
 
         public ITranslatable ViewResultsText { get; } = L._i("View results first");
+
+        /// <summary>
+        /// The lightbox was closed (its background clicked): no scan starts.
+        /// </summary>
+        public void StopCountdown() => _timer.Stop();
 
         private void StartScan()
         {
