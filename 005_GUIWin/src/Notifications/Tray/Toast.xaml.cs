@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -20,14 +21,16 @@ namespace GUI.Win.Notifications.Tray
     /// <summary>
     /// A tray toast: a title, an optional subtitle and text, an action button and a close button; a click on the toast
     /// runs its click action. It closes when a button is used or after its timeout. The static methods build the toast
-    /// of each kind of notification (see TrayIcon).
+    /// of each kind of notification (see TrayIcon). The builders set the banner, subtitle and icon after the constructor
+    /// has bound the toast, so their changes are announced (woven by PropertyChanged.Fody).
     /// </summary>
-    public partial class Toast : UserControl, INotification
+    public partial class Toast : UserControl, INotification, INotifyPropertyChanged
     {
         private readonly Action _buttonAction;
         private readonly Action _closeAction;
         private readonly Action _clickAction;
 
+        public event PropertyChangedEventHandler PropertyChanged;
         public event EventHandler CloseNotification;
         public event EventHandler Actioned;
 
