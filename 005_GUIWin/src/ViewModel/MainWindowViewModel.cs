@@ -57,6 +57,7 @@ namespace GUI.Win.ViewModel
             TrayIcon = new TrayIcon();
             NavigateCommand = new RelayCommand(o => Navigate(o as INavigationProvider));
             CloseLightBoxCommand = new RelayCommand(o => CloseCurrentLightBox());
+            SSApp.AppState.AccountTypeChanged += (s, e) => OnPropertyChanged(nameof(ShowRevertTrial));
             LoginViewModel.Complete += (s, e) => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => LoggedIn(e.CanStartSmartScan));
             SSApp.AppState.LoggedOut += (s, e) => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, ShowLogin);
             ListenForHandOff(Mutexes.ShowApp, () => OpenMainWindowAndBringIntoFocus(true));
@@ -449,6 +450,11 @@ namespace GUI.Win.ViewModel
         public ICommand AboutCommand => new RelayCommand(o => ShowAboutLightbox());
         public ICommand CheckForUpdatesCommand => new RelayCommand(o => ShowAutoUpdateLightbox(true));
         public ICommand RevertTrialCommand => new RelayCommand(o => ShowRevertTrialLightbox());
+
+        /// <summary>
+        /// Revert trial returns an evaluation trial to the free account, so only such an account is offered it.
+        /// </summary>
+        public bool ShowRevertTrial => Account.Instance.IsEvaluationTrial;
 
         public void ShowAboutLightbox()
         {
