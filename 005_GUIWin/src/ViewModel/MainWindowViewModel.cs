@@ -10,6 +10,7 @@ using CyleRia.User;
 using Engine.Win;
 using Engine.Win.ipc;
 using Engine.Win.ipc.Antivirus;
+using Engine.Win.ipc.PwdExt;
 using Engine.Win.ipc.SSApp;
 using GetText;
 using GUI.Win.Notifications.LightBox.Account;
@@ -57,6 +58,7 @@ namespace GUI.Win.ViewModel
             TrayIcon = new TrayIcon();
             NavigateCommand = new RelayCommand(o => Navigate(o as INavigationProvider));
             CloseLightBoxCommand = new RelayCommand(o => CloseCurrentLightBox());
+            SSApp.AppState.AccountTypeChanged += (s, e) => OnPropertyChanged(nameof(ShowRevertTrial));
             LoginViewModel.Complete += (s, e) => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => LoggedIn(e.CanStartSmartScan));
             SSApp.AppState.LoggedOut += (s, e) => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, ShowLogin);
             ListenForHandOff(Mutexes.ShowApp, () => OpenMainWindowAndBringIntoFocus(true));
@@ -65,6 +67,9 @@ namespace GUI.Win.ViewModel
                 CurrentView = PasswordVaultViewModel.Instance.NavGroupVm.NavItemVm;
                 OpenMainWindowAndBringIntoFocus(true);
             });
+            Mutexes.Listen(Mutexes.PwdVaultServer, PwdExtService.Start);
+            Mutexes.Listen(Mutexes.GenerateTroubleshootingData, TroubleshootingData.Generate);
+            Mutexes.Listen(Mutexes.WSCUpdate, () => IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().RefreshWscState(), logErrors: true));
         }
 
         #region Menu and pages
@@ -172,24 +177,27 @@ namespace GUI.Win.ViewModel
         /// </summary>
         public void ShowErrorLightbox(ITranslatable message, string url = null, Action terminateCallback = null, Action onClosed = null)
         {
-            var warning = new Warning { Message = message, ButtonMessage = url == null ? L._i("OK") : L._i("More information") };
-            warning.ButtonCommand = new RelayCommand(o =>
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
             {
-                if (url != null)
-                    SSApp.AppState.WebsiteLinks.OpenBrowser(url);
-                CloseErrorLightBox();
-            });
-            Log.Info(LogCat, "Error shown: " + message?.English);
-            ErrorLightBox = new LightBoxInfo(warning, terminateCallback == null, terminateCallback == null, true, () =>
-            {
-                onClosed?.Invoke();
-                terminateCallback?.Invoke();
+                var warning = new Warning { Message = message, ButtonMessage = url == null ? L._i("OK") : L._i("More information") };
+                warning.ButtonCommand = new RelayCommand(o =>
+                {
+                    if (url != null)
+                        SSApp.AppState.WebsiteLinks.OpenBrowser(url);
+                    CloseErrorLightBox();
+                });
+                Log.Info(LogCat, "Error shown: " + message?.English);
+                ErrorLightBox = new LightBoxInfo(warning, terminateCallback == null, terminateCallback == null, true, () =>
+                {
+                    onClosed?.Invoke();
+                    terminateCallback?.Invoke();
+                });
             });
         }
 
         public void ShowMessageBoxLightbox(ITranslatable title, ITranslatable message, List<SSMessageBoxButton> buttons)
         {
-            ErrorLightBox = new LightBoxInfo(new SSMessageBox(title, message, buttons), false, false, true);
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => ErrorLightBox = new LightBoxInfo(new SSMessageBox(title, message, buttons), false, false, true));
         }
 
         /// <summary>
@@ -206,9 +214,12 @@ namespace GUI.Win.ViewModel
         public void ShowFreeUserPaywallLightBox(string keyName, ITranslatable title, ITranslatable heading, ITranslatable text, ITranslatable buttonText,
                                                 SS_URL_ORIGIN origin, string image, Action closedCallback)
         {
-            var paywall = new FreeEditionPaywall(keyName, title, heading, text, buttonText, origin, image, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(paywall, true, true, true, closedCallback);
-            AppCenterHelper.TrackEvent(keyName + " paywall shown");
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                var paywall = new FreeEditionPaywall(keyName, title, heading, text, buttonText, origin, image, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(paywall, true, true, true, closedCallback);
+                AppCenterHelper.TrackEvent(keyName + " paywall shown");
+            });
         }
 
         /// <summary>
@@ -217,9 +228,12 @@ namespace GUI.Win.ViewModel
         public void ShowFreeOrTrialUserNagLightBox(ITranslatable title, ITranslatable heading, List<FreeAndTrialNagDataPoint> dataPoints, ITranslatable bodyText,
                                                    SS_URL_ORIGIN origin, SS_URL_ORIGIN secondaryOrigin, string keyName, params string[] args)
         {
-            var nag = new FreeAndTrialNag(title, heading, dataPoints, bodyText, origin, secondaryOrigin, keyName, args, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(nag, true, true, true);
-            AppCenterHelper.TrackEvent(keyName + " nag shown");
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                var nag = new FreeAndTrialNag(title, heading, dataPoints, bodyText, origin, secondaryOrigin, keyName, args, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(nag, true, true, true);
+                AppCenterHelper.TrackEvent(keyName + " nag shown");
+            });
         }
 
         /// <summary>
@@ -269,16 +283,19 @@ namespace GUI.Win.ViewModel
         /// </summary>
         public void ShowPostCleanLightbox(bool cleaned, string featureName = null)
         {
-            if (!cleaned || CurrentLightBox.Show)
-                return;
-            var name = featureName ?? Loadable<Config>.Instance.BrandDisplayName;
-            var confirm = new Confirm(L._i("{0} did its job", () => L.args(name)), L._i("Tell others what you think of {0}.", () => L.args(Loadable<Config>.Instance.BrandDisplayName)),
-                                      L._i("Write a review"), L._i("Not now"), () =>
-                                      {
-                                          SSApp.AppState.WebsiteLinks.GoToWebsite(SS_URL.EmbedContentReview);
-                                          CloseCurrentLightBox();
-                                      }, CloseCurrentLightBox);
-            CurrentLightBox = new LightBoxInfo(confirm, true, true, true);
+            SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+            {
+                if (!cleaned || CurrentLightBox.Show)
+                    return;
+                var name = featureName ?? Loadable<Config>.Instance.BrandDisplayName;
+                var confirm = new Confirm(L._i("{0} did its job", () => L.args(name)), L._i("Tell others what you think of {0}.", () => L.args(Loadable<Config>.Instance.BrandDisplayName)),
+                                          L._i("Write a review"), L._i("Not now"), () =>
+                                          {
+                                              SSApp.AppState.WebsiteLinks.GoToWebsite(SS_URL.EmbedContentReview);
+                                              CloseCurrentLightBox();
+                                          }, CloseCurrentLightBox);
+                CurrentLightBox = new LightBoxInfo(confirm, true, true, true);
+            });
         }
 
         /// <summary>
@@ -377,14 +394,7 @@ namespace GUI.Win.ViewModel
         /// </summary>
         private static void ListenForHandOff(Utilizr.Threading.GlobalEventWaitHandle handle, Action action)
         {
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    if (handle.SafeWaitOne())
-                        SafeInvoker.SafeInvoke(Application.Current.Dispatcher, action);
-                }
-            }) { IsBackground = true, Name = "hand-off" }.Start();
+            Mutexes.Listen(handle, () => SafeInvoker.SafeInvoke(Application.Current.Dispatcher, action));
         }
 
         /// <summary>
@@ -449,6 +459,11 @@ namespace GUI.Win.ViewModel
         public ICommand AboutCommand => new RelayCommand(o => ShowAboutLightbox());
         public ICommand CheckForUpdatesCommand => new RelayCommand(o => ShowAutoUpdateLightbox(true));
         public ICommand RevertTrialCommand => new RelayCommand(o => ShowRevertTrialLightbox());
+
+        /// <summary>
+        /// Revert trial returns an evaluation trial to the free account, so only such an account is offered it.
+        /// </summary>
+        public bool ShowRevertTrial => Account.Instance.IsEvaluationTrial;
 
         public void ShowAboutLightbox()
         {

@@ -663,7 +663,7 @@ namespace GUI.Win.ViewModel
         }
 
         /// <summary>
-        /// Only paid accounts get a watcher. Each call creates a new one and replaces the field.
+        /// Only paid accounts get a watcher. Each call replaces the one before, which is disposed.
         /// </summary>
         public void ListenForPublicWifi()
         {
@@ -674,6 +674,7 @@ namespace GUI.Win.ViewModel
 
             try
             {
+                _wifiWatcher?.Dispose();
                 _wifiWatcher = new WifiWatcher();
 
                 _wifiWatcher.ConnectionDetected += (s, e) =>
@@ -1035,9 +1036,9 @@ namespace GUI.Win.ViewModel
         {
             var ip = server.OpenVpnIpAddresses.Random();
             var protocol = SharedDesktop.Settings.Instance.OpenVpnProtocol;
-            // The port comes from the provider for the chosen protocol. The protocol is passed as
+            // The port comes from the provider for the chosen server. The protocol is passed as
             // its lowercased enum name.
-            var port = AppState.VpnServiceProvider.OpenVpnPort(protocol);
+            var port = AppState.VpnServiceProvider.OpenVpnPort(server);
 
             return new OpenVpnConnectionStartParams(ip, server)
             {
