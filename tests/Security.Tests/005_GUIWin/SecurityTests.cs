@@ -20,46 +20,18 @@ namespace Security.Tests.GUIWin
     public class SecurityTests
     {
         [Fact]
-        public void ACustomScanHandedOn_FindsTheEicarFilesButNotInTheIgnoredFolder_AndItsFindsAreQuarantinedOrAllowed()
+        public void ACustomScanHandedOn_IsTakenUpOnce_WithItsIgnoredFolder()
         {
-            _ = Av.Antivirus;
             var folder = TestEnvironment.NewFolder("gui-malware-scan");
-            var toQuarantine = Av.Write(folder, "a/eicar.com", Av.Eicar);
-            var toAllow = Av.Write(folder, "b/eicar.com", Av.Eicar);
-            Av.Write(folder, "ignored/eicar.com", Av.Eicar);
-            var notFound = Path.Combine(folder, "clean.txt");
+            var ignored = Path.Combine(folder, "ignored");
             ScanStoredSwitches.Instance.CustomScanFolders.Add(folder);
-            ScanStoredSwitches.Instance.CustomScanIgnoredFolders.Add(Path.Combine(folder, "ignored"));
+            ScanStoredSwitches.Instance.CustomScanIgnoredFolders.Add(ignored);
             ScanStoredSwitches.SaveInstance();
-            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
-            try
-            {
-                IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo())));
-                var info = MalwareScanSession.TakeStoredCustomScan();
-                // Taken up once: the next hand-off finds nothing stored.
-                Assert.Null(MalwareScanSession.TakeStoredCustomScan());
 
-                var session = new MalwareScanSession(MalwareScanKind.Custom, info);
-                var ended = new ManualResetEventSlim();
-                OnDemandScanCompleteEventArgs complete = null;
-                session.Completed += (s, e) => { complete = e; ended.Set(); };
-                IpcClients.EndInvoke(session.Start());
-                Assert.True(ended.Wait(30000));
-                Assert.Null(complete.Error);
-                Assert.Equal(new[] { toQuarantine, toAllow }, session.Finds.Select(f => f.FilePath).OrderBy(p => p));
-
-                var processed = session.Process(new Dictionary<string, JDIScanAction>
-                {
-                    [toQuarantine] = JDIScanAction.Quarntine,
-                    [toAllow] = JDIScanAction.None,
-                    [notFound] = JDIScanAction.Quarntine,
-                }, out var failed);
-                Assert.Equal(VirusScanResultProcessedActions.InvalidateQuarantine | VirusScanResultProcessedActions.InvalidateExclusions, processed);
-                Assert.Equal(new[] { notFound }, failed);
-                Assert.False(File.Exists(toQuarantine));
-                Assert.True(File.Exists(toAllow));
-            }
-            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
+            var info = MalwareScanSession.TakeStoredCustomScan();
+            Assert.Equal((folder, ignored), (info.ScanFolders.Single(), info.ExcludedFolders.Single()));
+            // Taken up once: the next hand-off finds nothing stored.
+            Assert.Null(MalwareScanSession.TakeStoredCustomScan());
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -134,17 +135,22 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void WithRealtimeOff_NothingIsReported()
+        public void WithRealtimeOff_NothingIsReported_AndTheClientsHearItOffAndOn()
         {
+            var broadcast = new List<bool>();
+            EventHandler<RealtimeBroadcastEventArgs> heard = (s, e) => broadcast.Add(e.IsRealtimeEnabled);
             using (var realtime = new Realtime(JDIScanAction.JDIActionDeleteAndReport))
             {
+                AntivirusServiceCallbacks.Instance.BroadcastRealtimeState += heard;
                 realtime.Call(av => av.PauseRealtimeScanner(true, false, false));
                 var skipped = Av.Write(realtime.Folder, "off.com", Av.Eicar);
                 realtime.Call(av => Assert.True(av.EnableRealtimeScanner(true, true).Successful));
                 var watched = Av.Write(realtime.Folder, "on.com", Av.Eicar);
                 realtime.Quarantined(watched);
                 Assert.True(File.Exists(skipped));
+                AntivirusServiceCallbacks.Instance.BroadcastRealtimeState -= heard;
             }
+            Assert.Equal(new[] { false, true }, broadcast);
         }
 
         [Fact]

@@ -301,44 +301,6 @@ namespace Security.Tests.EngineWin
             finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
         }
 
-        [Fact]
-        public void Realtime_NeedsTheDriver_IsOnWhenEnabledAndOffWhenPaused_AndAnOnAccessExclusionIsKept()
-        {
-            _ = Av.Antivirus;
-            Loadable<DriverState>.Instance.OnAccessDriverInstalled = false;
-            var broadcast = new List<bool>();
-            AntivirusServiceCallbacks.Instance.BroadcastRealtimeState += (s, e) => broadcast.Add(e.IsRealtimeEnabled);
-            var excluded = Path.Combine(TestEnvironment.NewFolder("av-exclusion"), "tool.exe");
-            SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
-            try
-            {
-                AvOperationResult withoutDriver = null, enabled = null;
-                var states = new List<bool>();
-                var added = false;
-                List<string> files = null;
-                Call<IAntivirusService>(av =>
-                {
-                    av.Wrapper().InitializeAntivirusSDK(new InitAvSdkInfo());
-                    withoutDriver = av.Wrapper().EnableRealtimeScanner(silent: false, unpause: true);
-                    av.Wrapper().ReloadAntivirusSDKWithDriverInstall();
-                    enabled = av.Wrapper().EnableRealtimeScanner(silent: false, unpause: true);
-                    states.Add(av.Wrapper().IsRealtimeEnabled());
-                    av.Wrapper().PauseRealtimeScanner(false, false, false);
-                    states.Add(av.Wrapper().IsRealtimeEnabled());
-                    added = av.Wrapper().AddFilesOnAccessExclusions(excluded);
-                    files = av.Wrapper().GetOnAccessExcludedFiles();
-                });
-                Assert.False(withoutDriver.Successful);
-                Assert.Equal(AvOperationError.AV_REALTIME_ACTIVATION_FAIL_DRIVER_NOT_RUNNING, withoutDriver.ErrorFlags);
-                Assert.True(enabled.Successful);
-                Assert.Equal(new[] { true, false }, states);
-                Assert.Equal(new[] { true, false }, broadcast);
-                Assert.True(added);
-                Assert.Contains(excluded, files);
-            }
-            finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }
-        }
-
         /// <summary>
         /// The malware page's scan over IPC: the client hears the scan of its id only.
         /// </summary>
@@ -368,19 +330,21 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void OnDemandScan_ACustomScanReportsTheEicarFileAndEnds_QuarantiningTheFindDealsWithIt_AndAPathItDidntFindFails()
+        public void OnDemandScan_ACustomScanReportsTheEicarFilesAndEnds_QuarantiningOrAllowingAFindDealsWithIt_AndAPathItDidntFindFails()
         {
             var folder = TestEnvironment.NewFolder("av-scan-ipc");
             var eicar = Av.Write(folder, "eicar.com", Av.Eicar);
+            var allowed = Av.Write(folder, "allowed/eicar.com", Av.Eicar);
             var clean = Av.Write(folder, "sub/clean.txt", "nothing to see");
             try
             {
                 var scan = new OnDemandScan(folder);
                 Assert.True(scan.Ended.Wait(30000));
                 Assert.Equal((false, null), (scan.Complete.Aborted, scan.Complete.Error));
-                var find = Assert.Single(scan.Found);
-                Assert.Equal((eicar, "Eicar-Test-Signature"), (find.FilePath, find.MalwareName));
-                Assert.Equal(2L, scan.Last.FilesScanned);
+                Assert.Equal(new[] { allowed, eicar }, scan.Found.Select(f => f.FilePath).OrderBy(p => p));
+                var find = scan.Found.Single(f => f.FilePath == eicar);
+                Assert.Equal("Eicar-Test-Signature", find.MalwareName);
+                Assert.Equal(3L, scan.Last.FilesScanned);
 
                 OnDemandItemsProcessedResult result = null;
                 long before = 0, after = 0;
@@ -388,7 +352,7 @@ namespace Security.Tests.EngineWin
                 Call<IAntivirusService>(av =>
                 {
                     before = av.Wrapper().OnDemandItemsFound();
-                    result = av.Wrapper().ProcessOnDemandItemsFound(scan.Info.ScannerId, new Dictionary<string, JDIScanAction> { [find.FilePath] = JDIScanAction.Quarntine, [clean] = JDIScanAction.Quarntine });
+                    result = av.Wrapper().ProcessOnDemandItemsFound(scan.Info.ScannerId, new Dictionary<string, JDIScanAction> { [eicar] = JDIScanAction.Quarntine, [allowed] = JDIScanAction.None, [clean] = JDIScanAction.Quarntine });
                     after = av.Wrapper().OnDemandItemsFound();
                     quarantined = av.Wrapper().GetQuarantineItems();
                 });
@@ -396,6 +360,7 @@ namespace Security.Tests.EngineWin
                 Assert.False(File.Exists(eicar));
                 Assert.True(File.Exists(clean));
                 Assert.Contains(quarantined, i => i.OriginalPath == eicar);
+                Assert.Contains(allowed, Filter.GetOnDemandExcludedFiles());
                 Assert.Equal(1, before - after);
             }
             finally { SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StopServer(); }

@@ -21,8 +21,10 @@ namespace Security.Tests.EngineWin
             SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.StartServer(StringResources.Text143());
             try
             {
-                AvOperationResult failed = null;
+                AvOperationResult failed = null, withoutDriver = null;
                 var on = false;
+                IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av => withoutDriver = av.Wrapper().EnableRealtimeScanner(silent: true, unpause: true)));
+                Assert.Equal(AvOperationError.AV_REALTIME_ACTIVATION_FAIL_DRIVER_NOT_RUNNING, withoutDriver.ErrorFlags);
                 DalrotiaSDK.InitialiseSDKWithGUIProcess(null, enableRealtime: true, hideRealtimeTrayNotification: true, r => failed = r);
                 IpcClients.EndInvoke(IpcClients.Invoke<IAntivirusService>(av =>
                 {
