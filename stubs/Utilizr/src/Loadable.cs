@@ -79,8 +79,12 @@ namespace Utilizr
 
             var text = CustomSerializeStep(JsonConvert.SerializeObject(this, Formatting.Indented, _settings));
             var path = getLoadPath();
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
+            // Written under the lock that loading holds, so that a load never reads a file half written.
+            lock (_instanceLock)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, text);
+            }
             Saved?.Invoke(this, EventArgs.Empty);
         }
 
