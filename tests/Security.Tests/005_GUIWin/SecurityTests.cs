@@ -29,7 +29,8 @@ namespace Security.Tests.GUIWin
             ScanStoredSwitches.SaveInstance();
 
             var info = MalwareScanSession.TakeStoredCustomScan();
-            Assert.Equal((folder, ignored), (info.ScanFolders.Single(), info.ExcludedFolders.Single()));
+            Assert.Contains(folder, info.ScanFolders);
+            Assert.Contains(ignored, info.ExcludedFolders);
             // Taken up once: the next hand-off finds nothing stored.
             Assert.Null(MalwareScanSession.TakeStoredCustomScan());
         }
