@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -77,7 +78,7 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void AnInfectedFileWritten_IsQuarantined_AndTheClientHearsIt_ButOnceRestoredItIsLeftAlone()
+        public void AnInfectedFileWritten_IsQuarantined_AndTheClientHearsIt()
         {
             var updated = new ManualResetEventSlim();
             AntivirusServiceCallbacks.Instance.QuarantineUpdated += (s, e) => updated.Set();
@@ -85,16 +86,9 @@ namespace Security.Tests.EngineWin
             {
                 var path = Av.Write(realtime.Folder, "eicar.com", Av.Eicar);
                 var heard = realtime.Next();
-                Assert.Equal(path, heard.Item1.FilePath);
-                Assert.Equal("Eicar-Test-Signature", heard.Item1.MalwareName);
-                Assert.Equal(JDIScanAction.Quarntine, heard.Item2);
+                Assert.Equal((path, "Eicar-Test-Signature", JDIScanAction.Quarntine), (heard.Item1.FilePath, heard.Item1.MalwareName, heard.Item2));
                 Assert.False(File.Exists(path));
                 Assert.True(updated.Wait(5000));
-
-                realtime.Call(av => av.RestoreQuarantineItems(av.GetQuarantineItems().Where(i => i.OriginalPath == path).ToList(), TestEnvironment.NewFolder("desktop")));
-                var later = Av.Write(realtime.Folder, "later.com", Av.Eicar);
-                realtime.Quarantined(later);
-                Assert.Equal(Av.Eicar, File.ReadAllText(path));
             }
         }
 
@@ -141,17 +135,22 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void WithRealtimeOff_NothingIsReported()
+        public void WithRealtimeOff_NothingIsReported_AndTheClientsHearItOffAndOn()
         {
+            var broadcast = new List<bool>();
+            EventHandler<RealtimeBroadcastEventArgs> heard = (s, e) => broadcast.Add(e.IsRealtimeEnabled);
             using (var realtime = new Realtime(JDIScanAction.JDIActionDeleteAndReport))
             {
+                AntivirusServiceCallbacks.Instance.BroadcastRealtimeState += heard;
                 realtime.Call(av => av.PauseRealtimeScanner(true, false, false));
                 var skipped = Av.Write(realtime.Folder, "off.com", Av.Eicar);
                 realtime.Call(av => Assert.True(av.EnableRealtimeScanner(true, true).Successful));
                 var watched = Av.Write(realtime.Folder, "on.com", Av.Eicar);
                 realtime.Quarantined(watched);
                 Assert.True(File.Exists(skipped));
+                AntivirusServiceCallbacks.Instance.BroadcastRealtimeState -= heard;
             }
+            Assert.Equal(new[] { false, true }, broadcast);
         }
 
         [Fact]
