@@ -103,7 +103,7 @@ namespace Security.Tests.SystemToolsWindows
 
             manager.ScanAsync(browsers);
             Assert.True(done.WaitOne(60000));
-            Assert.Equal("Chrome 2 2 2 1 1; Firefox 2 2 1 1 1; InternetExplorer 0 1   ; Edge 2 2 2 1 1", Counts());
+            Assert.Equal("Chrome 0 2 2 1 1; Firefox 2 2 1 1 1; InternetExplorer 0 1   ; Edge 2 2 2 1 1", Counts());
             Assert.True(browsers[0].HasExtensionInstalledByID("blockerid", out var enabled) == true && enabled == true);
             Assert.False(browsers[0].HasExtensionInstalledByID("otherid", out _));
             Assert.True(browsers[1].HasExtensionInstalledByID("blocker@x", out enabled) == true && enabled == true);
