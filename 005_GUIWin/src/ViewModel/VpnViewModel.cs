@@ -1036,9 +1036,9 @@ namespace GUI.Win.ViewModel
         {
             var ip = server.OpenVpnIpAddresses.Random();
             var protocol = SharedDesktop.Settings.Instance.OpenVpnProtocol;
-            // The port comes from the provider for the chosen server. The protocol is passed as
+            // The port comes from the provider for the chosen protocol. The protocol is passed as
             // its lowercased enum name.
-            var port = AppState.VpnServiceProvider.OpenVpnPort(server);
+            var port = AppState.VpnServiceProvider.OpenVpnPort(protocol);
 
             return new OpenVpnConnectionStartParams(ip, server)
             {

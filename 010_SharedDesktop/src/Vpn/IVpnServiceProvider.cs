@@ -39,7 +39,7 @@ namespace SharedDesktop.Vpn
         List<ADDR_AND_MASK> WfpRemoteIps();
         List<ADDR_AND_MASK> WfpLocalIps();
         bool PreConnectAttempt(Action<Exception> errorCallback, bool isKillswitchActive);
-        int OpenVpnPort(IVpnServer server);
+        int OpenVpnPort(OpenVpnProtocol protocol);
     }
 
     public enum ServiceProvider

@@ -226,11 +226,15 @@ namespace Engine.Win.Vpn
         }
 
         /// <summary>
-        /// The port the chosen server (its region) offers OpenVPN on; OpenVPN's own port when it names none.
+        /// The port for the protocol: the user's choice where the VPN settings page offers one (OpenVPN on a legacy VPN
+        /// account), else the port the servers offer for it; OpenVPN's own port when none does.
         /// </summary>
-        public int OpenVpnPort(IVpnServer server)
+        public int OpenVpnPort(OpenVpnProtocol protocol)
         {
-            var port = VpnRegionList.Instance.Regions.FirstOrDefault(r => r.Id == server.Id)?.OpenVpnPort;
+            var settings = Loadable<SharedDesktop.Settings>.Instance;
+            if (settings.VpnConnectionType == ConnectionType.OpenVPN && Account.Instance.HasLegacyWindscribeVpn)
+                return settings.OpenVpnPort;
+            var port = VpnRegionList.Instance.Regions.FirstOrDefault(r => string.Equals(r.OpenVpnProtocol, protocol.ToString(), StringComparison.OrdinalIgnoreCase))?.OpenVpnPort;
             return port > 0 ? port.Value : 1194;
         }
     }
