@@ -26,15 +26,16 @@ namespace SharedDesktop.Notifications
         GameMode,
         RemovableDriveConnection,
         // The names the GUI uses.
-        VPN = Vpn,
-        GamingModePauseResume = GameMode,
         Default,
         AccountStatus,
         Addons,
         GetMoreOut,
         Nag,
         TaskComplete,
-        Upsell
+        Upsell,
+        // Other names of members above, last so that no member after them repeats a value.
+        VPN = Vpn,
+        GamingModePauseResume = GameMode
     };
 
 }

@@ -35,7 +35,7 @@ namespace Security.Tests.GUIWin
             AppState.NotificationManager.ShowTrayNotification -= Tray;
             _settings.EnableSilentMode = _silentMode;
             _settings.ShowWebShieldAlerts = _webShieldAlerts;
-            _settings.ShowMarketingMessages = _settings.ShowVpnMessages = true;
+            _settings.ShowMarketingMessages = _settings.ShowVpnMessages = _settings.ShowUsbDriveScanRequestNotifications = true;
         }
 
         private void Tray(object sender, AbstractToastNotificationEventArgs args) => _shown.Add(args.Key);
@@ -55,6 +55,8 @@ namespace Security.Tests.GUIWin
             _settings.ShowWebShieldAlerts = false;
             Assert.False(AppState.NotificationManager.ShowUrlEventNotification("risky.example", null, "127.0.0.1", 443, "browser", "/bin/browser", "malware", false));
             _settings.ShowWebShieldAlerts = true;
+            // A toast of no other kind is not held back by another kind's switch.
+            _settings.ShowUsbDriveScanRequestNotifications = false;
             Assert.True(AppState.NotificationManager.ShowUrlEventNotification("risky.example", null, "127.0.0.1", 443, "browser", "/bin/browser", "malware", true));
 
             Assert.Equal(new[] { "trial offer", "webshield_url_warning" }, _shown);
