@@ -41,6 +41,8 @@ namespace Security.Tests.EngineWin
                 Assert.Equal("malware", e.Category);
                 Assert.False(e.IsWarning);
                 Assert.Equal(pid, e.ProcessId);
+                // The saved block flags are applied as the filter is turned on: a crypto site is blocked, not warned of.
+                Assert.False(UrlFilter.OnRequest("coin-miner-pool.test", "127.0.0.1", 443, pid));
             }
             finally { SingletonServiceHelper<UrlBlockerService, IUrlBlockerService, IUrlBlockerServiceCallbacks>.StopServer(); }
         }

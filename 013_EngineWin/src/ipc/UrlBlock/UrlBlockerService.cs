@@ -19,9 +19,20 @@ namespace Engine.Win.ipc.UrlBlock
             UrlFilter.UrlWarning += (s, e) => InvokeAll(c => c.OnUrlWarning(e));
         }
 
+        /// <summary>
+        /// Turns the filter on with the saved block flags and definitions frequency.
+        /// </summary>
         public async Task<Exception> Enable()
         {
-            var error = Apply(UrlFilter.Start);
+            Loadable<SharedDesktop.Settings>.ReloadInstance();
+            var settings = Loadable<SharedDesktop.Settings>.Instance;
+            var error = Apply(() =>
+            {
+                UrlFilter.BlockLowTrust = settings.WebshieldBlockLowTrust;
+                UrlFilter.BlockCrypto = settings.WebshieldBlockCrypto;
+                UrlFilter.DefinitionsUpdateFrequency = settings.WebshieldDefintionsUpdateFrequency;
+                UrlFilter.Start();
+            });
             if (error == null)
                 InvokeAll(c => c.OnEnabled());
             return error;
