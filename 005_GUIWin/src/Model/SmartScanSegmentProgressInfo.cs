@@ -100,9 +100,9 @@ namespace GUI.Win.Model
         }
 
         /// <summary>
-        /// Set by the view that plays the finish animation and runs LinkAnimationCommand (ScanProgress, built once the
-        /// dashboard shows the smart scan). Without it, a smart scan started elsewhere doesn't wait for an animation
-        /// that no view plays.
+        /// Set by the view that runs LinkAnimationCommand once the segment is scanned (ScanProgress, built once the
+        /// dashboard shows the smart scan; it has no animation to play). Without it, the segment releases itself, so a
+        /// smart scan started elsewhere doesn't wait for a view that isn't there.
         /// </summary>
         public bool HasAnimationView { get; set; }
 
