@@ -8,10 +8,15 @@ using CyleRia;
 using CyleRia.Api;
 using CyleRia.User;
 using Engine.Win;
+using Engine.Win.ipc;
+using Engine.Win.ipc.VPN;
+using GUI.Win.Util;
 using GUI.Win.ViewModel;
+using Localization;
 using Security.Tests.CyleRia;
 using SharedDesktop;
 using Utilizr;
+using Utilizr.Conversion;
 using Utilizr.Info;
 using Utilizr.Rest;
 using Xunit;
@@ -134,8 +139,45 @@ namespace Security.Tests.EngineWin
             var controller = AppState.VPNController;
             controller.EndConnectAsync(controller.ConnectAsync(VpnViewModel.GetOpenVpnConnectionStartParams(servers[0]), null));
             Assert.Equal("192.0.2.10", controller.CurrentServer());
-            Assert.Equal(443, ((Utilizr.VPN.OpenVpnConnectionStartParams)VpnViewModel.GetOpenVpnConnectionStartParams(servers[1])).OpenVpnPort);
+            // The port is the servers' for the chosen protocol (udp), not the chosen server's (tcp 443); on a legacy VPN
+            // account, whose settings page offers the choice, it is the user's.
+            int Port() => ((Utilizr.VPN.OpenVpnConnectionStartParams)VpnViewModel.GetOpenVpnConnectionStartParams(servers[1])).OpenVpnPort;
+            Assert.Equal(1194, Port());
+            var settings = Loadable<SharedDesktop.Settings>.Instance;
+            Account.Instance.VpnWindscribeExpiry = DateTime.UtcNow.AddDays(1).ToUnixTimestamp();
+            settings.VpnConnectionType = Utilizr.VPN.ConnectionType.OpenVPN;
+            settings.OpenVpnPort = 54783;
+            try
+            {
+                Assert.Equal(54783, Port());
+            }
+            finally
+            {
+                settings.VpnConnectionType = Utilizr.VPN.ConnectionType.Ikev2;
+                settings.OpenVpnPort = 1194;
+            }
             Utilizr.Async.AsyncHelper.EndExecute(controller.DisconnectAsync(null));
+        }
+
+        [Fact]
+        public void Killswitch_TurnedOnAsTheVpnPageAsks_IsReportedOn_AndTurnedOffReportedOff()
+        {
+            SignUp();
+            SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StartServer(StringResources.Text147());
+            try
+            {
+                KillswitchHelper.EndEnableKillswitch(KillswitchHelper.EnableKillswitch(false));
+                KillswitchStateResult on = null, off = null;
+                KillswitchResult disabled = null;
+                IpcClients.EndInvoke(IpcClients.Invoke<IVpnService>(v =>
+                {
+                    on = v.Wrapper().IsKillswitchEnabled();
+                    disabled = v.Wrapper().DisableKillswitch();
+                    off = v.Wrapper().IsKillswitchEnabled();
+                }));
+                Assert.Equal((true, 0, false), (on.IsEnabled, disabled.ErrorCode, off.IsEnabled));
+            }
+            finally { SingletonServiceHelper<VpnService, IVpnService, IVpnServiceCallbacks>.StopServer(); }
         }
 
         [Fact]

@@ -208,16 +208,22 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void ApplicationsScan_ListsTheProgram_RefusesASecondWhileItRuns_AndTheUninstallWorkersReportReachesTheClient()
+        public void ApplicationsScan_ListsTheProgram_RefusesASecondWhileItRuns_AndTheUninstallWorkerRunsItsQuotedCommand()
         {
             TestEnvironment.CleanSlate();
             const string sid = "S-1-5-21-1302";
+            var uninstaller = Path.Combine(TestEnvironment.NewFolder("apps"), "Program Files", "unins000.exe");
+            Directory.CreateDirectory(Path.GetDirectoryName(uninstaller));
             using (var entry = Registry.Users.CreateSubKey(sid + @"\Software\Microsoft\Windows\CurrentVersion\Uninstall\Ipc App"))
             {
                 entry.SetValue("DisplayName", "Ipc App");
                 entry.SetValue("DisplayVersion", "4.0");
-                entry.SetValue("UninstallString", "ipc-uninst.exe /S");
+                entry.SetValue("UninstallString", $"\"{uninstaller}\" /S");
             }
+            // The uninstaller removes the program's entry when it is given its argument, as a real one does.
+            var entryFolder = Directory.GetDirectories(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "ipc app", SearchOption.AllDirectories).Single();
+            File.WriteAllText(uninstaller, "#!/bin/sh\n[ \"$1\" = /S ] && rm -r '" + entryFolder + "'\n");
+            System.Diagnostics.Process.Start("chmod", $"+x \"{uninstaller}\"").WaitForExit();
             var found = new List<ApplicationsEventArgs>();
             var uninstalled = new List<ApplicationsEventArgs>();
             var callbacks = ApplicationsServiceCallbacks.Instance;
@@ -239,17 +245,15 @@ namespace Security.Tests.EngineWin
                 Assert.True(scanned.Wait(30000));
                 Assert.Equal(1, started);
                 var app = found.Single(a => a.DisplayName == "Ipc App");
-                Assert.Equal("ipc-uninst.exe /S", app.UninstallStringOptimal);
 
-                List<ApplicationsEventArgs> chosen = null;
                 Call<IApplicationsService>(a =>
                 {
                     a.Wrapper().SetProgramsToUninstall(new List<ApplicationsEventArgs> { app });
-                    chosen = a.Wrapper().GetProgramsToUninstall();
-                    a.Wrapper().SendItemUninstalled(chosen[0]);
+                    // As the uninstall worker (Switches) runs the chosen programs.
+                    new UninstallHelper(a.Wrapper().GetProgramsToUninstall()).StartUninstalling(null, item => a.Wrapper().SendItemUninstalled(item), false, sid, 30000);
                 });
-                Assert.Equal(1, chosen.Single().OverallSteps);
-                Assert.Equal("Ipc App", uninstalled.Single().DisplayName);
+                var reported = uninstalled.Single();
+                Assert.True(reported.DisplayName == "Ipc App" && reported.HasUninstalledSuccessfully);
             }
             finally { SingletonServiceHelper<ApplicationsService, IApplicationsService, IApplicationsServiceCallbacks>.StopServer(); }
         }
@@ -312,10 +316,10 @@ namespace Security.Tests.EngineWin
             public OnDemandScanProgressEventArgs Last;
             public OnDemandScanCompleteEventArgs Complete;
 
-            public OnDemandScan(string folder, EventHandler<OnDemandScanProgressEventArgs> progress = null)
+            public OnDemandScan(string folder, EventHandler<OnDemandScanProgressEventArgs> progress = null, List<string> excludedFiles = null)
             {
                 _ = Av.Antivirus;
-                Info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { folder } };
+                Info = new OnDemandScanInfo { ScannerId = Guid.NewGuid(), ScanFolders = new List<string> { folder }, ExcludedFiles = excludedFiles };
                 var callbacks = AntivirusServiceCallbacks.Instance;
                 callbacks.ScannerFoundItem += (s, e) => { if (e.GUID == Info.ScannerId) Found.Enqueue(e); };
                 callbacks.ScannerProgress += (s, e) => { if (e.GUID == Info.ScannerId) { Last = e; progress?.Invoke(s, e); } };
@@ -330,21 +334,23 @@ namespace Security.Tests.EngineWin
         }
 
         [Fact]
-        public void OnDemandScan_ACustomScanReportsTheEicarFilesAndEnds_QuarantiningOrAllowingAFindDealsWithIt_AndAPathItDidntFindFails()
+        public void OnDemandScan_ACustomScanReportsEachEicarFileOnceAndEnds_LeavingOutTheExcludedOne_QuarantiningOrAllowingAFindDealsWithIt_AndAPathItDidntFindFails()
         {
             var folder = TestEnvironment.NewFolder("av-scan-ipc");
             var eicar = Av.Write(folder, "eicar.com", Av.Eicar);
             var allowed = Av.Write(folder, "allowed/eicar.com", Av.Eicar);
             var clean = Av.Write(folder, "sub/clean.txt", "nothing to see");
+            var excluded = Av.Write(folder, "excluded.com", Av.Eicar);
             try
             {
-                var scan = new OnDemandScan(folder);
+                var scan = new OnDemandScan(folder, excludedFiles: new List<string> { excluded });
                 Assert.True(scan.Ended.Wait(30000));
                 Assert.Equal((false, null), (scan.Complete.Aborted, scan.Complete.Error));
                 Assert.Equal(new[] { allowed, eicar }, scan.Found.Select(f => f.FilePath).OrderBy(p => p));
                 var find = scan.Found.Single(f => f.FilePath == eicar);
-                Assert.Equal("Eicar-Test-Signature", find.MalwareName);
-                Assert.Equal(3L, scan.Last.FilesScanned);
+                Assert.Equal(("Eicar-Test-Signature", ScanItemCategory.MALWARE), (find.MalwareName, find.Category));
+                // Every file scanned is counted, the excluded one not.
+                Assert.Equal((3L, 2, 2), (scan.Last.FilesScanned, scan.Last.InfectedCount, scan.Last.TotalThreatCount));
 
                 OnDemandItemsProcessedResult result = null;
                 long before = 0, after = 0;
