@@ -49,7 +49,7 @@ namespace JalleLix
                 }
             }
 
-            return !entry.IsExpired();
+            return entry.fileSize == fileSize && !entry.IsExpired();
         }
         
         private void CleanupThread()
