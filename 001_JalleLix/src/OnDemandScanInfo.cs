@@ -32,7 +32,7 @@ namespace JalleLix
         [DataMember]
         public bool ScanArchives { get; set; }
         [DataMember]
-        public bool ScanMappedDrives => false;
+        public bool ScanMappedDrives { get => false; private set { } }
         [DataMember]
         public string UserSID { get; set; }
         [DataMember]
