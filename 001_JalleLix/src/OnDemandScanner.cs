@@ -821,6 +821,7 @@ namespace JalleLix
             {
                 try
                 {
+                    file = string.Empty;
                     file = _scanQueue.Dequeue(true, timeout);
                     if (ScanAborted)
                         break;
@@ -830,8 +831,7 @@ namespace JalleLix
                 catch (Exception)
                 {
                     // A Dequeue timeout lands here. The thread leaves only when queueing has
-                    // finished and the queue is empty. Otherwise it retries, or it rescans the
-                    // last file when file is still set from the previous loop.
+                    // finished and the queue is empty. Otherwise it retries.
                     if (_queueingDone && _scanQueue.IsEmpty)
                         break;
 
@@ -1060,7 +1060,7 @@ namespace JalleLix
         {
             // Sleeps in 2 s steps while the queue is above capacity. The queue can therefore go
             // beyond capacity by the producer's last enqueue.
-            while (_scanQueue.Count > _scanQueue.BufferCapacity)
+            while (_scanQueue.Count > _scanQueue.BufferCapacity && !ScanAborted)
             {
                 Sleeper.Sleep(2000);
             }
