@@ -53,6 +53,8 @@ namespace JalleLix
                 // thread still starts.
                 try
                 {
+                    if (Directory.Exists(QuarantineDir))
+                        Directory.Delete(QuarantineDir); // only succeeds while still empty
                     Directory.Move(oldQuarantineData, QuarantineDir);
                     Directory.Delete(oldQuarDir); // make sure only to delete if empty
                 }
@@ -60,6 +62,9 @@ namespace JalleLix
                 {
                     Log.Exception(_logCat, ex, "Quarantine.ctor");
                 }
+
+                if (!Directory.Exists(QuarantineDir))
+                    Directory.CreateDirectory(QuarantineDir);
             }
 
             // The queue must exist before the worker starts, because the worker dequeues from it
