@@ -138,6 +138,8 @@ namespace JalleLix.RemediationSDK
                         {
                             _logger.Exception(ex, "Exception caught when dispoing of Remediation");
                         }
+                        _remediation = null;
+                        IsInitialised = false;
                     }
                     else
                     {
@@ -560,9 +562,19 @@ namespace JalleLix.RemediationSDK
 
         public void Update(bool autoReload = true)
         {
+            bool setupLockTaken = false;
             try
             {
+                Monitor.Enter(SETUP_LOCK, ref setupLockTaken);
+
                 _logger.Info($"Waiting more to update remediation...");
+
+                // From here until finally, new remediations get NotRan and Dispose waits. The
+                // finally always sets the handle again, even on early failure.
+                lock (REMEDIATION_LOCK)
+                {
+                    _configWaitHandle.Reset();
+                }
 
                 // Waits up to 10000 ms for a running remediation to end. If it does not, the
                 // update is dropped rather than changing files in use.
@@ -573,10 +585,6 @@ namespace JalleLix.RemediationSDK
                 }
 
                 _logger.Info($"Safe to update remedation!");
-
-                // From here until finally, new remediations get NotRan and Dispose waits. The
-                // finally always sets the handle again, even on early failure.
-                _configWaitHandle.Reset();
 
                 _logger.Info($"Started updating remediation...");
 
@@ -694,6 +702,11 @@ namespace JalleLix.RemediationSDK
                 _configWaitHandle.Set();
 
                 _logger.Info($"Successfully released config lock!");
+
+                if (setupLockTaken)
+                {
+                    Monitor.Exit(SETUP_LOCK);
+                }
             }
         }
 
