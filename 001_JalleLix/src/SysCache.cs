@@ -206,10 +206,10 @@ namespace JalleLix
                 @"\es-ES", @"\fr-FR", @"\it-IT", @"\pl-PL", @"\ru-RU", @"\wbem\WmiApRpl"
             })
             {
-                // Subdirectory names begin with a backslash; how Path.Combine treats that depends
-                // on the platform's rooted-path rules.
-                ret.Add(Path.Combine(_sys32Path, dir));
-                ret.Add(Path.Combine(_sysWOW64Path, dir));
+                // Subdirectory names begin with a backslash, which is trimmed so Path.Combine keeps
+                // the base directory rather than treating the name as rooted.
+                ret.Add(Path.Combine(_sys32Path, dir.TrimStart('\\')));
+                ret.Add(Path.Combine(_sysWOW64Path, dir.TrimStart('\\')));
             }
 
             return ret.ToArray();
