@@ -35,7 +35,12 @@ namespace Utilzr.WPF.Shapes
 
 		protected static void UpdateRosette(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			if (d is RosetteShape rosetteShape) rosetteShape.InvalidateVisual();
+			if (d is RosetteShape rosetteShape)
+			{
+				rosetteShape._definingGeometry = null;
+				rosetteShape.InvalidateMeasure();
+				rosetteShape.InvalidateVisual();
+			}
 		}
 
 		protected override Geometry DefiningGeometry => _definingGeometry ??
