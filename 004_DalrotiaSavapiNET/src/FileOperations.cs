@@ -71,12 +71,11 @@ namespace Dalrotia.SavapiNET
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void FopsFreeDelegate(IntPtr ptr, IntPtr fopsContext);
         /// <summary>
-        /// Gets marshals a managed string as the buffer and returns a new managed string; str is
-        /// passed in only, so changes to it are not copied back.
+        /// Gets fills an unmanaged buffer of num bytes and returns a pointer into it, or zero;
+        /// the caller owns the buffer and reads the result before releasing it.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        internal delegate string FopsGetsDelegate(IntPtr handle, [In][MarshalAs(UnmanagedType.LPStr)]string str, int num, IntPtr fopsContext);
+        internal delegate IntPtr FopsGetsDelegate(IntPtr handle, IntPtr str, int num, IntPtr fopsContext);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate int FopsPutsDelegate(IntPtr handle, [In][MarshalAs(UnmanagedType.LPStr)]string str, IntPtr fopsContext);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -292,7 +291,16 @@ namespace Dalrotia.SavapiNET
         /// <returns></returns>
         public string Gets(string str, int num)
         {
-            return fopsData.Gets(FopsHandle, str, num, FopsContext);
+            IntPtr buffer = Marshal.AllocHGlobal(Math.Max(num, 1));
+            try
+            {
+                IntPtr result = fopsData.Gets(FopsHandle, buffer, num, FopsContext);
+                return result == IntPtr.Zero ? null : Marshal.PtrToStringAnsi(result);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
         /// <summary>
         /// Writes a string to the current position of the file or memory stream.

@@ -613,8 +613,8 @@ static int fops_rename(const char *from, const char *to, void *file_context, voi
 static int fops_access(const char *name, int mode, void *file_context, void *context) { return access(name, mode); }
 static void *fops_malloc(unsigned long size, void *context) { return malloc(size); }
 static void fops_free(void *p, void *context) { free(p); }
-/* The caller frees the returned string, so it gets a copy of the line read. */
-static char *fops_gets(FILE *h, char *s, int count, void *context) { return fgets(s, count, h) ? strdup(s) : NULL; }
+/* Fills the caller's buffer of count bytes, as fgets does, and returns it, or NULL at the end or on an error. */
+static char *fops_gets(FILE *h, char *s, int count, void *context) { return fgets(s, count, h); }
 static int fops_puts(FILE *h, const char *s, void *context) { return fputs(s, h) < 0 ? -1 : 0; }
 static int fops_getc(FILE *h, void *context) { return fgetc(h); }
 static int fops_putc(FILE *h, int c, void *context) { return fputc(c, h) == EOF ? -1 : 0; }
