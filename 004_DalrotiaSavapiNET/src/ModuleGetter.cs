@@ -20,9 +20,12 @@ namespace Dalrotia.SavapiNET
 
         private int ModuleCallback(string name, EngineModuleType type, IntPtr user_data)
         {
-            // A type not asked for has no list, so a callback with that type throws
-            // KeyNotFoundException.
-            moduleTypeToFileList[type].Add(name);
+            // A type not asked for has no list, so a callback with that type is skipped.
+            List<string> fileList;
+            if (moduleTypeToFileList.TryGetValue(type, out fileList))
+            {
+                fileList.Add(name);
+            }
 
             // Returning 0 tells the native enumeration to continue.
             return 0;
