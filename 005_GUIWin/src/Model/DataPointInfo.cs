@@ -45,7 +45,7 @@ namespace GUI.Win.Model
 
                 _total = value;
                 // TotalString is derived from Total, so it is raised together with Total.
-                OnPropertyChanged(nameof(Total), nameof(TotalString));
+                OnPropertyChanged(nameof(Total), nameof(TotalString), "LocVal");
             }
         }
 
@@ -162,6 +162,11 @@ namespace GUI.Win.Model
 
         public AVDataPointInfo(ITranslatable text, Func<long, string> customStringFormat = null) : base(text, customStringFormat)
         { }
+
+        public override object Clone()
+        {
+            return new AVDataPointInfo(L._i(Text.English), _customStringFormat) { Malware = Malware, PUA = PUA, Cookie = Cookie };
+        }
 
         /// <summary>
         /// Categories other than the three listed change no count but still raise notifications.
