@@ -131,7 +131,7 @@ namespace GUI.Win.Model
                 switch(e.PropertyName)
                 {
                     case nameof(ScannerViewModel.ProgressState):
-                        OnPropertyChanged(nameof(StoryboardFinished), nameof(AnimationComplete), nameof(HasScanned));
+                        OnPropertyChanged(nameof(IsScanning), nameof(IsScanningOrFinishAnimationRunning), nameof(StoryboardFinished), nameof(AnimationComplete), nameof(HasScanned));
                         break;
                     case nameof(ScannerViewModel.HasScannedAsSegmentInCurrentSmartScan):
                         OnPropertyChanged(nameof(IsScanning), nameof(StoryboardFinished), nameof(AnimationComplete), nameof(HasScanned));
