@@ -132,7 +132,7 @@ namespace GUI.Win.ViewModel
                 // Free and evaluation users see the running removal total as the title; everyone
                 // else sees "Done".
                 if (Account.Instance.IsFreeOrEvaluation)
-                    return L._ip("You have uninstalled a total of 1 application.", "You have uninstalled a total of {0} applications.", () => _uninstalledDataPoint.Total, () => L.args(Loadable<Config>.Instance.BrandDisplayName, _uninstalledDataPoint.Total));
+                    return L._ip("You have uninstalled a total of 1 application.", "You have uninstalled a total of {0} applications.", () => _uninstalledDataPoint.Total, () => L.args(_uninstalledDataPoint.Total));
                 else
                     return L._i("Done");
             }
@@ -157,14 +157,14 @@ namespace GUI.Win.ViewModel
                     return L._i("The trial version of {0} scans and removes applications, but will not take actual removal actions on your PC.  You must purchase the full version to stop unused or unnecessary applications from using valuable bandwidth or reappearing", () => L.args(Loadable<Config>.Instance.BrandDisplayName, Loadable<Account>.Instance.FreeScanGracePeriodHours));
                 if (Account.Instance.IsEvaluationTrial)
                 {
-                    var trialMessage = L._ip("You have {0} day left in your trial", "You have {0} days left in your trial", () => Loadable<Account>.Instance.DaysUntilExpiry, () => L.args(Loadable<Config>.Instance.BrandDisplayName, Loadable<Account>.Instance.DaysUntilExpiry));
+                    var trialMessage = L._ip("You have {0} day left in your trial", "You have {0} days left in your trial", () => Loadable<Account>.Instance.DaysUntilExpiry, () => L.args(Loadable<Account>.Instance.DaysUntilExpiry));
                     var actionMessage = L._i("Upgrade now.");
 
                     // The two translations are joined into one text with a line break between
                     // them.
                     return (trialMessage.Translation + OS.NewLine + actionMessage.Translation).WrapAsTranslatable();
                 }
-                return L._ip("You have uninstalled a total of 1 application.", "You have uninstalled a total of {0} applications.", () => _uninstalledDataPoint.Total, () => L.args(Loadable<Config>.Instance.BrandDisplayName, _uninstalledDataPoint.Total));
+                return L._ip("You have uninstalled a total of 1 application.", "You have uninstalled a total of {0} applications.", () => _uninstalledDataPoint.Total, () => L.args(_uninstalledDataPoint.Total));
             }
         }
 
@@ -499,12 +499,14 @@ namespace GUI.Win.ViewModel
                                                                catch (Exception e)
                                                                {
                                                                    Log.Exception(LogCat, e, "ScanError");
+                                                                   ProgressState = OperationControlState.Stopped;
                                                                }
                                                            });
             }
             catch (Exception e)
             {
                 Log.Exception(LogCat, e, "ScanError");
+                ProgressState = OperationControlState.Stopped;
             }
         }
 
@@ -643,6 +645,7 @@ namespace GUI.Win.ViewModel
 	    catch (Exception e)
 	    {
 		    Log.Exception(LogCat, e, "UninstallSelectedException");
+		    FinishingUninstall(this, EventArgs.Empty);
 	    }
         }
 
