@@ -80,7 +80,7 @@ namespace GUI.Win.ViewModel
             set
             {
                 _isCheckingForUpdates = value;
-                OnPropertyChanged(nameof(IsCheckingForUpdates), "IsBusy", nameof(IsCheckingOrDoingUpdate));
+                OnPropertyChanged(nameof(IsCheckingForUpdates), "IsBusy", nameof(IsCheckingOrDoingUpdate), nameof(IsButtonEnabled));
                 UpdateLightBoxCloseButton();
             }
         }
@@ -91,7 +91,7 @@ namespace GUI.Win.ViewModel
             set
             {
                 _isDoingUpdate = value;
-                OnPropertyChanged(nameof(IsDoingUpdate), "IsBusy", nameof(IsCheckingOrDoingUpdate));
+                OnPropertyChanged(nameof(IsDoingUpdate), "IsBusy", nameof(IsCheckingOrDoingUpdate), nameof(IsButtonEnabled));
                 UpdateLightBoxCloseButton();
             }
         }
