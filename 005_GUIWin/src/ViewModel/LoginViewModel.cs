@@ -1002,6 +1002,8 @@ namespace GUI.Win.ViewModel
                     passwordValidation.ToString()
                 );
 
+                IpcClients.Unlock();
+
                 // Exit
                 return;
             }
@@ -1291,7 +1293,7 @@ namespace GUI.Win.ViewModel
                 try
                 {
                     // Logged out but it failed, restore the account status
-                    using (var stream = File.Open(ApiCredentials.Instance.LoadPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                    using (var stream = File.Open(ApiCredentials.Instance.LoadPath, FileMode.Create, FileAccess.ReadWrite))
                     {
                         var creds = Encoding.Default.GetBytes(cachedCreds);
                         stream.Write(creds, 0, creds.Length);
@@ -1300,7 +1302,7 @@ namespace GUI.Win.ViewModel
 
                     ApiCredentials.ReloadInstance();
 
-                    using (var stream2 = File.Open(Details.Instance.LoadPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                    using (var stream2 = File.Open(Details.Instance.LoadPath, FileMode.Create, FileAccess.ReadWrite))
                     {
                         var details = Encoding.Default.GetBytes(cachedDetails);
                         stream2.Write(details, 0, details.Length);
