@@ -265,6 +265,7 @@ namespace GUI.Win.ViewModel
                         {
                             try
                             {
+                                AsyncHelper.EndExecute(ar);
                                 // Only new entries are added to the list; edited ones are already
                                 // there.
                                 if (!InEditMode)
