@@ -162,11 +162,14 @@ namespace GUI.Win.ViewModel
                 const string protocolSecure = protocol + "s";
                 const string wwwSubdomain = "www";
                 // Any address starting with "http" passes unchanged, which also covers "https";
-                // anything else gets a scheme and a www prefix.
+                // anything else gets a scheme, plus a www prefix unless it already has one.
                 if (!launchUrl.StartsWith(protocol, StringComparison.OrdinalIgnoreCase) &&
                     !launchUrl.StartsWith(protocolSecure, StringComparison.OrdinalIgnoreCase))
                 {
-                    launchUrl = $"{protocol}://{wwwSubdomain}." + launchUrl.TrimStart('.');
+                    launchUrl = launchUrl.TrimStart('.');
+                    launchUrl = launchUrl.StartsWith(wwwSubdomain + ".", StringComparison.OrdinalIgnoreCase)
+                        ? $"{protocol}://" + launchUrl
+                        : $"{protocol}://{wwwSubdomain}." + launchUrl;
                 }
                 // UseShellExecute is needed on .NET Core to open a URL in the default browser;
                 // without it Process.Start tries to run the address as a file.
