@@ -1386,7 +1386,17 @@ namespace GUI.Win.ViewModel
                 {
                     // Up to five windows may be visible. With four already visible the new one is
                     // shown; with five it is only logged. It also needs Vm.WasShown.
-                    var windowCount = (from i in _apcUploads.Values where i?.Visibility == Visibility.Visible select i).Count();
+                    ApcCallbackWindow[] windows;
+                    lock (_apcUploads)
+                    {
+                        windows = _apcUploads.Values.ToArray();
+                    }
+
+                    var windowCount = 0;
+                    SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
+                    {
+                        windowCount = (from i in windows where i?.Visibility == Visibility.Visible select i).Count();
+                    });
 
                     if (windowCount < 5)
                     {
