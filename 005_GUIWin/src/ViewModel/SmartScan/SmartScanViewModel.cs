@@ -312,7 +312,7 @@ namespace GUI.Win.ViewModel.SmartScan
                 if (scannersRunning.Any())
                 {
                     this.Info("scanner(s) currently running: " + String.Join(", ", scannersRunning.Select(p => p.English).ToArray()) + "... doing nothing");
-                    MainWindowViewModel.Instance.ShowErrorLightbox(new L("There is a scanner currently in progress in the Full Scan area. \n\n{0} must be cancelled to continue running a Smart Scan.", Environment.NewLine, String.Join(Environment.NewLine, scannersRunning.Select(p => "- " + p.Translation).ToArray())));
+                    MainWindowViewModel.Instance.ShowErrorLightbox(new L("There is a scanner currently in progress in the Full Scan area. \n\n{0} must be cancelled to continue running a Smart Scan.", String.Join(Environment.NewLine, scannersRunning.Select(p => "- " + p.Translation).ToArray())));
                     return false;
                 }
                 
@@ -616,7 +616,7 @@ namespace GUI.Win.ViewModel.SmartScan
                 {
                     new L("We found <b>{duplicateCount}</b> duplicate files on your computer. You can safely delete these files if you need more storage space.", "duplicateCount", () => GetText.L.args(duplicateCount)),
                     new L("We also found <b>{junkCount}</b> junk files on your computer. You can safely delete these files if you need more storage space.", "junkCount", () => GetText.L.args(junkCount)),
-                    new L("This totals <b>{size}</b> of unneeded space taken up on your computer.", ((junkBytes + duplicateBytes)).ToBytesString()),
+                    new L("This totals <b>{size}</b> of unneeded space taken up on your computer.", "size", () => GetText.L.args(((junkBytes + duplicateBytes)).ToBytesString())),
                 };
 
                 bool free = Loadable<Account>.Instance.IsFreeScanTrial;
