@@ -894,10 +894,14 @@ namespace GUI.Win.ViewModel
                 // is kept.
                 var favourite = Servers.FirstOrDefault(p => p.IsNearest);
                 if (favourite != null) SelectedLocation = favourite;
+                var previousAttempt = _lastConnectionAttempt;
                 Connect();
+                // Connect records the attempt time only when it goes on to ConnectAsync.
+                if (_lastConnectionAttempt == previousAttempt) _isAutoConnect = false;
             }
             catch (Exception ex)
             {
+                _isAutoConnect = false;
                 Log.Exception(LogCat, ex);
             }
         }
@@ -956,6 +960,7 @@ namespace GUI.Win.ViewModel
                 if (!AppState.VpnServiceProvider.PreConnectAttempt(ShowConnectionError, IsKillswitchEnabled))
                 {
                     Log.Error(LogCat, "VPNServiceProvider determined that we could not proceed. Cancelling connect attempt.");
+                    _isAutoConnect = false;
                     return;
                 }
 
