@@ -179,8 +179,14 @@ namespace SCAPISharp
             catch (Exception ex)
             {
                 // If a handler throws, this raises the event again with the error text, and a
-                // second throw from a handler is not caught.
-                OnAmsLogEvent(log_level, ex.ToString());
+                // second throw from a handler is discarded.
+                try
+                {
+                    OnAmsLogEvent(log_level, ex.ToString());
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
