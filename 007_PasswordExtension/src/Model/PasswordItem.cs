@@ -8,6 +8,7 @@ namespace PasswordExtension.Model
   [DataContract]
   public class PasswordItem
   {
+    [DataMember]
     [JsonProperty(PropertyName = "password")]
     public string Password { get; set; }
   }
