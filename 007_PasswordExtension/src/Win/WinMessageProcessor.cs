@@ -50,7 +50,7 @@ namespace PasswordExtension.Win
                 var procInfo = ProcessHelper.GetRunningParentProcess();
 
                 bool parentAuthenticated = false;
-                // Walks up the ancestors until one's signing publisher contains an allowed name,
+                // Walks up the ancestors until one's signing publisher equals an allowed name,
                 // compared case-insensitively. A process with no certificate or publisher is
                 // skipped, not rejected.
                 while (procInfo != null && procInfo.Process.Id > 0)
@@ -58,7 +58,7 @@ namespace PasswordExtension.Win
                 {
                     var parentCertificate = CertificateUtil.GetCertifacte(procInfo.ExecutablePath);
                     var parentCertPublisher = parentCertificate == null ? null : CertificateUtil.GetPublisher(parentCertificate);
-                    if (parentCertPublisher != null && _allowedPublishers.Any(p => parentCertPublisher.ToUpperInvariant().Contains(p.ToUpperInvariant())))
+                    if (parentCertPublisher != null && _allowedPublishers.Any(p => string.Equals(parentCertPublisher, p, StringComparison.OrdinalIgnoreCase)))
                     {
                         parentAuthenticated = true;
                         break;
