@@ -223,8 +223,14 @@ namespace EvdeVik
                 }
             }
 
-            // When the time limit ends the loop, the last reply is used even if still IN_PROGRESS,
-            // and is cached as clean when it names no malware.
+            // A last reply that names no malware and is not OK (still IN_PROGRESS when the time
+            // limit ends, or any other status) is not a final verdict and is neither reported nor cached.
+            if (!resp.MalwareName.IsNotNullOrEmpty() && resp.Status != "OK")
+            {
+                Logger?.Info($"{LOG_CAT} ad-hoc apc scan for file[{filePath}] has no final result, status [{resp.Status}] ({result.Sha256})");
+                throw new ApcHelperException($"no final result for file [{filePath}] (status={resp.Status}, hash={result.Sha256})");
+            }
+
             result.Expires = DateTime.UtcNow.AddSeconds(resp.Ttl).ToUnixTimestamp(DateTimeKind.Utc);
 
             if (resp.MalwareName.IsNotNullOrEmpty())
