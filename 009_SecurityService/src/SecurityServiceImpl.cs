@@ -130,7 +130,7 @@ namespace SecurityService
 				try
 				{
 					Log.Info(LOG_CAT, "Received request for realtime enabled from Parent");
-					var enabled = SingletonServiceHelper<AntivirusService, IAntivirusService, AntivirusServiceCallbacks>.Instance.Wrapper().IsRealtimeEnabled();
+					var enabled = SingletonServiceHelper<AntivirusService, IAntivirusService, IAntivirusServiceCallbacks>.Instance.Wrapper().IsRealtimeEnabled();
                     Log.Info(LOG_CAT, $"Realtime Enabled? {enabled}");
 					return enabled;
 				}
