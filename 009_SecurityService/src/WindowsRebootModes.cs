@@ -34,6 +34,7 @@ namespace SecurityService
 
         private static ManualResetEvent _oobeCompleteEvent;
         private static IntPtr _oobeWaithandle = IntPtr.Zero;
+        private static CallBack _oobeCallback;
 
 
         public static bool IsOOBEComplete()
@@ -102,8 +103,9 @@ namespace SecurityService
             if (_oobeWaithandle == IntPtr.Zero)
             {
                 _oobeCompleteEvent = new ManualResetEvent(false);
+                _oobeCallback = new CallBack(context => _oobeCompleteEvent.Set());
                 if (!RegisterWaitUntilOOBECompleted(
-                    Marshal.GetFunctionPointerForDelegate(new CallBack(context => _oobeCompleteEvent.Set())),
+                    Marshal.GetFunctionPointerForDelegate(_oobeCallback),
                     IntPtr.Zero, ref _oobeWaithandle))
                 {
                     _oobeWaithandle = IntPtr.Zero;
