@@ -37,6 +37,13 @@ namespace SystemToolsWindows.Certificate
             {
                 var cert = X509Certificate.CreateFromSignedFile(file);
 
+                // A signature that does not verify counts as none.
+                if (!AuthenticodeTools.IsTrusted(file))
+                {
+                    SetDefaults();
+                    return;
+                }
+
                 // Use 2
                 var cert2 = new X509Certificate2(cert);
 
