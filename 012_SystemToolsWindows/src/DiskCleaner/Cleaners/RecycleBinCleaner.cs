@@ -109,12 +109,12 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         }
 
         /// <summary>
-        /// The drive argument is ignored. An empty root path asks the shell to empty the bins on
+        /// Empties the bin on the given drive. An empty root path asks the shell to empty the bins on
         /// all drives, not just the user's home drive.
         /// </summary>
         public virtual void EmptyRecycleBinImpl(string drive)
         {
-            SHEmptyRecycleBin(IntPtr.Zero, string.Empty, SHERB_NOCONFIRMATION | SHERB_NOPROGRESSUI | SHERB_NOSOUND);
+            SHEmptyRecycleBin(IntPtr.Zero, drive, SHERB_NOCONFIRMATION | SHERB_NOPROGRESSUI | SHERB_NOSOUND);
         }
 
         private string GetLocation(string userSID)
