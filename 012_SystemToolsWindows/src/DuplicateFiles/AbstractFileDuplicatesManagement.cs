@@ -96,9 +96,9 @@ namespace SystemToolsWindows.DuplicateFiles
                 if (Utilizr.Info.Platform.IsWindows)
                 {
                     var adminFolder = Environment.ExpandEnvironmentVariables("%allusersprofile%");
-                    // Widens the blacklist to the parent folder, the one holding all profile
-                    // folders, so that whole tree is skipped.
-                    if (Utilizr.Info.Platform.IsVistaAndHigher && adminFolder.IsNotNullOrEmpty())
+                    // Before Vista, widens the blacklist to the parent folder, the one holding all
+                    // profile folders, so that whole tree is skipped.
+                    if (!Utilizr.Info.Platform.IsVistaAndHigher && adminFolder.IsNotNullOrEmpty())
                         adminFolder = new DirectoryInfo(adminFolder).Parent.FullName;
                     result.Add(adminFolder);
                 }
