@@ -358,9 +358,9 @@ namespace SystemToolsWindows.StartupItems
         private static string RemoveCommandLineArgs(string path, string ext)
         {
             var piece = path.Replace(Localization.SystemToolsModule.ARGS_IDENTIFIER, string.Empty);
-            // The caller must ensure ext occurs in the path. IndexOf returning -1 makes Substring
-            // throw. The first occurrence is used, so "x.exe.exe" yields "x.exe".
-            return piece.Substring(0, piece.IndexOf(ext)) + ext;
+            // The caller must ensure ext occurs in the path, in any case. The first occurrence is
+            // used and keeps the path's own case, so "x.EXE.exe" yields "x.EXE".
+            return piece.Substring(0, piece.IndexOf(ext, StringComparison.OrdinalIgnoreCase) + ext.Length);
         }
 
         private static bool PopulateAppDescriptionAndPublisher(StartupProgramEventArgs item)
@@ -372,13 +372,13 @@ namespace SystemToolsWindows.StartupItems
 
             // For a shortcut, the description and publisher come from the shortcut's target, not
             // from the .lnk file itself.
-            if (iconData.Contains(lookFor))
+            if (iconData.IndexOf(lookFor, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 td = RemoveCommandLineArgs(iconData, lookFor);
                 iconData = ShortcutHelper.GetTargetPath(td);
             }
 
-            if (!string.IsNullOrEmpty(iconData) && iconData.Contains(remove))
+            if (!string.IsNullOrEmpty(iconData) && iconData.IndexOf(remove, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 if (TargetValid(iconData))
                 {

@@ -134,7 +134,7 @@ namespace Security.Tests.EngineWin
             using (var key = Registry.Users.CreateSubKey(sid + @"\" + run))
                 key.SetValue("App", command);
             using (var key = Registry.LocalMachine.CreateSubKey(run))
-                key.SetValue("Tool", StartupProgramsTests.Program(Path.Combine(root, "tool.exe")));
+                key.SetValue("Tool", StartupProgramsTests.Program(Path.Combine(root, "TOOL.EXE")));
             StartupProgramsTests.Program(Path.Combine(startup, "helper.exe"));
             var link = Path.Combine(startup, "Link.lnk");
             StartupProgramsTests.Shortcut(link, StartupProgramsTests.Program(Path.Combine(root, "linked.exe")));
