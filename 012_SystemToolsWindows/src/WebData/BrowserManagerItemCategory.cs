@@ -34,7 +34,7 @@ namespace SystemToolsWindows.WebData
             {
                 var oldValue = _count;
                 _count = value;
-                OnPropertyChanged("HasCount", nameof(IsPendingDeleteAndHasItems));
+                OnPropertyChanged(nameof(Count), "HasCount", nameof(IsPendingDeleteAndHasItems));
                 RaiseOnCountChanged(oldValue, value);
             }
         }
