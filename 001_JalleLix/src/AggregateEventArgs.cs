@@ -297,8 +297,8 @@ namespace JalleLix
                     throw;
             }
 
-            string strXml = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            System.IO.File.WriteAllText(HeaderFile, strXml);
+            string itemJson = Newtonsoft.Json.JsonConvert.SerializeObject(this);
+            System.IO.File.WriteAllText(HeaderFile, itemJson);
             Utilizr.Logging.Log.Info(_logCat, "Sucessfully quarantined path: " + originalPath);
 
             //start by deleting the original path.
@@ -396,8 +396,8 @@ namespace JalleLix
 
             var moveTarget = System.IO.Path.Combine(_quarantineDir, Id + Quarantine.RebootFileExtension);
             Utilizr.Windows.Win32.MoveOnRestart(OriginalPath, moveTarget);
-            string strXml = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            Utilizr.Loadable<QuarantineLockCache>.Instance.Add(Id, strXml);
+            string itemJson = Newtonsoft.Json.JsonConvert.SerializeObject(this);
+            Utilizr.Loadable<QuarantineLockCache>.Instance.Add(Id, itemJson);
         }
 
         /// <summary>
@@ -555,17 +555,17 @@ namespace JalleLix
             int bytesRead;
             var buffer = new byte[bufferSize];
 
-            using (var fsOut = new System.IO.FileStream(source, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+            using (var sourceStream = new System.IO.FileStream(source, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
-                using (var fsDst = new System.IO.FileStream(hDestination, System.IO.FileAccess.ReadWrite))
+                using (var destinationStream = new System.IO.FileStream(hDestination, System.IO.FileAccess.ReadWrite))
                 {
-                    while ((bytesRead = fsOut.Read(buffer, 0, buffer.Length)) > 0)
+                    while ((bytesRead = sourceStream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         for (int i = 0; i < bytesRead; i++)
                         {
                             byte curr = (byte)~buffer[i];
 
-                            fsDst.WriteByte(curr);
+                            destinationStream.WriteByte(curr);
                             if (buffLen < buff.Length)
                                 buff[buffLen++] = curr;
                         }
@@ -577,13 +577,13 @@ namespace JalleLix
 
         private void Zip(string source, string destintation)
         {
-            using (var fsOut = System.IO.File.Open(source, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+            using (var sourceStream = System.IO.File.Open(source, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             {
                 using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(destintation))
                 {
                     zip.CompressionLevel = Ionic.Zlib.CompressionLevel.None;
                     zip.Password = KEY;
-                    zip.AddEntry(FILENAME_IN_ARCHIVE, fsOut);
+                    zip.AddEntry(FILENAME_IN_ARCHIVE, sourceStream);
                     zip.Save();
                 }
             }
@@ -684,12 +684,12 @@ namespace JalleLix
     {
         static readonly object LOCK = new object();
         [Newtonsoft.Json.JsonProperty(PropertyName = "MovedPaths")]
-        private Dictionary<string, string> _movedPaths = new Dictionary<string, string>();
-        internal void Add(string id, string originalPath)
+        private Dictionary<string, string> _itemJsonById = new Dictionary<string, string>();
+        internal void Add(string id, string quarantineItemJson)
         {
             lock (LOCK)
             {
-                _movedPaths[id] = originalPath;
+                _itemJsonById[id] = quarantineItemJson;
                 SaveInstance();
             }
         }
@@ -697,9 +697,9 @@ namespace JalleLix
         {
             lock (LOCK)
             {
-                if (_movedPaths.ContainsKey(id))
+                if (_itemJsonById.ContainsKey(id))
                 {
-                    _movedPaths.Remove(id);
+                    _itemJsonById.Remove(id);
                     SaveInstance();
                 }
             }
@@ -708,9 +708,9 @@ namespace JalleLix
         {
             lock (LOCK)
             {
-                if (_movedPaths.ContainsKey(id))
+                if (_itemJsonById.ContainsKey(id))
                 {
-                    return _movedPaths[id];
+                    return _itemJsonById[id];
                 }
             }
             return null;

@@ -121,16 +121,16 @@ namespace JalleLix
                     // If the uninstall key itself is missing, this throws and the catch returns
                     // false.
                     var subkey = uninstallKey.OpenSubKey(pair.Subkey);
-                    string pdn = subkey?.GetValue(caa.cca.CS())?.ToString();
+                    string displayName = subkey?.GetValue(caa.cca.CS())?.ToString();
                     string ver = subkey?.GetValue(caa.cca.Cs())?.ToString();
 
-                    if(pdn == null || ver == null)
+                    if(displayName == null || ver == null)
                         return false;
 
-                    if(!pdn.Contains(pair.PartialDisplayName, StringComparison.OrdinalIgnoreCase))
+                    if(!displayName.Contains(pair.PartialDisplayName, StringComparison.OrdinalIgnoreCase))
                         return false;
 
-                    Log.Info(caa.cca.CT(), string.Format(caa.cca.Ct(), av, pdn, ver));
+                    Log.Info(caa.cca.CT(), string.Format(caa.cca.Ct(), av, displayName, ver));
                     version = ver;
                     return true;
                 }
@@ -219,16 +219,16 @@ namespace JalleLix
                         continue;
 
                     var subkey = uninstallKey.OpenSubKey(matchingAv.Value.Subkey);
-                    string pdn = subkey?.GetValue(caa.cca.CS())?.ToString();
+                    string displayName = subkey?.GetValue(caa.cca.CS())?.ToString();
                     string ver = subkey?.GetValue(caa.cca.Cs())?.ToString();
 
-                    if(pdn == null || ver == null)
+                    if(displayName == null || ver == null)
                         continue;
 
-                    if(!pdn.Contains(matchingAv.Value.PartialDisplayName, StringComparison.OrdinalIgnoreCase))
+                    if(!displayName.Contains(matchingAv.Value.PartialDisplayName, StringComparison.OrdinalIgnoreCase))
                         continue;
 
-                    results[matchingAv.Key] = string.Format(caa.cca.CV(), matchingAv.Key, ver, pdn);
+                    results[matchingAv.Key] = string.Format(caa.cca.CV(), matchingAv.Key, ver, displayName);
                 }
             }
         }

@@ -556,14 +556,14 @@ namespace JalleLix
 
         private static bool IsNewOnAccessPathEntryValid(string path, bool isFile)
         {
-            var attributeBuilder = RealtimeExceptedPathsBuilder;
-            var currentAttributes = attributeBuilder.CurrentEntries;
+            var entryBuilder = RealtimeExceptedPathsBuilder;
+            var currentEntries = entryBuilder.CurrentEntries;
 
-            currentAttributes.Add(ExceptedEntry.AbsoluteEntry(path, isFile));
+            currentEntries.Add(ExceptedEntry.AbsoluteEntry(path, isFile));
 
             try
             {
-                attributeBuilder.GenerateExceptedString(currentAttributes);
+                entryBuilder.GenerateExceptedString(currentEntries);
                 return true;
             }
             catch (Exception e)
@@ -723,14 +723,14 @@ namespace JalleLix
 
         private static bool IsNewOnAccessProcessEntryValid(string process)
         {
-            var attributeBuilder = RealtimeExceptedProcessBuilder;
-            var currentAttributes = attributeBuilder.CurrentEntries;
+            var entryBuilder = RealtimeExceptedProcessBuilder;
+            var currentEntries = entryBuilder.CurrentEntries;
 
-            currentAttributes.Add(ExceptedEntry.ProcessEntry(process, true));
+            currentEntries.Add(ExceptedEntry.ProcessEntry(process, true));
 
             try
             {
-                attributeBuilder.GenerateExceptedString(currentAttributes);
+                entryBuilder.GenerateExceptedString(currentEntries);
                 return true;
             }
             catch (Exception e)

@@ -31,7 +31,7 @@ namespace JalleLix
         private Utilizr.RateLimiter _rateLimiter;
         private ManualResetEvent _scanPausedDone = new ManualResetEvent(true);
 
-        private ApcHelperUserInfo _apcHelperApcHelperUserInfo;
+        private ApcHelperUserInfo _apcHelperUserInfo;
         private FileQueue<string> _scanQueue;
         private IAsyncResult[] _scannerResults;
         private Scanner[] _scanners;
@@ -138,7 +138,7 @@ namespace JalleLix
             _rateLimiter = new RateLimiter(100);
             _av = av;
             ScannerId = scannerId;
-            _apcHelperApcHelperUserInfo = apcHelperUserInfo;
+            _apcHelperUserInfo = apcHelperUserInfo;
         }
 
         /// <summary>
@@ -544,9 +544,9 @@ namespace JalleLix
 
             if (scanInfo.ScanMappedDrives)
             {
-                var unc1 = new string[0];
-                if (PathHelper.GetMappedNetworkDrivePaths(ref unc1))
-                    scanInfo.ScanFolders.AddRange(unc1);
+                var mappedDrivePaths = new string[0];
+                if (PathHelper.GetMappedNetworkDrivePaths(ref mappedDrivePaths))
+                    scanInfo.ScanFolders.AddRange(mappedDrivePaths);
             }
 
             try
@@ -1071,10 +1071,10 @@ namespace JalleLix
         /// </summary>
         private void QueueRunningProcesses()
         {
-            var files = Enumerable.Empty<WMIProcessInfo>();
+            var processes = Enumerable.Empty<WMIProcessInfo>();
             try
             {
-                files = ProcessHelper.GetRunningProcesses();
+                processes = ProcessHelper.GetRunningProcesses();
             }
             catch (Exception e)
             {
@@ -1083,7 +1083,7 @@ namespace JalleLix
             }
 
             var currentProc = Process.GetCurrentProcess();
-            foreach (var proc in files)
+            foreach (var proc in processes)
             {
                 if (ScanAborted)
                     return;
@@ -1202,7 +1202,7 @@ namespace JalleLix
             {
                 // Waits without a timeout. Failures are swallowed, so a closed event lets callers
                 // continue.
-                _scanPausedDone.SafeWaitOne(-1);
+                _scanPausedDone.SafeWaitOne(Timeout.Infinite);
             }
             catch (Exception)
             {

@@ -106,14 +106,14 @@ namespace JalleLix
         /// <returns>whether or not files have been quarantined on reboot removal</returns>
         public bool QuarantineMovedRebootFiles()
         {
-            bool movedBeforeUpdated = false;
+            bool rebootFilesFound = false;
             try
             {
                 var files = Directory.GetFiles(QuarantineDir, $"*{RebootFileExtension}");
                 // Set before any file is processed, so this is true whenever reboot files were
                 // found, even if their commits fail. Each file's errors are caught in
                 // QuarantineRebootMovedFile, so one failure does not stop the loop.
-                movedBeforeUpdated = files.Any();
+                rebootFilesFound = files.Any();
                 foreach (var file in files)
                 {
                     QuarantineRebootMovedFile(file);
@@ -124,16 +124,16 @@ namespace JalleLix
                 Log.Exception(_logCat, e, $"{nameof(QuarantineMovedRebootFiles)}");
             }
 
-            return movedBeforeUpdated;
+            return rebootFilesFound;
         }
 
         internal void QuarantineRebootMovedFile(string file)
         {
             // The cache key is the file name without ".atr", e.g. "abc.atr" gives "abc".
             string cacheKey = Path.GetFileNameWithoutExtension(file);
-            string item = Loadable<QuarantineLockCache>.Instance.Get(cacheKey);
+            string itemJson = Loadable<QuarantineLockCache>.Instance.Get(cacheKey);
 
-            QuarantineRebootMovedFile(file, item);
+            QuarantineRebootMovedFile(file, itemJson);
         }
 
         internal void QuarantineRebootMovedFile(string file, string quarantineItemJson)
@@ -176,9 +176,9 @@ namespace JalleLix
             {
                 Console.WriteLine($"[Quarantine component logging] {file}");
                 var item = new QuarantineItem(QuarantineDir, file, malwareName, malwareType);
-                var rbootResult = item.Commit(deleteOriginalPath: true, forceful: forceful);
+                var commitResult = item.Commit(deleteOriginalPath: true, forceful: forceful);
                 // The reboot flag is true only when Commit returns REBOOT_REQUIRED.
-                return new QuarantineResult(rbootResult == CommitResult.REBOOT_REQUIRED, item, suppressClientGuiRefresh);
+                return new QuarantineResult(commitResult == CommitResult.REBOOT_REQUIRED, item, suppressClientGuiRefresh);
             }
             catch (FileNotFoundException)
             {

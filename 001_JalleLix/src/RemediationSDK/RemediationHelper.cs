@@ -503,7 +503,7 @@ namespace JalleLix.RemediationSDK
             // block other users of the file. The handle is passed to the SDK rather than the path.
             var hFile = Win32.CreateFileW(filePath, Win32.GENERIC_READ,
                             Win32.FILE_SHARE_READ | Win32.FILE_SHARE_WRITE,
-                            IntPtr.Zero, Win32.OPEN_EXISTING, 0x80u,
+                            IntPtr.Zero, Win32.OPEN_EXISTING, Win32.FILE_ATTRIBUTE_NORMAL,
                             IntPtr.Zero);
             // An invalid handle shows up as a negative value. The thrown Win32Exception carries
             // the last OS error and reaches RunRemediation's catch, which leaves the result
