@@ -250,13 +250,13 @@ namespace Dalrotia.SavapiNET
         private static int OnAccessUninitCallback(IntPtr savapi_fd)
         {
             onAccessPtrScannersMutex.WaitOne();
-            OnAccessPtrScanners _psPtrScn = onAccessPtrScanners.Find(val => val.savapi_fd == savapi_fd);
+            OnAccessPtrScanners entry = onAccessPtrScanners.Find(val => val.savapi_fd == savapi_fd);
             onAccessPtrScannersMutex.ReleaseMutex();
 
-            OnAccessInstanceEventArgs _args = new OnAccessInstanceEventArgs(ref _psPtrScn.scanner);
+            OnAccessInstanceEventArgs _args = new OnAccessInstanceEventArgs(ref entry.scanner);
             OnAccessScannerUninitCallback.SafeInvoke(null, _args);
 
-            _psPtrScn.scanner?.Dispose();
+            entry.scanner?.Dispose();
             return 0;
             
         }

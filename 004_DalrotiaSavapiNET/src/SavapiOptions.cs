@@ -639,8 +639,7 @@ namespace Dalrotia.SavapiNET
 
             // Throws FormatException or OverflowException if the engine reply is not a decimal
             // that fits in a uint.
-            uint result = Convert.ToUInt32(value);
-            return result;
+            return Convert.ToUInt32(value);
         }
 
         internal virtual void SavapiSetString(Options option, string value)

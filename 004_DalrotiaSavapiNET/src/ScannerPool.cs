@@ -140,7 +140,7 @@ namespace Dalrotia.SavapiNET
                 var scanner = scanAgent.Scanner as Scanner;
                 if (scanner != null)
                 {
-                    (scanAgent.Scanner as Scanner).ScanAborted = false;
+                    scanner.ScanAborted = false;
                 }
             }
         }

@@ -106,8 +106,7 @@ namespace Dalrotia.SavapiNET
                 updateProcess.EnableRaisingEvents = true;
                 updateProcess.Exited += (sender, args) =>
                 {
-                    Process updateCallbackProcess = sender as Process;
-                    HandleUpddateFinished(updateCallbackProcess);
+                    HandleUpddateFinished(sender as Process);
                 }; 
 
                 updateProcess.Start();
@@ -168,7 +167,7 @@ namespace Dalrotia.SavapiNET
 
             // Nonzero exit codes end the cycle here; zero leaves the flag set until the reload
             // event clears it.
-            if (updateProcess.ExitCode != 0)
+            if (updateProcess.ExitCode != (int)UpdateResult.Success)
             {
                 Interlocked.Exchange(ref updateOnProgress, 0);
             }

@@ -53,11 +53,11 @@ namespace EvdeVik
 			};
 
 			var jsonParams = JsonConvert.SerializeObject(apcUploadParams);
-			var buf2 = Encoding.UTF8.GetBytes(jsonParams);
+			var paramsBytes = Encoding.UTF8.GetBytes(jsonParams);
 			var fileParameters = new Dictionary<string, object>()
 			{
 				{"file", new FileUploadParam(buf, "file", "application/octet-stream") },
-				{"params", new FileUploadParam(buf2, "params", "application/json") }
+				{"params", new FileUploadParam(paramsBytes, "params", "application/json") }
 			};
 
 			var requestHeaders = new Dictionary<string, string>()
