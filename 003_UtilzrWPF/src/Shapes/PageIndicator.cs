@@ -130,8 +130,7 @@ namespace Utilzr.WPF.Shapes
             if (d is not PageIndicator indicator)
                 return;
 
-            if (d is PageIndicator pager)
-                pager.InvalidateMeasure();
+            indicator.InvalidateMeasure();
 
             indicator.InvalidateVisual();
         }

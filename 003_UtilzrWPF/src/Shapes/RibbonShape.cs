@@ -229,9 +229,9 @@ namespace Utilzr.WPF.Shapes
             var c = iscolesesSide + ribbonHeight / 2;
             var hyp = c * Math.Sqrt(2);
 
-            var dc = Math.Pow(c / 2, 2);
+            var halfCSquared = Math.Pow(c / 2, 2);
 
-            var y = Math.Sqrt(Math.Pow(hyp / 2, 2) - dc);
+            var y = Math.Sqrt(Math.Pow(hyp / 2, 2) - halfCSquared);
 
             textMidpoint = new Point(y, y);
             // Unequal margins shift the midpoint before rotation; the default margins cancel out.
@@ -268,16 +268,16 @@ namespace Utilzr.WPF.Shapes
             textOrigin.Offset(-xMovement, -yMovement);
 
             // H/√2 turns bar height into band thickness: 25 gives 17.68.
-            var ribbonis = Math.Sqrt(Math.Pow(ribbonHeight, 2) / 2);
-            var margin = ribbonis - (ft.Height + TextMargin.Bottom + TextMargin.Top);
+            var bandThickness = Math.Sqrt(Math.Pow(ribbonHeight, 2) / 2);
+            var margin = bandThickness - (ft.Height + TextMargin.Bottom + TextMargin.Top);
 
             if (margin < 0)
             {
                 // The cast truncates toward zero, and the +1 makes each call thicken the band by
                 // at least one unit. Example: thickness 17.68 with 26 needed gives 26.68, a bar
                 // height of 37.73.
-                var newis = ribbonis + Math.Abs((int) margin) + 1;
-                var newribbonheight = Math.Sqrt(2 * Math.Pow(newis, 2));
+                var newBandThickness = bandThickness + Math.Abs((int) margin) + 1;
+                var newribbonheight = Math.Sqrt(2 * Math.Pow(newBandThickness, 2));
 
                 return CalculateTextAndRibbonHeight(iscolesesSide, newribbonheight, out textMidpoint, out textOrigin);
             }

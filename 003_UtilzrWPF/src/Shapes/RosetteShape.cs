@@ -53,12 +53,12 @@ namespace Utilzr.WPF.Shapes
 			Point[] pointArray = new Point[SpikeCount * 2];
 			// Angle step in degrees. The default 16 spikes give 22.5, and the second point of each
 			// pair is offset by half that, 11.25.
-			double num = 360.0 / SpikeCount;
+			double angleStep = 360.0 / SpikeCount;
 			Point centerPoint = GetCenterPoint();
 			for (int index = 0; index < SpikeCount; ++index)
 			{
-				pointArray[index * 2] = PointAtAngle(num * index, centerPoint, true);
-				pointArray[index * 2 + 1] = PointAtAngle(num * index + (num / 2.0), centerPoint, false);
+				pointArray[index * 2] = PointAtAngle(angleStep * index, centerPoint, true);
+				pointArray[index * 2 + 1] = PointAtAngle(angleStep * index + (angleStep / 2.0), centerPoint, false);
 			}
 
 			var geometry = new StreamGeometry();
@@ -76,24 +76,24 @@ namespace Utilzr.WPF.Shapes
 			drawingContext.DrawGeometry(Fill, new Pen(Stroke, StrokeThickness), geometry);
 		}
 
-		protected Point PointAtAngle(double angle, Point center, bool isInnerPoint)
+		protected Point PointAtAngle(double angle, Point center, bool isOuterPoint)
 		{
 			// Converts degrees to radians. WPF's Y axis points down, so increasing angles run
 			// clockwise.
-			double a = angle * 0.017453292519943295;
-			// The radius is RosetteSize / 2 when isInnerPoint is true and shrinks by SpikeHeight /
+			double radians = angle * 0.017453292519943295;
+			// The radius is RosetteSize / 2 when isOuterPoint is true and shrinks by SpikeHeight /
 			// 2 otherwise, so the defaults give 50 and 45.
-			double num1 = ((RosetteSize - (isInnerPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Cos(a);
-			double num2 = ((RosetteSize - (isInnerPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Sin(a);
+			double dx = ((RosetteSize - (isOuterPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Cos(radians);
+			double dy = ((RosetteSize - (isOuterPoint ? 0.0 : SpikeHeight)) / 2.0) * System.Math.Sin(radians);
 
-			return new Point { X = num1 + center.X, Y = center.Y + num2 };
+			return new Point { X = dx + center.X, Y = center.Y + dy };
 		}
 
 		protected Point GetCenterPoint()
 		{
-			double num1 = RosetteSize / 2.0;
-			double num2 = RosetteSize / 2.0;
-			return new Point(num1, num2);
+			double centerX = RosetteSize / 2.0;
+			double centerY = RosetteSize / 2.0;
+			return new Point(centerX, centerY);
 		}
 	}
 }
