@@ -670,7 +670,7 @@ namespace GUI.Win.ViewModel
                     // view leaves the progress state through the
                     // ApplicationsUninstallWorkerCompleting callback subscribed in the
                     // constructor.
-                    var startedInfo = UninstallHelper.StartElevatedWorker(60 * 60 * 1000, Loadable<Config>.Instance.BrandName + "Uninstall Helper", null, Switches.IsDebug ? "UpdateHkcu.exe" : "UpdateHkcu.exe");
+                    var startedInfo = UninstallHelper.StartElevatedWorker(60 * 60 * 1000, brandName + "Uninstall Helper", null, Switches.IsDebug ? "UpdateHkcu.exe" : "UpdateHkcu.exe");
                     if (startedInfo.Started)
                     {
                         // On a timeout the helper may still be running. If it has already reported

@@ -866,9 +866,9 @@ namespace GUI.Win.ViewModel
             // _rawGroupedResults, so this also empties what ShowFiles would list.
             _rawGroupedResults.ForEach(p=>p.Value.Files.Clear());
 
-            var smartScanResultsViewModel = SmartScanViewModel.Instance.ResultsViewModel?.JunkViewModel;
-            if (smartScanResultsViewModel != null)
-                smartScanResultsViewModel.CurrentView = InlineView.Working;
+            var junkResultsViewModel = SmartScanViewModel.Instance.ResultsViewModel?.JunkViewModel;
+            if (junkResultsViewModel != null)
+                junkResultsViewModel.CurrentView = InlineView.Working;
 
             IpcClients.Invoke<IJunkShredderService>(
                 junk =>
@@ -901,25 +901,25 @@ namespace GUI.Win.ViewModel
                         Log.Exception(LogCat, ex);
                     }
 
-                    var tmp = new List<DiskItem>();
+                    var chunk = new List<DiskItem>();
                     // The second backwards walk undoes the reversal from the split, so chunks
                     // reach the service in the original order. Items go out in chunks of at most
                     // 500, followed by the remainder. For example, 1,203 items become chunks of
                     // 500, 500 and 203. StartClean must come after every chunk is queued.
                     for (int i = junkItems.Count - 1; i >= 0; i--)
                     {
-                        tmp.Add(junkItems[i]);
+                        chunk.Add(junkItems[i]);
                         junkItems.RemoveAt(i);
-                        if (tmp.Count >= 500)
+                        if (chunk.Count >= 500)
                         {
-                            junk.Wrapper().QueueCleanChunk(tmp);
-                            tmp.Clear();
+                            junk.Wrapper().QueueCleanChunk(chunk);
+                            chunk.Clear();
                         }
                     }
-                    if (tmp.Any())
+                    if (chunk.Any())
                     {
-                        junk.Wrapper().QueueCleanChunk(tmp);
-                        tmp.Clear();
+                        junk.Wrapper().QueueCleanChunk(chunk);
+                        chunk.Clear();
                     }
 
                     junk.Wrapper().StartClean(_diskCleanerInfo);

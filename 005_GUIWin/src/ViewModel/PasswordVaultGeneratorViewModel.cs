@@ -161,8 +161,8 @@ namespace GUI.Win.ViewModel
             var length = Length;
             // Two lowercase and two uppercase letters are always required, whatever options are
             // chosen.
-            var minLower = 2;
-            var minUpper = 2;
+            var minLower = PWM.PwdGenerator.DefaultMinLower;
+            var minUpper = PWM.PwdGenerator.DefaultMinUpper;
 
             // Turning symbols or digits off sets both the minimum and maximum of that class to
             // zero, which leaves that class out.

@@ -388,22 +388,22 @@ namespace GUI.Win.ViewModel
 			
 			ConfirmPasswordValidater = new Validater((input) =>
 			{
-				var x = new ValidationResult();
-				x.IsValid = true;
+				var result = new ValidationResult();
+				result.IsValid = true;
 
 				if (StringEx.IsNullOrEmpty(input))
 				{
-					x.IsValid = false;
-					x.Messages.Add(L._("You must confirm your password."));
+					result.IsValid = false;
+					result.Messages.Add(L._("You must confirm your password."));
 				}
 
 				if (!StringEx.IsNullOrEmpty(input) && !StringEx.IsNullOrEmpty(PwdDelegate()) && input != PwdDelegate())
 				{
-					x.IsValid = false;
-					x.Messages.Add(L._("Your password and confirmation did not match."));
+					result.IsValid = false;
+					result.Messages.Add(L._("Your password and confirmation did not match."));
 				}
 
-				return x;
+				return result;
 			});
 
 			

@@ -271,18 +271,18 @@ namespace GUI.Win.ViewModel
             // user picks a location. The dialog is built and answered on the dispatcher, so
             // calling this from the UI thread would block the thread that the dialog needs.
             var done = new ManualResetEvent(false);
-            string setpath = null;
+            string chosenPath = null;
             SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () => {
-                var remove = new RemovableQuarantineRestoreConfirm(e.RestoreLocation, e.FailoverLocation, (path) => {
+                var confirmView = new RemovableQuarantineRestoreConfirm(e.RestoreLocation, e.FailoverLocation, (path) => {
                     CloseCurrentLightBox();
-                    setpath = path;
+                    chosenPath = path;
                     done.Set();
                 });
-                CurrentLightBox = new LightBoxInfo(remove, false);
+                CurrentLightBox = new LightBoxInfo(confirmView, false);
             });
             done.WaitOne();
             // This returns whatever path the dialog passed back, which may be null.
-            return setpath;
+            return chosenPath;
         }
         /// <summary>
         /// This overload matches the dialog's path callback. The path itself is ignored.

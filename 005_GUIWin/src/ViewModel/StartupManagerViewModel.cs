@@ -441,11 +441,11 @@ namespace GUI.Win.ViewModel
                 // logs it, the removal and icon lookup are skipped, and the item is still added
                 // below. Example: a program reported twice counts as one found issue, and the list
                 // keeps only the second report.
-                var fromRegery = Results.SingleOrDefault(p => p.StartupProgram.Equals(e));
+                var existing = Results.SingleOrDefault(p => p.StartupProgram.Equals(e));
 
-                if (fromRegery != null)
+                if (existing != null)
                 {
-                    Results.Remove(fromRegery);
+                    Results.Remove(existing);
                 }
                 else
                 {

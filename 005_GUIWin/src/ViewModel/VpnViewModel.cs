@@ -594,11 +594,11 @@ namespace GUI.Win.ViewModel
         private void RefreshLocations(bool keepOld = true)
         {
             IList<IVpnServer> newLocations;
-            List<IVpnServer> oldNewUpdated;
-            IVpnServer saveSelected;
+            List<IVpnServer> mergedServers;
+            IVpnServer previousSelection;
             try
             {
-                saveSelected = SelectedLocation;
+                previousSelection = SelectedLocation;
                 var favServers = SharedDesktop.Settings.Instance.FavouriteServers.ToList();
                 newLocations = AppState.VpnServiceProvider?.CurrentServers(favServers) ?? new List<IVpnServer>();
 
@@ -606,25 +606,25 @@ namespace GUI.Win.ViewModel
                 // kept and placed ahead of the new ones. Old {A,B} and new {B,C} give [A,B,C],
                 // where B is the entry from the new list. With keepOld false only the new list
                 // remains.
-                var removedNonExistentOldItems = keepOld ? Servers?.Where(p => newLocations.All(q => q.Id != p.Id)).ToList() : Enumerable.Empty<IVpnServer>();
-                oldNewUpdated = new List<IVpnServer>();
+                var retainedOldServers = keepOld ? Servers?.Where(p => newLocations.All(q => q.Id != p.Id)).ToList() : Enumerable.Empty<IVpnServer>();
+                mergedServers = new List<IVpnServer>();
 
-                oldNewUpdated.AddRange(removedNonExistentOldItems);
-                oldNewUpdated.AddRange(newLocations);
+                mergedServers.AddRange(retainedOldServers);
+                mergedServers.AddRange(newLocations);
 
                 // The list is built on the calling thread. Assigning Servers and SelectedLocation
                 // is marshalled to the dispatcher because both are bound to the view.
                 SafeInvoker.SafeInvoke(Application.Current.Dispatcher, () =>
                 {
-                    Servers = oldNewUpdated;
+                    Servers = mergedServers;
                     Servers.ForEach(p => p.InvalidateLocale(L.CurrentLanguage));
                     // The previous selection survives only when a server with the same Id is still
                     // present. Otherwise the one with the lowest SortAscValue is chosen, or null
                     // when the list is empty.
-                    var savedFound = saveSelected != null && Servers.Any(p => p.Id == saveSelected.Id);
+                    var savedFound = previousSelection != null && Servers.Any(p => p.Id == previousSelection.Id);
                     if (savedFound)
                     {
-                        SelectedLocation = saveSelected;
+                        SelectedLocation = previousSelection;
                         Log.Info(LogCat, "Revert to saved selected server");
                     }
 
@@ -892,8 +892,8 @@ namespace GUI.Win.ViewModel
             {
                 // The server marked IsNearest is chosen. If none is marked, the current selection
                 // is kept.
-                var favourite = Servers.FirstOrDefault(p => p.IsNearest);
-                if (favourite != null) SelectedLocation = favourite;
+                var nearest = Servers.FirstOrDefault(p => p.IsNearest);
+                if (nearest != null) SelectedLocation = nearest;
                 var previousAttempt = _lastConnectionAttempt;
                 Connect();
                 // Connect records the attempt time only when it goes on to ConnectAsync.
@@ -1032,9 +1032,9 @@ namespace GUI.Win.ViewModel
         {
             // A random hostname is picked on each attempt, so repeated connects to one location
             // may reach different hosts.
-            var ip = server.Ikev2Hostnames.Random();
+            var host = server.Ikev2Hostnames.Random();
             var conType = ConnectionType.Ikev2;
-            return new RasConnectionStartParams(ip, conType, server);
+            return new RasConnectionStartParams(host, conType, server);
         }
 
         internal static IConnectionStartParams GetOpenVpnConnectionStartParams(IVpnServer server)

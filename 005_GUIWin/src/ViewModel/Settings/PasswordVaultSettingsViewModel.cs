@@ -133,8 +133,8 @@ namespace GUI.Win.ViewModel.Settings
             // Skip is never offered as a choice. A stored Skip is rewritten to Autoclick so the
             // current selection always matches an item in the list. This rewrite does not raise
             // SaveState.
-            var _javaScript = AutoLockUnsavedAction.Skip;
-            if (Settings.Instance.PwdVaultAutoLockUnsavedChangesAction == _javaScript)
+            var skipAction = AutoLockUnsavedAction.Skip;
+            if (Settings.Instance.PwdVaultAutoLockUnsavedChangesAction == skipAction)
             {
                 Settings.Instance.PwdVaultAutoLockUnsavedChangesAction = AutoLockUnsavedAction.Autoclick;
             }
@@ -143,7 +143,7 @@ namespace GUI.Win.ViewModel.Settings
             // becomes the display order.
             foreach (AutoLockUnsavedAction action in Enum.GetValues(typeof(AutoLockUnsavedAction)))
             {
-                if (action != _javaScript)
+                if (action != skipAction)
                 {
                     AutoLockUnsavedActions.Add(new AutoLockUnsavedActionItem(action));
                 }

@@ -284,27 +284,27 @@ namespace GUI.Win.ViewModel.Settings
 			{
 				IpcClients.Invoke<IAntivirusService>(delegate(IAntivirusService av)
 				{
-					bool successAction2 = false;
-					string err2 = null;
+					bool succeeded = false;
+					string error = null;
 					try
 					{
-						AvOperationResult avOperationResult2 = av.Wrapper().SetAutostartRealtimeScanner(value);
+						AvOperationResult result = av.Wrapper().SetAutostartRealtimeScanner(value);
 						// A null result counts as failure. The error text is then null as well.
-						successAction2 = avOperationResult2?.Successful ?? false;
-						err2 = avOperationResult2?.ErrorFromFlags?.Translation?.ToString();
+						succeeded = result?.Successful ?? false;
+						error = result?.ErrorFromFlags?.Translation?.ToString();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						err2 = ex2.Message;
-						Log.Exception(LogCat, ex2, "");
+						error = ex.Message;
+						Log.Exception(LogCat, ex, "");
 					}
-					if (successAction2)
+					if (succeeded)
 					{
 						_autostartRealtimeScanner = value;
 					}
 					else
 					{
-						SettingsViewModel.ShowFailedToUpdateValue(err2);
+						SettingsViewModel.ShowFailedToUpdateValue(error);
 					}
 					// Property changes are raised on the WPF dispatcher because this delegate runs
 					// in the IPC call.
@@ -328,27 +328,27 @@ namespace GUI.Win.ViewModel.Settings
 			{
 				IpcClients.Invoke<IAntivirusService>(delegate(IAntivirusService av)
 				{
-					bool successAction2 = false;
-					string err2 = null;
+					bool succeeded = false;
+					string error = null;
 					try
 					{
-						AvOperationResult avOperationResult2 = av.Wrapper().SetOnAccessApcEnabled(value);
-						successAction2 = avOperationResult2?.Successful ?? false;
-						err2 = avOperationResult2?.ErrorFromFlags?.Translation?.ToString();
+						AvOperationResult result = av.Wrapper().SetOnAccessApcEnabled(value);
+						succeeded = result?.Successful ?? false;
+						error = result?.ErrorFromFlags?.Translation?.ToString();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						err2 = ex2.Message;
-						Log.Exception(LogCat, ex2, "");
+						error = ex.Message;
+						Log.Exception(LogCat, ex, "");
 					}
-					if (successAction2)
+					if (succeeded)
 					{
 						Loadable<SharedDesktop.Settings>.Instance.OnAccessScanCloudFiles = value;
 						OnSaveState();
 					}
 					else
 					{
-						SettingsViewModel.ShowFailedToUpdateValue(err2);
+						SettingsViewModel.ShowFailedToUpdateValue(error);
 					}
 					SafeInvoker.SafeInvoke(Application.Current.Dispatcher, delegate
 					{
@@ -379,27 +379,27 @@ namespace GUI.Win.ViewModel.Settings
 			{
 				IpcClients.Invoke<IAntivirusService>(delegate(IAntivirusService av)
 				{
-					bool successAction2 = false;
-					string err2 = null;
+					bool succeeded = false;
+					string error = null;
 					try
 					{
-						AvOperationResult avOperationResult2 = av.Wrapper().SetOnAccessScanArchives(value);
-						successAction2 = avOperationResult2?.Successful ?? false;
-						err2 = avOperationResult2?.ErrorFromFlags?.Translation?.ToString();
+						AvOperationResult result = av.Wrapper().SetOnAccessScanArchives(value);
+						succeeded = result?.Successful ?? false;
+						error = result?.ErrorFromFlags?.Translation?.ToString();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Log.Exception(LogCat, ex2, "");
-						err2 = ex2.Message;
+						Log.Exception(LogCat, ex, "");
+						error = ex.Message;
 					}
-					if (successAction2)
+					if (succeeded)
 					{
 						Loadable<SharedDesktop.Settings>.Instance.OnAccessScannerScanArchives = value;
 						OnSaveState();
 					}
 					else
 					{
-						SettingsViewModel.ShowFailedToUpdateValue(err2);
+						SettingsViewModel.ShowFailedToUpdateValue(error);
 					}
 					SafeInvoker.SafeInvoke(Application.Current.Dispatcher, delegate
 					{
@@ -430,27 +430,27 @@ namespace GUI.Win.ViewModel.Settings
 			{
 				IpcClients.Invoke<IAntivirusService>(delegate(IAntivirusService av)
 				{
-					bool successAction2 = false;
-					string err2 = null;
+					bool succeeded = false;
+					string error = null;
 					try
 					{
-						AvOperationResult avOperationResult2 = av.Wrapper().SetVerboseLoggingEnabled(value);
-						successAction2 = avOperationResult2?.Successful ?? false;
-						err2 = avOperationResult2?.ErrorFromFlags?.Translation?.ToString();
+						AvOperationResult result = av.Wrapper().SetVerboseLoggingEnabled(value);
+						succeeded = result?.Successful ?? false;
+						error = result?.ErrorFromFlags?.Translation?.ToString();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						err2 = ex2.Message;
-						Log.Exception(LogCat, ex2, "");
+						error = ex.Message;
+						Log.Exception(LogCat, ex, "");
 					}
-					if (successAction2)
+					if (succeeded)
 					{
 						Loadable<SharedDesktop.Settings>.Instance.EnableVerboseLogging = value;
 						OnSaveState();
 					}
 					else
 					{
-						SettingsViewModel.ShowFailedToUpdateValue(err2);
+						SettingsViewModel.ShowFailedToUpdateValue(error);
 					}
 					SafeInvoker.SafeInvoke(Application.Current.Dispatcher, delegate
 					{
@@ -698,9 +698,9 @@ namespace GUI.Win.ViewModel.Settings
 			// One wrapper for every ScanFileExtensionSelection value (each once: the GUI's names are aliases), in enum order. LoadState and
 			// rollbacks look entries up with First, so every value the service can return must be
 			// in this list.
-			foreach (ScanFileExtensionSelection value2 in Enum.GetValues(typeof(ScanFileExtensionSelection)).Cast<ScanFileExtensionSelection>().Distinct())
+			foreach (ScanFileExtensionSelection selection in Enum.GetValues(typeof(ScanFileExtensionSelection)).Cast<ScanFileExtensionSelection>().Distinct())
 			{
-				OnAccessFileExtensions.Add(new ScanFileExtensionSelectionWrapper(value2));
+				OnAccessFileExtensions.Add(new ScanFileExtensionSelectionWrapper(selection));
 			}
 			DefinitionUpdateIntervals = new List<DefinitionIntervalSelectionItem>();
 			foreach (DefinitionUpdateInterval value in Enum.GetValues(typeof(DefinitionUpdateInterval)).Cast<DefinitionUpdateInterval>().Distinct())
@@ -1022,10 +1022,10 @@ namespace GUI.Win.ViewModel.Settings
 					{
 						IpcClients.EndInvoke(ar);
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Log.Exception(LogCat, ex2, "");
-						ShowAddExclusionError(ex2);
+						Log.Exception(LogCat, ex, "");
+						ShowAddExclusionError(ex);
 					}
 				});
 			}
@@ -1101,10 +1101,10 @@ namespace GUI.Win.ViewModel.Settings
 					{
 						IpcClients.EndInvoke(ar);
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Log.Exception(LogCat, ex2, "");
-						ShowRemoveExclusionError(ex2);
+						Log.Exception(LogCat, ex, "");
+						ShowRemoveExclusionError(ex);
 					}
 				});
 			}

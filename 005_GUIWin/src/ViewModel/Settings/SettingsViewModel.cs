@@ -210,7 +210,7 @@ namespace GUI.Win.ViewModel.Settings
                 return;
             }
 
-            (this._guiError as LazyLoad<global::GUI.Win.Notifications.LightBox.App.Warning>).Value.Message = msg;
+            _guiError.Value.Message = msg;
             // The warning view is shared, so a second error replaces the message of a box that is
             // still open.
             CurrentLightBox = new LightBoxInfo(this._guiError, true, true, false, closeCallback);

@@ -121,13 +121,13 @@ namespace GUI.Win.ViewModel.Settings
                 // whatever the settings hold once this runs.
                 IpcClients.Invoke<IUrlBlockerService>(p =>
                 {
-                    var error = false;
+                    var succeeded = false;
                     string message = null;
                     try
                     {
-                        var response = p.Wrapper().UpdateBlockLowTrust(value);
-                        error = response is null;
-                        message = response?.Message;
+                        var failure = p.Wrapper().UpdateBlockLowTrust(value);
+                        succeeded = failure is null;
+                        message = failure?.Message;
                     }
                     catch (Exception e)
                     {
@@ -135,7 +135,7 @@ namespace GUI.Win.ViewModel.Settings
                         Log.Exception(LogCat, e);
                     }
 
-                    if (!error)
+                    if (!succeeded)
                         SettingsViewModel.ShowFailedToUpdateValue(message);
                     else
                     {
@@ -172,13 +172,13 @@ namespace GUI.Win.ViewModel.Settings
                 // the binding re-read the stored value.
                 IpcClients.Invoke<IUrlBlockerService>(p =>
                 {
-                    var error = false;
+                    var succeeded = false;
                     string message = null;
                     try
                     {
-                        var response = p.Wrapper().UpdateBlockCrypto(value);
-                        error = response is null;
-                        message = response?.Message;
+                        var failure = p.Wrapper().UpdateBlockCrypto(value);
+                        succeeded = failure is null;
+                        message = failure?.Message;
                     }
                     catch (Exception e)
                     {
@@ -186,7 +186,7 @@ namespace GUI.Win.ViewModel.Settings
                         Log.Exception(LogCat, e);
                     }
 
-                    if (!error)
+                    if (!succeeded)
                         SettingsViewModel.ShowFailedToUpdateValue(message);
                     else
                     {
@@ -226,13 +226,13 @@ namespace GUI.Win.ViewModel.Settings
                 // Same flow as BlockLowTrust, applied to the offline definition update interval.
                 IpcClients.Invoke<IUrlBlockerService>(p =>
                 {
-                    var error = false;
+                    var succeeded = false;
                     string message = null;
                     try
                     {
-                        var response = p.Wrapper().UpdateOfflineDefinitionFrequency(value);
-                        error = response is null;
-                        message = response?.Message;
+                        var failure = p.Wrapper().UpdateOfflineDefinitionFrequency(value);
+                        succeeded = failure is null;
+                        message = failure?.Message;
                     }
                     catch (Exception e)
                     {
@@ -240,7 +240,7 @@ namespace GUI.Win.ViewModel.Settings
                         Log.Exception(LogCat, e);
                     }
 
-                    if (!error)
+                    if (!succeeded)
                         SettingsViewModel.ShowFailedToUpdateValue(message);
                     else
                     {
