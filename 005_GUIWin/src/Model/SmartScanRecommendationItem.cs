@@ -113,7 +113,7 @@ namespace GUI.Win.Model
                 }
 
                 // With KeyName "Foo" the event name is "smartScanRecommendationsFooRequested".
-                AppCenterHelper.TrackEvent($"{"smartScanRecommendations"}{KeyName}{"Requested"}", (Dictionary<string, string>)null);
+                AppCenterHelper.TrackEvent($"{"smartScanRecommendations"}{KeyName}{"Requested"}", null);
             });
         }
 

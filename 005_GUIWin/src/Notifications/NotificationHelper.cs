@@ -881,7 +881,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Default Upsell: Identity";
             var title = L._i("Watch Your Credit and Identity");
-            var titleText = L._i("{0} Identity Protection also boosts your credit score", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("{0} Identity Protection also boosts your credit score", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.Upsell;
             var buttonText = L._i("Find Out More");
             Action click = () =>
@@ -895,7 +895,7 @@ namespace GUI.Win.Notifications
                     {
                     }
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -945,7 +945,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Default Upsell: AdBlock";
             var title = L._i("Finally Block Unwanted Ads");
-            var titleText = L._i("Learn how {0} can stop more than 85% of online ads");
+            var text = L._i("Learn how {0} can stop more than 85% of online ads");
             NotificationType type = NotificationType.Upsell;
             var buttonText = L._i("Find Out More");
             Action click = () =>
@@ -959,7 +959,7 @@ namespace GUI.Win.Notifications
                     {
                     }
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -1003,7 +1003,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Default Upsell: Vault";
             var title = L._i("Secure Everything With One Master Password");
-            var titleText = L._i("Add Vault for best-in-class online security");
+            var text = L._i("Add Vault for best-in-class online security");
             NotificationType type = NotificationType.Upsell;
             var buttonText = L._i("Find Out More");
             Action click = () =>
@@ -1017,7 +1017,7 @@ namespace GUI.Win.Notifications
                     {
                     }
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -1057,7 +1057,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Add-On Expired: VPN";
             var title = L._i("Your VPN has expired, but your account is still protected");
-            var titleText = L._i("If you want to re-add VPN to your account, you can do so directly from within your {0} account. http://store.example/checkout/vpn-addon", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("If you want to re-add VPN to your account, you can do so directly from within your {0} account. http://store.example/checkout/vpn-addon", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.Addons;
             var buttonText = L._i("See Offer");
             
@@ -1065,14 +1065,14 @@ namespace GUI.Win.Notifications
                 {
                     AppState.WebsiteLinks.LoginToWebsite(SS_URL.MyAccountVpn, SS_URL_ORIGIN.AddonExpiredNotification, SS_URL_ACTION.SingleProductCheckout);
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         public bool ShowIdentityExpiredNotification()
         {
             string keyname = "Add-On Expired: Identity";
             var title = L._i("Your Identity Protection has expired, but your account is still protected");
-            var titleText = L._i("If you want to re-add Identity Protection to your account, you can do so directly from within your {0} account.https://store.example/checkout/identity-addon", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("If you want to re-add Identity Protection to your account, you can do so directly from within your {0} account.https://store.example/checkout/identity-addon", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.Addons;
             var buttonText = L._i("See Offer");
             
@@ -1080,14 +1080,14 @@ namespace GUI.Win.Notifications
                 {
                     AppState.WebsiteLinks.LoginToWebsite(SS_URL.MyAccountVpn, SS_URL_ORIGIN.IdentityExpirationNotification, SS_URL_ACTION.SingleProductCheckout);
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         public bool ShowAdBlockExpiredNotification()
         {
             string keyname = "Add-On Expired: AdBlock";
             var title = L._i("Your Ad Blcok has expired, but your account is still protected");
-            var titleText = L._i("If you want to re-add Ad Block to your account, you can do so directly from within your {0} account. http://store.example/checkout/adblock-addon", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("If you want to re-add Ad Block to your account, you can do so directly from within your {0} account. http://store.example/checkout/adblock-addon", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.Addons;
             var buttonText = L._i("See Offer");
             
@@ -1095,7 +1095,7 @@ namespace GUI.Win.Notifications
                 {
                     AppState.WebsiteLinks.LoginToWebsite(SS_URL.MyAccountVpn, SS_URL_ORIGIN.AdblockExpirationNotification, SS_URL_ACTION.SingleProductCheckout);
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -1115,7 +1115,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Add-On Expired: Vault";
             var title = L._i("Your Vault has expired, but your account is still protected");
-            var titleText = L._i("If you want to re-add Vault to your account, you can do so directly from within your {0} account.http://store.example/checkout/vault-addon", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("If you want to re-add Vault to your account, you can do so directly from within your {0} account.http://store.example/checkout/vault-addon", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.Addons;
             var buttonText = L._i("See Offer");
             
@@ -1123,7 +1123,7 @@ namespace GUI.Win.Notifications
                 {
                     AppState.WebsiteLinks.LoginToWebsite(SS_URL.MyAccountVpn, SS_URL_ORIGIN.VaultExpirationNotification, SS_URL_ACTION.SingleProductCheckout);
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -1250,7 +1250,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Encouragement: Junk Cleaner";
             var title = L._i("Have you tried Junk Cleaner?");
-            var titleText = L._i("{0} Junk Cleaner reclaims disk space by removing up to 30% temporary files. TAP here to run the scan.", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("{0} Junk Cleaner reclaims disk space by removing up to 30% temporary files. TAP here to run the scan.", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.GetMoreOut;
             var buttonText = L._i("Start Scan");
             
@@ -1264,14 +1264,14 @@ namespace GUI.Win.Notifications
                     }
                     catch (Exception) { }
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         public bool ShowBrowsersEncouragementNotification()
         {
             string keyname = "Encouragement: Browser Cleaner";
             var title = L._i("Have you tried Browser Cleaner?");
-            var titleText = L._i("{0} Browser Cleaner helps you have a more private, protected browsing experience by removing your traces. TAP here to run the scan.", () => L.args(Config.Instance.BrandDisplayName));
+            var text = L._i("{0} Browser Cleaner helps you have a more private, protected browsing experience by removing your traces. TAP here to run the scan.", () => L.args(Config.Instance.BrandDisplayName));
             NotificationType type = NotificationType.GetMoreOut;
             var buttonText = L._i("Start Scan");
             
@@ -1285,7 +1285,7 @@ namespace GUI.Win.Notifications
                     }
                     catch (Exception) { }
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>
@@ -1579,13 +1579,13 @@ namespace GUI.Win.Notifications
             // Each state has its own key. The red banner is used only when protection is paused.
             var keyName = keyPrefix + (isEnabled ? "turned on" : "paused");
 
-            var subtitle = isEnabled ? L._i("Found and fixed problem") : L._i("Realtime protection paused");
+            var title = isEnabled ? L._i("Found and fixed problem") : L._i("Realtime protection paused");
             var text = isEnabled ? L._i("{0} realtime protection is on to keep you safe from malware.", () => L.args(Config.Instance.BrandDisplayName))
                 : L._i("{0} realtime protection is paused. Your system is open to malware attacks.", () => L.args(Config.Instance.BrandDisplayName));
 
             ShowDefaultAdhocNotification(
                 keyName: keyName,
-                title: subtitle,
+                title: title,
                 text: text,
                 notificationType: NotificationType.TaskComplete,
                 hasRedBanner: !isEnabled, timeoutMs: 20000);
@@ -1760,13 +1760,12 @@ namespace GUI.Win.Notifications
 
             var keyName = "VPN: Connected";
             var title = L._i("Virtual Private Network");
-            var text = connectedMessage;
             var notificationType = NotificationType.VPN;
 
             ShowDefaultAdhocNotification(
                 keyName: keyName,
                 title: title,
-                text: text,
+                text: connectedMessage,
                 notificationType: notificationType,
                 false, 
                 timeoutMs: 8000);
@@ -1778,7 +1777,6 @@ namespace GUI.Win.Notifications
 
             var keyName = "VPN: Connect Failed";
             var title = L._i("Virtual Private Network");
-            var text = failureMessage;
             var notificationType = NotificationType.VPN;
 
             // notificationType is VPN just above, so the comparison passes true as hasRedBanner.
@@ -1786,7 +1784,7 @@ namespace GUI.Win.Notifications
             ShowDefaultAdhocNotification(
                 keyName: keyName,
                 title: title,
-                text: text,
+                text: failureMessage,
                 notificationType: notificationType,
                 notificationType == NotificationType.VPN);
         }
@@ -1804,13 +1802,12 @@ namespace GUI.Win.Notifications
 
             var keyName = "VPN: Disconnected";
             var title = L._i("Virtual Private Network");
-            var text = disconnectedMessage;
             var notificationType = NotificationType.VPN;
             
             ShowDefaultAdhocNotification(
                 keyName: keyName,
                 title: title,
-                text: text,
+                text: disconnectedMessage,
                 notificationType: notificationType,
                 notificationType == NotificationType.VPN, 
                 timeoutMs: 8000);
@@ -2017,7 +2014,7 @@ namespace GUI.Win.Notifications
         {
             string keyname = "Data Breach Check Prompt";
             var title = L._i("Check for Data Breaches");
-            var titleText = L._i("Find out whether your accounts were exposed in a data breach.");
+            var text = L._i("Find out whether your accounts were exposed in a data breach.");
             NotificationType type = NotificationType.GetMoreOut;
             var buttonText = L._i("Check Now");
             Action click = () =>
@@ -2025,7 +2022,7 @@ namespace GUI.Win.Notifications
                     MainWindowViewModel.Instance.CurrentView = DataBreachViewModel.Instance.NavItemVm;
                     MainWindowViewModel.OpenMainWindowAndBringIntoFocus(true);
                 };
-            return ShowDefaultAdhocNotification(keyname, title, titleText, type, buttonText, click, timeoutMs: null);
+            return ShowDefaultAdhocNotification(keyname, title, text, type, buttonText, click, timeoutMs: null);
         }
 
         /// <summary>

@@ -93,10 +93,9 @@ namespace GUI.Win.Util
         /// </summary>
         private double quartEaseIn(double t, double b, double c, double d)
         {
-            var dd = c;
             var tt = t / d;
             t = tt;
-            return dd * tt * t * t * t + b;
+            return c * tt * t * t * t + b;
         }
     }
 }

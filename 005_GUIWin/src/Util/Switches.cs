@@ -192,7 +192,7 @@ namespace GUI.Win.Util
 
             var task = IpcClients.Invoke<IApplicationsService>(apps =>
             {
-                Exception killedEx = null;
+                Exception uninstallError = null;
                 try
                 {
                     apps.Wrapper().SendUninstallWorkerStarting();
@@ -208,7 +208,7 @@ namespace GUI.Win.Util
                 {
                     // The exception is held so the completing message in finally still goes out
                     // first. It is then rethrown there so the task fails.
-                    killedEx = ex;
+                    uninstallError = ex;
                     Log.Exception(ex, Log.Wrap());
                 }
                 finally
@@ -216,8 +216,8 @@ namespace GUI.Win.Util
                     //ensure the completing is sent cause we will go straight to Environment.Exit
                     apps.Wrapper().SendUninstallWorkerCompleting();
 
-                    if (killedEx != null)
-                        throw killedEx;
+                    if (uninstallError != null)
+                        throw uninstallError;
                 }
             });
 

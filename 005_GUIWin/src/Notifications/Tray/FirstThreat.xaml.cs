@@ -105,14 +105,14 @@ namespace GUI.Win.Notifications.Tray
 		{
 			get
 			{
-				string obj = ati.Yb();
+				string format = ati.Yb();
 				if (_args.Category == ScanItemCategory.Phishing)
 				{
-					return string.Format(obj, _args.ThreatType, L._(ati.YC()));
+					return string.Format(format, _args.ThreatType, L._(ati.YC()));
 				}
-				string arg = Path.GetFileName(_args.FilePath)?.Replace(ati.Yc(), ati.i())?.Replace(ati.YD(), ati.i());
-				string arg2 = _args.ThreatType?.Replace(ati.Yc(), ati.i())?.Replace(ati.YD(), ati.i());
-				return string.Format(obj, arg, arg2);
+				string fileName = Path.GetFileName(_args.FilePath)?.Replace(ati.Yc(), ati.i())?.Replace(ati.YD(), ati.i());
+				string threatType = _args.ThreatType?.Replace(ati.Yc(), ati.i())?.Replace(ati.YD(), ati.i());
+				return string.Format(format, fileName, threatType);
 			}
 		}
 

@@ -112,9 +112,9 @@ namespace GUI.Win.Notifications.LightBox.App
 
             IpcClients.Invoke<IAntivirusService>(av =>
             {
-                var ava = av.Wrapper().GetDefinitionVersion();
+                var definitionVersion = av.Wrapper().GetDefinitionVersion();
 
-                if(ava.Failed)
+                if(definitionVersion.Failed)
                 {
                     // On failure all four fields share one translatable, so the dates and versions
                     // all show the same text.
@@ -124,15 +124,15 @@ namespace GUI.Win.Notifications.LightBox.App
                 {
                     // The service reports UTC. Converting to local time makes the shown dates
                     // match the user's clock.
-                    var lastUpdated = ava.LastUpdatedUtc.ToDateTime(DateTimeKind.Utc).ToLocalTime();
-                    var lastChecked = ava.LastCheckedUtc.ToDateTime(DateTimeKind.Utc).ToLocalTime();
+                    var lastUpdated = definitionVersion.LastUpdatedUtc.ToDateTime(DateTimeKind.Utc).ToLocalTime();
+                    var lastChecked = definitionVersion.LastCheckedUtc.ToDateTime(DateTimeKind.Utc).ToLocalTime();
                 
                     // The formatted dates and versions are wrapped, not translated, so they appear
                     // as is in every locale while the surrounding label is retranslated.
                     _lastUpdate = string.Format(at.mg(), lastUpdated).WrapAsTranslatable();
                     _lastChecked = string.Format(at.mg(), lastChecked).WrapAsTranslatable();
-                    _lastVdfVersion = ava.VdfVersion.ToString().WrapAsTranslatable();
-                    _lastRdfVersion = ava.RdfVersion.ToString().WrapAsTranslatable();
+                    _lastVdfVersion = definitionVersion.VdfVersion.ToString().WrapAsTranslatable();
+                    _lastRdfVersion = definitionVersion.RdfVersion.ToString().WrapAsTranslatable();
                 }
                 
                 // Raised once, after all four fields are assigned, so bindings never see a mix of
