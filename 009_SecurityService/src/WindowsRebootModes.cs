@@ -53,7 +53,7 @@ namespace SecurityService
         /// </summary>
         public static bool IsWindowsInAuditMode()
         {
-            var oobeComplete = false;
+            var inAuditMode = false;
             RegistryKey key = null;
             // On a 64-bit OS the lookup with false is tried first. When it yields null, or on a
             // 32-bit OS, the lookup with true is used.
@@ -66,30 +66,30 @@ namespace SecurityService
             Log.Info(GlobalIdentifiers.Hardening.WINHELP_LOG_CAT, $"OOBE reg {key} {string.Join(", ", key?.GetValueNames() ?? new string[0])}");
 
             var data = key?.GetValue("ImageState")?.ToString();
-            oobeComplete = data?.Contains("RESEAL", StringComparison.OrdinalIgnoreCase) ?? false;
+            inAuditMode = data?.Contains("RESEAL", StringComparison.OrdinalIgnoreCase) ?? false;
 
-            if (!oobeComplete)
+            if (!inAuditMode)
             {
                 var cloudTierKey = RegistryHelper.GetKeyFromPath(GlobalIdentifiers.DalrotiaRegistration.CLOUD_TIER_KEY_PATH, nameof(Platform.Is64BitOS), false);
                 // Only a REG_DWORD value comes back as int. A string or QWORD value gives null and
                 // counts as not set.
                 var cloudTierVal = cloudTierKey?.GetValue(GlobalIdentifiers.Actions.KEY) as int?;
                 Log.Info(GlobalIdentifiers.Hardening.WINHELP_LOG_CAT, $"OOBE cloud tier {cloudTierVal}");
-                oobeComplete = cloudTierVal.HasValue && cloudTierVal > 0;
+                inAuditMode = cloudTierVal.HasValue && cloudTierVal > 0;
                 cloudTierKey?.Dispose();
             }
 
-            Log.Info(GlobalIdentifiers.Hardening.WINHELP_LOG_CAT, $"OOBE Complete: {oobeComplete} {data}");
+            Log.Info(GlobalIdentifiers.Hardening.WINHELP_LOG_CAT, $"OOBE Complete: {inAuditMode} {data}");
             key?.Dispose();
 
             // Some times the image state gets tagged as audit mode even if we know it is complete, we always wait for OOBE if we set this 
             if (AntivirusConfig.Instance.OOBEComplete)
             {
-                oobeComplete = false;
+                inAuditMode = false;
                 Log.Info("ANTIVIRUS_OOBE_COMPLETE_OVERRIDE", "Overriding OOBE completed to uninstall successfully");
             }
 
-            return oobeComplete;
+            return inAuditMode;
         }
 
         /// <summary>

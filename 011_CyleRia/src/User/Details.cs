@@ -103,16 +103,16 @@ namespace CyleRia.User
             {
                 // Expects exactly "lat,long" with an invariant-culture decimal point; for example
                 // "51.5,-0.12" gives 51.5. Any other shape returns null.
-                var a = VpnUserLatLongWindscribe?.Split(',');
+                var latLongParts = VpnUserLatLongWindscribe?.Split(',');
 
-                if (a == null || a.Length != 2)
+                if (latLongParts == null || latLongParts.Length != 2)
                 {
                     return null;
                 }
 
                 try
                 {
-                    return Convert.ToDouble(a[0], CultureInfo.InvariantCulture);
+                    return Convert.ToDouble(latLongParts[0], CultureInfo.InvariantCulture);
                 }
                 catch (FormatException ex)
                 {
@@ -127,16 +127,16 @@ namespace CyleRia.User
         {
             get
             {
-                var a = VpnUserLatLongWindscribe?.Split(',');
+                var latLongParts = VpnUserLatLongWindscribe?.Split(',');
 
-                if (a == null || a.Length != 2)
+                if (latLongParts == null || latLongParts.Length != 2)
                 {
                     return null;
                 }
 
                 try
                 {
-                    return Convert.ToDouble(a[1], CultureInfo.InvariantCulture);
+                    return Convert.ToDouble(latLongParts[1], CultureInfo.InvariantCulture);
                 }
                 catch (FormatException ex)
                 {

@@ -79,7 +79,7 @@ namespace PasswordExtension.Service.IPC
               }
               else
               {
-                item.FavIcon = Convert.ToBase64String(bytes);
+                item.FavIcon = base64;
               }
             }
           }

@@ -118,10 +118,10 @@ namespace PasswordExtension.Service.IPC
         }
 
         /// <summary>
-        /// IsVaultLocked is set from pwdVaultUnlocked as it stands, so true here means the unlock
-        /// succeeded.
+        /// IsVaultLocked is set from pwdVaultLocked as it stands, so true here means the vault
+        /// is still locked.
         /// </summary>
-        public virtual async Task OnUnlockAttempted(UnlockAttemptMessage srcMsg, bool pwdVaultUnlocked, string password = null, string username = null)
+        public virtual async Task OnUnlockAttempted(UnlockAttemptMessage srcMsg, bool pwdVaultLocked, string password = null, string username = null)
         {
             this.UnlockAttempted?.Invoke(this, new ServiceResultEventArgs<UnlockAttemptMessageResponse>()
             {
@@ -130,7 +130,7 @@ namespace PasswordExtension.Service.IPC
                     Browser = srcMsg.Browser,
                     TabID = srcMsg.TabID,
                     SourceMsgType = srcMsg.SourceMsgType,
-                    IsVaultLocked = pwdVaultUnlocked,
+                    IsVaultLocked = pwdVaultLocked,
                     Password = password,
                     Username = username
                 }

@@ -110,7 +110,7 @@ namespace PasswordExtension.Win.Ipc
 
                         // Polls about every 2 s for up to 12 s, which is roughly six tries after
                         // the launch.
-                        DateTime timeout = DateTime.UtcNow.ToUniversalTime().AddSeconds(12);
+                        DateTime timeout = DateTime.UtcNow.AddSeconds(12);
 
                         Exception callException = null;
                         do

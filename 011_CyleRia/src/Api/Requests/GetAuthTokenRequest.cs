@@ -38,7 +38,6 @@ namespace CyleRia.Api.Requests
         /// </summary>
         protected override void PostProcessing( BaseResponse<AuthTokenResponse> response )
         {
-            string str = CyleRia.Api.Constants.ApiStrings.EmailAddress;
             if ( StringEx.IsNullOrEmpty( response.Result.ApiToken ) )
             {
                 Log.Error( CyleRia.Api.Constants.ApiStrings.ErrorInAuthenticate , CyleRia.Api.Constants.ApiStrings.EmptyApiToken ); 
@@ -52,7 +51,7 @@ namespace CyleRia.Api.Requests
                 throw new ArgumentNullException( CyleRia.Api.Constants.ApiStrings.EmailAddressArgument );
             }
 
-            Log.Info( CyleRia.Api.Constants.ApiStrings.SuccessfulAuthenticateForUser + str );
+            Log.Info( CyleRia.Api.Constants.ApiStrings.SuccessfulAuthenticateForUser + CyleRia.Api.Constants.ApiStrings.EmailAddress );
             // This cast assumes RestClient is an APIClient. Any other client type throws
             // InvalidCastException here.
             APIClient restClient = ( APIClient ) RestClient; 
