@@ -279,8 +279,7 @@ namespace SystemToolsWindows.DuplicateFiles
             {
                 try
                 {
-                    var loopLocal = i;
-                    AsyncHelper.EndExecute(asyncResults[loopLocal]);
+                    AsyncHelper.EndExecute(asyncResults[i]);
                 }
                 catch (Exception e)
                 {
@@ -297,7 +296,7 @@ namespace SystemToolsWindows.DuplicateFiles
             // The loop runs while at least one worker is not idle. The scan ends only when every
             // worker is idle at once, so a worker that is still queueing children keeps the others
             // polling.
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directoriesToSearch.TryDequeue(out string dequeuedDirectory))
                 {
@@ -347,7 +346,7 @@ namespace SystemToolsWindows.DuplicateFiles
             }
         }
 
-        private bool GetIsAllWorkersStateFinished()
+        private bool IsAnyWorkerBusy()
         {
             lock (WORKER_STATE_LOCK)
             {
@@ -489,7 +488,7 @@ namespace SystemToolsWindows.DuplicateFiles
                     return;
                 }
 
-                var partialMatchFound = false;
+                var fullMatchFound = false;
                 IFileDuplicateGroup groupItemAdded = null;
 
                 long totalFound = 0, totalFoundBytes = 0;
@@ -501,7 +500,7 @@ namespace SystemToolsWindows.DuplicateFiles
                     if (_results.ContainsKey(fileHash))
                     {
                         // We only want OnItemFound fired once we know it is not a hash collision.. full or partial!
-                        partialMatchFound = isPartialBytes is false;
+                        fullMatchFound = isPartialBytes is false;
 
                         _results[fileHash].AddDuplicate(foundItem);
                         if (isPartialBytes)
@@ -526,7 +525,7 @@ namespace SystemToolsWindows.DuplicateFiles
                     }
                 }
 
-                if (partialMatchFound)
+                if (fullMatchFound)
                 {
                     OnItemFound(groupItemAdded, foundItem, fileHash, totalFound, totalFoundBytes);
                 }
@@ -564,7 +563,7 @@ namespace SystemToolsWindows.DuplicateFiles
             // than workers a single worker gets all of them, because filesPerWorker is 0 and the
             // remainder equals the count.
             var filesPerWorker = allPartialHashFiles.Count / workerCount;
-            var extraFilesFirstWorker = allPartialHashFiles.Count % workerCount;
+            var extraFilesLastWorker = allPartialHashFiles.Count % workerCount;
             if (filesPerWorker < 1)
                 workerCount = 1;
 
@@ -577,9 +576,9 @@ namespace SystemToolsWindows.DuplicateFiles
                 {
                     var loopLocal = i;
                     var skip = i * filesPerWorker;
-                    // The extra files go to the last worker, not the first as the variable name
-                    // suggests. In the example the slices are 2, 2, 2 and 4.
-                    var take = i == workerCount - 1 ? filesPerWorker + extraFilesFirstWorker : filesPerWorker;
+                    // The extra files go to the last worker. In the example the slices are 2, 2,
+                    // 2 and 4.
+                    var take = i == workerCount - 1 ? filesPerWorker + extraFilesLastWorker : filesPerWorker;
                     // Skip/Take is lazy, but the list is not changed again during this pass, so
                     // each worker reads a fixed slice.
                     var workerFiles = allPartialHashFiles.Skip(skip).Take(take);
@@ -598,8 +597,7 @@ namespace SystemToolsWindows.DuplicateFiles
             {
                 try
                 {
-                    var loopLocal = i;
-                    AsyncHelper.EndExecute(asyncResults[loopLocal]);
+                    AsyncHelper.EndExecute(asyncResults[i]);
                 }
                 catch (Exception e)
                 {

@@ -506,9 +506,9 @@ namespace SystemToolsWindows.StartupItems
                     // is an exact, case-sensitive match. Whitelist publisher entries only match if
                     // they are lowercase. The version-info CompanyName shown as Publisher is not
                     // checked here.
-                    var publisherBlackListed = newStartupItem.CertificateInfo?.Publisher?.ToLower();
-                    if (!string.IsNullOrEmpty(publisherBlackListed) &&
-                        WhitelistPublishersAll.Contains(publisherBlackListed))
+                    var certificatePublisher = newStartupItem.CertificateInfo?.Publisher?.ToLower();
+                    if (!string.IsNullOrEmpty(certificatePublisher) &&
+                        WhitelistPublishersAll.Contains(certificatePublisher))
                     {
                         return;
                     }
@@ -793,21 +793,21 @@ namespace SystemToolsWindows.StartupItems
                     var newScan = StartScan(_userPollingSid, isPolling: true);
 
                     //look for new items
-                    foreach (var thing in newScan)
+                    foreach (var item in newScan)
                     {
                         // Equality here is whatever StartupProgramEventArgs.Equals defines. An
                         // item counts as new only if no entry in the previous scan equals it.
-                        if (!_currentStartups.Any(p => p.Equals(thing)))
+                        if (!_currentStartups.Any(p => p.Equals(item)))
                         {
                             // An item the user enabled through ApplyStateChange is expected to
                             // appear once. It is consumed from the list here instead of being
                             // reported, so only registrations the user did not make raise
                             // StartupItemAddedItself.
-                            if (!_userJustAddedStartups.Any(p => p.Equals(thing)))
-                                OnStartupProgramAddedItself(thing);
+                            if (!_userJustAddedStartups.Any(p => p.Equals(item)))
+                                OnStartupProgramAddedItself(item);
 
                             else
-                                _userJustAddedStartups.Remove(thing);
+                                _userJustAddedStartups.Remove(item);
                         }
                     }
 

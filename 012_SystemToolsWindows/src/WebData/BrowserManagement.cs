@@ -108,8 +108,7 @@ namespace SystemToolsWindows.WebData
                                 // The item is built only after every category was read. If any
                                 // TryGet call throws, the catch below logs it, this browser is
                                 // left out, and the scan moves on to the next one.
-                                BrowserManagerItem item2 = new BrowserManagerItem(item);
-                                list.Add(item2);
+                                list.Add(new BrowserManagerItem(item));
                             }
                             catch (Exception ex)
                             {

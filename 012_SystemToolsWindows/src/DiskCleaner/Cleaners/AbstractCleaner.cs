@@ -73,10 +73,10 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         protected abstract void StartScanWork(DiskCleanerInfo info);
 
         /// <summary>
-        /// Despite the name, this returns true while at least one worker has not yet marked itself
-        /// finished, and the worker loops keep running while it is true.
+        /// Returns true while at least one worker has not yet marked itself finished, and the
+        /// worker loops keep running while it is true.
         /// </summary>
-        protected bool GetIsAllWorkersStateFinished()
+        protected bool IsAnyWorkerBusy()
         {
             lock (WORKER_STATE_LOCK)
                 return _workersComplete.Any(p => !p);
@@ -120,8 +120,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             {
                 try
                 {
-                    var loopLocal = i;
-                    AsyncHelper.EndExecute(starters[loopLocal]);
+                    AsyncHelper.EndExecute(starters[i]);
                 }
                 catch (Exception ex)
                 {

@@ -68,7 +68,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
             // A worker keeps looping while any worker is busy, because a busy worker may still add
             // directories or files. The loop ends once every worker has marked itself idle.
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out nextPath))
                 {

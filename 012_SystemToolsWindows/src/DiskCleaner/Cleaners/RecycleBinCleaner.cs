@@ -182,15 +182,15 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         private static SHQUERYRBINFO_AnyBit QueryX64(string drive)
         {
             int res;
-            RecycleBinX64.SHQUERYRBINFO sharedInfo = RecycleBinX64.QueryRecycleBinX64(drive, out res);
+            RecycleBinX64.SHQUERYRBINFO x64Info = RecycleBinX64.QueryRecycleBinX64(drive, out res);
 
             if (res == 0)
             {
                 return new SHQUERYRBINFO_AnyBit()
                 {
-                    cbSize = sharedInfo.cbSize,
-                    i64NumItems = sharedInfo.i64NumItems,
-                    i64Size = sharedInfo.i64Size
+                    cbSize = x64Info.cbSize,
+                    i64NumItems = x64Info.i64NumItems,
+                    i64Size = x64Info.i64Size
                 };
             }
 

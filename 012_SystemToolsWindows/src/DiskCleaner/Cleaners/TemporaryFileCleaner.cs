@@ -101,7 +101,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         }
 
         /// <summary>
-        /// The loop runs while GetIsAllWorkersStateFinished holds. A worker marks itself idle and
+        /// The loop runs while IsAnyWorkerBusy holds. A worker marks itself idle and
         /// sleeps for a second once both queues come up empty.
         /// </summary>
         private void StartWorker(int index)
@@ -112,7 +112,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             string dequeuedDir = null;
             string dequeuedFile = null;
 
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out dequeuedDir))
                 {

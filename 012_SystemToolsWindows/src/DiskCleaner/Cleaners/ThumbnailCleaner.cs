@@ -73,7 +73,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
             string dequeuedDir = null;
             string dequeuedFile = null;
 
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out dequeuedDir))
                 {

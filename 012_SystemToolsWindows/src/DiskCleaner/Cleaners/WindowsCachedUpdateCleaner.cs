@@ -74,7 +74,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         {
             // The variables are declared inside the loop, and TryDequeue always assigns them, so
             // the idle check sees only this pass's results.
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 string dequeuedDir;
                 string dequeuedFile;

@@ -231,12 +231,12 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
         /// <summary>
         /// The dump pass does not recurse: listed folders give up only their direct files. The loop
-        /// keeps running only while GetIsAllWorkersStateFinished holds, and a worker marks itself
+        /// keeps running only while IsAnyWorkerBusy holds, and a worker marks itself
         /// busy before taking on work. An idle worker sleeps 1 s so it does not spin.
         /// </summary>
         private void StartWorkerDumps(int index)
         {
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out var directory))
                 {
@@ -322,7 +322,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 // https://docs.microsoft.com/en-us/windows/win32/fileio/file-attribute-constants
                 // 0x400 = FILE_ATTRIBUTE_REPARSE_POINT
-                if ((data.dwFileAttributes & 1024) == 1024)
+                if ((data.dwFileAttributes & (uint)FileAttributes.ReparsePoint) == (uint)FileAttributes.ReparsePoint)
                     return;
 
                 lock (ITEM_FOUND_LOCK)
@@ -351,7 +351,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         /// </summary>
         private void StartWorkerReports(int index)
         {
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out var directory))
                 {
@@ -436,7 +436,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 // https://docs.microsoft.com/en-us/windows/win32/fileio/file-attribute-constants
                 // 0x400 = FILE_ATTRIBUTE_REPARSE_POINT
-                if ((data.dwFileAttributes & 1024) == 1024)
+                if ((data.dwFileAttributes & (uint)FileAttributes.ReparsePoint) == (uint)FileAttributes.ReparsePoint)
                     return;
 
                 lock (ITEM_FOUND_LOCK)

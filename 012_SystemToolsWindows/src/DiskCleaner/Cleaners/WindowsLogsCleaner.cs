@@ -91,7 +91,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
         /// </summary>
         private void StartWorker(int index)
         {
-            while (!StopWork && GetIsAllWorkersStateFinished())
+            while (!StopWork && IsAnyWorkerBusy())
             {
                 if (_directories.TryDequeue(out var directory))
                 {
@@ -225,7 +225,7 @@ namespace SystemToolsWindows.DiskCleaner.Cleaners
 
                 // https://docs.microsoft.com/en-us/windows/win32/fileio/file-attribute-constants
                 // 0x400 = FILE_ATTRIBUTE_REPARSE_POINT
-                if ((data.dwFileAttributes & 1024) == 1024)
+                if ((data.dwFileAttributes & (uint)FileAttributes.ReparsePoint) == (uint)FileAttributes.ReparsePoint)
                 {
                     Log.Debug(LogCat, $"File '{file}' marked as NOT_CONTENT_INDEXED - not flagging for cleaner cleanup ({CleanerType}).");
                     return;

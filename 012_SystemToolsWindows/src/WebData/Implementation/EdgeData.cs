@@ -542,8 +542,8 @@ namespace SystemToolsWindows.WebData.Implementation
                                         // isEnabled is false for either disabled-state value. The
                                         // non-Chrome disabled value also reports the extension as
                                         // not installed.
-                                        isEnabled = v != (int)GlobalConstants.MicrosoftEdgeExtensionDisabledState && v != (int)GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState;
-                                        if (v == (int)GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState)
+                                        isEnabled = v != GlobalConstants.MicrosoftEdgeExtensionDisabledState && v != GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState;
+                                        if (v == GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState)
                                         {
                                             return false;
                                         }
@@ -609,8 +609,8 @@ namespace SystemToolsWindows.WebData.Implementation
                             if (state != null)
                             {
                                 var v = state.Values()?.First()?.Value<int>();
-                                isEnabled = v != (int)GlobalConstants.MicrosoftEdgeExtensionDisabledState && v != (int)GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState;
-                                if (v == (int)GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState)
+                                isEnabled = v != GlobalConstants.MicrosoftEdgeExtensionDisabledState && v != GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState;
+                                if (v == GlobalConstants.MicrosoftEdgeNonChromeExtensionDisabledState)
                                 {
                                     return false;
                                 }

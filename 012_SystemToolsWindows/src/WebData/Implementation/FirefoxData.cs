@@ -353,13 +353,13 @@ namespace SystemToolsWindows.WebData.Implementation
             DownloadedItems = new List<string>();
 
             List<string> searchResults = new List<string>();
-            List<string> houseBoat = new List<string>();
+            List<string> entries = new List<string>();
 
             //search the DB files:
             foreach (string firefoxSQLiteFile in this.HistorySQLiteFiles)
             {
-                houseBoat = GetColumnEntriesInSQLite3Table(firefoxSQLiteFile, "moz_annos", new string[1] { "content" });
-                searchResults.AddRange(houseBoat);
+                entries = GetColumnEntriesInSQLite3Table(firefoxSQLiteFile, "moz_annos", new string[1] { "content" });
+                searchResults.AddRange(entries);
             }
             this.DownloadedItems = searchResults.Where(i => i.StartsWith("file://")).Select(s => s.Replace("file://", string.Empty).Replace('/', '\\')).ToList();
 
@@ -368,8 +368,8 @@ namespace SystemToolsWindows.WebData.Implementation
             searchResults.Clear();
             foreach (string firefoxSQLiteFile in this.HistorySQLiteFiles)
             {
-                houseBoat = GetColumnEntriesInSQLite3Table(firefoxSQLiteFile, "moz_annos", new string[1] { "place_id" });
-                searchResults.AddRange(houseBoat);
+                entries = GetColumnEntriesInSQLite3Table(firefoxSQLiteFile, "moz_annos", new string[1] { "place_id" });
+                searchResults.AddRange(entries);
             }
             // Duplicates are removed because the same place can carry several annotations, or
             // appear in several profiles.
