@@ -22,4 +22,48 @@ namespace SystemToolsWindows.DuplicateFiles
             Item = scannedItem;
         }
     }
+
+	/// <summary>
+	/// Total and TotalBytes are running counts of duplicates found so far, not figures for this one
+	/// item.
+	/// </summary>
+	public class FileDuplicateItemFoundEventArgs : FileDuplicateEventArgs
+    {
+		public IFileDuplicateGroup DuplicateGroup { get; protected set; }
+		public string Hash { get; protected set; }
+    
+		public FileDuplicateItemFoundEventArgs(long foundCount, long foundByteCount, string hash, IFileDuplicateItem newItem, IFileDuplicateGroup duplicateGroup)
+		{
+			Total = foundCount;
+			TotalBytes = foundByteCount;
+			Hash = hash;
+			Item = newItem;
+			DuplicateGroup = duplicateGroup;
+		}
+	}
+
+	/// <summary>
+	/// Total and TotalBytes count deletions so far, and TotalFailed and TotalBytesFailed count
+	/// failures, so every report carries both running totals.
+	/// </summary>
+	public class FileDuplicateItemDeletedEventArgs : FileDuplicateEventArgs
+	{
+		/// <summary>
+		/// A false value still reports the item, so listeners can tell a failed deletion from a
+		/// successful one.
+		/// </summary>
+		public bool SuccessfullyDeleted { get; protected set; }
+		public long TotalFailed { get; protected set; }
+		public long TotalBytesFailed { get; protected set; }
+
+		public FileDuplicateItemDeletedEventArgs(long deletedCount, long deletedByteCount, long deletedCountFailed, long deletedByteCountFailed, IFileDuplicateItem deletedItem, bool successfullyDeleted)
+		{
+			Total = deletedCount;
+			TotalBytes = deletedByteCount;
+			TotalFailed = deletedCountFailed;
+			TotalBytesFailed = deletedByteCountFailed;
+			Item = deletedItem;
+			SuccessfullyDeleted = successfullyDeleted;
+		}
+	}
 }
