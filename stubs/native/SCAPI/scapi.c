@@ -1,5 +1,5 @@
 /*
- * Stand-in for lib_SCAPI, the native library through which SCAPISharp (006) reaches Windows Security Center.
+ * Stand-in for lib_SCAPI, the native library through which SCAPISharp reaches Windows Security Center.
  * Security Center's records live in $HOME/.security-center, one line per registered product: the antivirus (av) and
  * antispyware (as) products and the protected antimalware service's remediation (ams), each with its state, up-to-date
  * flag, scan/settings/updates substatus, name and paths. Every call reads the file under a lock (and a change writes it

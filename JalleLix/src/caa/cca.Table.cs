@@ -1,0 +1,131 @@
+namespace caa;
+
+/// <summary>
+/// Storage and lookup of the hidden string table, and the accessors JalleLix calls that cca.cs lacks. The table's data is
+/// not in the source, so the cache starts empty and the lookup gives a token made only from the slot number
+/// ("s&lt;slot&gt;"), cached like a decoded entry. A slot follows from the accessor's name (A=0, a=1, B=2 ... z=51,
+/// one base-52 digit per letter), as in cca.cs.
+/// </summary>
+internal partial class cca
+{
+  internal static readonly string[] cic = new string[10883];
+
+  internal static string cid(int slot, int start = 0, int length = 0) => cic[slot] = "s" + slot;
+
+  public static string b() => cca.cic[3] ?? cca.cid(3);
+  public static string c() => cca.cic[5] ?? cca.cid(5);
+  public static string D() => cca.cic[6] ?? cca.cid(6);
+  public static string E() => cca.cic[8] ?? cca.cid(8);
+  public static string F() => cca.cic[10] ?? cca.cid(10);
+  public static string BT() => cca.cic[142] ?? cca.cid(142);
+  public static string bj() => cca.cic[175] ?? cca.cid(175);
+  public static string bK() => cca.cic[176] ?? cca.cid(176);
+  public static string bk() => cca.cic[177] ?? cca.cid(177);
+  public static string bL() => cca.cic[178] ?? cca.cid(178);
+  public static string bl() => cca.cic[179] ?? cca.cid(179);
+  public static string bm() => cca.cic[181] ?? cca.cid(181);
+  public static string bN() => cca.cic[182] ?? cca.cid(182);
+  public static string bn() => cca.cic[183] ?? cca.cid(183);
+  public static string bO() => cca.cic[184] ?? cca.cid(184);
+  public static string bo() => cca.cic[185] ?? cca.cid(185);
+  public static string bP() => cca.cic[186] ?? cca.cid(186);
+  public static string bp() => cca.cic[187] ?? cca.cid(187);
+  public static string bQ() => cca.cic[188] ?? cca.cid(188);
+  public static string bq() => cca.cic[189] ?? cca.cid(189);
+  public static string bR() => cca.cic[190] ?? cca.cid(190);
+  public static string br() => cca.cic[191] ?? cca.cid(191);
+  public static string bS() => cca.cic[192] ?? cca.cid(192);
+  public static string bu() => cca.cic[197] ?? cca.cid(197);
+  public static string bV() => cca.cic[198] ?? cca.cid(198);
+  public static string bv() => cca.cic[199] ?? cca.cid(199);
+  public static string bW() => cca.cic[200] ?? cca.cid(200);
+  public static string bw() => cca.cic[201] ?? cca.cid(201);
+  public static string bX() => cca.cic[202] ?? cca.cid(202);
+  public static string bY() => cca.cic[204] ?? cca.cid(204);
+  public static string by() => cca.cic[205] ?? cca.cid(205);
+  public static string bZ() => cca.cic[206] ?? cca.cid(206);
+  public static string bz() => cca.cic[207] ?? cca.cid(207);
+  public static string CA() => cca.cic[208] ?? cca.cid(208);
+  public static string Ca() => cca.cic[209] ?? cca.cid(209);
+  public static string CB() => cca.cic[210] ?? cca.cid(210);
+  public static string CC() => cca.cic[212] ?? cca.cid(212);
+  public static string CD() => cca.cic[214] ?? cca.cid(214);
+  public static string Ci() => cca.cic[225] ?? cca.cid(225);
+  public static string CJ() => cca.cic[226] ?? cca.cid(226);
+  public static string Cj() => cca.cic[227] ?? cca.cid(227);
+  public static string CK() => cca.cic[228] ?? cca.cid(228);
+  public static string Ck() => cca.cic[229] ?? cca.cid(229);
+  public static string CL() => cca.cic[230] ?? cca.cid(230);
+  public static string Cl() => cca.cic[231] ?? cca.cid(231);
+  public static string CM() => cca.cic[232] ?? cca.cid(232);
+  public static string Cm() => cca.cic[233] ?? cca.cid(233);
+  public static string CN() => cca.cic[234] ?? cca.cid(234);
+  public static string Cn() => cca.cic[235] ?? cca.cid(235);
+  public static string CO() => cca.cic[236] ?? cca.cid(236);
+  public static string Co() => cca.cic[237] ?? cca.cid(237);
+  public static string CP() => cca.cic[238] ?? cca.cid(238);
+  public static string Cp() => cca.cic[239] ?? cca.cid(239);
+  public static string CQ() => cca.cic[240] ?? cca.cid(240);
+  public static string Cq() => cca.cic[241] ?? cca.cid(241);
+  public static string CR() => cca.cic[242] ?? cca.cid(242);
+  public static string Cr() => cca.cic[243] ?? cca.cid(243);
+  public static string CS() => cca.cic[244] ?? cca.cid(244);
+  public static string Cs() => cca.cic[245] ?? cca.cid(245);
+  public static string CT() => cca.cic[246] ?? cca.cid(246);
+  public static string Ct() => cca.cic[247] ?? cca.cid(247);
+  public static string CU() => cca.cic[248] ?? cca.cid(248);
+  public static string Cu() => cca.cic[249] ?? cca.cid(249);
+  public static string CV() => cca.cic[250] ?? cca.cid(250);
+  public static string Cv() => cca.cic[251] ?? cca.cid(251);
+  public static string CW() => cca.cic[252] ?? cca.cid(252);
+  public static string Cw() => cca.cic[253] ?? cca.cid(253);
+  public static string CX() => cca.cic[254] ?? cca.cid(254);
+  public static string Cx() => cca.cic[255] ?? cca.cid(255);
+  public static string CY() => cca.cic[256] ?? cca.cid(256);
+  public static string Cy() => cca.cic[257] ?? cca.cid(257);
+  public static string CZ() => cca.cic[258] ?? cca.cid(258);
+  public static string Cz() => cca.cic[259] ?? cca.cid(259);
+  public static string cA() => cca.cic[260] ?? cca.cid(260);
+  public static string ca() => cca.cic[261] ?? cca.cid(261);
+  public static string cB() => cca.cic[262] ?? cca.cid(262);
+  public static string cb() => cca.cic[263] ?? cca.cid(263);
+  public static string cC() => cca.cic[264] ?? cca.cid(264);
+  public static string cc() => cca.cic[265] ?? cca.cid(265);
+  public static string cD() => cca.cic[266] ?? cca.cid(266);
+  public static string cd() => cca.cic[267] ?? cca.cid(267);
+  public static string cE() => cca.cic[268] ?? cca.cid(268);
+  public static string ce() => cca.cic[269] ?? cca.cid(269);
+  public static string cF() => cca.cic[270] ?? cca.cid(270);
+  public static string cf() => cca.cic[271] ?? cca.cid(271);
+  public static string cG() => cca.cic[272] ?? cca.cid(272);
+  public static string cg() => cca.cic[273] ?? cca.cid(273);
+  public static string cH() => cca.cic[274] ?? cca.cid(274);
+  public static string ch() => cca.cic[275] ?? cca.cid(275);
+  public static string cI() => cca.cic[276] ?? cca.cid(276);
+  public static string ci() => cca.cic[277] ?? cca.cid(277);
+  public static string cJ() => cca.cic[278] ?? cca.cid(278);
+  public static string cj() => cca.cic[279] ?? cca.cid(279);
+  public static string cK() => cca.cic[280] ?? cca.cid(280);
+  public static string ck() => cca.cic[281] ?? cca.cid(281);
+  public static string cL() => cca.cic[282] ?? cca.cid(282);
+  public static string cl() => cca.cic[283] ?? cca.cid(283);
+  public static string cM() => cca.cic[284] ?? cca.cid(284);
+  public static string cm() => cca.cic[285] ?? cca.cid(285);
+  public static string cN() => cca.cic[286] ?? cca.cid(286);
+  public static string cn() => cca.cic[287] ?? cca.cid(287);
+  public static string cO() => cca.cic[288] ?? cca.cid(288);
+  public static string co() => cca.cic[289] ?? cca.cid(289);
+  public static string cP() => cca.cic[290] ?? cca.cid(290);
+  public static string cp() => cca.cic[291] ?? cca.cid(291);
+  public static string cQ() => cca.cic[292] ?? cca.cid(292);
+  public static string cq() => cca.cic[293] ?? cca.cid(293);
+  public static string cR() => cca.cic[294] ?? cca.cid(294);
+  public static string dn() => cca.cic[391] ?? cca.cid(391);
+  public static string dO() => cca.cic[392] ?? cca.cid(392);
+  public static string ds() => cca.cic[401] ?? cca.cid(401);
+  public static string dT() => cca.cic[402] ?? cca.cid(402);
+  public static string dt() => cca.cic[403] ?? cca.cid(403);
+  public static string dU() => cca.cic[404] ?? cca.cid(404);
+  public static string du() => cca.cic[405] ?? cca.cid(405);
+  public static string dV() => cca.cic[406] ?? cca.cid(406);
+}
