@@ -54,6 +54,12 @@ namespace Dalrotia.SavapiNET
         private bool isOnAccessScanner;
 
         /// <summary>
+        /// Set once the constructor has added this scanner to the barrier, and cleared when
+        /// Dispose removes it, so only an owned participant is ever removed.
+        /// </summary>
+        private bool isParticipant;
+
+        /// <summary>
         /// Every non on-access scanner is a participant; when all of them have released their
         /// instance and signalled, the post-phase action runs the engine reload.
         /// </summary>
@@ -130,6 +136,7 @@ namespace Dalrotia.SavapiNET
                 // Added last, so a failure earlier in construction leaves the barrier participant
                 // count unchanged.
                 scannersBarrier.AddParticipant();
+                isParticipant = true;
             }
             finally
             {
@@ -579,20 +586,41 @@ namespace Dalrotia.SavapiNET
                 UnregisterCallbacks();
                 if(!isOnAccessScanner)
                 {
-                    ReleaseSavapiInstance();
+                    // An instance already released, or never created, is not released again.
+                    if (savapiInstance != IntPtr.Zero)
+                        ReleaseSavapiInstance();
                 
-                    // The null-conditional guards only this call; the next line still dereferences
-                    // the barrier.
-                    scannersBarrier?.RemoveParticipant();
-                    int scannersCount = scannersBarrier.ParticipantCount;
-                    // The last owning scanner uninitializes the engine once the global lock is
-                    // released.
-                    if (scannersCount == 0)
+                    if (isParticipant)
                     {
-                        isLastScanner = true;
+                        isParticipant = false;
+                        // The null-conditional guards only this call; the next line still
+                        // dereferences the barrier.
+                        scannersBarrier?.RemoveParticipant();
+                        int scannersCount = scannersBarrier.ParticipantCount;
+                        // The last owning scanner uninitializes the engine before the global lock
+                        // is released, so no scanner is constructed in between.
+                        if (scannersCount == 0)
+                        {
+                            isLastScanner = true;
+                        }
                     }
                     EngineReload -= engineReloadHandler;
                     instanceMutex?.Dispose();
+                }
+
+                if (isLastScanner)
+                {
+                    try
+                    {
+                        Savapi.Uninitialize();
+                    }
+                    catch (Exception ex)
+                    {
+                        Utilizr.Logging.Log.Exception(GetType().Name, ex,
+                            MethodBase.GetCurrentMethod().Name);
+                    }
+
+                    instanceModules.UnregisterInstanceModules();
                 }
             }
             finally
@@ -604,21 +632,6 @@ namespace Dalrotia.SavapiNET
                         globalMutex?.ReleaseMutex();
                     }
                 }
-            }
-
-            if (isLastScanner)
-            {
-                try
-                {
-                    Savapi.Uninitialize();
-                }
-                catch (Exception ex)
-                {
-                    Utilizr.Logging.Log.Exception(GetType().Name, ex,
-                        MethodBase.GetCurrentMethod().Name);
-                }
-
-                instanceModules.UnregisterInstanceModules();
             }
 
             GC.SuppressFinalize(this);

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Utilizr.Windows;
 
 namespace Dalrotia.SavapiNET
 {
@@ -205,8 +206,9 @@ namespace Dalrotia.SavapiNET
                 {
                     return false;
                 }
-                // The subject check is a substring match on the signer name.
-                return cert.Subject.Contains("SAVAPI-SDK-UPDATE");
+                // The subject check is a substring match on the signer name; the file's own
+                // signature must verify too, so a program altered after signing is refused.
+                return cert.Subject.Contains("SAVAPI-SDK-UPDATE") && AuthenticodeTools.IsTrusted(filePath);
             }
         }
     }

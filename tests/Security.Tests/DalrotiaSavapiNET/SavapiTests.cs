@@ -54,6 +54,7 @@ namespace Security.Tests.DalrotiaSavapiNET
                 scanner.OnReportFileStatus += (s, e) => reports.Add(e.FileStatusData);
                 Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("clean.txt", "nothing to see")));
                 Assert.Equal(Status.SAVAPI_S_OK, scanner.ScanFile(Write("eicar.com", Av.Eicar)));
+                scanner.Dispose(); // and once more by using
             }
             Savapi.OnLoggerMessage -= onLog;
 
