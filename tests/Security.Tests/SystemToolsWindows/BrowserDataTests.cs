@@ -105,6 +105,7 @@ namespace Security.Tests.SystemToolsWindows
             Assert.True(done.WaitOne(60000));
             Assert.Equal("Chrome 0 2 2 1 1; Firefox 2 2 1 1 1; InternetExplorer 0 1   ; Edge 2 2 2 1 1", Counts());
             Assert.True(browsers[0].HasExtensionInstalledByID("blockerid", out var enabled) == true && enabled == true);
+            Assert.True(browsers[0].HasExtensionInstalledByName("Blocker", out enabled) == true && enabled == true);
             Assert.False(browsers[0].HasExtensionInstalledByID("otherid", out _));
             Assert.True(browsers[1].HasExtensionInstalledByID("blocker@x", out enabled) == true && enabled == true);
 
@@ -114,8 +115,16 @@ namespace Security.Tests.SystemToolsWindows
             done.Reset();
             manager.ClearSelected(items, skipSavedLoginCheck: true);
             Assert.True(done.WaitOne(60000));
-            Assert.Equal("Chrome 0 0 2 1 0; Firefox 0 2 0 1 1; InternetExplorer 0 0   ; Edge 0 0 0 0 0", Counts());
+            Assert.Equal("Chrome 0 0 2 1 0; Firefox 0 2 0 1 0; InternetExplorer 0 0   ; Edge 0 0 0 0 0", Counts());
             Assert.Equal(0L, Sql(places, "SELECT count(*) AS v FROM moz_bookmarks"));
+
+            // A download kept in history: its place is the source URL, its file's URL is encoded.
+            Sql(places, "INSERT INTO moz_places VALUES (4, 'https://dl.example/my%20setup.zip', 1); INSERT INTO moz_annos VALUES (4, 'file:///dl/my%20setup.zip');");
+            browsers[1].TryGetDownloadedItems();
+            Assert.Equal("/dl/my setup.zip", Assert.Single(browsers[1].DownloadedItems));
+            browsers[1].ClearDownloadedItems();
+            Assert.Equal(0L, Sql(places, "SELECT count(*) AS v FROM moz_places"));
+            Assert.Equal(0L, Sql(places, "SELECT count(*) AS v FROM moz_annos"));
         }
     }
 }

@@ -361,7 +361,7 @@ namespace SystemToolsWindows.WebData.Implementation
                 entries = GetColumnEntriesInSQLite3Table(firefoxSQLiteFile, "moz_annos", new string[1] { "content" });
                 searchResults.AddRange(entries);
             }
-            this.DownloadedItems = searchResults.Where(i => i.StartsWith("file://")).Select(s => s.Replace("file://", string.Empty).Replace('/', '\\')).ToList();
+            this.DownloadedItems = searchResults.Where(i => i.StartsWith("file://")).Select(s => new Uri(s).LocalPath).ToList();
 
             //now get the IDs (first part of moz_places)
             DownloadedItemsPlacesIds = new List<string>();
@@ -461,8 +461,9 @@ namespace SystemToolsWindows.WebData.Implementation
 
         public override void ClearDownloadedItems()
         {
-            // The @index parameter is never bound in this method.
-            string sqlCommandDelHistory = "DELETE FROM moz_history where url = @index;";
+            // The @index parameter is bound to each place id in the loop below; unbound here the
+            // statement is refused, and that is only logged.
+            string sqlCommandDelHistory = "DELETE FROM moz_places where id = @index;";
             foreach (string firefoxSQLiteFile in HistorySQLiteFiles)
             {
                 this.ExecuteNonQuerySqlite3(firefoxSQLiteFile, sqlCommandDelHistory, false);
@@ -474,7 +475,14 @@ namespace SystemToolsWindows.WebData.Implementation
                 {
                     foreach (string firefoxSQLiteFile in HistorySQLiteFiles)
                     {
-                        this.ExecuteNonQuerySqlite3(firefoxSQLiteFile, sqlCommandDelHistory, true);
+                        this.ExecuteSQLite3(firefoxSQLiteFile, (connection) =>
+                        {
+                            using (SQLiteCommand command = new SQLiteCommand(sqlCommandDelHistory, connection))
+                            {
+                                command.Parameters.Add(new SQLiteParameter("@index", placeID));
+                                command.ExecuteNonQuery();
+                            }
+                        }, true);
                     }
                 }
                 catch
@@ -486,11 +494,12 @@ namespace SystemToolsWindows.WebData.Implementation
 
             foreach (var downloadedFile in this.DownloadedItems)
             {
-                // Quotes are doubled because the file name is spliced into SQL literals.
-                var fileName = PathHelper.GetFileName(downloadedFile).Replace("'", "''");
-                // '=' does not expand the '%', so a match needs a URL literally equal to that
-                // text. The third statement removes visits whose place no longer exists.
-                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url = 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content = 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
+                // Quotes are doubled because the file name is spliced into SQL literals; the name
+                // is URL-encoded again, as the stored URLs have it.
+                var fileName = PathHelper.GetFileName(new Uri(downloadedFile).AbsoluteUri).Replace("'", "''");
+                // LIKE expands the '%' to any folder. The third statement removes visits whose
+                // place no longer exists.
+                string sqlCommandDelPlaces = "DELETE FROM moz_places WHERE url LIKE 'file://%/"+fileName+"';DELETE FROM moz_annos WHERE content LIKE 'file://%/"+fileName+"';delete from moz_historyvisits WHERE place_id not in (SELECT id from moz_places);";
                 try
                 {
                     foreach (string firefoxSQLiteFile in HistorySQLiteFiles)

@@ -125,15 +125,15 @@ namespace SystemToolsWindows.WebData.Implementation
 
             //IUrlHistoryStg2.ClearHistory() only works if the "Number of days to keep pages in History" is set > 0, else it clears nothing, so we must delete manually
             string pathToHistory = Environment.GetFolderPath(Environment.SpecialFolder.History);
-            // Throws if the History folder is missing. Only IOException is caught per file, so an
-            // access error ends the loop.
+            // Throws if the History folder is missing. A file that can't be deleted, in use or
+            // access-protected, is logged and the loop goes on.
             foreach (string file in Directory.GetFiles(pathToHistory, "*.*", SearchOption.AllDirectories))
             {
                 try
                 {
                     File.Delete(file);
                 }
-                catch (IOException e)
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                 {
                     Log.Exception(LogCat, e);
                 }
@@ -275,7 +275,7 @@ namespace SystemToolsWindows.WebData.Implementation
             foreach (string url in urls)
             {
                 // Prefixes the URL unless it already carries the same prefix.
-                string fullUrl = url.StartsWith("httpss://") ? url : "httpss://" + url;
+                string fullUrl = url.StartsWith("https://") ? url : "https://" + url;
 
                 bool exists = false;
                 int datasize = 0;
@@ -295,9 +295,8 @@ namespace SystemToolsWindows.WebData.Implementation
                     StringBuilder cookieData = new StringBuilder(datasize * 4);//helps accommodate data
                     if (Win32.InternetGetCookieEx(fullUrl, null, cookieData, ref datasize, Win32.INTERNET_COOKIE_HTTPONLY, IntPtr.Zero))
                     {
-                        // Keys are upper-cased and trimmed; a duplicate key makes ToDictionary
-                        // throw.
-                        Dictionary<string, string> cookieDict = cookieData.ToString().Split(';').Select(x => x.Split('=')).ToDictionary(x => x[0].Trim().ToUpperInvariant(), x => (x.Length > 1) ? x[1].Trim() : string.Empty);
+                        // Keys are upper-cased and trimmed; of a repeated key the first value is kept.
+                        Dictionary<string, string> cookieDict = cookieData.ToString().Split(';').Select(x => x.Split('=')).GroupBy(x => x[0].Trim().ToUpperInvariant()).ToDictionary(g => g.Key, g => (g.First().Length > 1) ? g.First()[1].Trim() : string.Empty);
 
                         if (cookieDict.ContainsKey("EXPIRES"))
                         {
@@ -305,7 +304,7 @@ namespace SystemToolsWindows.WebData.Implementation
                             // MaxValue.
                             DateTime expries = DateTime.MaxValue;
                             DateTime.TryParse(cookieDict["EXPIRES"], out expries);
-                            exists = expries < DateTime.UtcNow;
+                            exists = expries > DateTime.UtcNow;
                         }
                     }
                 }
@@ -327,9 +326,11 @@ namespace SystemToolsWindows.WebData.Implementation
                 else if (cookie.CookieType == CookieStorage.WinINET)
                 {
                     // Setting an RFC1123 expiry one year in the past makes WinINET drop the
-                    // cookie; the call's result is not checked.
+                    // cookie of the URL it was looked up by; a refused call removes nothing.
                     string expireDate = DateTime.UtcNow.AddYears(-1).ToString("R"); //"Wed, 07 Apr 2004 00:47:16 GMT";
-                    Win32.InternetSetCookieEx(cookie.Host, null, expireDate, Win32.INTERNET_COOKIE_HTTPONLY, IntPtr.Zero);
+                    string fullUrl = cookie.Host.StartsWith("https://") ? cookie.Host : "https://" + cookie.Host;
+                    if (!Win32.InternetSetCookieEx(fullUrl, cookie.Name, "; expires=" + expireDate, Win32.INTERNET_COOKIE_HTTPONLY, IntPtr.Zero))
+                        return 0;
                     this.RemoveCookieFromCollection(cookie);
 
                     return 1;//only success returns from here        
