@@ -146,12 +146,12 @@ namespace SystemToolsWindows.Applications
         }
 
         /// <summary>
-        /// Wraps the script as "'script'" so powershell.exe gets it as one argument; a single quote
-        /// inside the script would end the wrapping early.
+        /// Passes the script as the one argument of -Command, its double quotes escaped for the
+        /// command line, so powershell.exe runs it as written, single quotes and all.
         /// </summary>
         private string WrapRawArgs(string args)
         {
-            return @"""'" + args + @"'""";
+            return @"-Command """ + args.Replace(@"""", @"\""") + @"""";
         }
 
         /// <summary>
