@@ -640,7 +640,7 @@ namespace GUI.Win.ViewModel
 
         private void StartSDKDownload()
         {
-            if (!AppState.IsLoggedIn)
+            if (!AppState.IsLoggedIn || !DalrotiaSDK.IsSDKInstalled)
             {
                 // get the update ready
                 DalrotiaSDK.BeginDownloadSDKWithGUIProcess(
@@ -670,8 +670,8 @@ namespace GUI.Win.ViewModel
             else if (DalrotiaSDK.IsSDKInstalled)
             {
                 // If already logged in with the SDK installed, the event is set straight away so
-                // WaitForSDKAndComplete does not block. When the user is logged in but the SDK is
-                // not installed, nothing is started here.
+                // WaitForSDKAndComplete does not block. A logged-in user without the SDK gets the
+                // download above.
                 _sdkDownloadComplete.Set(); // We won't need it now as SDK has updated
                 SDKDownloaded = true;
             }
